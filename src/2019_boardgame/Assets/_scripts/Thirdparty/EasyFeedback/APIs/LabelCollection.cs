@@ -1,0 +1,6 @@
+namespace EasyFeedback.APIs {
+    [System.Serializable]
+    public struct LabelCollection {
+        public Label[] labels;
+    }
+}

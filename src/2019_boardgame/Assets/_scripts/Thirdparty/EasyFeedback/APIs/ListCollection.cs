@@ -1,0 +1,6 @@
+namespace EasyFeedback.APIs{
+    [System.Serializable]
+    public struct ListCollection {
+        public List[] lists;
+    }
+}

@@ -1,0 +1,8 @@
+using EasyLocalization;
+using UnityEngine;
+
+public class CodexJson
+{
+    public string Name;
+    public string Description;
+}

@@ -1,0 +1,8 @@
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class TravelPathNodeBase : MonoBehaviour
+{
+    
+}

@@ -1,0 +1,6 @@
+public enum RestingState
+{
+	CHOOSE_LENGTH,
+	SIMMING,
+	WAITING
+}

@@ -1,0 +1,10 @@
+public enum TimeActionEnum
+{
+    MoveTile,
+    Search,
+    Trap,
+    Combat,
+    Event,
+    Scouting,
+    ForceToNextMod
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BrightmaneCub : BrightmaneKing
+{
+    protected override int BrightmaneType { get { return 2; } }
+}

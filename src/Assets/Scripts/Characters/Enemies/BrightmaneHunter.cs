@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BrightmaneHunter : BrightmaneKing
+{
+    protected override int BrightmaneType { get { return 1; } }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MatureCharion : CharionBehemoth
+{
+    protected override int CharionType { get { return 1; } }
+}

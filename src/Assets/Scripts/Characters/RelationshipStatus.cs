@@ -1,0 +1,7 @@
+public enum RelationshipStatus
+{
+    ENEMIES,
+    NEUTRAL,
+    FRIENDS,
+    GREAT_FRIENDS
+}

@@ -1,0 +1,7 @@
+public enum ReligiousDevotionStatus
+{
+    LOW,
+    MEDIUM,
+    HIGH,
+    ZEALOT
+}

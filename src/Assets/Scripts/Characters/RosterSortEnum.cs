@@ -1,0 +1,10 @@
+public enum RosterSortEnum
+{
+    Available,
+    Level,
+	Age,
+    CostHigh,
+    CostLow,
+    Loyalty,
+    COUNT
+}

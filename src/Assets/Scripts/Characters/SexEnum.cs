@@ -1,0 +1,6 @@
+public enum SexEnum
+{
+    MALE,
+    FEMALE,
+    NUM
+}

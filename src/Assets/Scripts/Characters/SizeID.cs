@@ -1,0 +1,6 @@
+public enum SizeID
+{
+    SMALL,
+    LARGE,
+    NUM
+}

@@ -1,0 +1,10 @@
+public enum Temperment
+{
+    NORMAL,
+    SCARED,
+    SAD,
+    HAPPY,
+    ENERGIZED,
+    HEROIC,
+    NUM
+}

@@ -1,0 +1,4 @@
+public class CityDistanceObject {
+	public float Distance;
+	public CityDetails City;
+}

@@ -1,0 +1,4 @@
+public class NullbeastStalker : NullbeastPrime
+{
+  protected override int NullbeastType => 1;
+}

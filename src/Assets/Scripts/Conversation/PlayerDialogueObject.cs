@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using System.Xml.Serialization;
+using System.Xml.Schema;
+
+public class PlayerDialogueObject : MonoBehaviour
+{ 
+} 

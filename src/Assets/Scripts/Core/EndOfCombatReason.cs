@@ -1,0 +1,6 @@
+public enum EndOfCombatReason
+{
+    VICTORY,
+    DEFEAT,
+    RUN
+}

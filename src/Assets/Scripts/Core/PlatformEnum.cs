@@ -1,0 +1,7 @@
+public enum PlatformEnum
+{
+    XBOX,
+	PS4,
+    SWITCH,
+    PC
+}

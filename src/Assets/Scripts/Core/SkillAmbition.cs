@@ -1,0 +1,8 @@
+public enum SkillAmbition
+{
+	Low,
+	Normal,
+	High,
+	Gifted,
+	Count
+}

@@ -1,0 +1,8 @@
+public enum EnemyGroupClassification
+{
+    SKELETON,
+    HUMAN,
+    ANIMAL,
+
+    NONE
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+
+public enum EnemyIds
+{
+    NONE,
+    Skeleton,
+    SkeletonArcher,
+    SkeletonBrute,
+    SoulConjurer,
+    DeathLord,
+    Necrocat,
+    BountyHunter,
+    Undead,
+    OutlawBackstabber,
+    OutlawMarksman,
+    OutlawChief,
+    OutlawEnforcer,
+    RisenGeneral,
+    HouseCommander,
+    AdultHoarwulf,
+    YoungHoarwulf,
+    DireHoarwulf,
+    RisenScourge,
+    AncientWealdere,
+    BuckWealdere,
+    DoeWealdere,
+    Warhound,
+    CharionBehemoth,
+    MatureCharion,
+    CharionBroodling,
+    OutlawBladedancer,
+    NullbeastStalker,
+    NullbeastPrime,
+    NullbeastDisrupter,
+    BrightmaneCub,
+    BrightmaneHunter,
+    BrightmaneKing,
+    Dreadknight,
+    Temptress,
+    Tormentor,
+    Flayer,
+    HouseBannerman,
+    HouseKnight,
+    BlightedHulk,
+    BlightedWretch,
+    HouseSkirmisher,
+    Adventurer,
+    RisenGhoul,
+    Anguished,
+    MercArcher,
+    MercSwordsman,
+    Ritualist,
+    Warlord,
+    SpectralWeeper,
+    SpectralSoulpiercer,
+    SpectralReaper,
+    HouseGrenadier,
+    RisenFamiliar,
+    OutlawScout,
+    VanguardSoldier,
+    Assassin
+}
+public enum EnemyType
+{
+    RANGED,
+    MELEE,
+    HEALER
+}
+
+public enum EnemyVariantType
+{
+    Normal,
+    Elite
+}

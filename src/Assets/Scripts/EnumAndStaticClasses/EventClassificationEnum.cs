@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum EventClassificationEnum
+{
+    Positive,
+    Neutral,
+    Negative,
+    Unknown
+}

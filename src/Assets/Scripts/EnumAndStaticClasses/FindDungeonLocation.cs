@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public enum FindDungeonLocation
+{
+    CLOSEST_AVAILABLE,
+    RANDOM_IN_REGION,
+    RANDOM_IN_COUNTY,
+    TOTAL_RANDOM,
+    NEIGHBORING_REGION,
+    IN_CITY,
+    LITHUS,
+    RIVAL_HOUSE,
+    NONE,
+    TERRAIN_GRASS,
+    TERRAIN_SAND,
+    TERRAIN_SNOW,
+    TERRAIN_MARSH,
+    ON_PATH
+}

@@ -1,0 +1,7 @@
+using TinyTween;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ScoutingUi : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using System.ComponentModel;
+
+public enum GuildSkillEnum
+{
+    [Description("Guild Council")]
+    GuildCouncil
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum HistoricalImportance
+{
+    LOW, MEDIUM, HIGH, TOP
+}

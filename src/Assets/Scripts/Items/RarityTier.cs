@@ -1,0 +1,9 @@
+public enum RarityTier
+{
+    Common,
+    Rare,
+    Epic,
+    Legendary,
+    Masterwork,
+    TOTAL
+}

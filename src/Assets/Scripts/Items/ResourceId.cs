@@ -1,0 +1,23 @@
+public enum ResourceId
+{
+    Grain,
+    Fish,
+    Meat,
+    Wood,
+    Iron,
+    Stone,
+    Furs,
+    Ale,
+    Wine,
+    Spice,
+    Salt,
+    Medicine,
+    Wealth,
+    Gems,
+    Aether,
+    Gold,
+    Cloth,
+    Military,
+    Count,
+    Other
+}

@@ -1,0 +1,11 @@
+public enum StorageFilter
+{
+    Weapons,
+    Armor,
+    Accessories,
+    Consumables,
+    Other,
+    Resources,
+    Offhand,
+    Total
+}

@@ -1,0 +1,8 @@
+public enum PerkCategory
+{
+    General,
+    Expeditions,
+    Council,
+    Alchemy,
+    COUNT
+}

@@ -1,0 +1,6 @@
+public enum RepFilter
+{
+	Houses,
+	Cities,
+	Factions
+}

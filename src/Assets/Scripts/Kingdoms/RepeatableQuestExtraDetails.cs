@@ -1,0 +1,5 @@
+public enum RepeatableQuestExtraDetails
+{
+	Normal,
+	Delivery
+}

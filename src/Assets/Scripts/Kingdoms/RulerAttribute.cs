@@ -1,0 +1,9 @@
+public enum RulerAttribute
+{
+    Diplomacy,
+    Governance,
+    Warfare,
+    Scheming,
+    Devotion,
+    Total
+}

@@ -1,0 +1,7 @@
+public enum RulerTraitCategory
+{
+    Personality,
+    Abilities,
+    Health,
+    Other
+}

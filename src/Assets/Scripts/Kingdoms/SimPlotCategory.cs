@@ -1,0 +1,8 @@
+public enum SimPlotCategory
+{
+	STEAL,
+	MURDER,
+	KIDNAP,
+	REBELLION_TO_DEPOSE,
+	Count
+}

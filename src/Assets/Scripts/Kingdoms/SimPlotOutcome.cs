@@ -1,0 +1,7 @@
+public enum SimPlotOutcome
+{
+    IN_PROGRESS,
+    SUCCESS,
+    FAILURE,
+    PARTIAL_SUCCESS
+}

@@ -1,0 +1,6 @@
+public enum SimSizeEnum
+{
+	Low,
+    Medium,
+    High
+}

@@ -1,0 +1,8 @@
+public enum RoomTileTypes
+{
+    DoorUp,
+    DoorDown,
+    DoorLeft,
+    DoorRight,
+    DoorLeftRight  //AKA Hallway
+}

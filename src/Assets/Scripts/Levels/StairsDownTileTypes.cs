@@ -1,0 +1,6 @@
+public enum StairsDownTileTypes
+{
+    StairsMid_Down,
+    StairsRight_Down,
+    StairsLeft_Down
+}

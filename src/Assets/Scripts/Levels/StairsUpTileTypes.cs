@@ -1,0 +1,6 @@
+public enum StairsUpTileTypes
+{
+    StairsMid_Up,
+    StairsRight_Up,
+    StairsLeft_Up
+}

@@ -1,0 +1,8 @@
+public enum StatusEffectType
+{
+    POSITIVE,
+    NEGATIVE,
+    NORMAL,
+    DMG_TXT,
+    CRIT
+}

@@ -1,0 +1,10 @@
+public enum QuestGiverLoc
+{
+	None,
+	Citizen,
+	Noble,
+	Battlemaster,
+	Rumor,
+	Vanguard,
+	Total
+}

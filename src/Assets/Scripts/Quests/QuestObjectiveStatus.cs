@@ -1,0 +1,6 @@
+public enum QuestObjectiveStatus
+{
+    ACTIVE,
+    SUCCESS,
+    FAILED
+}

@@ -1,0 +1,5 @@
+public enum QuestRequirementEnum
+{
+    LOCATION,
+    WORLD_EVENT
+}

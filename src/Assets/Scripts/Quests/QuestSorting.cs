@@ -1,0 +1,7 @@
+public enum QuestSorting
+{
+	Newest,
+	Oldest,
+	Proximity,
+	Expiring,
+}

@@ -1,0 +1,7 @@
+public enum QuestState
+{
+    AVAILABLE,
+    ACTIVE,
+    COMPLETE_BUT_STILL_ACTIVE,
+    CLOSED
+}

@@ -1,0 +1,7 @@
+public enum QuestTags
+{
+    QUEST_TAG_MAINQUEST,
+    QUEST_TAG_SIDEQUEST,
+    QUEST_TAG_ANY_REGION,
+    COUNT
+}

@@ -1,0 +1,7 @@
+public enum RumorInvestigationSpeed
+{
+    Slow,
+    Medium,
+    Faster,
+    Fastest
+}

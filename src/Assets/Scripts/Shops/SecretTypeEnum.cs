@@ -1,0 +1,10 @@
+public enum SecretTypeEnum
+{
+    random,
+    consumables,
+    equipment,
+    miscItems,
+    enemyEncounter,
+    newPath,
+    uniqueEvent
+}

@@ -1,0 +1,8 @@
+public enum ShrineSacrificeTypeEnum
+{
+    None,
+    SpecificItem,
+    ItemGodType,
+    ItemWorth,
+    Gold
+}

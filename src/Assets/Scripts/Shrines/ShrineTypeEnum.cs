@@ -1,0 +1,7 @@
+public enum ShrineTypeEnum
+{
+    ChooseBoon,
+    MakeSacrifice,
+    Event,
+    Challenge
+}

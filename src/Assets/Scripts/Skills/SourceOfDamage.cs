@@ -1,0 +1,6 @@
+public enum SourceOfDamage
+{
+    MELEE,
+    MAGIC,
+    BOTH
+}

@@ -1,0 +1,21 @@
+public enum StoryTriggerEnum
+{
+    WarBattleDefendersWin,
+    WarBattleAttackersWin,
+    NewKingCrowned,
+    NewQueenCrowned,
+    WoodNodeDisputed,
+    StoneNodeDisputed,
+    IronNodeDisputed,
+    FoodNodeDisputed,
+    WoodNodeTaken,
+    StoneNodeTaken,
+    IronNodeTaken,
+    FoodNodeTaken,
+    CityTakenDuringWar,
+    WarNextCityTargetSelected,
+    WarEnded,
+    WarStarted,
+    WarBuildUpPeriod,
+    Count
+}

@@ -1,0 +1,8 @@
+public class MercSwordsman : OutlawEnforcer
+{
+	public MercSwordsman()
+    {
+		ClassName = "MercSwordsman";
+		ClassDescription = "Swordsman";
+    }
+}

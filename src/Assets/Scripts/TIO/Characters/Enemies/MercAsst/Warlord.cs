@@ -1,0 +1,8 @@
+public class Warlord : OutlawMarksman
+{
+	public Warlord()
+    {
+		ClassName = "Warlord";
+		ClassDescription = "";
+	}
+}

@@ -1,0 +1,6 @@
+public enum TilePropertiesSpecial
+{
+    FarthestTile,
+    RoomMidHallway,
+    IsEndCap
+}

@@ -1,0 +1,19 @@
+public enum TileSetType
+{
+    stone,
+    monastery,
+    sewer,
+    crypt,
+    prison,
+    snowMountain,
+    cave,
+    plains,
+    snow,
+    marsh,
+    sand,
+    cityGreen,
+    citySnow,
+    fort,
+    none,
+    Total
+}

@@ -1,0 +1,9 @@
+namespace Tiles.pipeline
+{
+    public enum TileVisual
+    {
+        SmallHallway,
+        LargeHallway,
+        BossRoom
+    }
+}

@@ -1,0 +1,41 @@
+/// <summary>
+/// Enum that denotes the different types of Resistences
+/// </summary>
+public enum ResistType
+{
+    HOLY,
+    DARK,
+    LIGHTNING,
+    FIRE,
+    FROST,
+    EARTH,
+    FORCE,
+    SLASHING,
+    PIERCING,
+    CRUSHING,
+    BLEED,
+    POISON,
+    STUN,
+    CHARM,
+    SLEEP,
+    FREEZE,
+    BURN,
+    SILENCE,
+    BLIND,
+    FEAR,
+    RESTRAIN,
+    TAUNT,
+    SPIRIT,
+    NECROTIC,
+    FLANKED,
+    SLOW,
+    DECAY,
+    OVERSHIELD,
+    STAGGERED,
+    MARKED,
+    DOWNED,
+    WET,
+    KNOCKBACK,
+    NONE,
+    TOTAL
+}

@@ -1,0 +1,7 @@
+public enum ScourgeWorldState
+{
+	None,
+	PreScourge,
+	ScourgeActive,
+	PostScourge
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NpcCharacterAnimationHandler : MonoBehaviour {
+    public void Awake() {
+    }
+
+    public void OnStep() {
+    }
+}

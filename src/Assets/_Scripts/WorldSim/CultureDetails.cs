@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CultureDetails
+{
+
+    public string Name;
+    public string Description;
+}

@@ -1,0 +1,4 @@
+public class NullbeastDisrupter : NullbeastPrime
+{
+    protected override int NullbeastType { get { return 2; } }
+}

@@ -1,0 +1,5 @@
+public class MerchantJsonObject
+{
+    public string[] Tags;
+    public string[] Items;
+}

@@ -1,0 +1,6 @@
+public class CharacterPortraitObjectJson
+{
+    public string Layer;
+    public string[] CompatibleBase;
+    public string[] Tags;
+}

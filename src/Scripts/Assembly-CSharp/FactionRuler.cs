@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FactionRuler : StoryPerson
+{
+	void Start()
+	{
+
+	}
+
+	void Update()
+	{
+
+	}
+}

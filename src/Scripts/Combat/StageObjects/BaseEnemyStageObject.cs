@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BaseEnemyStageObject : BaseUnitStageObject
+{
+    public EnemyIds EnemyId;
+}

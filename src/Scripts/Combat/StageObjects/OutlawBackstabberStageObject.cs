@@ -1,0 +1,7 @@
+using UnityEngine;
+using CharacterAnimation;
+
+public class OutlawBackstabberStageObject : BaseEnemyStageObject
+{
+
+}

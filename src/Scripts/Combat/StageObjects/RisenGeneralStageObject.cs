@@ -1,0 +1,8 @@
+using UnityEngine;
+using CharacterAnimation;
+
+public class RisenGeneralStageObject : BaseEnemyStageObject
+{
+    
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DoeWealdere : AncientWealdere
+{
+	protected override int WealdereType => 2;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BuckWealdere : AncientWealdere
+{
+	protected override int WealdereType => 1;
+}

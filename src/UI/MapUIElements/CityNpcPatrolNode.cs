@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CityNpcPatrolNode : MonoBehaviour
+{
+    public float PauseTimer = 0.0f;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class NextPersonToMarryOff
+{
+    public RulerPersonStats Stats;
+    public void SetStats()
+    {
+        
+    }
+}

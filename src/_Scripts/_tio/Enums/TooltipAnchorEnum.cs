@@ -1,0 +1,4 @@
+public enum TooltipAnchorEnum {
+    MOUSE,
+    TOP_MID
+}

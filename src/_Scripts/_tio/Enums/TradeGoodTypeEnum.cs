@@ -1,0 +1,6 @@
+public enum TradeGoodTypeEnum {
+    Food,
+    Resource,
+    Luxury,
+    Rare
+}

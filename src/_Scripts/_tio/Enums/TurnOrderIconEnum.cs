@@ -1,0 +1,7 @@
+public enum TurnOrderIconEnum {
+    ChannelAlly,
+    ChannelEnemy,
+    GoodGuy,
+    BadGuy,
+    Wait
+}

@@ -1,0 +1,7 @@
+public enum TypeOfPunishment
+{
+	NONE,
+	BANISHMENT,
+	IMPRISONMENT,
+	EXECUTED
+}

@@ -1,0 +1,6 @@
+public enum VoicePackName {
+    FEMALE0,
+    MALE0,
+    MALE1,
+    DEMON0
+}

@@ -1,0 +1,7 @@
+public enum WarResult {
+    ACTIVE,
+    SIDE_A_WON,
+    SIDE_B_WON,
+    TRUCE,
+    NOBODY
+}

@@ -1,0 +1,7 @@
+public enum WarType
+{
+	Land,
+	Religious,
+	Economic,
+	Rebellion
+}

@@ -1,0 +1,6 @@
+public enum WealthCategory
+{
+	Low,
+	Medium,
+	High
+}

@@ -1,0 +1,10 @@
+public enum WeaponDamageAmount
+{
+	BARELY_ANY,
+	LOW,
+	MID_LOW,
+	MID,
+	MID_HIGH,
+	HIGH,
+	DEVASTATING
+}

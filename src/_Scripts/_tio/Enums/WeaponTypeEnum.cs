@@ -1,0 +1,11 @@
+public enum WeaponTypeEnum {
+    polearm,
+    sword,
+    twoHandedSword,
+    bow,
+    fistWeapon,
+    lute,
+    wand,
+    staff,
+    TOTAL
+}

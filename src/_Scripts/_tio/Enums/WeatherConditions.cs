@@ -1,0 +1,11 @@
+public enum WeatherConditions {
+    SnowLight,
+    SnowHeavy,
+    SnowBlizzard,
+    SnowFogOnly,
+    FireEmbers,
+    MediumDarkFog,
+    Daytime,
+    Nighttime,
+    LowerLight
+}

@@ -1,0 +1,8 @@
+public enum WorldEvent
+{
+	HouseRulerDied,
+	NewHouseGainsSeat,
+	NewRulerAppointedNotRelative,
+	NewRulerAppointedRelative,
+	NewRulerForHouse
+}

@@ -1,0 +1,7 @@
+public enum WorldMapTerrainType {
+    Grass,
+    Snow,
+    Marsh,
+    Sand,
+    Total
+}

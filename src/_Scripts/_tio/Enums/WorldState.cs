@@ -1,0 +1,6 @@
+public enum WorldState
+{
+	DUNGEON,
+	WORLD_MAP,
+	BOOTFLOW
+}

@@ -1,0 +1,6 @@
+public enum WorldTravelSpeedAugment
+{
+	Normal,
+	Fast,
+	Extreme
+}

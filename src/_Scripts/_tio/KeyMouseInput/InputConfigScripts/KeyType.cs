@@ -1,0 +1,8 @@
+namespace NordaVik.CompleteControl {
+
+    public enum KeyType {
+        KeyPress,
+        MouseAxis,
+        ControllerAxis
+    }
+}

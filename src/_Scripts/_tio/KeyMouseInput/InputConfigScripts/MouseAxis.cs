@@ -1,0 +1,8 @@
+namespace NordaVik.CompleteControl {
+
+    public enum MouseAxis {
+        X,
+        Y,
+        ScrollWheel
+    }
+}

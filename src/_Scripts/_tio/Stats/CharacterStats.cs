@@ -1,0 +1,13 @@
+namespace CharacterEnums
+{
+    public enum CharacterStats
+    {
+        STR,
+        DEX,
+        INT,
+        CHA,
+        CON,
+        WIS,
+        NUM_STATS
+    }
+}

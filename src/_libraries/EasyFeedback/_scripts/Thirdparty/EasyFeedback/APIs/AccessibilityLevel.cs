@@ -1,0 +1,9 @@
+namespace EasyFeedback.APIs {
+    public enum AccessibilityLevel { 
+        disabled,
+        members,
+        observers,
+        org,
+        @public
+    }
+}

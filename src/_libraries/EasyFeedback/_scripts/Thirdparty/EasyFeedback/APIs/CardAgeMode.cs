@@ -1,0 +1,3 @@
+namespace EasyFeedback.APIs{
+    public enum CardAgeMode{regular, pirate}
+}
