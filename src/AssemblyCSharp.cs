@@ -41,7 +41,7 @@ public class SystemUi : InputHandlerBase {
 				Buttons.Add(Journal);
 			}
 			if (ExitDungeon != null) {
-				if (GameSceneManager.Instance.CurrentWorldState == WorldState.SCENE && !CityViewerController.Instance.IsInCity) {
+				if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CityViewerController.Instance.IsInCity) {
 					if (PartyManager.Instance.CurrentCachedQuest != null && !PartyManager.Instance.CurrentCachedQuest.Quest.NodeName.ToLowerInvariant().Contains("prologue")) {
 						if (PartyManager.Instance.CurrentCachedQuest != null && !PartyManager.Instance.CurrentCachedQuest.Quest.NodeName.ToLowerInvariant().Contains("campaign")) {
 							Buttons.Add(ExitDungeon);
@@ -58,7 +58,7 @@ public class SystemUi : InputHandlerBase {
 			Buttons.Add(OptionsMenu);
 		}
 		if (Inventory != null) {
-			if (GameSceneManager.Instance.CurrentWorldState == WorldState.SCENE) {
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON) {
 				Inventory.GetComponent<UiElementWithTooltip>().SetTooltip("[I] 使用消耗品或治疗能力");
 			} else {
 				Inventory.GetComponent<UiElementWithTooltip>().SetTooltip("[G] 管理你的同伴");

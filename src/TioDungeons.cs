@@ -9,6 +9,7 @@ using TIO;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using TIO.Quests;
+using Tiles.pipeline;
 using UnityEngine.Experimental.Rendering.Universal;
 
 
@@ -1071,7 +1072,7 @@ public class TioDungeons : InputHandlerBase
         EventManager.Instance.OnEnterNewDungeonFloor += OnNewDungeonFloor;
         EventManager.Instance.OnGameStateChanged += OnStateChanged;
 
-        Inputs = new List<TIO.TioInputRegister>();
+        Inputs = new List<TioInputRegister>();
         Inputs.Add(TioInputManager.Instance.RegisterInput("Open Inventory", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("Open Company Management", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("ScoutDungeon", HandleInput, this));
@@ -1280,7 +1281,7 @@ public class TioDungeons : InputHandlerBase
     public void CheckForEndOfDungeon()
     {
         //end of dungeon was found, throw us back to the world map, if needs me, then update quests
-        CombatEngine ce = GameObject.FindGameObjectWithTag("Systems").GetComponent<CombatEngine>();
+        CombatEngineTIO ce = GameObject.FindGameObjectWithTag("Systems").GetComponent<CombatEngineTIO>();
         var currentQuest = QuestEngine.Instance.GetQuestByNodeName(PartyManager.Instance.CurrentlActiveQuestBeingRun);
         if(currentQuest != null)
         {
@@ -1981,7 +1982,7 @@ public class TioDungeons : InputHandlerBase
         bool trulyExit = true;
         if (PartyManager.Instance.CurrentCachedQuest != null)
         {
-            trulyExit = PartyManager.Instance.CurrentCachedQuest.Quest.OnPartyWipe != PartyWipeOutComeType.RETRY_LAST_ROOM;
+            trulyExit = PartyManager.Instance.CurrentCachedQuest.Quest.OnPartyWipe != OnPartyWipeType.RETRY_LAST_ROOM;
         }
 
 		if(PartyManager.Instance.DynamicTravelDestNodeId != "" && trulyExit)

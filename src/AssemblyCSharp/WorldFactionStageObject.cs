@@ -252,7 +252,7 @@ public class WorldFactionStageObject : TravelDestinationObj
 			{
 				sprite.color = new Color(1f, 1f, 1f, num);
 			}
-			while (tween.State == TinyTween.State.Running)
+			while (tween.State == TinyTween.TweenState.Running)
 			{
 				tween.Update(Time.deltaTime);
 				light.intensity = tween.CurrentValue;

@@ -114,7 +114,7 @@ public class MainMenu : InputHandlerBase
         TinyTween.Vector3Tween t = new TinyTween.Vector3Tween();
         t.Start(new Vector3(1.2f, 1.2f, 1f), new Vector3(1, 1, 1), 2, TinyTween.ScaleFuncs.SineEaseOut);
 
-        while (t.State == TinyTween.TweenState.RUNNING)
+        while (t.State == TinyTween.TweenState.Running)
         {
             t.Update(Time.deltaTime);
             ForegroundImageTransform1.localScale = t.CurrentValue;
@@ -128,7 +128,7 @@ public class MainMenu : InputHandlerBase
 
         tween.Start(DisclaimerBackground.alpha, 0.0f, 1.0f, TinyTween.ScaleFuncs.Linear);
 
-        while (tween.State == TinyTween.TweenState.RUNNING)
+        while (tween.State == TinyTween.TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             DisclaimerBackground.alpha = tween.CurrentValue;

@@ -124,7 +124,7 @@ public class CharacterCustomizerScreen : InputHandlerBase
             base.OnCloseButton();
         }
 
-        if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.WorldState.Combat && !CityViewerController.Instance.IsInCity)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CityViewerController.Instance.IsInCity)
             CombatEngineTIO.Instance.UpdatePlayerStatsUI(Character);
     }
 

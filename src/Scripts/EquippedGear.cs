@@ -206,7 +206,7 @@ public class EquippedGear
     {
         bool success = false;
 
-        if (item != null && (item.Durability.CurrentDurability > 0 || GameSceneManager.Instance.CurrentWorldState == WorldState.OVERWORLD))
+        if (item != null && (item.Durability.CurrentDurability > 0 || GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP))
         {
             switch (item.itemType)
             {
@@ -528,7 +528,7 @@ public class EquippedGear
             mOffhandItem = null;
         }
 
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.OVERWORLD && PartyManager.Instance.GetCurrentParty().Contains(Character))
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && PartyManager.Instance.GetCurrentParty().Contains(Character))
         {
             PartyManager.Instance.PostCharacterLoadCheck(Character);
         }

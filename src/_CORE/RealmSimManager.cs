@@ -943,7 +943,7 @@ public class RealmSimManager : MonoBehaviour
                 }
                 else
                 {
-                    if (relRep.GetRelationshipStatus() >= RelationshipStatus.DISLIKES_US && city.CanTradeWithCity(cityInKingdom))
+                    if (relRep.GetRelationshipStatus() >= HouseRelationship.UNFRIENDLY && city.CanTradeWithCity(cityInKingdom))
                     {
                         f = city.RequestTradeDeal(resourceId, cityInKingdom, priceMult);
                         if (f <= 0)

@@ -122,7 +122,7 @@ public class CameraAnimManager : InputHandlerBase
 	{
 		if (action == "Move Camera")
 		{
-			if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon)
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 			{
 				float speed = 1.4f * GlobalPrefabs.Instance.SystemOptions.GetCameraSpeedBattleUsable();
 				Vector2 input = inputValue.AsVector2;
@@ -172,7 +172,7 @@ public class CameraAnimManager : InputHandlerBase
 			GetCamera().orthographicSize = Loader.Instance.GetFullScreenOrthoSize() * Effects.CameraZoom;
 		}
 
-		if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon ||
+		if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON ||
 			(!WorldInfo.Instance.IsSimRunning && TioInputManager.Instance.NumScreensWithFocus == 0 && !WorldInfo.Instance.WorldMap._animatingScourgeAttackCamera))
 		{
 			if (Mouse.current.middleButton.wasPressedThisFrame)
@@ -262,7 +262,7 @@ public class CameraAnimManager : InputHandlerBase
 
 		if (GetCamera())
 		{
-			if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon)
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 			{
 				CameraFocusObject curFocus = null;
 
@@ -336,7 +336,7 @@ public class CameraAnimManager : InputHandlerBase
 					goal.z = cameraPos.z;
 					cameraPos = Vector3.MoveTowards(cameraPos, goal, Time.deltaTime * 400);
 
-					if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon)
+					if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 					{
 						DungeonTile curTile = TioDungeons.Instance.CurrentTile;
 						if (curTile != null)
@@ -539,7 +539,7 @@ public class CameraAnimManager : InputHandlerBase
 
 	IEnumerator _doShowHideUi(float alpha)
 	{
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 		{
 			CanvasGroup[] groups = CombatEngineTIO.Instance.CanvasGroupsToShowHideWhenUiHidden;
 
@@ -549,7 +549,7 @@ public class CameraAnimManager : InputHandlerBase
 				yield return new WaitForSeconds(1.5f);
 			}
 			t.Start(alpha == 0 ? 1 : 0, alpha, .1f);
-			while (t.State == TinyTween.FloatTween.TweenState.Running)
+			while (t.State == TinyTween.TweenState.Running)
 			{
 				t.Update(Time.deltaTime);
 				foreach(var c in groups)
@@ -566,7 +566,7 @@ public class CameraAnimManager : InputHandlerBase
 
 	public void ShowUi()
 	{
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon && CombatEngineTIO.Instance.IsCombatActive)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
 		{
 			// Change it back to 1, then let the script turn off targetting
 			CombatEngineTIO.Instance.CombatUi.GetComponent<CanvasGroup>().alpha = 1; 

@@ -90,7 +90,7 @@ public class WorldInfoUi : MonoBehaviour
 
         foreach (BaseClass person in GuildManager.Instance.GetRoster(true))
         {
-            if (person.CurrentLocation == eCharacterLocation.GUILD_HALL && person.HasInjuryThatRequiresTreatment())
+            if (person.CurrentLocation == PlayerLocation.PARTY && person.HasInjuryThatRequiresTreatment())
             {
                 injuries.Add(person);
             }

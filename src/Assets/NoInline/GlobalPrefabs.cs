@@ -210,7 +210,7 @@ public class GlobalPrefabs : MonoBehaviour
         {
             TinyTween.FloatTween tween = new TinyTween.FloatTween();
             tween.Start(start, end, 0.15f, TinyTween.ScaleFuncs.Linear);
-            while (tween.State == TinyTween.MotionState.STARTED)
+            while (tween.State == TinyTween.TweenState.Running)
             {
                 tween.Update(Time.deltaTime);
                 LoadingScreenAlpha.alpha = tween.CurrentValue;

@@ -126,7 +126,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
 
   public void MouseOver(Item item)
   {
-    this.ItemDescriptionComponent.SetItem(item, (PartyMember) null);
+    this.ItemDescriptionComponent.SetItem(item, (PlayerBaseClass) null);
     this.ItemDescriptionComponent.RepairButton.SetActive(false);
   }
 
@@ -353,7 +353,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
 
   public void ItemRepaired(Item item)
   {
-    this.ItemDescriptionComponent.SetItem(item, (PartyMember) null);
+    this.ItemDescriptionComponent.SetItem(item, (PlayerBaseClass) null);
     this.BuildLists();
   }
 }

@@ -1,9 +1,7 @@
-using Expedition;
 using TinyTween;
 using UnityEngine;
 using TMPro;
 
-using DungeonQuests;
 using I2.Loc;
 
 public class MissionOverheadText : OverheadText {

@@ -68,7 +68,7 @@ public class VanguardSoldier : BaseEnemy
 		TinyTween.Vector2Tween tween = new TinyTween.Vector2Tween();
 		float distance = Vector2.Distance(effect.transform.position, target.StageObject.transform.position)/100;
 		tween.Start(effect.transform.position, finalPos, 0.06f * distance, TinyTween.ScaleFuncs.Linear);
-		while (tween.State == TinyTween.TweenState.RUNNING) {
+		while (tween.State == TinyTween.TweenState.Running) {
 			tween.Update(Time.deltaTime);
 			var value = tween.CurrentValue;
 			effect.transform.position = new Vector3(value.x, value.y, effect.transform.position.z);

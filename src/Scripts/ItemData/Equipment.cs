@@ -150,7 +150,7 @@ public class Equipment : Item
     public void DestroyItem(BaseClass bc)
     {
         // if we're not in combat
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.OVERWORLD)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP)
         {
             PartyManager.BrokenGear newBrokenGear = new PartyManager.BrokenGear();
             newBrokenGear.BC = bc;

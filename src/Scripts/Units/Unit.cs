@@ -946,7 +946,7 @@ public abstract class Unit : TioStageObject
 
     }
 
-    public bool KnockbackCharacter(Cell attackerCell, int numCellsToKnockback)
+    public bool KnockbackCharacter(Cell attackerCell, int numCellsToKnockback = 1)
     {
         if (BaseSkill.ATTACK_OF_OPPORTUNITY_IN_PROGRESS)
         {
@@ -1000,7 +1000,7 @@ public abstract class Unit : TioStageObject
         }
     }
 
-    public bool PullCharacter(Cell attackerCell, int numCellsToPull, float delay)
+    public bool PullCharacter(Cell attackerCell, int numCellsToPull = 1, float delay = 0f)
     {
         if (BaseSkill.ATTACK_OF_OPPORTUNITY_IN_PROGRESS)
         {

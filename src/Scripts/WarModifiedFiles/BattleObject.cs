@@ -207,7 +207,7 @@ public class BattleObject : TravelDestinationObj
                         }
                         else
                         {
-                            WarResult war_result = ourAction ? WarResult.ATTACKER_WON : WarResult.DEFENDER_WON;
+                            WarResult war_result = ourAction ? WarResult.SIDE_A_WON : WarResult.SIDE_B_WON;
                             War.EndWar(war_result, true);
                             BattleArea.Data.Ruler.SetSeat(null);
                         }
@@ -222,11 +222,11 @@ public class BattleObject : TravelDestinationObj
                 break;
         }
 
-        if (War.Result == WarResult.ONGOING && Result != BattleResult.WAR_ENDED)
+        if (War.Result == WarResult.ACTIVE && Result != BattleResult.WAR_ENDED)
         {
             War.CheckForEndOfWar();
         }
-        if (mOverheadText.TryGetComponent<BattleOverheadText>(out BattleOverheadText battleOverheadText))
+        if (mOverheadText != null && mOverheadText.TryGetComponent<BattleOverheadText>(out BattleOverheadText battleOverheadText))
         {
             battleOverheadText.UpdateBattleResults();
         }

@@ -501,7 +501,7 @@ public class SimFaction
                         potentialOverlords.Add(vassal.Seat.kingdom.counties[i].Ruler);
 
                 for (int i = 0; i < potentialOverlords.Count; i++)
-                    if (SimHouseDataManager.Instance.HouseRep[potentialOverlords[i].UNIQUE_ID][vassal.UNIQUE_ID].GetRelationshipStatus() >= DiplomaticPositions.VASSAL)
+                    if (SimHouseDataManager.Instance.HouseRep[potentialOverlords[i].UNIQUE_ID][vassal.UNIQUE_ID].GetRelationshipStatus() >= HouseRelationship.FRIENDLY)
                         OnVassalExit(potentialOverlords[i]);
             }
 

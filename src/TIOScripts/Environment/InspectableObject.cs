@@ -33,7 +33,7 @@ class InspectableObject : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
     {
         if (IsAvailableToInspect())
         {
-            if (StateManager.Instance.CurrentGameState == StateManager.GameState.Explore)
+            if (StateManager.Instance.CurrentGameState == GameState.PlayerControl)
             {
                 if (obj.tag == "Player" && PartyManager.Instance.GetLeader().StageObject.GetStageObject().transform.GetComponentInChildren<CircleCollider2D>() == obj)
                 {
@@ -56,7 +56,7 @@ class InspectableObject : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
     {
         if (IsAvailableToInspect())
         {
-            if (StateManager.Instance.CurrentGameState == StateManager.GameState.Explore)
+            if (StateManager.Instance.CurrentGameState == GameState.PlayerControl)
             {
                 if (obj.tag == "Player" && PartyManager.Instance.GetLeader().StageObject.GetStageObject().transform.GetComponentInChildren<CircleCollider2D>() == obj)
                 {
@@ -118,7 +118,7 @@ class InspectableObject : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
 
     bool IsAvailableToInspect()
     {
-        return StateManager.Instance.CurrentGameState == StateManager.GameState.Explore
+        return StateManager.Instance.CurrentGameState == GameState.PlayerControl
             && ((PlayOnce && !mHasPlayedBefore) || !PlayOnce);
     }
 

@@ -163,7 +163,7 @@ public class OverheadText : MonoBehaviour
     {
         TinyTween.FloatTween tween = new TinyTween.FloatTween();
         tween.Start(Group.alpha, end, 0.35f, TinyTween.ScaleFuncs.Linear);
-        while (tween.State == TinyTween.ActionState.RUNNING)
+        while (tween.State == TinyTween.TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             Group.alpha = tween.CurrentValue;

@@ -89,7 +89,7 @@ public class RecruitPartyMemberScreen : MonoBehaviour
         RectTransform transform = this.transform.Find("PlayerList/Viewport/Content").GetComponent<RectTransform>();
 
         var whichMap = GameSceneManager.Instance.CurrentWorldState;
-        if (whichMap == GameSceneManager.WorldState.GUILD)
+        if (whichMap == WorldState.WORLD_MAP)
         {
             var newRecruit = GuildManager.Instance.RecruitableNpc;
 
@@ -292,7 +292,7 @@ public class RecruitPartyMemberScreen : MonoBehaviour
 
         //In the city and town maps, you buy new characters and it leaves you on the screen.
         //In the wild you just get them for free and it has to kick you to the guild map.
-        if (whichMap == GameSceneManager.WorldState.GUILD)
+        if (whichMap == WorldState.WORLD_MAP)
         {
             if (PartyManager.Instance.GetCurrentAliveParty(false, true).Count < 4)
             {

@@ -892,7 +892,7 @@ public class PartyManager : MonoBehaviour
 
     public IList<BaseClass> GetCurrentAliveParty(bool getAll = false, bool alsoGetTempMembers = true)
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.COMBAT && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.IsCombatActive && !getAll)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.IsCombatActive && !getAll)
         {
             if (alsoGetTempMembers)
             {

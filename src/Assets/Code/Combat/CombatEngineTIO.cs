@@ -196,7 +196,7 @@ public class CombatEngineTIO : InputHandlerBase
     {
         get;
         set;
-    }
+    } = true;
 
     public SkillbarUI SkillBarUiObject
     {

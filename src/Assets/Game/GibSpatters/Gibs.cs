@@ -61,7 +61,7 @@ public class Gibs : MonoBehaviour
         TinyTween.FloatTween alpha = new TinyTween.FloatTween();
         yield return new WaitForSeconds(1.5f);
         alpha.Start(1.0f, 0, 0.7f, TinyTween.ScaleFuncs.Linear);
-        while (alpha.State == TinyTween.MotionState.STARTED)
+        while (alpha.State == TinyTween.TweenState.Running)
         {
             alpha.Update(Time.deltaTime);
             OtherImage.color = new Color(OtherImage.color.r, OtherImage.color.g, OtherImage.color.b, alpha.CurrentValue);

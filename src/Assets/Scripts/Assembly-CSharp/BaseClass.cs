@@ -1032,7 +1032,7 @@ public class BaseClass
 		return 0;
 	}
 
-	public StageObject GetStageObjectChangesForClasses(StageObject stageObject)
+	public BaseUnitStageObject GetStageObjectChangesForClasses(BaseUnitStageObject stageObject)
 	{
 		return stageObject;
 	}
@@ -2210,7 +2210,7 @@ public class BaseClass
 		NextAbilityCostsCharge = false;
 	}
 
-	public void ModifySpirit(int spiritChange, bool showChangeIcon)
+	public void ModifySpirit(int spiritChange, bool showChangeIcon = true)
 	{
 		if (spiritChange > 0)
 		{
@@ -2235,7 +2235,7 @@ public class BaseClass
         return result;
     }
 
-	public float ModifyHP(int hpChange, bool canDie)
+	public float ModifyHP(int hpChange, bool canDie = false)
 	{
 		float baseValue = mSubStats[0].BaseValue;
 		mSubStats[0].BaseValue += hpChange;
@@ -2745,7 +2745,7 @@ public class BaseClass
 		}
 	}
 
-	public virtual void AbilityFinished(BaseSkill skill)
+	public virtual void AbilityFinished(BaseSkill skill = null)
 	{
 		Debug.Log(CharacterInfo.FirstLastName + " - AbilityFinished " + ((skill == null) ? "" : skill.IdName));
 		if (CombatEngineTIO.Instance.IsCombatActive)
@@ -3009,7 +3009,7 @@ public class BaseClass
 				break;
 			}
 		}
-		if (StageObject != null && StageObject.Cell != null && baseSkill != null && baseSkill.RequiresLineOfSight == CombatEngineTIO.LineOfSightRequirement.FULL_VISION && CombatEngineTIO.Instance.IsPartiallyBlockedCell(StageObject.Cell))
+		if (StageObject != null && StageObject.Cell != null && baseSkill != null && baseSkill.RequiresLineOfSight == LineOfSightType.LOS_REQUIRED && CombatEngineTIO.Instance.IsPartiallyBlockedCell(StageObject.Cell))
 		{
 			num *= 0.5f;
 		}
@@ -3315,7 +3315,7 @@ public class BaseClass
 		}
 	}
 
-	public RecentInjuryStatus ApplyRandomInjuryToBodyPart(bool force1TierIncrement)
+	public RecentInjuryStatus ApplyRandomInjuryToBodyPart(bool force1TierIncrement = false)
 	{
 		IList<BodyPartInjuryTier> injuries = GetInjuries();
 		IList<BodyPartInjuryTier> list = new List<BodyPartInjuryTier>(injuries);
@@ -3409,7 +3409,7 @@ public class BaseClass
 		return null;
 	}
 
-	public void SetAnimBool(string anim, bool val, bool ignoreCurCharacterCheck)
+	public void SetAnimBool(string anim, bool val, bool ignoreCurCharacterCheck = false)
 	{
 		SetAnimBool(anim, val, forceBool: false, ignoreCurCharacterCheck);
 	}
@@ -3556,7 +3556,7 @@ public class BaseClass
 		return 1f;
 	}
 
-	public void AddHate(float hateToAdd, BaseClass attacker, bool isTempHate)
+	public void AddHate(float hateToAdd, BaseClass attacker, bool isTempHate = false)
 	{
 		foreach (EnemyHateObject mEnemyHate in mEnemyHateList)
 		{
@@ -3595,7 +3595,7 @@ public class BaseClass
 		ApplyBurnToTarget(2, stacksToAdd, null);
 	}
 
-	public void ApplyBurnToTarget(int rounds, int stacksToAdd, BaseClass bc)
+	public void ApplyBurnToTarget(int rounds, int stacksToAdd, BaseClass bc = null)
 	{
 		if (CurrentDebuffs.Find((DebuffBase d) => d.Type == ResistType.WET) != null || mImmunities.Contains(ResistType.BURN))
 		{
@@ -3935,7 +3935,7 @@ public class BaseClass
 	{
 	}
 
-	public void BeginInjuryTreatment(BodyPartLocationEnum part)
+	public void BeginInjuryTreatment(BodyPartLocationEnum part = default)
 	{
 		for (int i = 0; i < mInjuryList.Count; i++)
 		{

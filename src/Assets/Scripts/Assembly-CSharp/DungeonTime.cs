@@ -85,7 +85,7 @@ public class DungeonTime: MonoBehaviour
     {
         TinyTween.FloatTween animation = new TinyTween.FloatTween();
         animation.Start(this.CanvasGroup.alpha, vis ? 1 : 0, 1f, TinyTween.ScaleFuncs.Linear);
-        while (animation.State == TinyTween.FloatTween.TweenState.Running)
+        while (animation.State == TinyTween.TweenState.Running)
         {
             animation.Update(Time.deltaTime);
             this.CanvasGroup.alpha = animation.CurrentValue;
@@ -350,7 +350,7 @@ public class DungeonTime: MonoBehaviour
             newMod.gameObject.AddComponent<UiElementWithTooltip>().SetTooltip(DynamicDataManager.Instance.GetTimeMod(mod.ModEnum).Name + "\n\n" + mod.PlainText);
             TinyTween.Vector3Tween modPos = new TinyTween.Vector3Tween();
             modPos.Start(newMod.transform.localPosition, Vector3.zero + new Vector3(y - 144f - 34f, 40f, 0.0f), 0.8f, TinyTween.ScaleFuncs.CubicEaseInOut);
-            while (modPos.State == TinyTween.Vector3Tween.TweenState.Running)
+            while (modPos.State == TinyTween.TweenState.Running)
             {
                 modPos.Update(Time.deltaTime);
                 newMod.transform.localPosition = modPos.CurrentValue;

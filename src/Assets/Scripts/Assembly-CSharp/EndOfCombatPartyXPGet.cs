@@ -99,7 +99,7 @@ public class EndOfCombatPartyXPGet: GridListItem
         yield return (object)new WaitForSeconds(delay);
         TinyTween.FloatTween anim = new TinyTween.FloatTween();
         anim.Start(0.0f, 1f, 0.25f, TinyTween.ScaleFuncs.Linear);
-        while (anim.State == TinyTween.FloatTween.TweenState.Running)
+        while (anim.State == TinyTween.TweenState.Running)
         {
             anim.Update(Time.deltaTime);
             this.Group.alpha = anim.CurrentValue;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using I2.Loc;
 using Yarn;
-using TIO.Trait;
+using CharacterEnums;
 using TIO.Quests;
 using TIO.Pooling;
 using UnityEngine.SceneManagement;
@@ -535,8 +535,8 @@ public class GuildManager : MonoBehaviour
             {
                 if (q.CurrentQuestState == QuestState.ACTIVE && q.Quest.QuestGoal == QuestGoal.CITY_HIGH_REP)
                 {
-                    EndReputationReached rs = city.CitizenReputationOfGuild.Status;
-                    if (rs >= EndReputationReached.ALLIED)
+                    RelationshipStatus rs = city.CitizenReputationOfGuild.Status;
+                    if (rs >= RelationshipStatus.GREAT_FRIENDS)
                     {
                         QuestEngine.Instance.UpdateQuestState(q, QuestState.COMPLETE_BUT_STILL_ACTIVE);
                         QuestAndDialogueLoader.Instance.UpdateQuestObjective(q.Quest.NodeName, "primary", "success", "Go to " + RealmSimManager.Instance.GetCityDetails(q.TurnInLocation).CityNameDisplay);
@@ -2537,7 +2537,7 @@ public class GuildManager : MonoBehaviour
 				BaseClass them = involvedInEventSoFar.Count > 0 ? involvedInEventSoFar[0] : null;
 				if (them != null)
 				{
-					roster = roster.Where(d => d.GetRelationShip(them.UNIQUE_ID).Status >= RelationshipStatus.ALLIES).ToList();
+					roster = roster.Where(d => d.GetRelationShip(them.UNIQUE_ID).Status >= RelationshipStatus.FRIENDS).ToList();
 				}
 				if (req.Contains("HighRepThemIsCloseby"))
 				{

@@ -34,7 +34,7 @@ public class GuildMonthlyReport : MonoBehaviour
 		{
 			string text = "Battlemaster\nName : " + battlemaster.FirstLastName + "\n" + battlemaster.Description;
 			text = text + ((WorldInfo.Instance.CurrentDaySinceStartOfTime - battlemaster.BirthDate) / 120).ToString() + " Years Old\n";
-			text += ((battlemaster.Sex == Sex.Male) ? "Male" : "Female");
+			text += ((battlemaster.Sex == SexEnum.MALE) ? "Male" : "Female");
 			text = string.Concat(new object[]
 			{
 				text,
@@ -225,7 +225,7 @@ public class GuildMonthlyReport : MonoBehaviour
 			int oldestAssistanceDay = currentDaySinceStartOfTime;
 			foreach (CityDetails city in RealmSimManager.Instance.GetCities())
 			{
-				if (city.CitizenReputationOfGuild.Status > HouseReputationSummary.Neutral)
+				if (city.CitizenReputationOfGuild.Status > RelationshipStatus.NEUTRAL)
 				{
 					friendlyCityCount++;
 				}
@@ -242,7 +242,7 @@ public class GuildMonthlyReport : MonoBehaviour
 			List<SimRulingHouse> alliedHouses = new List<SimRulingHouse>();
 			foreach (SimRulingHouse house in SimHouseDataManager.Instance.GetActiveHouses())
 			{
-				if (house.GuildReputation.Status > HouseReputationSummary.Neutral)
+				if (house.GuildReputation.Status > RelationshipStatus.NEUTRAL)
 				{
 					friendlyHouseCount++;
 					alliedHouses.Add(house);
@@ -256,7 +256,7 @@ public class GuildMonthlyReport : MonoBehaviour
 				{
 					powerfulHouse = house;
 				}
-				if (house.GuildReputation.Status < HouseReputationSummary.Neutral && house.GuildReputation.Reputation > -20f && UnityEngine.Random.Range(0, 100) > 60)
+				if (house.GuildReputation.Status < RelationshipStatus.NEUTRAL && house.GuildReputation.Reputation > -20f && UnityEngine.Random.Range(0, 100) > 60)
 				{
 					enemyHouse = house;
 				}
@@ -343,7 +343,7 @@ public class GuildMonthlyReport : MonoBehaviour
 				for (int l = 0; l < SimHouseDataManager.Instance.Factions.Count; l++)
 				{
 					SimFaction otherFaction = SimHouseDataManager.Instance.Factions[l];
-					if (otherFaction != faction && SimHouseDataManager.Instance.GetReputationDataOfTwoHouses(faction.Liege, otherFaction.Liege).GetRelationshipStatus() == RelationshipStatus.AT_WAR)
+					if (otherFaction != faction && SimHouseDataManager.Instance.GetReputationDataOfTwoHouses(faction.Liege, otherFaction.Liege).GetRelationshipStatus() == HouseRelationship.SEETHING_HATRED)
 					{
 						warringHouses.Add(faction.Liege);
 						warringHouses.Add(otherFaction.Liege);

@@ -744,7 +744,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 		WindowSizeTween.Start(contentRect.sizeDelta, new Vector2(contentRect.sizeDelta.x, finalSize), duration, TinyTween.ScaleFuncs.SineEaseInOut);
 		if (!MainMenu.FORCE_SKIP_DIALOGUE)
 		{
-			while (WindowSizeTween.State == TinyTween.TweenState.Active)
+			while (WindowSizeTween.State == TinyTween.TweenState.Running)
 			{
 				float deltaTime = Time.deltaTime * 5f;
 				WindowSizeTween.Update(deltaTime);
@@ -775,7 +775,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 		}
 		TinyTween.FloatTween tween = new TinyTween.FloatTween();
 		tween.Start(canvasGroup.alpha, 1f, 0.5f, TinyTween.ScaleFuncs.Linear);
-		while (tween.State == TinyTween.TweenState.Active)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			canvasGroup.alpha = tween.CurrentValue;
@@ -795,7 +795,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 	{
 		TinyTween.FloatTween tween = new TinyTween.FloatTween();
 		tween.Start(canvasGroup.alpha, 0f, 0.5f, TinyTween.ScaleFuncs.Linear);
-		while (tween.State == TinyTween.TweenState.Active)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			canvasGroup.alpha = tween.CurrentValue;

@@ -124,14 +124,14 @@ public class ConversationManager : MonoBehaviour
                 {
                     var id = CurrentDialogueObject.RequiredPartyMembers[0].playerId;
 
-                    PlayerCharacter pc = PartyManager.Instance.GetPlayerById(id);
+                    BaseClass pc = PartyManager.Instance.GetPlayerById(id);
                     return pc.StageObject;
                 }
                 else
                 {
                     var id = CurrentDialogueObject.RequiredPartyMembers[index].playerId;
 
-                    PlayerCharacter pc = PartyManager.Instance.GetPlayerById(id);
+                    BaseClass pc = PartyManager.Instance.GetPlayerById(id);
                     return pc.StageObject;
                 }
             }

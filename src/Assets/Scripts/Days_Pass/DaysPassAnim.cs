@@ -66,7 +66,7 @@ public class DaysPassAnim : InputHandlerBase
 		//Fade in bg               
 		var tween = new FloatTween();
 		tween.Start(0, 1, 0.3f, ScaleFuncs.Linear);
-		while (tween.State == TinyTween.State.Running)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			Group.alpha = tween.CurrentValue;
@@ -76,7 +76,7 @@ public class DaysPassAnim : InputHandlerBase
 		tween.Start(0, 1, 0.2f, ScaleFuncs.Linear);
 		DialGroup.gameObject.SetActive(true);
 		TextGroup.gameObject.SetActive(true);
-		while (tween.State == TinyTween.State.Running)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			TextGroup.alpha = tween.CurrentValue;
@@ -91,7 +91,7 @@ public class DaysPassAnim : InputHandlerBase
 		float OrigEuler = AnimContainer.eulerAngles.z;
 		tween = new FloatTween();
 		tween.Start(OrigEuler, OrigEuler + change, spinTime, ScaleFuncs.SineEaseInOut);
-		while (tween.State == TinyTween.State.Running)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			AnimContainer.rotation = Quaternion.Euler(0, 0, tween.CurrentValue);
@@ -111,7 +111,7 @@ public class DaysPassAnim : InputHandlerBase
 
         tween = new FloatTween();
         tween.Start(1, 0, 0.35f, ScaleFuncs.Linear);
-        while (tween.State == TinyTween.State.Running)
+        while (tween.State == TinyTween.TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             DialGroup.alpha = tween.CurrentValue;
@@ -123,7 +123,7 @@ public class DaysPassAnim : InputHandlerBase
 
         tween = new FloatTween();
         tween.Start(1, 0, 0.35f, ScaleFuncs.Linear);
-        while (tween.State == TinyTween.State.Running)
+        while (tween.State == TinyTween.TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             Group.alpha = tween.CurrentValue;

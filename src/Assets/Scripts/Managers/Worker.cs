@@ -99,9 +99,9 @@ public class Worker
     }
 
     private void _SetAsStableMaster() {
-        mSkills[(int)WorkerSkillsEnum.StableMaster].value = UnityEngine.Random.Range(1,50);
+        mSkills[(int)WorkerSkillsEnum.Stablemaster].value = UnityEngine.Random.Range(1,50);
 
-        mSkills[(int)WorkerSkillsEnum.StableMaster].ambition = (SkillAmbition)UnityEngine.Random.Range(0,4);
+        mSkills[(int)WorkerSkillsEnum.Stablemaster].ambition = (SkillAmbition)UnityEngine.Random.Range(0,4);
 
         mJobBuilding = GuildBuildingsEnum.STABLE;
     }

@@ -413,6 +413,7 @@ public class PopulationManager : MonoBehaviour
                         mod.Type = Utility.GetEnumFromString<RulerAttribute>(splitEffect[0]);
                         mod.Value = int.Parse(splitEffect[1]);
                         mod.From = new OpinionModifier(null);
+                        data3.AttributeMods.Add(mod);
                     }
 
                     Traits[data3.Type] = data3;

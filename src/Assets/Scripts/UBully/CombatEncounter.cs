@@ -6,7 +6,7 @@ using TIO;
 using PlayerTurnEvents;
 
 public class CombatEncounter : MonoBehaviour {
-    CombatEngine mCombatEngine;
+    CombatEngineTIO mCombatEngine;
     public BattleEncounter mBattle;
     public List<string> Rewards = new List<string>();
     public List<BaseEnemy> mEnemies = new List<BaseEnemy>();
@@ -50,7 +50,7 @@ public class CombatEncounter : MonoBehaviour {
     }
 	
     void Awake() {
-        mCombatEngine = GameObject.FindGameObjectWithTag("Systems").GetComponent<CombatEngine>();
+        mCombatEngine = GameObject.FindGameObjectWithTag("Systems").GetComponent<CombatEngineTIO>();
 
         FModEvents music = FModSounds.Instance.GetRegionalSpecificBattleMusic();
 
@@ -475,7 +475,7 @@ public class CombatEncounter : MonoBehaviour {
     void OnTriggerEnter2D(Collider2D obj) {
         if (
             mBattle.battleEnabled && 
-            StateManager.Instance.CurrentGameState == GameState.Overworld &&
+            StateManager.Instance.CurrentGameState == GameState.PlayerControl &&
             obj.tag == "Player" && 
             ConsoleInitializer.mIsCombatEnabled
         ) {

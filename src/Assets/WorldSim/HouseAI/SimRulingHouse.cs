@@ -951,7 +951,7 @@ public class SimRulingHouse {
 	}
 	public void OnWorldEvent(WorldEvent e, object param0, object param1) {
 		switch(e) {
-			case WorldEvent.RulerDied:
+			case WorldEvent.HouseRulerDied:
 				RulerPerson perishedRuler = param0 as RulerPerson;
 				CauseOfDeath causeOfDeath = (CauseOfDeath)param1;
 				if (perishedRuler == PersonInCharge && Seat != null) {
@@ -1206,7 +1206,7 @@ public class SimRulingHouse {
 			RealmSimManager.Instance.ActiveWars.Add(war);
 			RealmSimManager.Instance.AutoSim = false;
 			NextDayAnyWarAllowed = (WorldInfo.Instance.CurrentDaySinceStartOfTime + (RealmSimManager.Instance.Variables.Data.PersonalWarCooldownInYears * 120));
-			if (war.TypeOfWar == WarType.Regular) {
+			if (war.TypeOfWar == WarType.Land) {
 				SimHouseDataManager.Instance.NextDayOfKingVsKingWarAllowed = WorldInfo.Instance.CurrentDaySinceStartOfTime + (RealmSimManager.Instance.Variables.Data.KingVsKingWarCooldownInYears * 120);
 			} else if (war.TypeOfWar == WarType.Economic) {
 				SimHouseDataManager.Instance.NextDayOfEconomicWarAllowed = WorldInfo.Instance.CurrentDaySinceStartOfTime + (RealmSimManager.Instance.Variables.Data.EconomicWarCooldownInYears * 120);

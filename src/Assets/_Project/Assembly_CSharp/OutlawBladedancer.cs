@@ -94,8 +94,8 @@ public class OutlawBladedancer : BaseEnemy
 	public override void SetChanneledTargets()
 	{
 		base.SetChanneledTargets();
-		AddHexAttackWarning(StageObject.Cell.GetCelInDirection(HexDirection.RIGHT));
-		AddHexAttackWarning(StageObject.Cell.GetCelInDirection(HexDirection.LEFT));
+		AddHexAttackWarning(StageObject.Cell.GetCelInDirection(HexDirection.RIGHT) as MyHexagon);
+		AddHexAttackWarning(StageObject.Cell.GetCelInDirection(HexDirection.LEFT) as MyHexagon);
 	}
 
 	public void DanceAttackCallback(SimpleSkillWithCallback s, BaseClass caster, BaseClass target)

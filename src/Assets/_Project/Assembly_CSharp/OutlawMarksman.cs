@@ -115,7 +115,7 @@ public class OutlawMarksman : BaseEnemy
 				break;
 			}
 			cell = celInDirection;
-			AddHexAttackWarning(cell);
+			AddHexAttackWarning(cell as MyHexagon);
 		}
 	}
 
@@ -169,7 +169,7 @@ public class OutlawMarksman : BaseEnemy
 		float duration = Vector3.Distance(targetPos, mArrow.transform.position) / 2000f;
 		tween.Start(mArrow.transform.position, targetPos, duration, TinyTween.ScaleFuncs.Linear);
 		int curTarget = 0;
-		while (tween.State == TinyTween.State.RUNNING)
+		while (tween.State == TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			mArrow.transform.position = tween.CurrentValue;

@@ -82,7 +82,7 @@ public class OutlawScout : BaseEnemy
 		GameObject effect = Object.Instantiate(StageObject.EffectPrefabs[0], caster.StageObject.CharacterObject.transform.Find("hand").position, Quaternion.identity, caster.StageObject.transform);
 		TinyTween.Vector3Tween posTween = new TinyTween.Vector3Tween();
 		posTween.Start(effect.transform.position, target.StageObject.GetHeadOfCharacter().position, 0.2f, TinyTween.ScaleFuncs.Linear);
-		while (posTween.State == TinyTween.State.RUNNING)
+		while (posTween.State == TinyTween.TweenState.Running)
 		{
 			posTween.Update(Time.deltaTime);
 			effect.transform.position = posTween.CurrentValue;
@@ -94,7 +94,7 @@ public class OutlawScout : BaseEnemy
 		}
 		yield return new WaitForSeconds(0.4f);
 		posTween.Start(effect.transform.position, caster.StageObject.CharacterObject.transform.Find("hand").position, 0.7f, TinyTween.ScaleFuncs.SineEaseIn);
-		while (posTween.State == TinyTween.State.RUNNING)
+		while (posTween.State == TinyTween.TweenState.Running)
 		{
 			posTween.Update(Time.deltaTime);
 			if (effect != null)

@@ -131,7 +131,7 @@ public class CityStageObject : TravelDestinationObj
             {
                 sprite.color = new Color(1, 1, 1, startingValue);
             }
-            while (fader.State == TinyTween.TweenState.RUNNING)
+            while (fader.State == TinyTween.TweenState.Running)
             {
 
                 fader.Update(Time.deltaTime);
@@ -192,7 +192,7 @@ public class CityStageObject : TravelDestinationObj
         if (Data.kingdom != null && Data.kingdom.IsVisible)
         {
             string regionalDescription = "";
-            HouseDetails kingdomruler = Data.kingdom;
+            Kingdom kingdomruler = Data.kingdom;
             if (RegionalEventsText != null && RegionalEventsWorldLoc != null && regionalDescription != "")
             {
                 while (GameObject.FindGameObjectWithTag("UiTop") == null)

@@ -90,7 +90,7 @@ public class AbilityToolTipUi : ShowHideOnMouseOverObjBase
 	protected virtual void SetInfo()
 	{
 		HexPreviewAnimator.gameObject.SetActive(false);
-		if (MouseOverObject != null && GameSceneManager.Instance.CurrentWorldState == WorldStates.COMBAT_WORLD && CombatEngineTIO.Instance.IsCombatActive)
+		if (MouseOverObject != null && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
 		{
 			NameText.SetText(mSkill.Name + " <color=#A0A0A0>[" + TioInputManager.Instance.GetShortCutKey(MouseOverObject.GetComponent<SkillUI>()).ToUpperInvariant() + "]</color>");
 		}
@@ -100,11 +100,11 @@ public class AbilityToolTipUi : ShowHideOnMouseOverObjBase
 		}
 		NameText.color = Resist.GetResistColor(mSkill.DamageType);
 		string text = ((!FullTooltipInfo) ? mSkill.BasicDescription : mSkill.Description);
-		if (GameSceneManager.Instance.CurrentWorldState == WorldStates.COMBAT_WORLD && CombatEngineTIO.Instance.IsCombatActive && mSkill.ExtraToolTipInfo != "")
+		if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive && mSkill.ExtraToolTipInfo != "")
 		{
 			text = text + "<color=#B32422> " + mSkill.ExtraToolTipInfo + "</color>";
 		}
-		if (GameSceneManager.Instance.CurrentWorldState == WorldStates.COMBAT_WORLD && !CombatEngineTIO.Instance.IsCombatActive && PlayerInventory.Instance.useItemUi.activeInHierarchy)
+		if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CombatEngineTIO.Instance.IsCombatActive && PlayerInventory.Instance.useItemUi.activeInHierarchy)
 		{
 			DescriptionText.SetText(Skill.OutOfCombatDescription);
 		}
@@ -179,7 +179,7 @@ public class AbilityToolTipUi : ShowHideOnMouseOverObjBase
 		if (mSkill != null)
 		{
 			string text = mSkill.Description;
-			if (GameSceneManager.Instance.CurrentWorldState == WorldStates.COMBAT_WORLD && CombatEngineTIO.Instance.IsCombatActive && mSkill.ExtraToolTipInfo != "")
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive && mSkill.ExtraToolTipInfo != "")
 			{
 				text = text + "\n\n<color=#B32422>" + mSkill.ExtraToolTipInfo + "</color>";
 			}

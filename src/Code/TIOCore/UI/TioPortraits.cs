@@ -61,7 +61,7 @@ public class TioPortraits : MonoBehaviour
     {
         FloatTween fader = new FloatTween();
         fader.Start(0, 1, 0.65f, ScaleFuncs.Linear);
-        while (fader.State == Tween.TweenState.Running)
+        while (fader.State == TweenState.Running)
         {
             fader.Update(Time.deltaTime);
             Group.alpha = fader.CurrentValue;

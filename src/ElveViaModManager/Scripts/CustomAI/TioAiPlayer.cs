@@ -523,7 +523,7 @@ public class TioAiPlayer : Player
                                     CameraAnimManager.Instance.FollowObject(enemy.StageObject);
                                     yield return new WaitForSeconds(.25f);
                                 }
-                                enemy.StageObject.MoveToNewLocationGradually(enemy.ForceMoveToThisCell.Cell, movementSpeed: 1.3f, faceTowards: true, restoreYear: true);
+                                enemy.StageObject.MoveToNewLocationGradually(enemy.ForceMoveToThisCell.Cell, 1.3f, true, true, 0f);
                                 while (enemy.StageObject.Cell != enemy.ForceMoveToThisCell.Cell)
                                 {
                                     yield return true;
@@ -910,7 +910,7 @@ public class TioAiPlayer : Player
     {
         int arcCount = 0;
         bool leftSideOfCell = target.StageObject.Cell.transform.position.x < cell.transform.position.x;
-        var frontArcCell = cell.GetValidCellNeighboursInArc((leftSideOfCell) ? HexDirection.WEST : HexDirection.EAST);
+        var frontArcCell = cell.GetValidCellNeighboursInArc((leftSideOfCell) ? HexDirection.LEFT : HexDirection.RIGHT);
         foreach (Cell fac in frontArcCell)
         {
             if (fac == null)

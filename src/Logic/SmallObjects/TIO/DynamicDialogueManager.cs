@@ -153,7 +153,7 @@ public class DynamicDialogueObject
 
 	public List<RandomDialogueRequirementTags> TriggeringTagReqs = new List<RandomDialogueRequirementTags>();
 
-	public PartyMakeupEnum PartyMakeupReq = PartyMakeupEnum.Any;
+	public PartyMakeupEnum PartyMakeupReq = PartyMakeupEnum.ANY;
 
 	private string[] mToolTip = new string[0];
 

@@ -215,7 +215,7 @@ public class ScriptedEventTextChoice : ScriptedEventTextBase, IPointerEnterHandl
 
     protected void DestroyReactionObjects()
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.COMBAT_SCENE && PartyManager.Instance != null)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && PartyManager.Instance != null)
         {
 
             foreach (BaseClass character in PartyManager.Instance.GetCurrentAliveParty(false, true))
@@ -244,7 +244,7 @@ public class ScriptedEventTextChoice : ScriptedEventTextBase, IPointerEnterHandl
             Outline.gameObject.SetActive(true);
             FModSounds.Instance.PlayOneShot(FModEvents.MouseOverButton);
 
-            if (GameSceneManager.Instance.CurrentWorldState == WorldState.COMBAT_SCENE && ShowReactions && IsEnabled)
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && ShowReactions && IsEnabled)
             {
                 DestroyReactionObjects();
            
@@ -432,7 +432,7 @@ public class ScriptedEventTextChoice : ScriptedEventTextBase, IPointerEnterHandl
                 {
                    
                     string itemName = reqs[i].Split(':')[1].Trim();
-                    BaseItem item = GuildManager.Instance.GetItemFromGuildInventory(itemName);
+                    Item item = GuildManager.Instance.GetItemFromGuildInventory(itemName);
 
                     if (item == null)
                     {

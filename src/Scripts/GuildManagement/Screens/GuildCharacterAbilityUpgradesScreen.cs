@@ -100,7 +100,7 @@ public class GuildCharacterAbilityUpgradesScreen : InputHandlerBase, AbilityIcon
                 }
             }
 
-            if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.WorldState.Town || numUnlocked == 0)
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP || numUnlocked == 0)
             {
                 RevertAllButton.SetActive(false);
             }

@@ -326,11 +326,11 @@ public class BaseUnitStageObject : BaseUnit {
         }
     }
 
-    public void MoveToNewLocationGradually(Cell newCell, float time, bool showWalkingAnimation, bool turnToFaceDirection, float delay)
+    public void MoveToNewLocationGradually(Cell newCell, float time = 0.2f, bool showWalkingAnimation = false, bool turnToFaceDirection = false, float delay = 0f)
     {
         MoveToNewLocationGradually(newCell, time, showWalkingAnimation, turnToFaceDirection, delay, 0, true);
     }
-    public void MoveToNewLocationGradually(Cell newCell, float time, bool showWalkingAnimation, bool turnToFaceDirection, float delay, int endingDirectionFacing, bool isAKnockback)
+    public void MoveToNewLocationGradually(Cell newCell, float time, bool showWalkingAnimation, bool turnToFaceDirection, float delay, int endingDirectionFacing, bool isAKnockback = false)
     {
 	
         MoveToNewLocationGradually(newCell, time, showWalkingAnimation, turnToFaceDirection, delay, endingDirectionFacing, isAKnockback, false, true);
@@ -339,7 +339,7 @@ public class BaseUnitStageObject : BaseUnit {
     {
         MoveToNewLocationGradually(newCell, time, showWalkingAnimation, turnToFaceDirection, delay, endingDirectionFacing, isAKnockback, endTurn,true);
     }
-    public void ForceMoveToNewLocationGradually(Cell newCell, float time, bool showWalkingAnimation, bool turnToFaceDirection, float delay, int endingDirectionFacing, bool isAKnockback, bool endTurn, bool triggerOnEnterCellCalls)
+    public void ForceMoveToNewLocationGradually(Cell newCell, float time = 0.2f, bool showWalkingAnimation = false, bool turnToFaceDirection = false, float delay = 0f, int endingDirectionFacing = 0, bool isAKnockback = false, bool endTurn = false, bool triggerOnEnterCellCalls = true)
     {
         if(newCell.ValidHexInCombat && CharacterClass != null && CharacterClass.IsAlive)
         {
@@ -726,7 +726,7 @@ public class BaseUnitStageObject : BaseUnit {
     {
         ShowOutline(visible, Color.cyan, true);
     }
-    public void ShowOutline(bool visible, Color color, bool flash)
+    public void ShowOutline(bool visible, Color color, bool flash = true)
     {
        Destroy(Outline);
         //temr fix to setting highlights on our column
@@ -883,7 +883,7 @@ public class BaseUnitStageObject : BaseUnit {
 
     private void Update()
     {
-        if(GameSceneManager.Instance.CurrentWorldState == GameSceneManager.GameStates.COMBAT)
+        if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             transform.position = new Vector3(transform.position.x, transform.position.y, transform.localPosition.y * 0.5f + AdditionalZ * .5f);
 

@@ -489,7 +489,7 @@ public class LootManager
         }
 
 
-        if (roll >= 93 && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_PANEL)
+        if (roll >= 93 && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             List<Item> potions = GetDungeonAppropriateItems(new List<Item>(ConsumablesByType[ConsumableTypeEnum.potion]), true);
             potions.AddRange(GetDungeonAppropriateItems(new List<Item>(ConsumablesByType[ConsumableTypeEnum.supplies]), true));
@@ -1222,7 +1222,7 @@ public class LootManager
         armors.RemoveAll(d => !d.lootable);
 
         
-        if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_PANEL)
+        if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             if (PartyManager.Instance.CurrentCachedQuest != null)
             {
@@ -1245,7 +1245,7 @@ public class LootManager
         bool filteredForDungeon = false;
         if (tier == -1 || tier >= 5)
         {
-            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_PANEL)
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
             {
                 if (PartyManager.Instance.CurrentCachedQuest != null)
                 {

@@ -270,7 +270,7 @@ public class UseItemUi : InputHandlerBase, IEquipmentItemSelectable
 
 				if (CombatEngineTIO.Instance.IsCombatActive == false)
 				{
-					TioDungeons.Instance.MapManager.DungeonTime.AdvanceTime(TimeActionEnum.Event, (TimeCode)1f);
+					TioDungeons.Instance.MapManager.DungeonTime.AdvanceTime(TimeActionEnum.Event, 1f);
 				}
 			}
 		}
@@ -281,7 +281,7 @@ public class UseItemUi : InputHandlerBase, IEquipmentItemSelectable
 			openUi();
 			if (CombatEngineTIO.Instance.IsCombatActive == false)
 			{
-				TioDungeons.Instance.MapManager.DungeonTime.AdvanceTime(TimeActionEnum.Event, (TimeCode)1f);
+				TioDungeons.Instance.MapManager.DungeonTime.AdvanceTime(TimeActionEnum.Event, 1f);
 			}
 		}
 		

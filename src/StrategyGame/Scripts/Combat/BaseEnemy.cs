@@ -294,7 +294,7 @@ public class BaseEnemy : BaseClass
 		fader.enabled = true;
 		TinyTween.FloatTween alphaFader = new TinyTween.FloatTween();
 		alphaFader.Start(0f, 0.95f, 0.25f, TinyTween.ScaleFuncs.Linear);
-		while (alphaFader.State == TinyTween.FloatTween.STATE.RUNNING)
+		while (alphaFader.State == TinyTween.TweenState.Running)
 		{
 			fader.color = new Color(0f, 0f, 0f, alphaFader.CurrentValue);
 			alphaFader.Update(Time.deltaTime);
@@ -331,7 +331,7 @@ public class BaseEnemy : BaseClass
 		yield return new WaitForSeconds(0.5f);
 		alphaFader = new TinyTween.FloatTween();
 		alphaFader.Start(fader.color.a, 0f, 0.5f, TinyTween.ScaleFuncs.Linear);
-		while (alphaFader.State == TinyTween.FloatTween.STATE.RUNNING)
+		while (alphaFader.State == TinyTween.TweenState.Running)
 		{
 			fader.color = new Color(0f, 0f, 0f, alphaFader.CurrentValue);
 			alphaFader.Update(Time.deltaTime);
@@ -378,7 +378,7 @@ public class BaseEnemy : BaseClass
 	{
 		if (!CombatEngineTIO.Instance.OverrideCannotMiss && StageObject != null && StageObject.Cell != null && (!StageObject.Cell.ValidHexInCombat || StageObject.Cell.ForceUntargettable))
 		{
-			StageObject.MoveToNewLocationGradually(CombatEngineTIO.Instance.CellGrid.GetClosestCellToPosition(StageObject.Cell.transform.position, getForceUntargettable: true));
+			StageObject.MoveToNewLocationGradually(CombatEngineTIO.Instance.CellGrid.GetClosestCellToPosition(StageObject.Cell.transform.position, getForceUntargettable: true), 0f, false, false, 0f);
 		}
 		foreach (CharacterPassiveDetails passive in Passives)
 		{

@@ -1,4 +1,4 @@
-using static CharacterEnums;
+using CharacterEnums;
 
 public class CampingIncense
 {

@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static CharacterEnums;
+using CharacterEnums;
 
 public class LevelUpAttributeListItem : SimpleListItem
 {

@@ -72,7 +72,7 @@ public class TextSelector : MonoBehaviour
         Right.interactable = enabled;
     }
 
-    public void SetTextList(List<string> list, OnPressCallback leftCb, OnPressCallback rightCb)
+    public void SetTextList(List<string> list, OnPressCallback leftCb = null, OnPressCallback rightCb = null)
     {
         TextList = list;
         SetIndex(0);

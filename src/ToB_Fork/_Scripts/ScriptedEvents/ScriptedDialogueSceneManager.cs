@@ -6,6 +6,7 @@ using System.Linq;
 using TinyTween;
 using System.Xml.Linq;
 using TIO.Quests;
+using Tiles.DungeonEvents;
 
 public class ScriptedDialogueSceneManager : MonoBehaviour
 {
@@ -261,7 +262,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 
 	void CloseScriptedUiPanel()
 	{
-		if (GameSceneManager.Instance != null && GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.IsCombatActive)
+		if (GameSceneManager.Instance != null && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.IsCombatActive)
 		{
 			CameraAnimManager.Instance.AddCameraFocus(CombatEngineTIO.Instance.GetCurrentCharactersTurn().StageObject.GetCameraFocusPosition(), 0.3f, 0.3f);
 		}
@@ -607,7 +608,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 		if (eventName == "")
 		{
 			Debug.LogError("Tried to show an event but it doesnt exist " + eventName);
-			if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City)
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 			{
 				StateManager.Instance.ChangeGameState(GameState.DungeonTileView);
 			}
@@ -622,7 +623,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 		if (obj == null)
 		{
 			Debug.LogError("Tried to show an event but it doesnt exist " + eventName);
-			if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City)
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 			{
 				StateManager.Instance.ChangeGameState(GameState.DungeonTileView);
 			}
@@ -638,7 +639,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 
 		if (obj.CharactersInvolved.Count == 0)
 		{
-			if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City)
+			if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 			{
 				obj.CharactersInvolved.AddRange(new List<BaseClass>(PartyManager.Instance.GetCurrentAliveParty(false, false)));
 			}
@@ -867,7 +868,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 						if (!copyOfEvents[j].RequiredTileset.Contains(TileSetType.none))
 						{
 							//can we check outside of the dungeons?
-							if (GameSceneManager.Instance.CurrentWorldState != GameSceneManager.SceneStateType.City)
+							if (GameSceneManager.Instance.CurrentWorldState != WorldState.DUNGEON)
 							{
 								canRun = false;
 								break;
@@ -934,7 +935,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 					}
 
 					//wait to show the event until we are back in the town which is the quest destination
-					if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City && !CityViewerController.Instance.IsInCity)
+					if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CityViewerController.Instance.IsInCity)
 					{
 						if (PartyManager.Instance.CurrentCachedQuest == null || PartyManager.Instance.CurrentCachedQuest.Quest.NodeName != copyOfEvents[j].QuestToCheckFor)
 						{
@@ -1041,7 +1042,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 						}
 
 						IList<BaseClass> availableChars;
-						if (GameSceneManager.Instance.CurrentWorldState != GameSceneManager.SceneStateType.City)
+						if (GameSceneManager.Instance.CurrentWorldState != WorldState.DUNGEON)
 						{
 							availableChars = GuildManager.Instance.GetRoster(true);
 						}
@@ -1075,14 +1076,14 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 								canRun = true;
 								break;
 							case ScriptedEventRequirementType.EnemyOfLocalCivilians:
-								if (GuildManager.Instance.GetCurrentCity().CitizenReputationOfGuild.Status > GuildReputationDescType.Feared)
+								if (GuildManager.Instance.GetCurrentCity().CitizenReputationOfGuild.Status > RelationshipStatus.ENEMIES)
 								{
 									//has to be an enemy of the locals to qualify
 									canRun = false;
 								}
 								break;
 							case ScriptedEventRequirementType.EnemyOfLocalHouse:
-								if (GuildManager.Instance.GetCurrentCity().Ruler.GuildReputation.Status > GuildReputationDescType.Feared)
+								if (GuildManager.Instance.GetCurrentCity().Ruler.GuildReputation.Status > RelationshipStatus.ENEMIES)
 								{
 									//has to be an enemy of the locals to qualify
 									canRun = false;
@@ -1112,7 +1113,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 
 					if(copyOfEvents[j].CharactersInvolved.Count == 0)
                     {
-						if (GameSceneManager.Instance.CurrentWorldState == GameSceneManager.SceneStateType.City)
+						if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 						{
 							copyOfEvents[j].CharactersInvolved.AddRange(new List<BaseClass>(PartyManager.Instance.GetCurrentAliveParty(false, false)));
 						}

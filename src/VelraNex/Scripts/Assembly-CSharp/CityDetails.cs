@@ -527,7 +527,7 @@ public class CityDetails
         }
         bool wasReligionOfficial = ReputationWithRulers.HasOpinion(OpinionModifierEnum.OfficialReligionIsMine);
 
-        bool hadWasGoodRuler = (int)ReputationWithRulers.GetRelationshipStatus() >= (int)RelationshipStatus.GREAT_FRIENDS;
+        bool hadWasGoodRuler = (int)ReputationWithRulers.GetRelationshipStatus() >= (int)HouseRelationship.GREAT_FRIENDS;
         ReputationWithRulers.Them = Ruler;
         if (ReputationWithFaction.ContainsKey(Ruler.UNIQUE_ID))
         {
@@ -1103,7 +1103,7 @@ public class CityDetails
             WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.Rebuilding, this);
             ChangeCityStatus(CityStatus.NORMAL, 0);
         }
-        else if ((int)ReputationWithRulers.GetRelationshipStatus() <= (int)RelationshipStatus.ENEMIES && !GuildManager.Instance.AreWeInPrologue)
+        else if ((int)ReputationWithRulers.GetRelationshipStatus() <= (int)HouseRelationship.UNFRIENDLY && !GuildManager.Instance.AreWeInPrologue)
         {
             if (Status == CityStatus.NORMAL && NumDaysRevolting <= 0)
             {
@@ -1442,7 +1442,7 @@ public class CityDetails
     }
     private void OnCitySizeUpdate(bool forceSetMilitary)
     {
-        RSResourceVariables data = RealmSimManager.Instance.Variables.Data;
+        RealmSimVarData data = RealmSimManager.Instance.Variables.Data;
         if (stageObject != null)
         {
             stageObject.UpdateCityArt();

@@ -651,7 +651,7 @@ public class WorldMap : InputHandlerBase
                             for (int i = 0; i < mInactiveDungeons.transform.childCount; i++)
                             {
                                 var item = mInactiveDungeons.transform.GetChild(i).GetComponent<DungeonTravelDestinationObj>();
-                                if (item.Terrain == WorldMapTerrainType.Grassland)
+                                if (item.Terrain == WorldMapTerrainType.Grass)
                                 {
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }

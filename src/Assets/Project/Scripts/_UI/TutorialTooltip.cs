@@ -79,7 +79,7 @@ public class TutorialTooltip : InputHandlerBase {
 		Inputs.Add(TioInputManager.Instance.RegisterInput("Confirm", HandleInput, this));
 		Inputs.Add(TioInputManager.Instance.RegisterInput("Cancel", HandleInput, this));
 
-		if(GameSceneManager.Instance.CurrentWorldState == WorldState.Combat)
+		if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 		{
 			CombatBlocker = CombatEngineTIO.Instance.AddEndOfRoundBlock("tutorial pop");
 		}
@@ -117,7 +117,7 @@ public class TutorialTooltip : InputHandlerBase {
 			StateManager.Instance.ChangeGameState(PrevGameState);
 		}
 
-		if(GameSceneManager.Instance.CurrentWorldState == WorldState.Combat)
+		if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 		{
 			CombatEngineTIO.Instance.RemoveEndOfRoundBlock(CombatBlocker);
 		}
@@ -401,7 +401,7 @@ public class TutorialTooltip : InputHandlerBase {
 
 		Debug.Log("Waiting to show a tutorial while its the enemies turn with text = " + txt);
 
-		while (GameSceneManager.Instance.CurrentWorldState == WorldState.Combat && CombatEngineTIO.Instance.IsCombatActive && (!CombatEngineTIO.Instance.IsCurrentTurnAlly && CombatEngineTIO.Instance.CellGrid.CellGridState is not CellGridStateDeploymentPhase))
+		while (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive && (!CombatEngineTIO.Instance.IsCurrentTurnAlly && CombatEngineTIO.Instance.CellGrid.CellGridState is not CellGridStateDeploymentPhase))
 		{
 			yield return null;
 		}

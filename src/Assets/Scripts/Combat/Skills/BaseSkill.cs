@@ -467,6 +467,11 @@ public class BaseSkill
         return GetDamageAmount(user, mult);
     }
 
+    public float GetDamageAmount(BaseClass user)
+    {
+        return GetDamageAmount(user, mDamageStrength);
+    }
+
     public virtual float GetDamageAmount(BaseClass user, float dmg)
     {
         float bonusDamageFromDebuffs = GetBonusDamageFromDebuffs();
@@ -535,7 +540,7 @@ public class BaseSkill
         }
         else
         {
-            targetCell = casterCell.GetCelInDirection((int)HexDirection.LEFT_BACKWARDS);
+            targetCell = casterCell.GetCelInDirection((int)HexDirection.LEFT);
         }
 
         if (targetCell != null)
@@ -544,29 +549,29 @@ public class BaseSkill
             if (HexDirection.RIGHT == dir)
             {
                 cells.Add(targetCell);
-                Cell addCell = casterCell.GetCelInDirection((int)HexDirection.UPPER_RIGHT);                
+                Cell addCell = casterCell.GetCelInDirection((int)HexDirection.UP_RIGHT);                
                 if (addCell != null)
                 {
                     cells.Add(addCell);
                 }
 
-                addCell = casterCell.GetCelInDirection((int)HexDirection.LOWER_RIGHT);
+                addCell = casterCell.GetCelInDirection((int)HexDirection.DOWN_RIGHT);
                 if (addCell != null)
                 {
                     cells.Add(addCell);
                 }
             }
-            else if (HexDirection.LEFT_BACKWARDS == dir)
+            else if (HexDirection.LEFT == dir)
             {
                 cells.Add(targetCell);
 
-                Cell addCell = casterCell.GetCelInDirection((int)HexDirection.UPPER_LEFT);
+                Cell addCell = casterCell.GetCelInDirection((int)HexDirection.UP_LEFT);
                 if (addCell != null)
                 {
                     cells.Add(addCell);
                 }
 
-                addCell = casterCell.GetCelInDirection((int)HexDirection.LOWER_LEFT);
+                addCell = casterCell.GetCelInDirection((int)HexDirection.DOWN_LEFT);
                 if (addCell != null)
                 {
                     cells.Add(addCell);
@@ -1195,7 +1200,7 @@ public class BaseSkill
         if (posCell != null) {
             cells.Add(posCell);
         }
-        posCell = unit.Cell.GetCelInDirection((int)HexDirection.LEFT_BACKWARDS);
+        posCell = unit.Cell.GetCelInDirection((int)HexDirection.LEFT);
         if (posCell != null) {
             cells.Add(posCell);
         }

@@ -84,7 +84,7 @@ public class BlightedHulk : BaseEnemy
     {
       if ((UnityEngine.Object) cell1.Unit != (UnityEngine.Object) null)
       {
-        cell1.Unit.KnockbackCharacterToTheSide(this.StageObject.Cell, playSound: false, extendedWall: true);
+        cell1.Unit.KnockbackCharacterToTheSide(this.StageObject.Cell, false, true);
         BaseSkill skill1 = this.SkillsByName.GetValue<string, BaseSkill>("StampedeAttack");
         cell1.Unit.CharacterClass.TakeDamage(skill1, ResistType.CRUSHING, skill1.GetDamageAmount(cell1.Unit.CharacterClass), (BaseClass) this);
         FModSounds.Instance.PlayOneShot(FModEvents.BluntedHit);

@@ -239,7 +239,7 @@ public class NullbeastPrime : BaseEnemy
     FModSounds.Instance.PlayOneShot(FModEvents.NullbeastSurgeEnd);
     this.isSurging = false;
     this.StageObject.GetAnimator().speed = 1f;
-    this.StageObject.Cell.SetOccupiedObject((StageObject) null);
+    this.StageObject.Cell.SetOccupiedObject((BaseUnitStageObject) null);
     this.StageObject.transform.position = destination.transform.position;
     this.StageObject.Cell = destination;
     this.StageObject.Cell.SetOccupiedObject(this.StageObject);

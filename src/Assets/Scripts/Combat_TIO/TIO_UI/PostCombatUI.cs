@@ -199,7 +199,7 @@ public class PostCombatUI : InputHandlerBase
                 QuestAndDialogueLoader.Instance.UpdateQuestObjective(PartyManager.Instance.CurrentCachedQuest.Quest.NodeName, "primary", QuestObjectiveStatus.FAILED.ToString());
             }
             if (SystemsManager.Instance.DifficultyOptions.IronManMode ==
-                DifficultySystems.IronManSetting.IronMan)
+                IronManMode.ENABLED)
             {
                 SaveLoadManager.Instance.DontDoNextAutoSave();
             }

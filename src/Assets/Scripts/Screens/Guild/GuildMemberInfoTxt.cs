@@ -49,7 +49,7 @@ public class GuildMemberInfoTxt : MonoBehaviour, IPointerEnterHandler, IPointerE
         if (!IsAlreadyGuildMember)
             return;
 
-        MissionPartySelectScreen screen = transform.parent.parent.parent.parent.GetComponent<MissionPartySelectScreen>();
+        NewMissionPartySelectScreen screen = transform.parent.parent.parent.parent.GetComponent<NewMissionPartySelectScreen>();
         if (AddBtn.gameObject.activeInHierarchy)
         {
             if (screen.AddPersonToFormation(Character))

@@ -294,7 +294,7 @@ public class TownInnScreen : InputHandlerBase
             t.Start(rt.anchoredPosition.x, 1000, 0.5f, ScaleFuncs.SineEaseIn);
         }
 
-        while (t.State == CustomTweenState.Running)
+        while (t.State == TweenState.Running)
         {
             t.Update(Time.deltaTime);
             rt.anchoredPosition = new Vector2(t.CurrentValue, rt.anchoredPosition.y);
@@ -347,7 +347,7 @@ public class TownInnScreen : InputHandlerBase
         FloatTween t = new FloatTween();
         t.Start(0f, 1f, 0.35f, ScaleFuncs.Linear);
 
-        while (t.State == CustomTweenState.Running)
+        while (t.State == TweenState.Running)
         {
             t.Update(Time.deltaTime);
             CanvasGroup.alpha = t.CurrentValue;
@@ -364,7 +364,7 @@ public class TownInnScreen : InputHandlerBase
         FloatTween t = new FloatTween();
         t.Start(1f, 0f, 0.3f, ScaleFuncs.Linear);
 
-        while (t.State == CustomTweenState.Running)
+        while (t.State == TweenState.Running)
         {
             t.Update(Time.deltaTime);
             CanvasGroup.alpha = t.CurrentValue;

@@ -11,7 +11,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using TIO.Plugins;
 using System;
-using tio_quest_schema;
 using UnityEngine.Rendering;
 
 public class ConsoleInitializer : MonoBehaviour
@@ -157,7 +156,7 @@ public class ConsoleInitializer : MonoBehaviour
         {
             ScriptedDialogueSceneManager.Instance.ShowScriptedEvent(listOfTravelingEventStrings[j]);
             yield return new WaitForSeconds(1);
-            while (GameSceneManager.Instance.CurrentWorldState != WorldState.GUILD_VIEW)
+            while (GameSceneManager.Instance.CurrentWorldState != WorldState.WORLD_MAP)
             {
                 yield return new WaitForSeconds(0.1f);
             }
@@ -224,7 +223,7 @@ public class ConsoleInitializer : MonoBehaviour
             }
 
 
-            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_CRAWLER && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.CellGrid != null && CombatEngineTIO.Instance.CellGrid.CellGridState != null && (CombatEngineTIO.Instance.CellGrid.CellGridState is CellGridStateUnitSelected || CombatEngineTIO.Instance.CellGrid.CellGridState is CellGridStateAbilitySelected))
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance != null && CombatEngineTIO.Instance.CellGrid != null && CombatEngineTIO.Instance.CellGrid.CellGridState != null && (CombatEngineTIO.Instance.CellGrid.CellGridState is CellGridStateUnitSelected || CombatEngineTIO.Instance.CellGrid.CellGridState is CellGridStateAbilitySelected))
             {
                 foreach (var item in PartyManager.Instance.GetCurrentAliveParty(false,true))
                 {
@@ -465,7 +464,7 @@ public class ConsoleInitializer : MonoBehaviour
         }
 
         int counter = 0;
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_CRAWLER)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             foreach (var item in PartyManager.Instance.GetCurrentAliveParty(false,true))
             {
@@ -489,7 +488,7 @@ public class ConsoleInitializer : MonoBehaviour
 
     private string RunEvent(params string[] args)
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_CRAWLER)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             NpcEventManager.Instance.StartNpcEvent(QuestEngine.Instance.CurrentlyActiveQuest, args[0]);
         }
@@ -1193,7 +1192,7 @@ public class ConsoleInitializer : MonoBehaviour
 
     public string ApplyInjury(params string[] args)
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON_CRAWLER)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             BaseClass entry = PartyManager.Instance.GetCurrentAliveParty(true, true)[0];
             entry.ApplyRandomInjuryToBodyPart(false);

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Yarn;
 using Yarn.Unity;
 
 
@@ -16,7 +17,7 @@ namespace TIO.Quests
         public GameObject dialogueContainer;
         public Text lineText;
         public GameObject continuePrompt;
-        OptionChooser SetSelectedOption;
+        Yarn.OptionChooser SetSelectedOption;
         [Tooltip("How quickly to show the text, in seconds per character")]
         public float textSpeed;
 
@@ -3291,7 +3292,7 @@ namespace TIO.Quests
             WorldInfo.Instance.WorldMap.SetCityLights(newVal < 1f);
             TinyTween.FloatTween tween = new TinyTween.FloatTween();
             tween.Start(val, newVal, 2f, TinyTween.ScaleFuncs.Linear);
-            while (tween.State == TinyTween.TweenStates.RUNNING)
+            while (tween.State == TinyTween.TweenState.Running)
             {
                 tween.Update(Time.deltaTime);
                 WorldInfo.Instance.WorldMap.GlobalLight.intensity = tween.CurrentValue;
@@ -3308,7 +3309,7 @@ namespace TIO.Quests
 
                 tween = new TinyTween.FloatTween();
                 tween.Start(WorldInfo.Instance.WorldMap.GlobalLight.intensity, val, 2f, TinyTween.ScaleFuncs.Linear);
-                while (tween.State == TinyTween.TweenStates.RUNNING)
+                while (tween.State == TinyTween.TweenState.Running)
                 {
                     tween.Update(Time.deltaTime);
                     WorldInfo.Instance.WorldMap.GlobalLight.intensity = tween.CurrentValue;
@@ -3462,7 +3463,7 @@ namespace TIO.Quests
                         {
                             if (bc != theGuy)
                             {
-                                if (bc.GetRelationShip(theGuy.UNIQUE_ID).Status >= RelationshipStatus.LIKES)
+                                if (bc.GetRelationShip(theGuy.UNIQUE_ID).Status >= RelationshipStatus.FRIENDS)
                                 {
                                     bc.AdjustLoyalty(LoyaltyEvents.UniqueScriptedEvent, realVal);
                                 }
@@ -3591,7 +3592,7 @@ namespace TIO.Quests
                 Vector2 shakeTarget = camPos - new Vector2(UnityEngine.Random.Range(-intensity, intensity), UnityEngine.Random.Range(-intensity, intensity));
                 TinyTween.Vector3Tween tween = new TinyTween.Vector3Tween();
                 tween.Start(CameraAnimManager.Instance.CameraPosition, shakeTarget, Vector2.Distance(shakeTarget, camPos) * 0.005f);
-                while (tween.State == TinyTween.TweenStates.RUNNING)
+                while (tween.State == TinyTween.TweenState.Running)
                 {
                     tween.Update(Time.deltaTime);
                     NpcEventManager.Instance.CurrentEvent.CameraPosition = new Vector3(tween.CurrentValue.x, tween.CurrentValue.y, CameraAnimManager.Instance.CameraPosition.z);
@@ -3935,7 +3936,7 @@ namespace TIO.Quests
                     {
                         TinyTween.FloatTween fTween = new TinyTween.FloatTween();
                         fTween.Start(panel.canvasGroup.alpha, 1f, 0.5f);
-                        while (fTween.State == TinyTween.TweenStates.RUNNING)
+                        while (fTween.State == TinyTween.TweenState.Running)
                         {
                             fTween.Update(Time.deltaTime);
                             panel.canvasGroup.alpha = fTween.CurrentValue;

@@ -4,5 +4,6 @@ public enum TileTypeClassification
     SMALL_ROOM,
     LARGE_ROOM,
     STAIRS_UP,
-    STAIRS_DOWN
+    STAIRS_DOWN,
+    HALLWAY_CENTER
 }

@@ -6,7 +6,7 @@ public class PlayerStatsUiLevelUpIcon : MonoBehaviour, IPointerClickHandler, IPo
     public BaseClass Character;
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.City && !CombatEngineTIO.Instance.IsCombatActive)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CombatEngineTIO.Instance.IsCombatActive)
         {
             if (Character != null && Character.HasLevelUpPointsToSpend)
             {

@@ -90,7 +90,7 @@ public class WorldInfo : MonoBehaviour
     public int GetCurrentAgeFromBirthday(int daysSinceStart)
     {
         int diff = CurrentDaySinceStartOfTime - daysSinceStart;
-        int numDays = CurrentDaySinceStartOfTime - diff;
+        int numDays = diff;
         return Mathf.FloorToInt(numDays / (float)DAYS_IN_YEAR);
     }
 
@@ -774,7 +774,7 @@ public class WorldInfo : MonoBehaviour
     {
         foreach (var house in SimHouseDataManager.Instance.Houses.Values)
         {
-            if (house.Seat != null && house.Seat.kingdom != null && house.GuildReputation.Status == CitizenReputationStatus.NEUTRAL
+            if (house.Seat != null && house.Seat.kingdom != null && house.GuildReputation.Status == RelationshipStatus.NEUTRAL
                 && !RealmSimManager.Instance.BountiesManager.CheckIfBountyExists(house.UniqueHouseId))
             {
                 RealmSimManager.Instance.BountiesManager.AddBounty(new List<BaseClass>(GuildManager.Instance.GetRoster()), BountySource.REALM, BountySeverity.MEDIUM, new List<Kingdom>() { house.Seat.kingdom }, "Placeholder bounty notice, enemy of House " + house.HouseNameDisplay, house.HouseNameDisplay);
@@ -784,7 +784,7 @@ public class WorldInfo : MonoBehaviour
 
         foreach (var city in RealmSimManager.Instance.CitiesDictionary.Values)
         {
-            if (city.CitizenReputationOfGuild.Status == CitizenReputationStatus.NEUTRAL && !RealmSimManager.Instance.BountiesManager.CheckIfBountyExists(city.UniqueId))
+            if (city.CitizenReputationOfGuild.Status == RelationshipStatus.NEUTRAL && !RealmSimManager.Instance.BountiesManager.CheckIfBountyExists(city.UniqueId))
             {
                 RealmSimManager.Instance.BountiesManager.AddBounty(new List<BaseClass>(GuildManager.Instance.GetRoster()), BountySource.REALM, BountySeverity.MEDIUM, new List<Kingdom>() { city.kingdom }, "Placeholder bounty notice, enemy of city " + city.CityNameDisplay, city.CityNameDisplay);
             }

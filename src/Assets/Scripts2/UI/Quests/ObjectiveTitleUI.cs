@@ -48,7 +48,7 @@ public class ObjectiveTitleUI : MonoBehaviour, IPointerClickHandler
         nameLabel = ScriptedSceneUiPanel.ParseText(nameLabel, quest);
         nameLabel = Utility.ReplaceTagsInStringForDialogue(nameLabel);
 
-        if (GameSceneManager.Instance.CurrentWorldState == GameState.WorldState.MAP_OVERWORLD)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP)
         {
             Difficulty.SetText( Utility.GetDifficultySkulls(quest.Difficulty, false) );
         }

@@ -269,10 +269,10 @@ public class RulerPerson : PersonData
 
             if (marriageCheckTarget != null)
             {
-                SexEnum sex = (SexEnum)(Sex == SexEnum.Male ? 1 : 0);
+                SexEnum sex = (SexEnum)(Sex == SexEnum.MALE ? 1 : 0);
                 string firstName;
                 string lastName = "";
-                if (sex == SexEnum.Male)
+                if (sex == SexEnum.MALE)
                 {
                     firstName = IronOathNameGenerator.Instance.GetHumanMaleFirstName();
                 }

@@ -79,7 +79,7 @@ public class ResourceNodeManager
             }
 
             int voidspawnChance = 3;
-            if (RealmSimManager.Instance.ScourgeDragonManager.WorldState != ScourgeDragonWorldStateEnum.NotActive) { voidspawnChance += 2; }
+            if (RealmSimManager.Instance.ScourgeDragonManager.WorldState != ScourgeWorldState.None) { voidspawnChance += 2; }
             if (UnityEngine.Random.Range(0, 100) < voidspawnChance && !city.ExcludedEvents.Contains(RegionalWorldEventEnum.VoidBreach))
             {
                 WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.VoidBreach, city);
@@ -90,7 +90,7 @@ public class ResourceNodeManager
             }
 
             //blighted chance
-            if (RealmSimManager.Instance.ScourgeDragonManager.WorldState != ScourgeDragonWorldStateEnum.NotActive)
+            if (RealmSimManager.Instance.ScourgeDragonManager.WorldState != ScourgeWorldState.None)
             {
                 float blightChance = 5;
                 if (events.Find(d => d.EventData.EventId == RegionalWorldEventEnum.DragonAttack) != null) { blightChance += 45; }
@@ -179,7 +179,7 @@ public class ResourceNodeManager
             }
         }
 
-        if (RealmSimManager.Instance.ScourgeDragonManager.WorldState == ScourgeDragonWorldStateEnum.NotActive)
+        if (RealmSimManager.Instance.ScourgeDragonManager.WorldState == ScourgeWorldState.None)
         {
             ChanceAtNobleBanquet += 1;
             if (UnityEngine.Random.Range(0, 100) <= ChanceAtNobleBanquet)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TIO.Quests;
+using Tiles.DungeonEvents;
 
 public class ScriptedEventRequirement
 {

@@ -182,7 +182,7 @@ public class NpcEventManager : MonoBehaviour
 
 	IEnumerator WaitForSetupToStartEvent(CachedQuest quest, string eventName, bool scriptedEventSetup)
 	{
-		while (GameSceneManager.Instance.CurrentWorldState == WorldState.Dungeon && TioDungeons.Instance.MapManager.DungeonTime.IsAnimating)
+		while (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && TioDungeons.Instance.MapManager.DungeonTime.IsAnimating)
 		{
 			yield return null;
 		}

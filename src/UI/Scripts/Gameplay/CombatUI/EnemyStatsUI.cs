@@ -97,7 +97,7 @@ public class EnemyStatsUI : PlayerStatsUI
     {
         yield return null;
 
-        while (HitStatsTween.State == TinyTween.State.Running)
+        while (HitStatsTween.State == TinyTween.TweenState.Running)
         {
             HitStatsTween.Update(Time.deltaTime);
             mTargetInfoTransform.sizeDelta = new Vector2(HitStatsTween.CurrentValue, mTargetInfoTransform.sizeDelta.y);

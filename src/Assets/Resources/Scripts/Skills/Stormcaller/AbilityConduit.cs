@@ -63,7 +63,7 @@ public class AbilityConduit : PlayerSkill
     {
         get
         {
-            if (GameSceneManager.Instance.CurrentWorldState == WorldState.INN && CombatEngineTIO.Instance.OverrideCannotMiss)
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.OverrideCannotMiss)
             {
                 return 4;
             }

@@ -106,7 +106,7 @@ public class AbilityCyclone : PlayerSkill
 
         TinyTween.Vector3Tween tween = new TinyTween.Vector3Tween();
         tween.Start(cycloneAnim.transform.position, destination, 0.8f, TinyTween.ScaleFuncs.SineEaseInOut);
-        while (tween.State == TinyTween.Tween.TweenState.RUNNING)
+        while (tween.State == TinyTween.TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             cycloneAnim.transform.position = new Vector3(tween.CurrentValue.x, tween.CurrentValue.y, cycloneAnim.transform.position.z);

@@ -185,7 +185,7 @@ public class NewTimeModPop : InputHandlerBase
         FloatTween fader = new FloatTween();
         fader.Start(MaskRect.sizeDelta.x, endSize, time, ScaleFuncs.Linear);
 
-        while (fader.State == Tween.TweenState.Running)
+        while (fader.State == TweenState.Running)
         {
             fader.Update(Time.deltaTime);
             MaskRect.sizeDelta = new Vector2(fader.CurrentValue, MaskRect.sizeDelta.y);
@@ -198,7 +198,7 @@ public class NewTimeModPop : InputHandlerBase
     {
         FloatTween fader = new FloatTween();
         fader.Start(MaskRect.sizeDelta.y, endSize, time, ScaleFuncs.Linear);
-        while (fader.State == Tween.TweenState.Running)
+        while (fader.State == TweenState.Running)
         {
             fader.Update(Time.deltaTime);
             MaskRect.sizeDelta = new Vector2(MaskRect.sizeDelta.x, fader.CurrentValue);
@@ -212,7 +212,7 @@ public class NewTimeModPop : InputHandlerBase
         RectTransform rt = GetComponent<RectTransform>();
         FloatTween fader = new FloatTween();
         fader.Start(rt.anchoredPosition.y, endSize, time, ScaleFuncs.SineEaseOut);
-        while (fader.State == Tween.TweenState.Running)
+        while (fader.State == TweenState.Running)
         {
             fader.Update(Time.deltaTime);
             rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, fader.CurrentValue);

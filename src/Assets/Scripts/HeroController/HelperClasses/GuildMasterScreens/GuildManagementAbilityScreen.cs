@@ -323,7 +323,7 @@ public class GuildManagementAbilityScreen : BaseGuildManagementScreen, AbilityIc
             Passive.GetComponent<UiElementWithTooltip>().SetTooltip(CurrentCharacter.PassiveDescription);
         }
 
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.ADVENTURE && !CityViewerController.Instance.IsInCity)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CityViewerController.Instance.IsInCity)
         {
             UpgradePoints.SetText("Cannot change active abilities during missions | Ability Points Available: " + CurrentCharacter.AbilityUpgradePoints);
         }

@@ -2,7 +2,7 @@ using FMODUnity;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
-using static CharacterEnums;
+using CharacterEnums;
 
 public class EnemyHoverDetailsUi : MonoBehaviour
 {

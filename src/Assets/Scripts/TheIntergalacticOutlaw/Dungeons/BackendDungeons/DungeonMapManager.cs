@@ -514,13 +514,13 @@ public class DungeonMapManager
     {
         yield return new WaitForSeconds(.5f);
 
-        while (GameSceneManager.Instance.CurrentWorldState == WorldState.SLEEP &&
+        while (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON &&
             !IsIdle)
         {
             yield return new WaitForSeconds(.1f);
         }
 
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.SLEEP)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             FModSounds.Instance.PlayOneShot(FModEvents.EnterNewFloorTextUi);
             FModSounds.Instance.PlayRegionalSpecificMusic();

@@ -58,7 +58,7 @@ public class StoryTextAnimation : MonoBehaviour
 
         var colorT = new TinyTween.ColorTween();
         colorT.Start(new Color(.2f, .2f, .2f, 0.0f), new Color(.2f, .2f, .2f, 0.2f), 6.0f, TinyTween.ScaleFuncs.Linear);
-        while (colorT.State == TinyTween.StateCode.Running)
+        while (colorT.State == TinyTween.TweenState.Running)
         {
             colorT.Update(Time.deltaTime);
 
@@ -77,7 +77,7 @@ public class StoryTextAnimation : MonoBehaviour
     {
         var colorT = new TinyTween.ColorTween();
         colorT.Start(new Color(.2f, .2f, .2f, BG.color.a), new Color(.2f, .2f, .2f, 0.0f), 3.0f, TinyTween.ScaleFuncs.Linear);
-        while (colorT.State == TinyTween.StateCode.Running)
+        while (colorT.State == TinyTween.TweenState.Running)
         {
             colorT.Update(Time.deltaTime);
 
@@ -124,7 +124,7 @@ public class StoryTextAnimation : MonoBehaviour
 
         var floatT = new TinyTween.FloatTween();
         floatT.Start(ContinueText.alpha, 0.0f, 0.3f, TinyTween.ScaleFuncs.Linear);
-        while (floatT.State == TinyTween.StateCode.Running)
+        while (floatT.State == TinyTween.TweenState.Running)
         {
             floatT.Update(Time.deltaTime);
 
@@ -135,7 +135,7 @@ public class StoryTextAnimation : MonoBehaviour
 
         floatT = new TinyTween.FloatTween();
         floatT.Start(1f, 0.0f, 2.0f, TinyTween.ScaleFuncs.Linear);
-        while (floatT.State == TinyTween.StateCode.Running)
+        while (floatT.State == TinyTween.TweenState.Running)
         {
             floatT.Update(Time.deltaTime);
 
@@ -148,7 +148,7 @@ public class StoryTextAnimation : MonoBehaviour
 
         floatT = new TinyTween.FloatTween();
         floatT.Start(0f, 1.0f, 2.0f, TinyTween.ScaleFuncs.Linear);
-        while (floatT.State == TinyTween.StateCode.Running)
+        while (floatT.State == TinyTween.TweenState.Running)
         {
             floatT.Update(Time.deltaTime);
 
@@ -161,7 +161,7 @@ public class StoryTextAnimation : MonoBehaviour
 
         floatT = new TinyTween.FloatTween();
         floatT.Start(0f, 1.0f, 0.5f, TinyTween.ScaleFuncs.Linear);
-        while (floatT.State == TinyTween.StateCode.Running)
+        while (floatT.State == TinyTween.TweenState.Running)
         {
             floatT.Update(Time.deltaTime);
 

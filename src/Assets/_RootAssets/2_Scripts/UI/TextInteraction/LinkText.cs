@@ -35,7 +35,7 @@ public class LinkText : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
         Camera cam = CameraAnimManager.GetCamera();
         Vector3 mouse = TioInputManager.Instance.CursorPosition;
 
-        if (GameSceneManager.Instance.CurrentWorldState != GameState.GameStates.Paused_Circular)
+        if (GameSceneManager.Instance.CurrentWorldState != WorldState.BOOTFLOW)
         {
             TMP_TextUtilities.ScreenPointToWorldPointInRectangle(Text.rectTransform, mouse, cam, out mouse);
         }

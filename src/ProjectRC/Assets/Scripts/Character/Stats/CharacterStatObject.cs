@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static CharacterEnums;
+using CharacterEnums;
 
 
 public class CharacterStatObject

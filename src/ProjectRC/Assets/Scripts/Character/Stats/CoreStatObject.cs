@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static CharacterEnums;
+using CharacterEnums;
 
 public class CoreStatObject : CharacterStatObject
 {

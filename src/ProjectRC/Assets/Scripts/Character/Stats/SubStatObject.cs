@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static CharacterEnums;
+using CharacterEnums;
 
 public class SubStatObject : CharacterStatObject
 {
@@ -205,7 +205,7 @@ public class SubStatObject : CharacterStatObject
 
             case CharacterSubStats.SPRINT:
                 //cant sprint if during exploration you want to rest
-                if (GameSceneManager.Instance.CurrentWorldState == WORLD_STATE.DUNGEONS &&
+                if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON &&
                     TioDungeons.Instance != null && (TioDungeons.Instance.MapManager.DungeonTime.HasTimeMod(TimePartyModEnum.WALK_DONT_RUN)
                     || mCharacter.PreventSprintThisTurn))
                 {
@@ -330,7 +330,7 @@ public class SubStatObject : CharacterStatObject
                     {
                         criticalChance *= 0.9f;
                     }
-                    if (mCharacter.HasTrait(CharacterTrait.KeenEye) && GameSceneManager.Instance.CurrentWorldState == WORLD_STATE.DUNGEONS && CombatEngineTIO.Instance.IsCombatActive)
+                    if (mCharacter.HasTrait(CharacterTrait.KeenEye) && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
                     {
                         criticalChance += Mathf.Min(15, CombatEngineTIO.Instance.NumRounds);
                     }

@@ -43,7 +43,7 @@ public class WeaponAttack : BaseSkill
         InitWeaponAttack(dmgType, name, description, dmgStrength, delayBeforeAnimating, soundEvent, "", 1, "Attack0", null, null);
     }
 
-    public void InitWeaponAttack(ResistType dmgType, string name, string description, float dmgStrength, float delayBeforeAnimating, FModEvents soundEvent, string effectPrefab, int range, string anim, OnHitCallback sendDamageTotalCb, OnHitCallback augmentDamageCallback)
+    public void InitWeaponAttack(ResistType dmgType, string name, string description, float dmgStrength, float delayBeforeAnimating, FModEvents soundEvent, string effectPrefab, int range, string anim, OnHitCallback sendDamageTotalCb, OnHitCallback augmentDamageCallback = null)
     {
         Name = name;
         mResourceSkillIcon = "basicAttack";

@@ -577,7 +577,7 @@ public class CampingScreen : InputHandlerBase
                 {
                     foreach (BaseClass bc in affected)
                     {
-                        (bc as TIO.PlayerBaseClass).RecoverRandomAbilityCharge(1);
+                        (bc as PlayerBaseClass).RecoverRandomAbilityCharge(1);
                     }
                     break;
                 }
@@ -585,7 +585,7 @@ public class CampingScreen : InputHandlerBase
                 {
                     foreach (BaseClass bc in affected)
                     {
-                        (bc as TIO.PlayerBaseClass).RecoverRandomAbilityCharge(6);
+                        (bc as PlayerBaseClass).RecoverRandomAbilityCharge(6);
                     }
                     break;
                 }
@@ -593,7 +593,7 @@ public class CampingScreen : InputHandlerBase
                 {
                     foreach (BaseClass bc in affected)
                     {
-                        (bc as TIO.PlayerBaseClass).RecoverRandomAbilityCharge(4);
+                        (bc as PlayerBaseClass).RecoverRandomAbilityCharge(4);
                     }
                     break;
                 }
@@ -601,7 +601,7 @@ public class CampingScreen : InputHandlerBase
                 {
                     foreach (BaseClass bc in affected)
                     {
-                        (bc as TIO.PlayerBaseClass).RecoverRandomAbilityCharge(2);
+                        (bc as PlayerBaseClass).RecoverRandomAbilityCharge(2);
                     }
                     break;
                 }
@@ -616,7 +616,7 @@ public class CampingScreen : InputHandlerBase
             case IncenseEffectEnum.StabilizeInjuries:
                 {
 
-                    foreach (TIO.PlayerBaseClass bc in affected)
+                    foreach (PlayerBaseClass bc in affected)
                     {
                         bc.ApplyBandage(true);
                     }

@@ -219,7 +219,7 @@ public class StoryBuilderEngine
             characterBackstory.Add(GetBackstoryElement(BackstoryCategoryEnum.Origin, characterBackstory, person));
             person.PlaceOfBirth = RealmSimManager.Instance.GetRandomOriginCity(characterBackstory[0].Id);
             person.Sex = character.PreferredSex;
-            if (person.Sex == CharacterSex.Male)
+            if (person.Sex == SexEnum.MALE)
             {
                 person.FirstName = firstName!="" ?firstName:IronOathNameGenerator.Instance.GetHumanMaleFirstName();
                 person.LastName = lastName != "" ? lastName : IronOathNameGenerator.Instance.GetHumanLastName();

@@ -40,7 +40,7 @@ public class CompleteQuestNotification : MonoBehaviour, IPointerClickHandler, IP
         FloatTween tween = new FloatTween();
         tween.Start(250.0f, 0.0f, 1.5f, ScaleFuncs.SineEaseOut);
 
-        while (tween.State == CustomTweenState.Running)
+        while (tween.State == TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             Image.anchoredPosition = new Vector2(0, tween.CurrentValue);

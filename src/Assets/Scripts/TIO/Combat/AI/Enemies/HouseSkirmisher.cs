@@ -199,7 +199,7 @@ public class HouseSkirmisher : BaseEnemy
 		TinyTween.Vector2Tween tween = new TinyTween.Vector2Tween();
 		float dist = Vector2.Distance(effect.transform.position, target.StageObject.transform.position) / 100f;
 		tween.Start(effect.transform.position, targetPos, 0.06f * dist, TinyTween.ScaleFuncs.Linear);
-		while (tween.State is TinyTween.State.Running)
+		while (tween.State is TinyTween.TweenState.Running)
 		{
 			tween.Update(Time.deltaTime);
 			Vector2 pos = tween.CurrentValue;

@@ -85,7 +85,7 @@ public class GuildCouncil
             GuildCouncilEmissaryJson json = DynamicDataManager.Instance.GetRandomEmissary(level);
 
             emissary.Description = json.Description;
-            emissary.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.Male : SexEnum.Female;
+            emissary.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.MALE : SexEnum.FEMALE;
         }
         else
         {
@@ -123,7 +123,7 @@ public class GuildCouncil
             GuildCouncilSpymasterJson json = DynamicDataManager.Instance.GetRandomSpymaster(level);
 
             spymaster.Description = json.Description;
-            spymaster.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.Male : SexEnum.Female;
+            spymaster.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.MALE : SexEnum.FEMALE;
         }
         else
         {
@@ -162,7 +162,7 @@ public class GuildCouncil
             GuildCouncilBattlemasterJson json = DynamicDataManager.Instance.GetRandomBattlemaster(level);
 
             battlemaster.Description = json.Description;
-            battlemaster.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.Male : SexEnum.Female;
+            battlemaster.Sex = json.Sex.ToUpperInvariant() == "M" ? SexEnum.MALE : SexEnum.FEMALE;
         }
         else
         {

@@ -92,7 +92,7 @@ public class GuildMemberRosterCard : GridListItem
         if(EditButton!=null)
         {
             EditButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(Name.GetComponent<RectTransform>().anchoredPosition.x + Name.preferredWidth + 10f, -5f);
-            if(GameSceneManager.Instance.CurrentWorldState == WorldState.Action)
+            if(GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
             {
                 EditButton.gameObject.SetActive(false);
             }

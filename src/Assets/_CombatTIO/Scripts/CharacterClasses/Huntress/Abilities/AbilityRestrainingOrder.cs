@@ -92,7 +92,7 @@ public class AbilityRestrainingOrder : PlayerSkill
 
         t.Start(curPos, nextCell.transform.position - (nextCell.transform.position - mLastUser.StageObject.transform.position) * 0.5f, 0.5f, TinyTween.ScaleFuncs.SineEaseIn);
 
-        while(t.State == TinyTween.Tween.TweenState.Running)
+        while(t.State == TinyTween.TweenState.Running)
         {
             t.Update(Time.deltaTime);
             mLastUser.StageObject.transform.position = new Vector3(t.CurrentValue.x, t.CurrentValue.y, mLastUser.StageObject.transform.position.z);
@@ -103,7 +103,7 @@ public class AbilityRestrainingOrder : PlayerSkill
 
         t.Start(mLastUser.StageObject.transform.position, nextCell.transform.position, 0.8f, TinyTween.ScaleFuncs.SineEaseIn);
 
-        while (t.State == TinyTween.Tween.TweenState.Running)
+        while (t.State == TinyTween.TweenState.Running)
         {
             t.Update(Time.deltaTime);
             mLastUser.StageObject.transform.position = new Vector3(t.CurrentValue.x, t.CurrentValue.y, mLastUser.StageObject.transform.position.z);

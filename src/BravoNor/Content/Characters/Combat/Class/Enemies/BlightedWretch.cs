@@ -49,7 +49,7 @@ public class BlightedWretch : BaseEnemy
             c.Unit.CharacterClass.AddDebuff(new DebuffPoison(c.Unit.CharacterClass, this, 3));
         }
 
-        this.ClearConditions();
+        this.ClearConditions(true, true, false);
     }
     public float OnTouch(BaseClass target, bool didWeCrit, float damageDealt)
     {

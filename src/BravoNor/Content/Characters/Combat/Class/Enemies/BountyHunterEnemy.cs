@@ -227,7 +227,7 @@ public class BountyHunterEnemy : BaseEnemy
     public void OnSteelSweep(SimpleSkillWithCallback s, BaseClass caster, BaseClass target)
     {
         List<Cell> cells = caster.StageObject.Cell.GetValidCellNeighbours();
-        Cell cellToNotHit = StageObject.Cell.GetCelInDirection(this.StageObject.IsFacingRight ? HexDirection.NW : HexDirection.SE);//To the left.
+        Cell cellToNotHit = StageObject.Cell.GetCelInDirection(this.StageObject.IsFacingRight ? HexDirection.UP_LEFT : HexDirection.DOWN_RIGHT);//To the left.
 
         foreach (Cell c in cells)
         {
@@ -273,7 +273,7 @@ public class BountyHunterEnemy : BaseEnemy
         else if (skill.IdName == "SteelSweep")
         {
             int unitsThatGetHit = 0;
-            Cell cellToNotHit = StageObject.Cell.GetCelInDirection(target.StageObject.Cell.transform.position.x < cell.transform.position.x ? HexDirection.NW : HexDirection.SE);//To the left.
+            Cell cellToNotHit = StageObject.Cell.GetCelInDirection(target.StageObject.Cell.transform.position.x < cell.transform.position.x ? HexDirection.UP_LEFT : HexDirection.DOWN_RIGHT);//To the left.
 
             foreach (Cell c in cell.GetValidCellNeighbours())
             {

@@ -873,7 +873,7 @@ public static class Utility
                                 int charNum = int.Parse(num.ToString());
 
                                 BaseClass basechar = null;
-                                if (ConversationManager.Instance.CurrentDialogueObject.PartyMakeupReq == DialoguePartyMakeupRequirement.ANY)
+                                if (ConversationManager.Instance.CurrentDialogueObject.PartyMakeupReq == PartyMakeupEnum.ANY)
                                 {
                                     IList<BaseClass> characters = PartyManager.Instance.GetCurrentAliveParty(true, true);
                                     if (charNum >= characters.Count)
@@ -969,7 +969,7 @@ public static class Utility
         var tween = new TinyTween.Vector3Tween();
         float dist = Vector3.Distance(fireAtPosition, arrow.transform.position);
         tween.Start(arrow.transform.position, fireAtPosition, (dist / 1500) * speed, TinyTween.ScaleFuncs.Linear);
-        while (tween.State == TweenState.RUNNING)
+        while (tween.State == TweenState.Running)
         {
             tween.Update(Time.deltaTime);
             arrow.transform.position = tween.CurrentValue;
@@ -1329,7 +1329,7 @@ public static class Utility
 
         var tween = new TinyTween.FloatTween();
         tween.Start(startVal, endVal, time, TinyTween.ScaleFuncs.Linear);
-        while (tween.State == TweenState.RUNNING && group != null)
+        while (tween.State == TweenState.Running && group != null)
         {
             tween.Update(Time.deltaTime);
             group.alpha = tween.CurrentValue;

@@ -95,7 +95,7 @@ public class HouseBannerman : BaseEnemy
             var unit = realCell.Unit;
             if (unit != null && unit.CharacterClass.IsGoodGuy == false)
             {
-                unit.CharacterClass.AddBuff(new BuffOvershield(unit.CharacterClass, caster, 3, 200 * (Variant == ArchonVariant.Normal ? 1f : 1.5f)));
+                unit.CharacterClass.AddBuff(new BuffOvershield(unit.CharacterClass, caster, 3, 200 * (Variant == EnemyVariantType.Normal ? 1f : 1.5f)));
             }
         }
     }

@@ -134,7 +134,7 @@ public class HouseGrenadier : BaseEnemy
         rotateBomb = true;
         SystemsManager.Instance.StartChildCoroutine(rotateGrenade(GrenadeObject));
 
-        while (xTween.State == TinyTween.FloatTween.TweenState.RUNNING)
+        while (xTween.State == TinyTween.TweenState.Running)
         {
             xTween.Update(Time.deltaTime);
 

@@ -1,0 +1,7 @@
+public enum BLOOD_EFFECT
+{
+    SMALL_AMOUNT,
+    MEDIUM_AMOUNT,
+    LARGE_AMOUNT,
+    COUNT,
+}

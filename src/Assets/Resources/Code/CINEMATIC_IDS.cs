@@ -1,0 +1,4 @@
+public enum CINEMATIC_IDS
+{
+    NECROMANCER_ENCOUNTER_0
+}

@@ -1,0 +1,8 @@
+public enum CharacterRankEnum
+{
+    Novice,
+    Journeyman,
+    Veteran,
+    Adept,
+    Master,
+}

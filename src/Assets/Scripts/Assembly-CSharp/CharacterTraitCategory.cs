@@ -1,0 +1,5 @@
+public enum CharacterTraitCategory
+{
+    Personality,
+    Development,
+}

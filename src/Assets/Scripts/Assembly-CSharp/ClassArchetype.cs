@@ -1,0 +1,7 @@
+public enum ClassArchetype
+{
+    NONE,
+    OFFENSE,
+    SUPPORT,
+    TANK,
+}

@@ -1,0 +1,13 @@
+public enum LoyaltyEvents
+{
+    Recruited,
+    Bonus,
+    BuyRoundAtInn,
+    ContractUpdated,
+    Fatigued,
+    FromSpiritAdjustment,
+    NotPayingEmployees,
+    QuestComplete,
+    QuestFailed,
+    UniqueScriptedEvent,
+}

@@ -1,0 +1,5 @@
+public enum OnDamageModTypes
+{
+    BURN_FOR_X_ROUNDS,
+    MARK_FOR_X_ROUNDS,
+}

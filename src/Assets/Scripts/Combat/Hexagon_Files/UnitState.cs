@@ -1,0 +1,20 @@
+/// <summary>
+/// How a unit is shown on the grid (normal, friendly, selected); entering a state applies its marking.
+/// </summary>
+public abstract class UnitState
+{
+    protected Unit _unit;
+
+    protected UnitState(Unit unit)
+    {
+        _unit = unit;
+    }
+
+    public abstract void Apply();
+
+    public virtual void MakeTransition(UnitState state)
+    {
+        state.Apply();
+        _unit.UnitState = state;
+    }
+}

@@ -1,0 +1,11 @@
+public class UnitStateNormal : UnitState
+{
+    public UnitStateNormal(Unit unit) : base(unit)
+    {
+    }
+
+    public override void Apply()
+    {
+        _unit.UnMark();
+    }
+}

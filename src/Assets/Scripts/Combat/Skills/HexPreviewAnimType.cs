@@ -1,0 +1,7 @@
+// Which hex-area animation a skill's tooltip previews.
+public enum HexPreviewAnimType
+{
+    None,
+    ArcUpOrDown,
+    MiddleRow
+}

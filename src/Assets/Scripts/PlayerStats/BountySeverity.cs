@@ -1,0 +1,7 @@
+public enum BountySeverity
+{
+    LIGHT,
+    MEDIUM,
+    HIGH,
+    SEVERE
+}

@@ -1,0 +1,8 @@
+public enum BountySource
+{
+    INDIVIDUAL,
+    REALM,
+    RELIGION,
+    MERCHANT,
+    OTHER
+}

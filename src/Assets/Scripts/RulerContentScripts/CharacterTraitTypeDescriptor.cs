@@ -1,0 +1,19 @@
+public enum CharacterTraitTypeDescriptor
+{
+    None,
+    PureRandom,
+    Power,
+    Weak,
+    Ninja,
+    NotStealthy,
+    Student,
+    TerribleLearner,
+    Tactical,
+    TacticallyInept,
+    Reliable,
+    Unreliable,
+    NeverGiveUp,
+    QuickToGiveUp,
+    Scout,
+    BadLookout,
+}

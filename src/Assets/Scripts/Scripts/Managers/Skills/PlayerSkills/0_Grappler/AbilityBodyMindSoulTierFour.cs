@@ -1,0 +1,5 @@
+public enum AbilityBodyMindSoulTierFour
+{
+    NORMAL,
+    MASTERY,
+}

@@ -1,0 +1,5 @@
+public enum AbilityBodyMindSoulTierOne
+{
+    NORMAL,
+    MASTERY,
+}

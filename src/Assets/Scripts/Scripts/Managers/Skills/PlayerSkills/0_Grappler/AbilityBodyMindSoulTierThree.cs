@@ -1,0 +1,7 @@
+public enum AbilityBodyMindSoulTierThree
+{
+    NORMAL,
+    MASTERY,
+    TRANSFIX,
+    RENEWED_PATH,
+}

@@ -1,0 +1,7 @@
+public enum AbilityBodyMindSoulTierTwo
+{
+    NORMAL,
+    MASTERY,
+    PENETRATE,
+    PERMEATION,
+}

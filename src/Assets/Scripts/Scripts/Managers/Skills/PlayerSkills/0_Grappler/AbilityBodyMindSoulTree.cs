@@ -1,0 +1,7 @@
+public enum AbilityBodyMindSoulTree
+{
+    ONE,
+    TWO,
+    THREE,
+    FOUR,
+}

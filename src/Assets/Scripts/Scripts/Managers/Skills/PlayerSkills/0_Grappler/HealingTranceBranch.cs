@@ -1,0 +1,7 @@
+public enum HealingTranceBranch
+{
+    ONE,
+    TWO,
+    THREE,
+    FOUR,
+}

@@ -1,0 +1,5 @@
+public enum HealingTranceTierFour
+{
+    NORMAL,
+    MASTERY,
+}

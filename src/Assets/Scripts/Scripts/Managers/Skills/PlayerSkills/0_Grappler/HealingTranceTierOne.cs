@@ -1,0 +1,5 @@
+public enum HealingTranceTierOne
+{
+    NORMAL,
+    MASTERY,
+}

@@ -1,0 +1,7 @@
+public enum HealingTranceTierThree
+{
+    NORMAL,
+    MASTERY,
+    TRANSFER,
+    WILLINGNESS,
+}

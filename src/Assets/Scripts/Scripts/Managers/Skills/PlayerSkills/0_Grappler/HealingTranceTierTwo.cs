@@ -1,0 +1,7 @@
+public enum HealingTranceTierTwo
+{
+    NORMAL,
+    MASTERY,
+    REFLECTIVE,
+    CONDITION,
+}

@@ -1,0 +1,7 @@
+public enum AbilityHoneBranch
+{
+    ONE,
+    TWO,
+    THREE,
+    FOUR,
+}

@@ -1,0 +1,5 @@
+public enum AbilityHoneTierFour
+{
+    NORMAL,
+    MASTERY,
+}

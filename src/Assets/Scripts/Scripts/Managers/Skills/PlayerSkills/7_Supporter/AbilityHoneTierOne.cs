@@ -1,0 +1,5 @@
+public enum AbilityHoneTierOne
+{
+    NORMAL,
+    MASTERY,
+}

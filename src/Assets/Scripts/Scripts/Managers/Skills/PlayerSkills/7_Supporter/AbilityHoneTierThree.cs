@@ -1,0 +1,7 @@
+public enum AbilityHoneTierThree
+{
+    NORMAL,
+    MASTERY,
+    SAVAGERY,
+    DEFIANCE,
+}

@@ -1,0 +1,7 @@
+public enum AbilityHoneTierTwo
+{
+    NORMAL,
+    MASTERY,
+    ATTACK,
+    BLANKET,
+}

@@ -1,0 +1,7 @@
+public enum AbilityOverwatchBranch
+{
+    ONE,
+    TWO,
+    THREE,
+    FOUR,
+}

@@ -1,0 +1,5 @@
+public enum AbilityOverwatchTierFour
+{
+    NORMAL,
+    MASTERY,
+}

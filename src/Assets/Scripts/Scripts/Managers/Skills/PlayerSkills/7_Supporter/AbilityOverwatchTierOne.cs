@@ -1,0 +1,5 @@
+public enum AbilityOverwatchTierOne
+{
+    NORMAL,
+    MASTERY,
+}

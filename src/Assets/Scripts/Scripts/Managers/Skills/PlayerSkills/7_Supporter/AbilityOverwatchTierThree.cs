@@ -1,0 +1,7 @@
+public enum AbilityOverwatchTierThree
+{
+    NORMAL,
+    MASTERY,
+    SCOUT,
+    AUTOMATED,
+}

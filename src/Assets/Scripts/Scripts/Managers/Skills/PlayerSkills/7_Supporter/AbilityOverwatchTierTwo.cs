@@ -1,0 +1,7 @@
+public enum AbilityOverwatchTierTwo
+{
+    NORMAL,
+    MASTERY,
+    BATTERY,
+    STUNNER,
+}

@@ -1,0 +1,7 @@
+public enum AbilityRapidFireBranch
+{
+    ONE,
+    TWO,
+    THREE,
+    FOUR,
+}

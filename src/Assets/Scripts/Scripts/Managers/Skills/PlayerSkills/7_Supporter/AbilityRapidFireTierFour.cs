@@ -1,0 +1,5 @@
+public enum AbilityRapidFireTierFour
+{
+    NORMAL,
+    MASTERY,
+}

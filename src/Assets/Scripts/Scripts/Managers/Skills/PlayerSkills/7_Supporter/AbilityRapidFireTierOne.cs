@@ -1,0 +1,5 @@
+public enum AbilityRapidFireTierOne
+{
+    NORMAL,
+    MASTERY,
+}

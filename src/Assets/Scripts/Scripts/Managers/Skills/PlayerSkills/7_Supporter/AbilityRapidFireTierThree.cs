@@ -1,0 +1,7 @@
+public enum AbilityRapidFireTierThree
+{
+    NORMAL,
+    MASTERY,
+    BRIER,
+    CHASER,
+}

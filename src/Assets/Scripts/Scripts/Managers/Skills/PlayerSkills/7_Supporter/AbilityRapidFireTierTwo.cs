@@ -1,0 +1,7 @@
+public enum AbilityRapidFireTierTwo
+{
+    NORMAL,
+    MASTERY,
+    DOUBLE,
+    MODIFIER,
+}

@@ -1,0 +1,11 @@
+public enum AbilityUpgradeEffectEnum
+{
+    CUSTOM,
+    USER_MODIFY_CHARGE,
+    USER_MODIFY_DMG,
+    USER_MODIFY_RANGE,
+    USER_MODIFY_DURATION,
+    USER_MODIFY_EVASION,
+    USER_MODIFY_MOV,
+    TARGET_MODIFY_DEF,
+}

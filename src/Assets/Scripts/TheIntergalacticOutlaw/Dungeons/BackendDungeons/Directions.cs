@@ -1,0 +1,8 @@
+public enum Directions
+{
+    None,
+    Up,
+    Right,
+    Down,
+    Left
+}

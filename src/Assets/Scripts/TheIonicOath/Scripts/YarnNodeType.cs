@@ -1,0 +1,7 @@
+public enum YarnNodeType
+{
+    NONE,
+    EVENT,
+    QUEST,
+    DYNAMIC_DIALOGUE
+}

@@ -1,0 +1,7 @@
+public enum AiLogicFrozenEnum
+{
+    HouseCannotBecomeInvolvedInWar,
+    HouseCannotLoseLand,
+    RulerCannotDie,
+    ReligionLocked
+}

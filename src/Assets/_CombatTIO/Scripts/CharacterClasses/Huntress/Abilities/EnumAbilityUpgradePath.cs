@@ -1,0 +1,5 @@
+public enum EnumAbilityUpgradePath
+{
+    PATH_A,
+    PATH_B,
+}

@@ -1,0 +1,6 @@
+public enum CauseOfDeath
+{
+    NATURAL_CAUSES,
+    ASSASSIN,
+    EXECUTION,
+}

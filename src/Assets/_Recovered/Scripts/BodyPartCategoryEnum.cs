@@ -1,0 +1,9 @@
+public enum BodyPartCategoryEnum
+{
+    Head,
+    MidSection,
+    LeftArm,
+    RightArm,
+    LeftLeg,
+    RightLeg,
+}

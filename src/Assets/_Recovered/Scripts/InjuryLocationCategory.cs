@@ -1,0 +1,7 @@
+public enum InjuryLocationCategory
+{
+    head,
+    torso,
+    arm,
+    leg,
+}

@@ -1,0 +1,5 @@
+public enum CharacterInfoPopStyle
+{
+    SelectTraitCategory,
+    RemoveTrait,
+}

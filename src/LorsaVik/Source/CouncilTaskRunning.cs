@@ -1,0 +1,9 @@
+public enum CouncilTaskRunning
+{
+    BattlemasterTeach,
+    BattlemasterDiscipline,
+    EmissaryToCityOrHouse,
+    EmissaryRemoveBounty,
+    SpymasterSpreadRumors,
+    SpymasterSpy
+}

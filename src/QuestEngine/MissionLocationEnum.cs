@@ -1,0 +1,5 @@
+public enum MissionLocationEnum
+{
+    None,
+    BasedOnTileset
+}

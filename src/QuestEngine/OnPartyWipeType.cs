@@ -1,0 +1,6 @@
+public enum OnPartyWipeType
+{
+    None,
+    Fail,
+    RETRY_LAST_ROOM
+}

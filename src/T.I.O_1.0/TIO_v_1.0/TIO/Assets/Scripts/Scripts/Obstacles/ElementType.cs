@@ -1,0 +1,5 @@
+public enum ElementType
+{
+    FIRE,
+    WATER,
+}

@@ -1,0 +1,7 @@
+public enum DialogueReactionType
+{
+    Neutral,
+    Positive,
+    Negative,
+    DisplayOnly
+}

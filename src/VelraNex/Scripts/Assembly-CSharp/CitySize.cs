@@ -1,0 +1,6 @@
+public enum CitySize
+{
+    Small,
+    Medium,
+    Large
+}

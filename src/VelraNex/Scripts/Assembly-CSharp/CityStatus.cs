@@ -1,0 +1,6 @@
+public enum CityStatus
+{
+    NORMAL,
+    REVOLTING,
+    DESTROYED
+}

@@ -1,0 +1,7 @@
+public enum BackstoryCategoryEnum
+{
+    Origin,
+    Family,
+    ChildhoodEvent,
+    YoungAdultEvent,
+}

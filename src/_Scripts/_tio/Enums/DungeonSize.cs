@@ -1,0 +1,7 @@
+public enum DungeonSize
+{
+    SMALL,
+    MEDIUM,
+    LARGE,
+    HUMONGOUS
+}

@@ -1,0 +1,127 @@
+// Stand-ins for Unity's renderers, lights, particles, animators and audio sources: plain property holders
+// (nothing is drawn, animated or played). An Animator keeps its parameters and the state last played.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material material { get; set; }
+        public Material sharedMaterial { get => material; set => material = value; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get; set; }
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+    }
+
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
+    }
+
+    public class SpriteMask : Renderer
+    {
+        public Sprite sprite { get; set; }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[0];
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+        public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
+        public Vector3 GetPosition(int index) => points[index];
+    }
+
+    public class Light : Behaviour
+    {
+        public float range { get; set; } = 10f;
+        public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+    }
+
+    public enum ParticleSystemTriggerEventType { Inside = 0, Outside = 1, Enter = 2, Exit = 3 }
+
+    public class ParticleSystem : Component
+    {
+        // no particles are simulated, so there are never any in a trigger zone
+        public struct Particle
+        {
+            public float remainingLifetime { get; set; }
+            public Vector3 velocity { get; set; }
+            public float angularVelocity { get; set; }
+            public Vector3 angularVelocity3D { get; set; }
+        }
+        public struct MainModule
+        {
+            internal ParticleSystem owner;
+            public float simulationSpeed { get => owner.simulationSpeed; set => owner.simulationSpeed = value; }
+        }
+        public struct EmissionModule
+        {
+            internal ParticleSystem owner;
+            public bool enabled { get => owner.emitting; set => owner.emitting = value; }
+        }
+        float simulationSpeed = 1f;
+        bool emitting = true, playing = true;
+        public MainModule main => new MainModule { owner = this };
+        public EmissionModule emission => new EmissionModule { owner = this };
+        public bool isPlaying => playing;
+        public void Play() => playing = true;
+        public void Stop() => playing = false;
+        public void Clear(bool withChildren = true) { }
+        public int GetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> particles) { particles.Clear(); return 0; }
+        public void SetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> particles) { }
+    }
+
+    public class RuntimeAnimatorController : Object { }
+    public class AnimatorOverrideController : RuntimeAnimatorController { }
+
+    public struct AnimatorStateInfo
+    {
+        internal string state;
+        public bool IsName(string name) => state == name || (state != null && state.EndsWith("." + name));
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        readonly HashSet<string> triggers = new HashSet<string>();
+        string state;
+        public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public void Play(string stateName) => state = stateName;
+        public void Play(string stateName, int layer) => state = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
+        public void SetTrigger(string name) => triggers.Add(name);
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state };
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = clip != null;
+        public void Stop() => isPlaying = false;
+        public void PlayOneShot(AudioClip clip) { }
+    }
+}

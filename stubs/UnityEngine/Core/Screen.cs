@@ -1,0 +1,27 @@
+// Stand-in for Unity's Screen, Cursor and QualitySettings: plain values of a 1920x1080 window; nothing is shown.
+using System;
+
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width => 1920;
+        public static int height => 1080;
+        public static bool fullScreen { get; set; } = true;
+    }
+
+    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
+
+    public static class Cursor
+    {
+        public static CursorLockMode lockState { get; set; }
+        public static Texture2D current { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
+    }
+
+    public static class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+    }
+}

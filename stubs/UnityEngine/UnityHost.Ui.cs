@@ -1,0 +1,108 @@
+// The UI part of the host API of the Unity stand-in (not Unity API): clicking an object as a mouse click would,
+// reading the texts the screen shows, and the Input System side of a key press.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static partial class UnityHost
+    {
+        static partial void OnPressKey(string key) => InputSystem.InputHostSide.Press(key);
+
+        /// <summary>A left mouse click on `go`: pointer down, up and click go to the first object from `go` up its
+        /// parents that handles each (Button runs onClick, Toggle flips isOn, EventTrigger and the game's own
+        /// handlers run). Nothing happens to an inactive object or one under a CanvasGroup that blocks no raycasts.
+        /// Returns whether any handler was called.</summary>
+        public static bool Click(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy || !ReachesPointer(go)) return false;
+            var data = new PointerEventData(EventSystem.current)
+            {
+                button = PointerEventData.InputButton.Left,
+                position = InputSystem.Mouse.current.position.ReadValue(),
+                clickCount = 1,
+                pointerEnter = go,
+                pointerCurrentRaycast = new RaycastResult { gameObject = go },
+            };
+            bool any = false;
+            any |= Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d), out GameObject pressed);
+            data.pointerPress = pressed ?? go;
+            Selectable sel = go.GetComponentInParent<Selectable>();
+            if (sel != null && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(sel.gameObject);
+            any |= Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d), out _);
+            any |= Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d), out _);
+            return any;
+        }
+
+        /// <summary>Calls the handlers of type T on the first object, from go up, that has an active one.</summary>
+        static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call, out GameObject handler)
+        {
+            handler = null;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var handlers = new List<T>();
+                foreach (T h in t.GetComponents<T>())
+                    if (!(h is Behaviour b) || b.isActiveAndEnabled) handlers.Add(h);
+                if (handlers.Count == 0) continue;
+                handler = t.gameObject;
+                foreach (T h in handlers) call(h, data);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>False when a CanvasGroup on the way up blocks no raycasts.</summary>
+        static bool ReachesPointer(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                CanvasGroup g = t.GetComponent<CanvasGroup>();
+                if (g == null || !g.enabled) continue;
+                if (!g.blocksRaycasts) return false;
+                if (g.ignoreParentGroups) break;
+            }
+            return true;
+        }
+
+        /// <summary>The texts the screen shows: every enabled Text and TMP text on an active object, in tree order,
+        /// with its object path; rich text tags removed, cut at maxVisibleCharacters; empty texts and texts under a
+        /// fully transparent CanvasGroup left out.</summary>
+        public static List<(string path, string text)> ScreenTexts()
+        {
+            var list = new List<(string path, string text)>();
+            foreach (GameObject go in AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.GetComponents<Component>())
+                {
+                    string s = c is TMPro.TMP_Text tmp && tmp.enabled ? tmp.VisibleText
+                        : c is Text txt && txt.enabled ? TextMetrics.StripTags(txt.text) : null;
+                    if (string.IsNullOrWhiteSpace(s) || Transparent(go)) continue;
+                    list.Add((PathOf(go), s));
+                }
+            }
+            return list;
+        }
+
+        static bool Transparent(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                CanvasGroup g = t.GetComponent<CanvasGroup>();
+                if (g == null || !g.enabled) continue;
+                if (g.alpha <= 0f) return true;
+                if (g.ignoreParentGroups) break;
+            }
+            return false;
+        }
+
+        static string PathOf(GameObject go)
+        {
+            string p = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.gameObject.name + "/" + p;
+            return p;
+        }
+    }
+}
