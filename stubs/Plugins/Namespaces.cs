@@ -16,3 +16,11 @@ namespace Pathfinding.Ionic.Zip { internal static class NamespaceMarker { } }
 namespace Arawn { internal static class NamespaceMarker { } }
 // The namespace the game's debug console initializer imports for the console asset (whose types are global).
 namespace TIO.Plugins { internal static class NamespaceMarker { } }
+// Namespaces of outside code that game files import and never call.
+namespace HexBoardDemo { internal static class NamespaceMarker { } }
+namespace PlayerTurnEvents { internal static class NamespaceMarker { } }
+namespace CharacterAnimation { internal static class NamespaceMarker { } }
+namespace Base.Input { internal static class NamespaceMarker { } }
+namespace Data.Core { internal static class NamespaceMarker { } }
+namespace Data.Core.Action { internal static class NamespaceMarker { } }
+namespace Data.Core.Battle { internal static class NamespaceMarker { } }

@@ -22,31 +22,25 @@ namespace UnityEngine
             {
                 button = PointerEventData.InputButton.Left,
                 position = InputSystem.Mouse.current.position.ReadValue(),
-                clickCount = 1,
                 pointerEnter = go,
-                pointerCurrentRaycast = new RaycastResult { gameObject = go },
             };
             bool any = false;
-            any |= Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d), out GameObject pressed);
-            data.pointerPress = pressed ?? go;
-            Selectable sel = go.GetComponentInParent<Selectable>();
-            if (sel != null && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(sel.gameObject);
-            any |= Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d), out _);
-            any |= Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d), out _);
+            any |= Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
+            any |= Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d));
+            any |= Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d));
+            any |= Engine.MouseClick(go); // OnMouseDown/Up on objects with a collider (combat cells and units)
             return any;
         }
 
         /// <summary>Calls the handlers of type T on the first object, from go up, that has an active one.</summary>
-        static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call, out GameObject handler)
+        static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call)
         {
-            handler = null;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 var handlers = new List<T>();
                 foreach (T h in t.GetComponents<T>())
                     if (!(h is Behaviour b) || b.isActiveAndEnabled) handlers.Add(h);
                 if (handlers.Count == 0) continue;
-                handler = t.gameObject;
                 foreach (T h in handlers) call(h, data);
                 return true;
             }
@@ -67,8 +61,8 @@ namespace UnityEngine
         }
 
         /// <summary>The texts the screen shows: every enabled Text and TMP text on an active object, in tree order,
-        /// with its object path; rich text tags removed, cut at maxVisibleCharacters; empty texts and texts under a
-        /// fully transparent CanvasGroup left out.</summary>
+        /// with its object path; rich text tags removed, cut at maxVisibleCharacters; empty or fully transparent
+        /// texts and texts under a fully transparent CanvasGroup left out.</summary>
         public static List<(string path, string text)> ScreenTexts()
         {
             var list = new List<(string path, string text)>();
@@ -77,8 +71,8 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.GetComponents<Component>())
                 {
-                    string s = c is TMPro.TMP_Text tmp && tmp.enabled ? tmp.VisibleText
-                        : c is Text txt && txt.enabled ? TextMetrics.StripTags(txt.text) : null;
+                    if (!(c is Graphic gr) || !gr.enabled || gr.color.a <= 0f) continue;
+                    string s = c is TMPro.TMP_Text tmp ? tmp.VisibleText : c is Text txt ? TextMetrics.StripTags(txt.text) : null;
                     if (string.IsNullOrWhiteSpace(s) || Transparent(go)) continue;
                     list.Add((PathOf(go), s));
                 }

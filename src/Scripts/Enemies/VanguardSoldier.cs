@@ -18,7 +18,7 @@ public class VanguardSoldier : BaseEnemy
 		MainDamageType = ResistType.CRUSHING;
 
 		WeaponAttack thrust1 = new WeaponAttack("Thrust", this);
-		thrust1.InitWeaponAttack(ResistType.PIERCING, "Thrust", "", 1f, 0, FModEvents.SwordImpale, "", rePreAnimDance: "Attack0", onHitCallback: OnThrust);
+		thrust1.InitWeaponAttack(ResistType.PIERCING, "Thrust", "", 1f, 0, FModEvents.SwordImpale, "", 1, "Attack0", OnThrust);
 		mSkills.Add(thrust1);
 		AttackOfOpportunitySkill = thrust1;
 

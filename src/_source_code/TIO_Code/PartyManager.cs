@@ -185,7 +185,7 @@ public class PartyManager : MonoBehaviour
 
     int dungeonDifficulty = -1;
 
-    public void AddItemToInventory(Item item, bool isNewLoot)
+    public void AddItemToInventory(Item item, bool isNewLoot = false)
     {
         if (item != null && !mInventoryItems.Contains(item))
         {

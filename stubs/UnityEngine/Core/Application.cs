@@ -16,7 +16,7 @@ namespace UnityEngine
                 if (persistent == null)
                 {
                     string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-                    persistent = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, ".unity-standin", productName);
+                    persistent = Path.Combine(string.IsNullOrEmpty(home) ? Path.GetTempPath() : home, ".unity-standin", "Assembly-CSharp");
                 }
                 Directory.CreateDirectory(persistent);
                 return persistent;
@@ -30,8 +30,6 @@ namespace UnityEngine
             set => streaming = value;
         }
 
-        public static string dataPath => Path.GetDirectoryName(streamingAssetsPath);
-
         // the folder holding Assembly-CSharp.csproj, found from the current directory or from this assembly's place
         static string RepoRoot()
         {
@@ -41,25 +39,13 @@ namespace UnityEngine
             return null;
         }
 
-        public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "Game";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isFocused => true;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
-
         public static void Quit() => UnityHost.QuitRequested = true;
-        public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
-
-    public enum RuntimePlatform
-    {
-        OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13,
-    }
-
-
 }

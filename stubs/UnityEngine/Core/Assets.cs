@@ -24,6 +24,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        internal Texture2D() { }   // a placeholder texture
         public Texture2D(int width, int height) { Resize(width, height); }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { }
@@ -55,6 +56,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        internal RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { Resize(width, height); }
         public static RenderTexture active { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) =>
@@ -79,10 +81,9 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
         public Sprite() { texture = new Texture2D(1, 1); rect = new Rect(0, 0, 1, 1); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            new Sprite { texture = texture, rect = rect, pivot = pivot };
     }
 
     public class Shader : Object
@@ -102,8 +103,5 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => floats[name] = value;
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AudioClip : Object { }
 }

@@ -11,8 +11,8 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject g in Engine.AllLive())
-                    if (g.tag == "MainCamera" && g.activeInHierarchy && g.GetComponent(typeof(Camera)) is Camera c && c.enabled) return c;
+                foreach (GameObject g in Engine.AllLive(true))
+                    if (g.tag == "MainCamera" && g.GetComponent(typeof(Camera)) is Camera c && c.enabled) return c;
                 return null;
             }
         }

@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Component> ticking = new List<Component>();
+        internal static readonly List<Collider2D> colliders2D = new List<Collider2D>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
@@ -63,19 +64,28 @@ namespace UnityEngine
             catch (ArgumentException e) { Debug.LogException(e); return null; }   // a message sent with a value the method can't take
         }
 
-        static readonly Dictionary<(Type, string), MethodInfo> byName = new Dictionary<(Type, string), MethodInfo>();
-        static MethodInfo MethodByName(Type type, string name)
+        // the most derived method of that name taking no argument or one (the kind asked for first)
+        static readonly Dictionary<(Type, string, bool), MethodInfo> byName = new Dictionary<(Type, string, bool), MethodInfo>();
+        static MethodInfo MethodByName(Type type, string name, bool withArg = false)
         {
-            if (byName.TryGetValue((type, name), out MethodInfo found)) return found;
+            if (byName.TryGetValue((type, name, withArg), out MethodInfo found)) return found;
             for (Type t = type; t != null && t != typeof(object) && found == null; t = t.BaseType)
+            {
+                MethodInfo other = null;
                 foreach (MethodInfo m in t.GetMethods(AllInstance))
-                    if (m.Name == name && m.GetParameters().Length <= 1) { found = m; break; }
-            byName[(type, name)] = found;
+                {
+                    if (m.Name != name || m.GetParameters().Length > 1) continue;
+                    if ((m.GetParameters().Length == 1) == withArg) { found = m; break; }
+                    other ??= m;
+                }
+                found ??= other;
+            }
+            byName[(type, name, withArg)] = found;
             return found;
         }
         internal static object CallMethod(object target, string name, object arg, out bool found)
         {
-            MethodInfo m = MethodByName(target.GetType(), name);
+            MethodInfo m = MethodByName(target.GetType(), name, arg != null);
             found = m != null;
             if (m == null) return null;
             return m.GetParameters().Length == 0 ? Call(target, m) : Call(target, m, arg);
@@ -110,6 +120,7 @@ namespace UnityEngine
             c.go = go;
             go.comps.Add(c);
             if (LifeOf(c.GetType()).Ticks) ticking.Add(c);
+            if (c is Collider2D col) colliders2D.Add(col);
         }
 
         internal static RectTransform MakeRect(GameObject go)
@@ -203,25 +214,29 @@ namespace UnityEngine
             return list;
         }
 
-        // every live scene object, in tree order
-        internal static IEnumerable<GameObject> AllLive()
+        // every live scene object (or only those active in the hierarchy), in tree order
+        internal static IEnumerable<GameObject> AllLive(bool activeOnly = false)
         {
-            foreach (GameObject r in roots.ToArray())
+            var stack = new Stack<Transform>();
+            for (int r = roots.Count - 1; r >= 0; r--) stack.Push(roots[r].tr);
+            while (stack.Count > 0)
             {
-                if (r.destroyed) continue;
-                foreach (GameObject g in Subtree(r, false)) if (!g.destroyed) yield return g;
+                Transform t = stack.Pop();
+                if (t.go.destroyed || (activeOnly && !t.go.activeSelfFlag)) continue;
+                yield return t.go;
+                for (int i = t.children.Count - 1; i >= 0; i--) stack.Push(t.children[i]);
             }
         }
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
             bool wantGo = type == typeof(GameObject) || type == typeof(Object);
-            foreach (GameObject g in AllLive())
+            foreach (GameObject g in AllLive(!includeInactive))
             {
-                if (!includeInactive && !g.activeInHierarchy) continue;
                 if (wantGo) yield return g;
                 if (type == typeof(GameObject)) continue;
-                foreach (Component c in g.comps.ToArray()) if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                for (int i = 0; i < g.comps.Count; i++)
+                    if (!g.comps[i].destroyed && type.IsInstanceOfType(g.comps[i])) yield return g.comps[i];
             }
         }
 
@@ -617,14 +632,48 @@ namespace UnityEngine
         internal static void Frame()
         {
             ticking.RemoveAll(c => c.destroyed);
+            colliders2D.RemoveAll(c => c.destroyed);
             RunStarts();
             Tick(l => l.FixedUpdate);
+            Physics2D.StepTriggers();
             Tick(l => l.Update);
             RunCoroutines(false);
             RunInvokes();
             Tick(l => l.LateUpdate);
             RunCoroutines(true);
             RunDestroys();
+        }
+
+        // Unity's mouse messages to a clicked object that has a collider: the mouse moves onto it (OnMouseExit to the
+        // one it left, OnMouseEnter), presses and releases (OnMouseDown, OnMouseUp, OnMouseUpAsButton).
+        static GameObject hovered;
+        internal static bool MouseClick(GameObject go)
+        {
+            if ((object)go == null || !go.activeInHierarchy) return false;
+            bool hasCollider = false;
+            foreach (Component c in go.comps)
+                if ((c is Collider2D c2 && c2.enabled) || (c is Collider c3 && c3.enabled)) hasCollider = true;
+            if (!hasCollider) return false;
+            if (hovered != go)
+            {
+                if (hovered) SendAll(hovered, "OnMouseExit");
+                hovered = go;
+                SendAll(go, "OnMouseEnter");
+            }
+            bool any = false;
+            foreach (string m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" }) any |= SendAll(go, m);
+            return any;
+        }
+        static bool SendAll(GameObject go, string message)
+        {
+            bool any = false;
+            foreach (Component c in go.comps.ToArray())
+                if (c is MonoBehaviour mb && mb.isActiveAndEnabled && MethodByName(mb.GetType(), message) is MethodInfo m && m.GetParameters().Length == 0)
+                {
+                    Call(mb, m);
+                    any = true;
+                }
+            return any;
         }
 
         internal static void Quit()
@@ -637,7 +686,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             foreach (GameObject g in roots.ToArray()) DestroyNow(g);
-            roots.Clear(); ticking.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); delayedDestroy.Clear();
+            roots.Clear(); ticking.Clear(); colliders2D.Clear(); Physics2D.ResetTriggers(); hovered = null; coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); delayedDestroy.Clear();
         }
     }
 

@@ -77,8 +77,6 @@ namespace UnityEngine
             return component != null;
         }
         public T[] GetComponents<T>() => Collect<T>(false, true).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Collect<T>(false, true)); }
-        public Component[] GetComponents(Type type) => Engine.ComponentsIn(this, type, false, true).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -86,22 +84,14 @@ namespace UnityEngine
             foreach (T c in Collect<T>(true, includeInactive)) return c;
             return placeholder ? GetComponent<T>() : default;
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (Component c in Engine.ComponentsIn(this, type, true, includeInactive)) return c;
-            return null;
-        }
         public T[] GetComponentsInChildren<T>() => Collect<T>(true, false).ToArray();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(true, includeInactive).ToArray();
-        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, false)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Engine.ComponentsIn(this, type, true, includeInactive).ToArray();
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
+        public T GetComponentInParent<T>()
         {
-            foreach (T c in ParentChain<T>(includeInactive)) return c;
+            for (Transform t = tr; (object)t != null; t = t.parentT)
+                if (t.go.ActiveChain)
+                    foreach (Component c in t.go.comps) if (c is T x) return x;
             return default;
         }
 
@@ -111,22 +101,13 @@ namespace UnityEngine
             foreach (Component c in Engine.ComponentsIn(this, typeof(T), children, includeInactive)) list.Add((T)(object)c);
             return list;
         }
-        List<T> ParentChain<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = tr; (object)t != null; t = t.parentT)
-                if (includeInactive || t.go.ActiveChain)
-                    foreach (Component c in t.go.comps) if (c is T x) list.Add(x);
-            return list;
-        }
 
         // ---- static finds ----
         public static GameObject Find(string name)
         {
             bool path = name.Contains('/');
-            foreach (GameObject g in Engine.AllLive())
+            foreach (GameObject g in Engine.AllLive(true))
             {
-                if (!g.activeInHierarchy) continue;
                 if (!path) { if (g.objName == name) return g; }
                 else if (Engine.PathMatches(g, name.TrimStart('/'), name.StartsWith("/"))) return g;
             }
@@ -135,13 +116,13 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         static GameObject FindWithTag(string tag)
         {
-            foreach (GameObject g in Engine.AllLive()) if (g.activeInHierarchy && g.tag == tag) return g;
+            foreach (GameObject g in Engine.AllLive(true)) if (g.tag == tag) return g;
             return null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();
-            foreach (GameObject g in Engine.AllLive()) if (g.activeInHierarchy && g.tag == tag) list.Add(g);
+            foreach (GameObject g in Engine.AllLive(true)) if (g.tag == tag) list.Add(g);
             return list.ToArray();
         }
     }

@@ -1,6 +1,7 @@
-// Stand-ins for Unity's 2D/3D physics: colliders and rigidbodies are property holders (nothing moves by itself);
-// Physics2D.Raycast/LinecastAll test the segment against the shapes of the active, enabled 2D colliders
-// (box, circle, polygon) in the scene.
+// Stand-ins for Unity's 2D/3D physics: rigidbodies are property holders (nothing moves by itself); the 2D colliders
+// have real shapes (box, circle, convex polygon): Physics2D.Raycast/LinecastAll test a segment against them, and each
+// frame the overlaps of trigger colliders (one of the pair a trigger, one with a Rigidbody2D on it or a parent) send
+// OnTriggerEnter2D/OnTriggerExit2D to both objects, as Unity's physics step does.
 using System;
 using System.Collections.Generic;
 
@@ -23,13 +24,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
-    }
+    public class BoxCollider : Collider { }
 
     public class Collider2D : Behaviour
     {
@@ -43,6 +39,15 @@ namespace UnityEngine
             return LocalHit(la, lb, out fraction);
         }
         internal virtual bool LocalHit(Vector2 a, Vector2 b, out float fraction) { fraction = 0f; return false; }
+
+        // the shape in world space: a convex polygon, or (poly null) a circle
+        internal virtual Vector2[] WorldPoly(out Vector2 center, out float radius) { center = default; radius = 0f; return new Vector2[0]; }
+        internal Vector2[] ToWorld(Vector2[] local)
+        {
+            var w = new Vector2[local.Length];
+            for (int i = 0; i < local.Length; i++) w[i] = transform.TransformPoint(local[i] + offset);
+            return w;
+        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -56,6 +61,12 @@ namespace UnityEngine
                 Vector3 s = transform.lossyScale;
                 return new Bounds(c, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), 0f));
             }
+        }
+        internal override Vector2[] WorldPoly(out Vector2 center, out float radius)
+        {
+            center = default; radius = 0f;
+            Vector2 h = size * 0.5f;
+            return ToWorld(new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) });
         }
         internal override bool LocalHit(Vector2 a, Vector2 b, out float fraction)
         {
@@ -79,6 +90,13 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
+        internal override Vector2[] WorldPoly(out Vector2 center, out float r)
+        {
+            center = transform.TransformPoint(offset);
+            Vector3 s = transform.lossyScale;
+            r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
+            return null;
+        }
         internal override bool LocalHit(Vector2 a, Vector2 b, out float fraction)
         {
             fraction = 0f;
@@ -97,6 +115,7 @@ namespace UnityEngine
     public class PolygonCollider2D : Collider2D
     {
         public Vector2[] points { get; set; } = new Vector2[0];
+        internal override Vector2[] WorldPoly(out Vector2 center, out float radius) { center = default; radius = 0f; return ToWorld(points); }
         internal override bool LocalHit(Vector2 a, Vector2 b, out float fraction)
         {
             fraction = 0f;
@@ -137,6 +156,7 @@ namespace UnityEngine
     public class Collision2D
     {
         public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
+        public GameObject gameObject { get; internal set; }
     }
 
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
@@ -152,8 +172,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public void AddForce(Vector3 force) => velocity += force / mass * Time.fixedDeltaTime;
+        public void AddForce(Vector3 force) => velocity += force * Time.fixedDeltaTime;   // a body of mass 1
     }
 
     public struct RaycastHit2D
@@ -183,13 +202,90 @@ namespace UnityEngine
         }
         public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) => Cast(start, end).ToArray();
 
+        // ---- triggers, once a frame ----
+        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+        internal static void ResetTriggers() => touching.Clear();
+
+        internal static void StepTriggers()
+        {
+            var live = new List<(Collider2D c, Vector2[] poly, Vector2 centre, float radius, bool body)>();
+            foreach (Collider2D c in Engine.colliders2D)
+                if (!c.destroyed && c.enabled && c.gameObject.activeInHierarchy)
+                {
+                    Vector2[] poly = c.WorldPoly(out Vector2 centre, out float radius);
+                    live.Add((c, poly, centre, radius, c.GetComponentInParent<Rigidbody2D>() != null));
+                }
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    var a = live[i]; var b = live[j];
+                    if (!(a.c.isTrigger || b.c.isTrigger) || !(a.body || b.body) || a.c.gameObject == b.c.gameObject) continue;
+                    if (Overlap(a.poly, a.centre, a.radius, b.poly, b.centre, b.radius)) now.Add((a.c, b.c));
+                }
+            HashSet<(Collider2D, Collider2D)> before = touching;
+            touching = now;
+            foreach (var p in before)
+                if (!now.Contains(p)) { Send(p.Item1, "OnTriggerExit2D", p.Item2); Send(p.Item2, "OnTriggerExit2D", p.Item1); }
+            foreach (var p in now)
+                if (!before.Contains(p)) { Send(p.Item1, "OnTriggerEnter2D", p.Item2); Send(p.Item2, "OnTriggerEnter2D", p.Item1); }
+        }
+
+        static void Send(Collider2D to, string message, Collider2D other)
+        {
+            if (to.destroyed || !to.gameObject.activeInHierarchy) return;
+            foreach (Component c in to.gameObject.comps.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed) Engine.CallByName(mb, message, other);
+        }
+
+        static bool Overlap(Vector2[] pa, Vector2 ca, float ra, Vector2[] pb, Vector2 cb, float rb)
+        {
+            const float eps = 1e-4f;
+            if (pa == null && pb == null) return (ca - cb).magnitude < ra + rb - eps;
+            if (pa == null) return CirclePoly(ca, ra, pb);
+            if (pb == null) return CirclePoly(cb, rb, pa);
+            if (pa.Length < 3 || pb.Length < 3) return false;
+            return !Separated(pa, pb) && !Separated(pb, pa);
+
+            bool Separated(Vector2[] p, Vector2[] q)
+            {
+                for (int i = 0; i < p.Length; i++)
+                {
+                    Vector2 e = p[(i + 1) % p.Length] - p[i], n = new Vector2(-e.y, e.x);
+                    float minP = float.MaxValue, maxP = float.MinValue, minQ = float.MaxValue, maxQ = float.MinValue;
+                    foreach (Vector2 v in p) { float d = Vector2.Dot(v, n); minP = Math.Min(minP, d); maxP = Math.Max(maxP, d); }
+                    foreach (Vector2 v in q) { float d = Vector2.Dot(v, n); minQ = Math.Min(minQ, d); maxQ = Math.Max(maxQ, d); }
+                    float slack = eps * Math.Max(1f, n.magnitude);
+                    if (maxP <= minQ + slack || maxQ <= minP + slack) return true;
+                }
+                return false;
+            }
+            bool CirclePoly(Vector2 c, float r, Vector2[] p)
+            {
+                if (p.Length < 3) return false;
+                bool inside = true;
+                float sign = 0f;
+                for (int i = 0; i < p.Length; i++)
+                {
+                    Vector2 a = p[i], b = p[(i + 1) % p.Length], e = b - a;
+                    float cross = e.x * (c.y - a.y) - e.y * (c.x - a.x);
+                    if (sign == 0f) sign = Math.Sign(cross);
+                    else if (Math.Sign(cross) != sign && cross != 0f) inside = false;
+                    float t = Math.Max(0f, Math.Min(1f, Vector2.Dot(c - a, e) / Math.Max(Vector2.Dot(e, e), 1e-12f)));
+                    if ((a + e * t - c).magnitude < r - eps) return true;
+                }
+                return inside;
+            }
+        }
+
         static List<RaycastHit2D> Cast(Vector2 a, Vector2 b)
         {
             var hits = new List<RaycastHit2D>();
-            foreach (Object o in Engine.FindAll(typeof(Collider2D), false))
+            foreach (Collider2D c in Engine.colliders2D)
             {
-                var c = (Collider2D)o;
-                if (c.enabled && c.Hit(a, b, out float f))
+                if (c.destroyed || !c.enabled || !c.gameObject.activeInHierarchy) continue;
+                if (c.Hit(a, b, out float f))
                     hits.Add(new RaycastHit2D { collider = c, fraction = f, point = a + (b - a) * f, distance = (b - a).magnitude * f });
             }
             hits.Sort((x, y) => x.fraction.CompareTo(y.fraction));

@@ -26,7 +26,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal sealed class SceneData { internal string name; internal int buildIndex, handle; internal bool loaded; }
+        internal sealed class SceneData { internal string name; internal int buildIndex, handle; }
         internal sealed class Pending { internal string name; internal LoadSceneMode mode; internal AsyncOperation op; }
 
         static readonly List<SceneData> scenes = new List<SceneData>();
@@ -77,16 +77,17 @@ namespace UnityEngine.SceneManagement
                 if (p.mode == LoadSceneMode.Single)
                 {
                     Unload(0);   // what was made before any scene was loaded
-                    foreach (SceneData s in scenes.ToArray()) if (s.loaded) Unload(s.handle);
+                    foreach (SceneData s in scenes.ToArray()) Unload(s.handle);
                 }
-                var data = new SceneData { name = UnityHost.sceneBuilds[index].Key, buildIndex = index, handle = nextHandle++, loaded = true };
+                var data = new SceneData { name = UnityHost.sceneBuilds[index].Key, buildIndex = index, handle = nextHandle++ };
                 scenes.Add(data);
                 int previous = activeHandle;
                 activeHandle = data.handle;
                 try { UnityHost.sceneBuilds[index].Value(); }
                 catch (Exception e) { Debug.LogException(e); }
                 if (p.mode == LoadSceneMode.Additive) activeHandle = previous;
-                sceneLoaded?.Invoke(new Scene(data.handle), p.mode);
+                try { sceneLoaded?.Invoke(new Scene(data.handle), p.mode); }
+                catch (Exception e) { Debug.LogException(e); }
                 p.op.Finish();
             }
         }
@@ -94,10 +95,7 @@ namespace UnityEngine.SceneManagement
         static void Unload(int handle)
         {
             foreach (GameObject g in new Scene(handle).GetRootGameObjects()) Engine.DestroyNow(g);
-            SceneData d = DataOf(handle);
-            if (d == null || !d.loaded) return;
-            d.loaded = false;
-            scenes.Remove(d);
+            scenes.RemoveAll(d => d.handle == handle);
         }
 
         internal static void Reset()

@@ -17,7 +17,6 @@ namespace UnityEngine.InputSystem
         public InputDevice device { get; internal set; }
         public InputControl parent { get; internal set; }
         public string path => parent == null ? "/" + name : parent.path + "/" + name;
-        public string displayName => Naming.Display(name);
 
         internal T Add<T>(string childName, T c) where T : InputControl
         {

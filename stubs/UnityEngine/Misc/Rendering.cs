@@ -10,9 +10,8 @@ namespace UnityEngine.Rendering
 {
     public class VolumeParameter<T>
     {
-        public VolumeParameter(T value = default, bool overrideState = false) { this.value = value; this.overrideState = overrideState; }
+        public VolumeParameter(T value) { this.value = value; }
         public T value { get; set; }
-        public bool overrideState { get; set; }
     }
 
     public class VolumeComponent : ScriptableObject
@@ -35,8 +34,6 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         private VolumeProfile m_Profile;
-        public float weight { get; set; } = 1f;
-        public bool isGlobal { get; set; } = true;
         public VolumeProfile profile
         {
             get => m_Profile ??= ScriptableObject.CreateInstance<VolumeProfile>();
@@ -88,35 +85,27 @@ namespace UnityEngine.Rendering.Universal
     {
         public bool isActive { get; private set; } = true;
         public void SetActive(bool active) => isActive = active;
+        public abstract void Create();
     }
 
     public abstract class ScriptableRendererData : ScriptableObject
     {
-        public List<ScriptableRendererFeature> rendererFeatures { get; } = new List<ScriptableRendererFeature>();
-        public new void SetDirty() { }
+        public void SetDirty() { }
     }
 
     public class ScriptableRenderer
     {
-        internal ScriptableRenderer(ScriptableRendererData data) { this.data = data; }
-        private readonly ScriptableRendererData data;
-        /// <summary>The renderer's features (non-public, as the game reads them by reflection).</summary>
-        protected List<ScriptableRendererFeature> rendererFeatures => data != null ? data.rendererFeatures : new List<ScriptableRendererFeature>();
+        /// <summary>The renderer's features (non-public, as the game reads them by reflection): none are set up.</summary>
+        protected List<ScriptableRendererFeature> rendererFeatures { get; } = new List<ScriptableRendererFeature>();
     }
 
     public class UniversalRenderPipelineAsset : RenderPipelineAsset
     {
         private readonly List<ScriptableRenderer> renderers = new List<ScriptableRenderer>();
-        public List<ScriptableRendererData> rendererDataList { get; } = new List<ScriptableRendererData>();
 
-        /// <summary>The renderer of the index-th renderer data (one with no features if there is none).</summary>
         public ScriptableRenderer GetRenderer(int index)
         {
-            while (renderers.Count <= index)
-            {
-                int i = renderers.Count;
-                renderers.Add(new ScriptableRenderer(i < rendererDataList.Count ? rendererDataList[i] : null));
-            }
+            while (renderers.Count <= index) renderers.Add(new ScriptableRenderer());
             return renderers[index];
         }
     }

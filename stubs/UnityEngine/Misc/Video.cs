@@ -15,7 +15,6 @@ namespace UnityEngine.Video
         public VideoClip clip { get; set; }
         public string url { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public RenderTexture targetTexture
         {
@@ -23,8 +22,9 @@ namespace UnityEngine.Video
             set => m_TargetTexture = value;
         }
 
-        public void Prepare() => isPrepared = true;
-        public void Play() { isPrepared = true; isPlaying = true; }
-        public void Stop() { isPlaying = false; isPrepared = false; }
+        /// <summary>Nothing to decode: ready at once.</summary>
+        public void Prepare() { }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
     }
 }

@@ -13,8 +13,7 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100
+        TopLeft, Center, Right, MidlineLeft
     }
 
     [Flags] public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
@@ -40,7 +39,6 @@ namespace TMPro
         public int maxVisibleCharacters { get; set; } = 99999;
         public float lineSpacing { get; set; }
         public Vector4 margin { get; set; }
-        public bool richText { get; set; } = true;
 
         public float alpha
         {
@@ -52,7 +50,6 @@ namespace TMPro
         public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0, 0f, 0f);
         public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1, 0f);
         public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
 
         /// <summary>Replaces {i} (and {i:d}, d decimal places) by the i-th number.</summary>
         private static string Format(string src, float a0, float a1, float a2)
@@ -87,25 +84,22 @@ namespace TMPro
         /// <summary>Rebuilds textInfo from the current text.</summary>
         public void ForceMeshUpdate()
         {
-            info = TMP_TextInfo.Parse(m_text, richText);
+            info = TMP_TextInfo.Parse(m_text);
             infoDirty = false;
         }
         public void UpdateVertexData() { }
         public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
 
-        public float preferredWidth => TextMetrics.Width(m_text, fontSize, richText);
-        public float preferredHeight => TextMetrics.Height(m_text, fontSize, 1f, richText);
+        public float preferredWidth => TextMetrics.Width(m_text, fontSize);
+        public float preferredHeight => TextMetrics.Height(m_text, fontSize);
         public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
-        public Vector2 GetPreferredValues(string t) => new Vector2(TextMetrics.Width(t, fontSize), TextMetrics.Height(t, fontSize));
-        public bool isTextOverflowing =>
-            rectTransform != null && (preferredWidth > rectTransform.rect.width || preferredHeight > rectTransform.rect.height);
 
         /// <summary>The text as it shows: tags removed, cut at maxVisibleCharacters.</summary>
         internal string VisibleText
         {
             get
             {
-                string s = richText ? TextMetrics.StripTags(m_text) : m_text;
+                string s = TextMetrics.StripTags(m_text);
                 return maxVisibleCharacters < s.Length ? s.Substring(0, Math.Max(0, maxVisibleCharacters)) : s;
             }
         }
@@ -116,20 +110,20 @@ namespace TMPro
 
     public class TMP_TextInfo
     {
-        public int characterCount, wordCount, lineCount, linkCount;
+        public int characterCount, wordCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[0];
 
-        internal static TMP_TextInfo Parse(string raw, bool rich)
+        internal static TMP_TextInfo Parse(string raw)
         {
             var chars = new StringBuilder();
             var links = new List<TMP_LinkInfo>();
             raw ??= "";
-            int linkStart = -1; string linkId = null;
+            int linkStart = -1;
             for (int i = 0; i < raw.Length; i++)
             {
-                if (rich && raw[i] == '<')
+                if (raw[i] == '<')
                 {
                     int end = raw.IndexOf('>', i);
                     string tag = end > i ? raw.Substring(i + 1, end - i - 1) : null;
@@ -137,13 +131,11 @@ namespace TMPro
                     {
                         if (tag.StartsWith("link", StringComparison.OrdinalIgnoreCase))
                         {
-                            int eq = tag.IndexOf('=');
-                            linkId = eq >= 0 ? tag.Substring(eq + 1).Trim('"', '\'', ' ') : "";
                             linkStart = chars.Length;
                         }
                         else if (tag.Equals("/link", StringComparison.OrdinalIgnoreCase) && linkStart >= 0)
                         {
-                            links.Add(new TMP_LinkInfo(linkId, chars.ToString(linkStart, chars.Length - linkStart), linkStart));
+                            links.Add(new TMP_LinkInfo(chars.ToString(linkStart, chars.Length - linkStart), linkStart));
                             linkStart = -1;
                         }
                         i = end;
@@ -157,8 +149,6 @@ namespace TMPro
             {
                 characterCount = s.Length,
                 wordCount = s.Split(new[] { ' ', '\n', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries).Length,
-                lineCount = s.Length == 0 ? 0 : s.Split('\n').Length,
-                linkCount = links.Count,
                 linkInfo = links.ToArray(),
                 characterInfo = new TMP_CharacterInfo[s.Length],
                 meshInfo = new[] { new TMP_MeshInfo { colors32 = new Color32[s.Length * 4] } },
@@ -187,16 +177,15 @@ namespace TMPro
 
     public struct TMP_LinkInfo
     {
-        private readonly string id, linkText;
+        private readonly string linkText;
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
 
-        internal TMP_LinkInfo(string id, string linkText, int first)
+        internal TMP_LinkInfo(string linkText, int first)
         {
-            this.id = id; this.linkText = linkText;
+            this.linkText = linkText;
             linkTextfirstCharacterIndex = first; linkTextLength = linkText.Length;
         }
-        public string GetLinkID() => id ?? "";
         public string GetLinkText() => linkText ?? "";
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: the event system (current selection), pointer event data, the pointer
+// Stand-in for UnityEngine.EventSystems: the event system, pointer event data, the pointer
 // and drag handler interfaces the game implements, EventTrigger, and UIBehaviour (base of the UI components).
 // There is no real pointer: UnityHost.Click calls the handlers of a clicked object directly.
 using System;
@@ -29,23 +29,11 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
+    /// <summary>The scene's event system: the latest enabled one is current.</summary>
     public class EventSystem : UIBehaviour
     {
         private static readonly List<EventSystem> systems = new List<EventSystem>();
-        public static EventSystem current
-        {
-            get => systems.Count > 0 ? systems[systems.Count - 1] : null;
-            set { if (value != null) { systems.Remove(value); systems.Add(value); } }
-        }
-
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
-
-        /// <summary>No real pointer moves over the stand-in's UI.</summary>
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
+        public static EventSystem current => systems.Count > 0 ? systems[systems.Count - 1] : null;
 
         protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
         protected override void OnDisable() { systems.Remove(this); }
@@ -53,24 +41,12 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public GameObject selectedObject
-        {
-            get => m_EventSystem?.currentSelectedGameObject;
-            set => m_EventSystem?.SetSelectedGameObject(value);
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public class PointerEventData : BaseEventData
@@ -81,12 +57,7 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     public enum EventTriggerType

@@ -16,22 +16,15 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
+        /// <summary>Nothing is drawn, so nothing waits to be redrawn.</summary>
         public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] private Sprite m_Sprite;
         private Sprite m_OverrideSprite;
@@ -40,10 +33,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         /// <summary>Shown instead of sprite while set.</summary>
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
         public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
         public float preferredWidth => overrideSprite != null ? overrideSprite.rect.width : 0f;
@@ -61,13 +51,12 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Texture m_Texture;
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public override Texture mainTexture => m_Texture;
 
         public override void SetNativeSize()
         {
             if (m_Texture != null && rectTransform != null)
-                rectTransform.sizeDelta = new Vector2(m_Texture.width * uvRect.width, m_Texture.height * uvRect.height);
+                rectTransform.sizeDelta = new Vector2(m_Texture.width, m_Texture.height);
         }
     }
 
@@ -112,16 +101,16 @@ namespace UnityEngine.UI
             return k > 0 || inner[0] == '#' || inner == "/";
         }
 
-        public static float Width(string text, float fontSize, bool rich = true)
+        public static float Width(string text, float fontSize)
         {
             float w = 0f;
-            foreach (string line in (rich ? StripTags(text) : text ?? "").Split('\n')) w = Math.Max(w, line.Length * fontSize * 0.5f);
+            foreach (string line in StripTags(text).Split('\n')) w = Math.Max(w, line.Length * fontSize * 0.5f);
             return w;
         }
 
-        public static float Height(string text, float fontSize, float lineSpacing = 1f, bool rich = true)
+        public static float Height(string text, float fontSize, float lineSpacing = 1f)
         {
-            string s = rich ? StripTags(text) : text ?? "";
+            string s = StripTags(text);
             if (s.Length == 0) return 0f;
             return s.Split('\n').Length * fontSize * 1.2f * lineSpacing;
         }

@@ -712,14 +712,14 @@ public class BaseClass
 		float num = (float)xp * GuildManager.Instance.GetXpRate();
 		if (GuildManager.Instance.ActiveMentorshipsTeacher.TryGetValue(UNIQUE_ID, out var value))
 		{
-			if (PartyManager.Instance.GetCurrentAliveParty(justOurClass: true, checkUnconscious: true).Contains(value.Student))
+			if (PartyManager.Instance.GetCurrentAliveParty(getAll: true, alsoGetTempMembers: true).Contains(value.Student))
 			{
 				num *= 0.9f;
 			}
 		}
 		else if (GuildManager.Instance.ActiveMentorshipsStudent.TryGetValue(UNIQUE_ID, out value))
 		{
-			if (PartyManager.Instance.GetCurrentAliveParty(justOurClass: true, checkUnconscious: true).Contains(value.Mentor))
+			if (PartyManager.Instance.GetCurrentAliveParty(getAll: true, alsoGetTempMembers: true).Contains(value.Mentor))
 			{
 				num *= 1.25f;
 			}
@@ -1182,7 +1182,7 @@ public class BaseClass
 			}
 			AddStatusText(Utility.GetInjuryIconBasedOnCategory(injury.InjuryCategory) + injury.InjuryLabel);
 		}
-		IList<BaseClass> party = PartyManager.Instance.GetCurrentAliveParty(justOurClass: false, checkUnconscious: true);
+		IList<BaseClass> party = PartyManager.Instance.GetCurrentAliveParty(getAll: false, alsoGetTempMembers: true);
 		for (int i = 0; i < party.Count; i++)
 		{
 			CombatEngineTIO.Instance.GenerateSpirit(party[i], SpiritChangeAction.INJURY_RECEIVED);
@@ -1920,7 +1920,7 @@ public class BaseClass
 
 	public void EnterDungeon()
 	{
-		foreach (BaseClass item in PartyManager.Instance.GetCurrentAliveParty(justOurClass: false, checkUnconscious: false))
+		foreach (BaseClass item in PartyManager.Instance.GetCurrentAliveParty(getAll: false, alsoGetTempMembers: false))
 		{
 			if (item != this)
 			{
@@ -2307,7 +2307,7 @@ public class BaseClass
 				(mSkills[m] as PassTurn).CanDelayTurn = true;
 			}
 		}
-		if (PartyManager.Instance.GetCurrentAliveParty(justOurClass: true, checkUnconscious: true).Count > 0)
+		if (PartyManager.Instance.GetCurrentAliveParty(getAll: true, alsoGetTempMembers: true).Count > 0)
 		{
 			EventManager.Instance.TriggerDynamicDialogueEvent(DialogueTriggerEnum.COMBAT_WON, this);
 		}
@@ -2345,7 +2345,7 @@ public class BaseClass
 		}
 		else
 		{
-			List<BaseClass> list = PartyManager.Instance.GetCurrentAliveParty(justOurClass: false, checkUnconscious: true).OrderBy(delegate(BaseClass c)
+			List<BaseClass> list = PartyManager.Instance.GetCurrentAliveParty(getAll: false, alsoGetTempMembers: true).OrderBy(delegate(BaseClass c)
 			{
 				Vector3 vector = c.StageObject.transform.position - StageObject.transform.position;
 				return vector.sqrMagnitude;
@@ -2764,7 +2764,7 @@ public class BaseClass
 		TakeDamage(null, debuff, damageType, number, attacker, didWeCrit, damageFromStartOfTurn, showTakeDamageAnim, ignoresDefense);
 	}
 
-	public virtual void TakeDamage(BaseSkill attack, ResistType damageType, float number, BaseClass attacker, bool didWeCrit)
+	public virtual void TakeDamage(BaseSkill attack, ResistType damageType, float number, BaseClass attacker, bool didWeCrit = false)
 	{
 		TakeDamage(attack, null, damageType, number, attacker, didWeCrit, damageFromStartOfTurn: false, showTakeDamageAnim: true);
 	}
@@ -3630,7 +3630,7 @@ public class BaseClass
 			SetAnimBool("IsKnockedDown", val: false, forceBool: true, ignoreCurCharacterCheck: false);
 			if (ShowViolentDeath)
 			{
-				foreach (BaseClass item in PartyManager.Instance.GetCurrentAliveParty(justOurClass: false, checkUnconscious: true))
+				foreach (BaseClass item in PartyManager.Instance.GetCurrentAliveParty(getAll: false, alsoGetTempMembers: true))
 				{
 					if (item.HasTrait(CharacterTrait.Cannibal) && item.StageObject.Cell.GetValidCellNeighbours().Contains(StageObject.Cell))
 					{

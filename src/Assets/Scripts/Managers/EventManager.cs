@@ -159,6 +159,8 @@ public class EventManager
     public void TriggerOnEnterCombatCellEvent(Cell cell, BaseClass character) { OnEnterCombatCellEvent?.Invoke(cell, character); }
     public void TriggerOnExitCombatCellEvent(Cell cell, BaseClass character) { OnExitCombatCellEvent?.Invoke(cell, character); }
     public void TriggerCastElementTypeOnCell(Cell cell, ElementType element) { OnCastElementTypeOnCell?.Invoke(cell, element); }
+    public void TriggerMouseOverCombatCell(Cell cell) { OnMouseOverCombatCell?.Invoke(cell); }
+    public void TriggerMouseExitCombatCell(Cell cell) { OnMouseExitCombatCell?.Invoke(cell); }
     public void TriggerCharacterDiedEvent(BaseClass character, Cell cell) { OnCharacterDiedEvent?.Invoke(character, cell); }
     public void TriggerCharacterKnockedOutEvent(BaseClass character) { OnCharacterKnockedOutEvent?.Invoke(character); }
     public void TriggerOnTakeDamageAndSurvived(BaseClass character) { OnTakeDamageAndSurvived?.Invoke(character); }

@@ -837,7 +837,7 @@ public class TioAiPlayer : Player
         yield return null;
     }
 
-    public static float CellValueForKnockback(BaseSkill skill, Cell cell, BaseClass target, float fallbackValue)
+    public static float CellValueForKnockback(BaseSkill skill, Cell cell, BaseClass target, float fallbackValue = 1f)
     {
         var cellThatWeKnockbackInto = target.StageObject.Cell.GetCellBehind(cell);
         if (cellThatWeKnockbackInto == null)

@@ -24,7 +24,7 @@ public class VanguardSoldierAlly : PlayerBaseClass
 		MainDamageType = ResistType.PIERCING;
 
 		WeaponAttack slashTest = new WeaponAttack("vanguardStab", this);
-		slashTest.InitWeaponAttack(ResistType.PIERCING, "Thrust", "Deal [dmg] piercing damage.", 1f, 0, FModEvents.SwordImpale, rePreAnimDance: "Attack0", onHitCallback: null, onHitLandedCallback: OnMeleeHitCallback);
+		slashTest.InitWeaponAttack(ResistType.PIERCING, "Thrust", "Deal [dmg] piercing damage.", 1f, 0, FModEvents.SwordImpale, "", 1, "Attack0", null, OnMeleeHitCallback);
 		slashTest.OnHitLandedSound = FModEvents.SwordImpale;
 		mSkills.Add(slashTest);
 

@@ -68,7 +68,7 @@ public class UiHintObject : MonoBehaviour, IPointerClickHandler, IPointerEnterHa
         EventManager.Instance.TriggerOnHintObjectInteractionHoverExit(this);
     }
 
-    public virtual void SetHint(string input, string text, TextAlignment alignment = TextAlignment.Left)
+    public virtual void SetHint(string input, string text = "", TextAlignment alignment = TextAlignment.Left)
     {
 		Action = TioInputManager.InputActions.asset.FindAction(input);
         Input = input;

@@ -34,8 +34,6 @@ public class BuffBase : TempAttributeModBase
         mSkipNextEndOfTurn = engine != null && engine.IsCombatActive && character != null && engine.GetCurrentCharactersTurnIfInCombat() == character;
     }
 
-    public int RoundsRemaining { get { return RoundsToLast - CurrentRound; } }
-
     /// <summary>Adds a stat change to the owner that lasts until this effect is shut down.</summary>
     protected void AddStatMod(CharacterSubStats stat, int amount, float percent)
     {

@@ -256,6 +256,7 @@ public abstract class Cell : MonoBehaviour
     #region Mouse events
     protected virtual void OnMouseEnter()
     {
+        EventManager.Instance.TriggerMouseOverCombatCell(this);
         if (Grid != null)
         {
             Grid.OnCellHighlighted(this);
@@ -264,6 +265,7 @@ public abstract class Cell : MonoBehaviour
 
     protected virtual void OnMouseExit()
     {
+        EventManager.Instance.TriggerMouseExitCombatCell(this);
         if (Grid != null)
         {
             Grid.OnCellDehighlighted(this);

@@ -25,7 +25,6 @@ public class CellGrid : MonoBehaviour
     public GameObject MovePathPrefab;
     public GameObject MovePathDotPrefab;
     public GameObject PushPullArrowPrefab;
-    public DeploymentPhaseUI DeploymentUi;
 
     [SerializeField]
     private Transform mFloor;
@@ -34,9 +33,6 @@ public class CellGrid : MonoBehaviour
     public List<Unit> Units = new List<Unit>();
     public List<Player> Players = new List<Player>();
     public List<Cell> CellsToAvoid = new List<Cell>();
-
-    public event EventHandler GameStarted;
-    public event EventHandler TurnEnded;
 
     private Dictionary<Vector2, Cell> mCellsByCoord = new Dictionary<Vector2, Cell>();
     private CellGridState mCellGridState;
@@ -148,11 +144,16 @@ public class CellGrid : MonoBehaviour
                 go.name = "Hexagon";
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = new Vector3(col * WIDTH_OF_CELL + ((row & 1) != 0 ? WIDTH_OF_CELL * 0.5f : 0f), row * HEIGHT_OF_CELL * 0.5f, 0);
-                if (go.GetComponent<PolygonCollider2D>() == null)
+                PolygonCollider2D outline = go.GetComponent<PolygonCollider2D>();
+                if (outline == null)
+                {
+                    outline = go.AddComponent<PolygonCollider2D>();
+                }
+                if (outline.points == null || outline.points.Length < 3)
                 {
                     // the hex's outline: rows are HEIGHT_OF_CELL / 2 apart, so the points are a third of it up and down
                     float w = WIDTH_OF_CELL * 0.5f, h = HEIGHT_OF_CELL / 3f;
-                    go.AddComponent<PolygonCollider2D>().points = new Vector2[]
+                    outline.points = new Vector2[]
                     {
                         new Vector2(0, h), new Vector2(w, h * 0.5f), new Vector2(w, -h * 0.5f),
                         new Vector2(0, -h), new Vector2(-w, -h * 0.5f), new Vector2(-w, h * 0.5f)
@@ -183,7 +184,7 @@ public class CellGrid : MonoBehaviour
                 continue;
             }
             MyHexagon hex = obstacle.Hex;
-            if (hex == null)
+            if (hex == null || hex.Grid != this)
             {
                 hex = GetClosestCellToPosition(obstacle.transform.position, true) as MyHexagon;
                 if (hex != null && Vector2.Distance(hex.transform.position, obstacle.transform.position) > Mathf.Max(obstacle.Width, WIDTH_OF_CELL) * 0.5f)
@@ -273,14 +274,7 @@ public class CellGrid : MonoBehaviour
     public void StartGame()
     {
         HasFinishedDeployment = false;
-        if (GameStarted != null)
-        {
-            GameStarted(this, EventArgs.Empty);
-        }
-
-        // without the deployment panel there is no way to start the fight, so the party fights where it stands
-        bool deploy = CombatEngineTIO.Instance.DeploymentEnabled && ConsoleInitializer.DebugAllowedDeployment && !CombatEngineTIO.Instance.Ambushed
-            && DeploymentUi != null;
+        bool deploy = CombatEngineTIO.Instance.DeploymentEnabled && ConsoleInitializer.DebugAllowedDeployment && !CombatEngineTIO.Instance.Ambushed;
         // a skipped deployment only counts for this fight
         CombatEngineTIO.Instance.DeploymentEnabled = true;
 
@@ -320,11 +314,6 @@ public class CellGrid : MonoBehaviour
         }
         mCurrentTurnUnit = null;
 
-        if (TurnEnded != null)
-        {
-            TurnEnded(this, EventArgs.Empty);
-        }
-
         // false: the new character's turn is skipped and the next turn is already on its way
         if (CombatEngineTIO.Instance.CalculateTurnOrder())
         {
@@ -343,7 +332,10 @@ public class CellGrid : MonoBehaviour
         Units.RemoveAll(u => u == null);
         foreach (Unit unit in Units)
         {
-            unit.OnNewTurn();
+            if (unit.CharacterClass != null && unit.CharacterClass.IsAlive)
+            {
+                unit.OnNewTurn();
+            }
         }
 
         mCurrentTurnUnit = character.StageObject;

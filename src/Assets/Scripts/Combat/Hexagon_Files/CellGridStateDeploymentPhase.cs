@@ -10,8 +10,11 @@ public class CellGridStateDeploymentPhase : CellGridState
     // How far from the party's starting cells a member may be put.
     private const int DEPLOYMENT_RANGE = 2;
 
+    private const string DEPLOYMENT_UI_PREFAB = "Prefabs/UI/Combat/DeploymentPhaseUI.prefab";
+
     private List<Cell> _deploymentCells = new List<Cell>();
     private BaseUnitStageObject _selected;
+    private GameObject _deploymentUi;
 
     public CellGridStateDeploymentPhase(CellGrid cellGrid) : base(cellGrid)
     {
@@ -55,10 +58,10 @@ public class CellGridStateDeploymentPhase : CellGridState
 
         MarkCells();
 
-        if (_cellGrid.DeploymentUi != null)
-        {
-            _cellGrid.DeploymentUi.gameObject.SetActive(true);
-        }
+        // the panel whose start button (or the "Confirm Action" key) begins the fight
+        _deploymentUi = GameObject.Instantiate(Loader.Instance.LoadAsset(DEPLOYMENT_UI_PREFAB));
+        _deploymentUi.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform, false);
+        _deploymentUi.GetComponent<DeploymentPhaseUI>();
         OnStateEnterPost();
     }
 
@@ -140,6 +143,7 @@ public class CellGridStateDeploymentPhase : CellGridState
 
     private static void Place(BaseUnitStageObject unit, Cell cell)
     {
+        EventManager.Instance.TriggerOnExitCombatCellEvent(unit.Cell, unit.CharacterClass);
         unit.Cell = cell;
         cell.SetOccupiedObject(unit);
         unit.transform.position = cell.transform.position;
@@ -166,9 +170,9 @@ public class CellGridStateDeploymentPhase : CellGridState
         {
             cell.HideAll();
         }
-        if (_cellGrid.DeploymentUi != null)
+        if (_deploymentUi != null)
         {
-            _cellGrid.DeploymentUi.gameObject.SetActive(false);
+            GameObject.Destroy(_deploymentUi);
         }
     }
 

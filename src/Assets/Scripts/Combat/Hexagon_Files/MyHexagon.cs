@@ -6,6 +6,7 @@ using UnityEngine;
 public class MyHexagon : Hexagon
 {
     // Obstacle standing on this hex (set by CombatGridObstacle.SetHex).
+    [System.NonSerialized]
     public CombatGridObstacle Obstacle;
 
     // Corner points of the hex, the ends of the line of sight rays.
@@ -25,22 +26,25 @@ public class MyHexagon : Hexagon
     public void Awake()
     {
         // just inside the hex's outline
-        Top = Top != null ? Top : MakeCorner("Top", new Vector3(0, CellGrid.HEIGHT_OF_CELL * 0.3f, 0));
-        Bottom = Bottom != null ? Bottom : MakeCorner("Bottom", new Vector3(0, -CellGrid.HEIGHT_OF_CELL * 0.3f, 0));
-        Left = Left != null ? Left : MakeCorner("Left", new Vector3(-CellGrid.WIDTH_OF_CELL * 0.45f, 0, 0));
-        Right = Right != null ? Right : MakeCorner("Right", new Vector3(CellGrid.WIDTH_OF_CELL * 0.45f, 0, 0));
+        Top = PlaceCorner(Top, "Top", new Vector3(0, CellGrid.HEIGHT_OF_CELL * 0.3f, 0));
+        Bottom = PlaceCorner(Bottom, "Bottom", new Vector3(0, -CellGrid.HEIGHT_OF_CELL * 0.3f, 0));
+        Left = PlaceCorner(Left, "Left", new Vector3(-CellGrid.WIDTH_OF_CELL * 0.45f, 0, 0));
+        Right = PlaceCorner(Right, "Right", new Vector3(CellGrid.WIDTH_OF_CELL * 0.45f, 0, 0));
     }
 
-    private Transform MakeCorner(string cornerName, Vector3 localPosition)
+    // A corner left at the hex's centre (or missing) is put at its place on the outline.
+    private Transform PlaceCorner(Transform corner, string cornerName, Vector3 localPosition)
     {
-        Transform t = transform.Find(cornerName);
-        if (t == null)
+        if (corner == null)
         {
-            t = new GameObject(cornerName).transform;
-            t.SetParent(transform, false);
-            t.localPosition = localPosition;
+            corner = new GameObject(cornerName).transform;
+            corner.SetParent(transform, false);
         }
-        return t;
+        if (corner.parent == transform && corner.localPosition == Vector3.zero)
+        {
+            corner.localPosition = localPosition;
+        }
+        return corner;
     }
 
     protected override void OnMarkChanged()

@@ -1023,7 +1023,7 @@ public class BaseSkill
         return damage;
     }
 
-    protected virtual List<Cell> GetCellsInDirectionFromStart(Cell origin, HexDirection direction, int num, bool removeInvalidCellsBaseOnSkill) {
+    protected virtual List<Cell> GetCellsInDirectionFromStart(Cell origin, HexDirection direction, int num, bool removeInvalidCellsBaseOnSkill = false) {
         return GetCellsInDirectionFromStart(origin, direction, num, removeInvalidCellsBaseOnSkill, false);
     }
 

@@ -39,7 +39,7 @@ public class NullbeastPrime : BaseEnemy
     skill.OnHitLandedSound = FModEvents.ClawHit;
     this.mSkills.Add((BaseSkill) skill);
     SimpleSkillWithCallback s1 = new SimpleSkillWithCallback("Amplify", this);
-    s1.InitWeaponAttack(ResistType.NONE, "Amplify", cellExtraDescription: "", startPercent: 0.0f, soundOnUse: FModEvents.NullbeastAmplify, soundOnHit: "", animationLengthBeforeDamage: 1, skillFailedAnimationName: "Attack1", OSH: new SimpleSkillWithCallback.OnHitCallback(this.AmplifyCallback), skillClassification: SkillTypeClassification.BUFF_SELF, pushoverVfxTarget: (GameObject) null, pushBackModifier: 0.0f);
+    s1.InitWeaponAttack(ResistType.NONE, "Amplify", "", 0.0f, FModEvents.NullbeastAmplify, "", 1, "Attack1", new SimpleSkillWithCallback.OnHitCallback(this.AmplifyCallback), SkillTypeClassification.BUFF_SELF, (GameObject) null, 0.0f);
     s1.AiTargetTestCallback = new BaseSkill.AiTargetTestCallbackDelegate(this.TestIfCanAmplify);
     s1.PanToTargetOnUse = s1.ShowTargettingOnCell = false;
     s1.CanWeCrit = false;
@@ -48,7 +48,7 @@ public class NullbeastPrime : BaseEnemy
     if (type == 0)
     {
       SimpleSkillWithCallback s = new SimpleSkillWithCallback("Roar", this);
-      s.InitWeaponAttack(ResistType.NONE, "Paralyzing Roar", cellExtraDescription: "", startPercent: 0.0f, soundOnUse: FModEvents.NullbeastGrowl, soundOnHit: "", animationLengthBeforeDamage: 1, skillFailedAnimationName: "Attack3", OSH: new SimpleSkillWithCallback.OnHitCallback(this.RoarCallback), skillClassification: SkillTypeClassification.SPELL_BUFF, pushoverVfxTarget: (GameObject) null, pushBackModifier: 0.0f);
+      s.InitWeaponAttack(ResistType.NONE, "Paralyzing Roar", "", 0.0f, FModEvents.NullbeastGrowl, "", 1, "Attack3", new SimpleSkillWithCallback.OnHitCallback(this.RoarCallback), SkillTypeClassification.SPELL_BUFF, (GameObject) null, 0.0f);
       s.PanToTargetOnUse = s.ShowTargettingOnCell = false;
       s.CanWeCrit = false;
       s.CooldownRounds = 4;
@@ -57,7 +57,7 @@ public class NullbeastPrime : BaseEnemy
     if (type != 2)
     {
       SimpleSkillWithCallback s = new SimpleSkillWithCallback("Shroud", this);
-      s.InitWeaponAttack(ResistType.NONE, "Deadzone Shroud", cellExtraDescription: "", startPercent: 0.0f, soundOnUse: FModEvents.NullbeastShroud, soundOnHit: "", animationLengthBeforeDamage: 1, skillFailedAnimationName: "Attack3", OSH: new SimpleSkillWithCallback.OnHitCallback(this.ShroudCallback), skillClassification: SkillTypeClassification.BUFF_SELF, pushoverVfxTarget: (GameObject) null, pushBackModifier: 0.0f);
+      s.InitWeaponAttack(ResistType.NONE, "Deadzone Shroud", "", 0.0f, FModEvents.NullbeastShroud, "", 1, "Attack3", new SimpleSkillWithCallback.OnHitCallback(this.ShroudCallback), SkillTypeClassification.BUFF_SELF, (GameObject) null, 0.0f);
       s.CanWeCrit = false;
       s.CooldownRounds = 4;
       this.mSkills.Add((BaseSkill) s);
@@ -65,7 +65,7 @@ public class NullbeastPrime : BaseEnemy
     if (type != 1)
     {
       SimpleSkillWithCallback s = new SimpleSkillWithCallback("Surge", this);
-      s.InitWeaponAttack(ResistType.NONE, "Deadzone Surge", cellExtraDescription: "", startPercent: 0.0f, soundOnUse: FModEvents.NullbeastSurgeStart, soundOnHit: "", animationLengthBeforeDamage: 3, skillFailedAnimationName: "Attack2", OSH: new SimpleSkillWithCallback.OnHitCallback(this.SurgeCallback), skillClassification: SkillTypeClassification.RANGE_DMG, pushoverVfxTarget: (GameObject) null, pushBackModifier: 0.0f);
+      s.InitWeaponAttack(ResistType.NONE, "Deadzone Surge", "", 0.0f, FModEvents.NullbeastSurgeStart, "", 3, "Attack2", new SimpleSkillWithCallback.OnHitCallback(this.SurgeCallback), SkillTypeClassification.RANGE_DMG, (GameObject) null, 0.0f);
       s.MiscCB = new SimpleSkillWithCallback.OnHitCallback(this.SurgePauseIfNotDone);
       s.CanWeCrit = false;
       s.CooldownRounds = 2;

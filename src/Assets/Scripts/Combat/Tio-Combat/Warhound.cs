@@ -19,7 +19,7 @@ public class Warhound : BaseEnemy
     skill.InitWeaponAttack(ResistType.SLASHING, "Claw", "", 1f, 0.0f, FModEvents.WarhoundClaw, "", 1, "Attack0", (WeaponAttack.OnHitCallback) null, new WeaponAttack.OnHitCallback(this.WarhoundPounce));
     this.mSkills.Add((BaseSkill) skill);
     SimpleSkillWithCallback s = new SimpleSkillWithCallback("WarhoundSnarl", this);
-    s.InitWeaponAttack(ResistType.NONE, "Snarl", cellExtraDescription: "", startPercent: 0.0f, soundOnUse: FModEvents.RisenShout, soundOnHit: "", animationLengthBeforeDamage: 1, skillFailedAnimationName: "Attack1", OSH: new SimpleSkillWithCallback.OnHitCallback(this.SnarlCallback), skillClassification: SkillTypeClassification.SPELL_DMG, pushoverVfxTarget: (GameObject) null, pushBackModifier: 0.0f);
+    s.InitWeaponAttack(ResistType.NONE, "Snarl", "", 0.0f, FModEvents.RisenShout, "", 1, "Attack1", new SimpleSkillWithCallback.OnHitCallback(this.SnarlCallback), SkillTypeClassification.SPELL_DMG, (GameObject) null, 0.0f);
     s.CooldownRounds = 4;
     s.CanWeCrit = false;
     this.mSkills.Add((BaseSkill) s);

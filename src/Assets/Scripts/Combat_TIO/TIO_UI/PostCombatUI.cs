@@ -104,7 +104,7 @@ public class PostCombatUI : InputHandlerBase
             if (child.GetComponent<InvItemGraphic>().item != null)
             {
                 FModSounds.Instance.PlayOneShot(FModEvents.LootItems);
-                PartyManager.Instance.AddItemToInventory(child.GetComponent<InvItemGraphic>().item);
+                PartyManager.Instance.AddItemToInventory(child.GetComponent<InvItemGraphic>().item, true);
                 child.GetComponent<InvItemGraphic>().SetItem(null);
             }
         }
@@ -409,7 +409,7 @@ public class PostCombatUI : InputHandlerBase
         if (CanCloseScreen())
         {
             InvItemGraphic item = element as InvItemGraphic;
-            PartyManager.Instance.AddItemToInventory(item.item);
+            PartyManager.Instance.AddItemToInventory(item.item, true);
             item.SetItem(null);
             Destroy(element.gameObject);
             // pad the inventory back out

@@ -25,7 +25,7 @@ public class WeaponAttack : BaseSkill
         IdName = idName;
     }
 
-    public void InitWeaponAttack(ResistType dmgType, string name, string description, float dmgStrength)
+    public void InitWeaponAttack(ResistType dmgType, string name, string description, float dmgStrength = 1f)
     {
         InitWeaponAttack(dmgType, name, description, dmgStrength, 0f, FModEvents.Count, "", 1, "Attack0", null, null);
     }

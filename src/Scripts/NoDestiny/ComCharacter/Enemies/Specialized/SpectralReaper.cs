@@ -146,7 +146,7 @@ public class SpectralReaper : BaseEnemy
 				if (Vector2.Distance(Blades[i].transform.position, pos) <= 35 || counter > 2.5f) {
 					FModSounds.Instance.PlayOneShot(FModEvents.HitByAxe);
 					try {
-						target.TakeDamage(null, ResistType.DARK, GetSubStatValBasedOn(CharacterEnums.CharacterSubStats.ATK, 0.25f));
+						target.TakeDamage(null, ResistType.DARK, GetSubStatValBasedOn(CharacterEnums.CharacterSubStats.ATK, 0.25f), this);
 						Blades[i].Obstacle.TakeDamage(100);
 					} catch (System.Exception e) {
 						Debug.LogError(e);

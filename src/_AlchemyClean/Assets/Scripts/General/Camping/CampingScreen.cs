@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using GameplayEntities;
 using Random = UnityEngine.Random;
 using UnityEngine.Serialization;
 using TMPro;
@@ -107,7 +106,7 @@ public class CampingScreen : InputHandlerBase
         CameraAnimManager.Instance.Effects.DoBlur();
         Loader.Instance.FadeIn();
 
-        EventManager.Instance.TriggerDynamicDialogueEvent(GameplayEntities.DialogueTriggerEnum.OPEN_CAMPSITE, PartyManager.Instance.GetCurrentAliveParty()[0]);
+        EventManager.Instance.TriggerDynamicDialogueEvent(DialogueTriggerEnum.OPEN_CAMPSITE, PartyManager.Instance.GetCurrentAliveParty()[0]);
         DynamicDialogueManager.Instance.PlayDialogue();
     }
 

@@ -1,4 +1,3 @@
-using GameplayEntities;
 using I2.Loc;
 using TIO;
 using TMPro;
@@ -31,7 +30,7 @@ public class PreCampingScreen : InputHandlerBase
         var remainingCamps = PartyManager.Instance.GetNumTimesWeCanCamp();
         RestingManager.Instance.GetCampingLocationSpotSecurity(out var securityPoints);
         RemainingCamps.SetText(LocalizationManager.GetTranslation("tio_RemainingCamps", remainingCamps.ToString(), securityPoints.ToString()), tooltip);
-        EventManager.Instance.TriggerDynamicDialogueEvent(GameplayEntities.DialogueTriggerEnum.CONSIDER_CAMPING, PartyManager.Instance.GetCurrentAliveParty()[0]);
+        EventManager.Instance.TriggerDynamicDialogueEvent(DialogueTriggerEnum.CONSIDER_CAMPING, PartyManager.Instance.GetCurrentAliveParty()[0]);
         DynamicDialogueManager.Instance.PlayDialogue();
 
         if (remainingCamps == 0)

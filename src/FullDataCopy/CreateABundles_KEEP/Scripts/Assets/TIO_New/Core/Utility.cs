@@ -257,7 +257,7 @@ public static class Utility
         return IronOathNameGenerator.Instance.GetLocationName();
     }
 
-    public static string GetDifficultySkulls(int difficulty, bool showEmptySkulls)
+    public static string GetDifficultySkulls(int difficulty, bool showEmptySkulls = true)
     {
         string displayString = "";
         for (int i = 0; i < difficulty; ++i)
@@ -947,7 +947,7 @@ public static class Utility
         return text;
     }
 
-    public static void ShootArrowAtTargetAnimForCutscenes(Vector3 startPosition, Vector3 position, float speed)
+    public static void ShootArrowAtTargetAnimForCutscenes(Vector3 startPosition, Vector3 position, float speed = 1f)
     {
         GameObject arrow = GameObject.Instantiate(Loader.Instance.LoadAsset("Prefabs/Combat/Objects/ArrowProjectile.prefab"));
         arrow.transform.position = startPosition;
@@ -1024,7 +1024,7 @@ public static class Utility
         return enemy;
     }
 
-    public static BaseEnemy AddEnemyToObject(BaseUnitStageObject obj, EnemyIds id, bool initRightAway)
+    public static BaseEnemy AddEnemyToObject(BaseUnitStageObject obj, EnemyIds id, bool initRightAway = true)
     {
         BaseEnemy enemy = null;
         switch (id)
@@ -1309,7 +1309,7 @@ public static class Utility
             type == ResistType.FORCE ||
             type == ResistType.FREEZE ||
             type == ResistType.FROST ||
-            type == ResistType.LIGHT ||
+            type == ResistType.HOLY ||
             type == ResistType.LIGHTNING ||
             type == ResistType.EARTH);
     }
@@ -1538,7 +1538,7 @@ public static class Utility
     /// UiLabel.GetComponent<RectTransform>().position = screenPoint;
     /// </summary>
     /// 
-    public static Vector3 GetScreenPosFromWorldPosWithCanvas(Vector3 worldPos, RectTransform CanvasRT, bool adjustForScreenOffset)
+    public static Vector3 GetScreenPosFromWorldPosWithCanvas(Vector3 worldPos, RectTransform CanvasRT, bool adjustForScreenOffset = true)
     {
         //Point in viewportSpace is (0,0) for lower left, (1,1) for top right, anything outside this range is not shown
         Vector2 viewportPosition = Camera.main.WorldToViewportPoint(worldPos);

@@ -104,7 +104,7 @@ public class AbilityGuardianAngel : PlayerSkill
 		else
 		{
 			CanOnlyTargetEmptyCell = (CanTargetEmptyCell = false);
-			IList<BaseClass> currentAliveParty = PartyManager.Instance.GetCurrentAliveParty(excludeHelper: false, excludeSkippedPlayers: true);
+			IList<BaseClass> currentAliveParty = PartyManager.Instance.GetCurrentAliveParty(getAll: false, alsoGetTempMembers: true);
 			for (int j = 0; j < currentAliveParty.Count; j++)
 			{
 				if (currentAliveParty[j] != mLastUser)

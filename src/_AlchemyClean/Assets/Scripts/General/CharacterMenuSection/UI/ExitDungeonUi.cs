@@ -1,4 +1,3 @@
-using GameplayEntities;
 using TIO;
 using UnityEngine;
 using UnityEngine.UI;
