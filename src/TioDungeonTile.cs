@@ -93,7 +93,7 @@ public class TioDungeonTile : MonoBehaviour, IPointerClickHandler, IPointerEnter
         }
     }
 
-    public void UpdateConnections(bool show)
+    public void UpdateConnections(bool show = true)
     {
         UpdateConnections(show, false);
     }

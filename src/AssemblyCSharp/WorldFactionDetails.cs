@@ -77,7 +77,7 @@ public class WorldFactionDetails
 				{
 					num = 0;
 					bool flag2 = true;
-					WorldEventsMissionsGeneratedEnum[] requiredRegionalActivity = repeatableQuestByType.RequiredRegionalActivity;
+					List<WorldEventsMissionsGeneratedEnum> requiredRegionalActivity = repeatableQuestByType.RequiredRegionalActivity;
 					foreach (WorldEventsMissionsGeneratedEnum item2 in requiredRegionalActivity)
 					{
 						if (!eventRelatedMissionsToRegion.Contains(item2))

@@ -302,7 +302,7 @@ public class CharacterCustomizerScreen : InputHandlerBase
         int hairIndex = 0, facialHairIndex = 0, apparelIndex = 0, faceIndex = 0, backgroundIndex = 0, eyebrowIndex = 0, eyeIndex = 0, scarIndex = 0, tatooIndex = 0;
 
         string Characterface = character.PortraitCustomizations[PortraitLayerEnum.Face];
-        for (PortraitLayerEnum portrait = PortraitLayerEnum.Backgrounds; portrait < PortraitLayerEnum.MAX; portrait++)
+        for (PortraitLayerEnum portrait = PortraitLayerEnum.Backgrounds; portrait < PortraitLayerEnum.Count; portrait++)
         {
             foreach(XmlPortraitContent content in portraitData.Images[portrait].Values)
             {

@@ -433,7 +433,7 @@ public class SimHouseReputationData
     {
         RemoveOpinionsByType(new OpinionModifierEnum[] { type });
     }
-    public void RemoveOpinionsByType(OpinionModifierEnum[] types)
+    public void RemoveOpinionsByType(params OpinionModifierEnum[] types)
     {
         OpinionMods.RemoveAll(o => types.Contains(o.Data.Type));
         for (int i = 0; i < OpinionMods.Count; i++)

@@ -141,7 +141,7 @@ public class DireHoarwulf : BaseEnemy
             if (NumTillSummon-- <= 0 && UnityEngine.Random.Range(0, 100) <= 35)
             {
                 ((mSkills.Find(f => f.GetType() == typeof(AbilitySimpleSummon)) as AbilitySimpleSummon)
-                    ).EnemyId = UnityEngine.Random.Range(0, 100) >= 50 ? EnemyIds.NullBeastPrime : EnemyIds.NullBeastSupport;
+                    ).EnemyId = UnityEngine.Random.Range(0, 100) >= 50 ? EnemyIds.NullbeastPrime : EnemyIds.NullbeastDisrupter;
                 list.Add(new AiCombatDesire(AiCombatDesireType.SummonUnit, SkillsByName.GetValue("Summon")));
             }
         }

@@ -4,7 +4,7 @@ public class CharacterPassiveDetails
     public int VarNum = 0;
     public int VarNum2 = 5;
 
-    public CharacterPassiveDetails(CharacterPassiveEnum type, int num1, int num2)
+    public CharacterPassiveDetails(CharacterPassiveEnum type, int num1 = 0, int num2 = 0)
     {
         Passive = type;
         VarNum = num1;

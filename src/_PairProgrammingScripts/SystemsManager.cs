@@ -282,7 +282,7 @@ public class SystemsManager : MonoBehaviour
         StartEnterDungeonScreenFlow(questNodeName, "", allowExit, false);
     }
 
-    public void StartEnterDungeonScreenFlow(string questNodeName, string scriptToLoad, bool allowExit, bool skipScreen)
+    public void StartEnterDungeonScreenFlow(string questNodeName, string scriptToLoad = "", bool allowExit = false, bool skipScreen = false)
     {
         
         PrepareForDungeonScreen.QuestNodeName = questNodeName;

@@ -160,7 +160,7 @@ public class CameraAnimManager : InputHandlerBase
 		}
 	}
 
-	public void AddQueueEmptyFocus(CameraFocusObject obj)
+	public void AddQueueEmptyFocus(CameraFocusObject obj = null)
 	{
 		mEmptyQueueFocus = obj;
 	}

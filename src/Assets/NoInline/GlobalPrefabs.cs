@@ -157,7 +157,7 @@ public class GlobalPrefabs : MonoBehaviour
         return puff;
     }
     
-    public Transform CreateUiBlocker(bool darkenScreen)
+    public Transform CreateUiBlocker(bool darkenScreen = false)
     {
         GameObject go = GameObject.Instantiate(UiBlocker, GameObject.Find("Canvas").transform);
         if (darkenScreen)
@@ -183,7 +183,7 @@ public class GlobalPrefabs : MonoBehaviour
     }
 
     public delegate void LoadingScreenVisibleCB();
-    public void ShowLoadingScreen(LoadingScreenVisibleCB cb)
+    public void ShowLoadingScreen(LoadingScreenVisibleCB cb = null)
     {
         if (PlayLoadingAnim == true && LoadingScreen != null)
         {

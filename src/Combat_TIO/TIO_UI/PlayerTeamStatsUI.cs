@@ -49,7 +49,7 @@ public class PlayerTeamStatsUI : MonoBehaviour
         PartyManager.Instance.SetOrder(playerOrder);
     }
 
-    public void SetPlayers(IList<BaseClass> players, float delay)
+    public void SetPlayers(IList<BaseClass> players, float delay = 0f)
     {
         SetPlayers(players, delay, false);
     }

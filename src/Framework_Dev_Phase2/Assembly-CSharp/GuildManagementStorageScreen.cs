@@ -34,7 +34,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
     this.RepairItemScreen.transform.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform, false);
     this.RepairItemScreen.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.0f, 0.0f);
     this.RepairItemScreen.GetComponent<RepairItemScreen>().SetItem(item, false);
-    this.RepairItemScreen.GetComponent<RepairItemScreen>().Screen = (BaseGuildManagementScreen) this;
+    this.RepairItemScreen.GetComponent<RepairItemScreen>().Screen = (IEquipmentItemSelectable) this;
   }
 
   public void Awake()
@@ -55,7 +55,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
   private void OnFocusOffListLeft()
   {
     this.GuildManagementUiScreen.FocusOnTabs();
-    this.ItemsScrollRect.SetCurHighlight((TioScrollRect.TioButton) null);
+    this.ItemsScrollRect.SetCurHighlight((GridListItem) null);
   }
 
   private void OnFocusList() => this.GuildManagementUiScreen.AreTabsInFocus = false;
@@ -71,7 +71,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
     if (TioInputManager.UsingController && !this.usingController)
       this.ItemsScrollRect.FocusOnPosition(Vector2.zero);
     else if (!TioInputManager.UsingController && this.usingController)
-      this.ItemsScrollRect.SetCurHighlight((TioScrollRect.TioButton) null);
+      this.ItemsScrollRect.SetCurHighlight((GridListItem) null);
     this.usingController = TioInputManager.UsingController;
   }
 
@@ -171,7 +171,7 @@ public class GuildManagementStorageScreen : BaseGuildManagementScreen, IEquipmen
     }
     int num1 = 0;
     List<Item> source = new List<Item>();
-    using (List<Item>.Enumerator enumerator = GuildManager.Instance.GuildInventoryItemsNotEquipped.GetEnumerator())
+    using (IEnumerator<Item> enumerator = GuildManager.Instance.GuildInventoryItemsNotEquipped.GetEnumerator())
     {
       while (enumerator.MoveNext())
       {

@@ -158,7 +158,7 @@ public class GuildManagementRoster : BaseGuildManagementScreen
 				else if (inputValue.AsBool)
 				{
 					this.CurSort += 1;
-					if (this.CurSort >= RosterSortEnum.MAX)
+					if (this.CurSort >= RosterSortEnum.COUNT)
 					{
 						this.CurSort = RosterSortEnum.Available;
 					}

@@ -162,7 +162,7 @@ public class Equipment : Item
     /// <summary>
     /// Compares gear being evaluated with the character's equipped gear of same type. Shows change either positively or negatively.
     /// </summary>
-    public virtual string GetFormattedDetailsText(Equipment comparison)
+    public virtual string GetFormattedDetailsText(Equipment comparison = null)
     {
         return "";
     }

@@ -54,7 +54,7 @@ public class ShrineDataObject
 
         this.ShrineType = Utility.GetEnumFromString<ShrineTypeEnum>(data.Type);
         this.SacrificeType = string.IsNullOrEmpty(data.SacrificeType)
-            ? ShrineSacrificeTypeEnum.NOTHING
+            ? ShrineSacrificeTypeEnum.None
             : Utility.GetEnumFromString<ShrineSacrificeTypeEnum>(data.SacrificeType);
 
         for(int i = 0; i < data.Options.Length; ++i)

@@ -285,7 +285,9 @@ public class RecruitPartyMemberScreen : MonoBehaviour
             GuildManager.Instance.ModifyGold(-DynamicDataManager.Instance.RecruitmentLogic.Bonus[(int)BonusSlider.value], GuildManager.GoldOriginType.SalaryBonusCosts);
         }
         CurrentCharacter.Init(false);
-        GuildManager.Instance.AddNewRecruit(CurrentCharacter);
+        // the sign-on bonus was paid above, so the contract carries none
+        GuildManager.Instance.AddNewRecruit(CurrentCharacter, new CharacterContract(DynamicDataManager.Instance.RecruitmentLogic.Duration[(int)DurationSlider.value],
+            DynamicDataManager.Instance.RecruitmentLogic.Salary[(int)SalarySlider.value], WorldInfo.Instance.CurrentDaySinceStartOfTime));
         CurrentCharacter.SetLoyalty(LoyaltyEvents.Recruited, LoyaltySlider.value * 50);
 
         var whichMap = GameSceneManager.Instance.CurrentWorldState;

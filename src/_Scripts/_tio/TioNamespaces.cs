@@ -6,3 +6,6 @@ namespace TIO.Pooling { }
 namespace TIO.DialogChoice { }
 namespace TIO.CombatGrid { }
 namespace TIO.Quests.DialogueActions { }
+namespace TIO.Unity { }
+namespace TIO.ScriptedEvents { }
+namespace TIO.Variables { }

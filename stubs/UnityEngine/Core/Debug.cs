@@ -4,6 +4,8 @@ using System;
 
 namespace UnityEngine
 {
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
     public static class Debug
     {
         public static ILogger unityLogger { get; } = new Logger();

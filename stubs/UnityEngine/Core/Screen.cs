@@ -5,9 +5,10 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width => 1920;
-        public static int height => 1080;
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using I2.Loc;
-using TIOWorldMapScripts;
 using WorldMapStrategyKit;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
@@ -340,7 +339,7 @@ public class CombatEngineTIO : InputHandlerBase
         CameraAnimManager.Instance.AddCameraFocus(cellToSpawnIn.transform.position, 1, 1.5f);
     }
 
-    public BaseClass AddEnemyToCurrentEncounter(EnemyIds enemyId, Cell cellToSpawnIn, bool canActThisRound)
+    public BaseClass AddEnemyToCurrentEncounter(EnemyIds enemyId, Cell cellToSpawnIn, bool canActThisRound = false)
     {
         Cell cellBackup = cellToSpawnIn;
         int count = 0;

@@ -2416,7 +2416,7 @@ public class BaseClass
 		}
 		if (LastSkillWeUsed != null && !(LastSkillWeUsed.IdName == "Wait") && !(LastSkillWeUsed.IdName == "Guard"))
 		{
-			InjuryEffectEnum[] enums = ((LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.NORMAL || LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.RANGE_DMG || LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.SPELL_DMG) ? new InjuryEffectEnum[3]
+			InjuryEffectEnum[] enums = ((LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.MELEE_DMG || LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.RANGE_DMG || LastSkillWeUsed.CurrentSkillTypeClassification == SkillTypeClassification.SPELL_DMG) ? new InjuryEffectEnum[3]
 			{
 				InjuryEffectEnum.ChanceToWorsenInjuryInCombat,
 				InjuryEffectEnum.TakeDmgWhenAttacking,
@@ -2769,7 +2769,7 @@ public class BaseClass
 		TakeDamage(attack, null, damageType, number, attacker, didWeCrit, damageFromStartOfTurn: false, showTakeDamageAnim: true);
 	}
 
-	public virtual void TakeDamage(BaseSkill attack, DebuffBase debuff, ResistType damageType, float number, BaseClass attacker, bool didWeCrit, bool damageFromStartOfTurn, bool showTakeDamageAnim, bool ignoresDefense = false, bool ignoreCurCharacterCheck = false)
+	public virtual void TakeDamage(BaseSkill attack, DebuffBase debuff, ResistType damageType, float number, BaseClass attacker, bool didWeCrit, bool damageFromStartOfTurn = false, bool showTakeDamageAnim = true, bool ignoresDefense = false, bool ignoreCurCharacterCheck = false)
 	{
 		if (HasDebuff(ResistType.FREEZE))
 		{
@@ -3855,7 +3855,7 @@ public class BaseClass
 		}
 	}
 
-	public virtual void InterruptCasting(List<ResistType> conditionsToRemove)
+	public virtual void InterruptCasting(List<ResistType> conditionsToRemove = null)
 	{
 		if (conditionsToRemove == null)
 		{

@@ -340,7 +340,7 @@ public class GuildManager : MonoBehaviour
 		return tot;
 	}
 
-	public void GoToGearScreen(Transform canvas, BaseClass character, IList<BaseClass> allCharacters, bool isRestrictiveMode, bool minMode)
+	public void GoToGearScreen(Transform canvas, BaseClass character, IList<BaseClass> allCharacters, bool isRestrictiveMode, bool minMode = false)
 	{
 		GuildManagementRosterGear rg = GameObject.Instantiate(RosterEquippmentScreenPrefab, canvas).GetComponent<GuildManagementRosterGear>();
 		rg.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
@@ -1676,7 +1676,7 @@ public class GuildManager : MonoBehaviour
 		}
 	}
 
-	public void TurnInQuest(CachedQuest quest, FunctionDelegate func, bool forceSkipEndOfQuestScreen = false, bool forceSkipTurnInEvent = false)
+	public void TurnInQuest(CachedQuest quest, FunctionDelegate func = null, bool forceSkipEndOfQuestScreen = false, bool forceSkipTurnInEvent = false)
 	{
 		if (mActiveQuests.Contains(quest))
 		{

@@ -56,8 +56,8 @@ public class MerchantScreen : InputHandlerBase
         int num = ((Equipment)item).GetCostOfRepair();
         if (GuildManager.Instance.Gold > num)
         {
-            FModSounds.Instance.PlayOneShot(FModEvents.RepairItem, null);
-			FModSounds.Instance.PlayOneShot(FModEvents.Coins, null);
+            FModSounds.Instance.PlayOneShot(FModEvents.RepairItem);
+			FModSounds.Instance.PlayOneShot(FModEvents.Coins);
 			((Equipment)item).RepairItem();
             GuildManager.Instance.ModifyGold(-num, GuildManager.GoldOriginType.Repair);
 			ItemDescriptionCondensedHover componentInChildren = UnityEngine.Object.FindObjectOfType<ItemDescriptionCondensedHover>();
@@ -150,7 +150,7 @@ public class MerchantScreen : InputHandlerBase
             GenPop repairPop = PopupManager.Instance.SpawnGenPop("Repair Gear", "Repair all gear for " + repairCost + Utility.CoinAbbrev + "?");
             repairPop.AddYesButton(() =>
             {
-                FModSounds.Instance.PlayOneShot(FModEvents.RepairItem, null);
+                FModSounds.Instance.PlayOneShot(FModEvents.RepairItem);
                 foreach (Equipment item in gearToRepair)
                 {
                     item.RepairItem();
@@ -173,7 +173,7 @@ public class MerchantScreen : InputHandlerBase
     {
         if (this.RepairItemScreen != null)
             Destroy(this.RepairItemScreen);
-        FModSounds.Instance.PlayOneShot(FModEvents.ClosePopup, null);
+        FModSounds.Instance.PlayOneShot(FModEvents.ClosePopup);
         Destroy(gameObject);
     }
     private void DestroyLists()
@@ -290,7 +290,7 @@ public class MerchantScreen : InputHandlerBase
         {
             QuestAndDialogueLoader.Instance.FailQuest(failThisQuest);
         }
-        FModSounds.Instance.PlayOneShot(FModEvents.Coins, null);
+        FModSounds.Instance.PlayOneShot(FModEvents.Coins);
         GuildManager.Instance.SellItem(item, 1f);
         CurCity.CoinOnHand -= item.GetCost(true, true);
         BuildLists();
@@ -534,7 +534,7 @@ public class MerchantScreen : InputHandlerBase
                 case "Confirm":
                     if (inputValue.AsBool)
                     {
-                        StoreScrollList.SelectItem(null);
+                        StoreScrollList.SelectItem();
                         isUsed = true;
                     }
                     break;

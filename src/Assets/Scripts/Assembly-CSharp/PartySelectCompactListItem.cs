@@ -95,7 +95,7 @@ public class PartySelectCompactListItem : GridListItem
 	}
     public void ShowCharacterDetailsInfoButton()
     {
-        FModSounds.Instance.PlayOneShot(FModEvents.ButtonClick, null);
+        FModSounds.Instance.PlayOneShot(FModEvents.ButtonClick);
         GameObject obj = GameObject.Instantiate(RosterDetailsScreenPrefab, GameObject.FindGameObjectWithTag("Canvas").transform);
         GuildManagementRosterDetails component = obj.GetComponent<GuildManagementRosterDetails>();
         component.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;

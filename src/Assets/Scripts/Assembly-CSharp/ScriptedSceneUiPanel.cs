@@ -163,7 +163,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 	public override void OnEnable()
 	{
 		base.OnEnable();
-		TioInputManager.Instance.SetReticleVisible(visible: false);
+		TioInputManager.Instance.SetReticleVisible(false);
 		Inputs.Add(TioInputManager.Instance.RegisterInput("MoveAlt", (TioInputManager.InputHandler)HandleInput, this));
 		Inputs.Add(TioInputManager.Instance.RegisterInput("Move", (TioInputManager.InputHandler)HandleInput, this));
 		Inputs.Add(TioInputManager.Instance.RegisterInput("SpeedUp", (TioInputManager.InputHandler)HandleInput, this));
@@ -237,7 +237,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 		{
 			FModSounds.Instance.PlayOneShot(FModEvents.CloseScriptedEvent);
 			TioInputManager.BlockInput = false;
-			TioInputManager.Instance.SetReticleVisible(visible: true);
+			TioInputManager.Instance.SetReticleVisible(true);
 			EventManager.Instance.TriggerScriptedSceneUiPanelClose();
 			EventManager.Instance.OnMakePrimaryPopupFocus -= Instance_OnMakePrimaryPopupFocus;
 			EventManager.Instance.OnClosePrimaryPopup -= Instance_OnClosePrimaryPopup;

@@ -6,7 +6,7 @@ public class SoulFragmentUser : BaseEnemy
 	private BuffDebuffMouseOverUI soulFragment;
 
 
-	public void GainFragment(int num)
+	public void GainFragment(int num = 1)
 	{
 		NumFragments += num;
 		if(soulFragment != null)

@@ -158,7 +158,7 @@ public class HospitalScreen : BaseGuildHallUiScreen
 
         for (var i = 0; i < roster.Count; ++i)
         {
-            if (roster[i].CurrentLocation == PlayerLocation.INSIDE_GUILD_HALL)
+            if (roster[i].CurrentLocation == PlayerLocation.PARTY)
             {
                 debugPatient = roster[i];
                 debugPatient.CurrentLocation = PlayerLocation.INFIRMARY;

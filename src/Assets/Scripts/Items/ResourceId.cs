@@ -19,5 +19,7 @@ public enum ResourceId
     Cloth,
     Military,
     Count,
-    Other
+    Other,
+    FeatherSerpentHead,
+    HydraHead
 }

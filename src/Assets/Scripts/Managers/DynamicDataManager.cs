@@ -11,6 +11,7 @@ using UnityEngine;
 /// Loads the game data from StreamingAssets/Data/ (GlobalPrefabs.DATA_FOLDER) and holds it, with the LootManager.
 /// Json files are concatenated objects read with GetDataFromFiles; art folders hold png files named by their id.
 /// FinishedLoading turns true once its own data and the loot tables are in.
+/// Belongs to a campaign: on the Global object (created under it when first asked for).
 /// </summary>
 public class DynamicDataManager : MonoBehaviour
 {
@@ -24,8 +25,18 @@ public class DynamicDataManager : MonoBehaviour
                 _instance = FindObjectOfType(typeof(DynamicDataManager)) as DynamicDataManager;
                 if (_instance == null)
                 {
-                    _instance = new GameObject("DynamicDataManager").AddComponent<DynamicDataManager>();
-                    DontDestroyOnLoad(_instance.gameObject);
+                    // the data of a campaign (houses, plots...) lives and dies with the campaign's Global object
+                    GameObject holder = new GameObject("DynamicDataManager");
+                    GameObject global = GameObject.FindGameObjectWithTag("Global");
+                    if (global != null)
+                    {
+                        holder.transform.SetParent(global.transform);
+                    }
+                    else
+                    {
+                        DontDestroyOnLoad(holder);
+                    }
+                    _instance = holder.AddComponent<DynamicDataManager>();
                 }
             }
             return _instance;
@@ -184,7 +195,14 @@ public class DynamicDataManager : MonoBehaviour
             mShrines[shrine.ID] = shrine;
         }
         LoadMissionLocationArt(data);
-        CharacterStoryGenerator = new StoryBuilderEngine();
+        if (File.Exists(data + "WorldSim/Characters/backstories.json"))
+        {
+            CharacterStoryGenerator = new StoryBuilderEngine();
+        }
+        else
+        {
+            Debug.LogWarning("Missing data file " + data + "WorldSim/Characters/backstories.json");
+        }
 
         mOwnDataLoaded = true;
         Debug.Log("DynamicDataManager: data loaded");

@@ -220,5 +220,10 @@ public class EventManager
     public void TriggerEndOfYear() { OnEndOfYear?.Invoke(); }
     public void TriggerForceWorldSimStopped() { OnForceWorldSimStopped?.Invoke(); }
     public void TriggerCityRepModiedEvent(CityDetails city) { OnCityRepModiedEvent?.Invoke(city); }
+    public void TriggerCivilianTaxesChanged(SimSizeEnum amount, SimRulingHouse house) { OnCivilianTaxesChanged?.Invoke(amount, house); }
+    public void TriggerPersonalLeviesChanged(SimSizeEnum amount, SimRulingHouse house) { OnPersonalLeviesChanged?.Invoke(amount, house); }
+    public void TriggerVassalTaxesChanged(SimSizeEnum amount, SimRulingHouse house) { OnVassalTaxesChanged?.Invoke(amount, house); }
+    public void TriggerVassalLeviesChanged(SimSizeEnum amount, SimRulingHouse house) { OnVassalLeviesChanged?.Invoke(amount, house); }
+    public void TriggerHouseSuccessionLawChanged(HouseSuccessionRules rules, SimRulingHouse house) { OnHouseSuccessionLawChanged?.Invoke(rules, house); }
     public void TriggerWorldEventSent(WorldEvent worldEvent, object param0, object param1) { OnWorldEventSent?.Invoke(worldEvent, param0, param1); }
 }

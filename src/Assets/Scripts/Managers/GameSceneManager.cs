@@ -35,7 +35,8 @@ public class GameSceneManager : MonoBehaviour
     }
 
     public WorldState CurrentWorldState = WorldState.BOOTFLOW;
-    public bool IsChangingScenes { get; private set; }
+    /// <summary>True while a scene, a town or a save file is being loaded.</summary>
+    public bool IsChangingScenes { get; set; }
 
     private GameObject mKeptGlobal;
 

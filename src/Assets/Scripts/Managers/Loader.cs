@@ -314,7 +314,7 @@ public class Loader : MonoBehaviour {
         return Bundles[BundleEnum.Videos].LoadAsset<VideoClip>("assets/bundledassets/" + loc.ToLowerInvariant());
     }
 
-    public Object LoadObjectAsset(string loc, BundleEnum bundle) {
+    public Object LoadObjectAsset(string loc, BundleEnum bundle = BundleEnum.Prefabs) {
         return Bundles[bundle].LoadAsset("assets/bundledassets/" + loc.ToLowerInvariant());
     }
 
@@ -398,7 +398,7 @@ public class Loader : MonoBehaviour {
                 }
             } else {
                 GuildManager.Instance.AddActiveQuest(QuestEngine.Instance.GetQuestByNodeName("Quest.CampaignPrologue").ID);
-                PartyManager.Instance.SetCurretlyActiveQuestWeOnPlaying(QuestEngine.Instance.GetQuestByNodeName("Quest.CampaignPrologue").NodeName);
+                PartyManager.Instance.SetCurretlyActiveQuestWeOnPlaying(QuestEngine.Instance.GetQuestByNodeName("Quest.CampaignPrologue").NodeName, "");
                 PartyManager.Instance.AddItemToInventory(DynamicDataManager.Instance.LootManager.GetCopyOfItem("tio_smallHealthPotion"),true);
 
                 foreach(BaseClass player in PartyManager.Instance.GetCurrentParty()) {
@@ -479,7 +479,7 @@ public class Loader : MonoBehaviour {
         StartCoroutine(_fadeOut(callback, time, delay));
     }
 
-    public void FadeIn(OnFadeComplete callback) {
+    public void FadeIn(OnFadeComplete callback = null) {
         this.FadeIn(callback, 0.75f, 0f, UnityEngine.Color.black);
     }
     public void FadeIn(OnFadeComplete callback, float time, float delay) {

@@ -388,6 +388,7 @@ public class SaveLoadManager : MonoBehaviour
     {
         IsCurrentlyLoadingFile = true;
         ARE_WE_LOADING = true;
+        GameSceneManager.Instance.IsChangingScenes = true;
         Loader.Instance.IsNewGame = false;
 
         bool faded = false;
@@ -454,6 +455,7 @@ public class SaveLoadManager : MonoBehaviour
         reader.Dispose();
 
         CurSaveFileHeader = new SaveHeaderObject();
+        GameSceneManager.Instance.IsChangingScenes = false;
         ARE_WE_LOADING = false;
         IsCurrentlyLoadingFile = false;
         Debug.Log("Loaded " + header.fileName);

@@ -189,7 +189,7 @@ public class BountiesManager {
         }
     }
 
-    public void AddBounty(List<BaseClass> persons,BountySource source, BountySeverity severity, List<Kingdom> kingdomsInvolved,string description,string nameOfCreator,string eventAfterExpiring)
+    public void AddBounty(List<BaseClass> persons,BountySource source, BountySeverity severity, List<Kingdom> kingdomsInvolved,string description,string nameOfCreator,string eventAfterExpiring = "")
     {
         description = Utility.InsertNpcNames(description);
         nameOfCreator = Utility.InsertNpcNames(nameOfCreator);

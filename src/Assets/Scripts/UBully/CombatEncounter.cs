@@ -447,10 +447,10 @@ public class CombatEncounter : MonoBehaviour {
 				break;
 			case 2: //Normal
 				int chance = UnityEngine.Random.Range(0, 100);
-				rarity = (chance < 90) ? RarityTier.Common : RarityTier.Uncommon;
+				rarity = (chance < 90) ? RarityTier.Common : RarityTier.Rare;
 				break;
 			case 3: //Hard
-				rarity = UnityEngine.Random.Range(0, 100) >= 90 ? RarityTier.Rare : RarityTier.Uncommon;
+				rarity = UnityEngine.Random.Range(0, 100) >= 90 ? RarityTier.Rare : RarityTier.Rare;
 				break;
 			case 4: //Nightmare
 				rarity = UnityEngine.Random.Range(0, 100) >= 90 ? RarityTier.Epic : RarityTier.Rare;

@@ -798,7 +798,7 @@ public class SimRulingHouse {
 
 							PersonInCharge.NextRuler = firstEligibleChild.UniqueId;
 							firstEligibleChild.PreviousRuler = PersonInCharge.UniqueId;
-							firstEligibleChild.RelationToPreviousRuler = firstEligibleChild.Sex == SexEnum.MALE ? PersonRelation.NEPHEW : PersonRelation.NIECE;
+							firstEligibleChild.RelationToPreviousRuler = firstEligibleChild.Sex == SexEnum.MALE ? PersonRelation.NEWPHEW : PersonRelation.NIECE;
 							SetPersonInCharge(firstEligibleChild);
 							EventManager.Instance.TriggerWorldEventSent(WorldEvent.NewRulerForHouse, this, firstEligibleChild);
 						}
@@ -885,7 +885,7 @@ public class SimRulingHouse {
 
 								PersonInCharge.NextRuler = child.UniqueId;
 								child.PreviousRuler = PersonInCharge.UniqueId;
-								child.RelationToPreviousRuler = child.Sex == SexEnum.MALE ? PersonRelation.NEPHEW : PersonRelation.NIECE;
+								child.RelationToPreviousRuler = child.Sex == SexEnum.MALE ? PersonRelation.NEWPHEW : PersonRelation.NIECE;
 								SetPersonInCharge(child);
 								EventManager.Instance.TriggerWorldEventSent(WorldEvent.NewRulerAppointedRelative, this, child);
 							}

@@ -121,7 +121,7 @@ public class OutlawBladedancer : BaseEnemy
 		if (unitOfCell != null)
 		{
 			BaseClass characterClass = unitOfCell.CharacterClass;
-			int damageAmount = s.GetDamageAmount(characterClass, 1.5f);
+			float damageAmount = s.GetDamageAmount(characterClass, 1.5f);
 			characterClass.TakeDamage(s, ResistType.SLASHING, damageAmount, this, false);
 		}
 	}

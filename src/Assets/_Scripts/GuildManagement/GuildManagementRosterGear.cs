@@ -238,7 +238,7 @@ public class GuildManagementRosterGear : BaseGuildManagementScreen, IEquipmentIt
                         GenPop pop = PopupManager.Instance.SpawnGenPop("Cannot Equip",
                             "This item needs to be repaired before it can be equipped.");
                         pop.AddOkButton();
-                        pop.Show(pauseGame:true);
+                        pop.Show(true);
                     }
 
                     this.MouseOver(item);
@@ -310,7 +310,7 @@ public class GuildManagementRosterGear : BaseGuildManagementScreen, IEquipmentIt
             this.ItemsScrollRect.SetCurSelection();
         }
         int count = 0;
-        List<Item> items = GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && !CityViewerController.Instance.IsInCity
+        IList<Item> items = GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && !CityViewerController.Instance.IsInCity
             ? PartyManager.Instance.InventoryItemsNotEquipped
             : GuildManager.Instance.GuildInventoryItemsNotEquipped;
 

@@ -83,7 +83,7 @@ public class TioAiPlayer : Player
                 for (int i = 0; i < enemy.TauntedBy.Count; i++)
                 {
                     //taunt range would somehow be 0 sometimes? so we double check it here
-                    if (enemy.TauntedBy[i].Type == TauntType.HATE_PER_TURN
+                    if (enemy.TauntedBy[i].Type == TauntType.ANY
                         && enemy.TauntedBy[i].TauntedBy.StageObject.Cell.GetDistance(enemy.StageObject.Cell) <= enemy.TauntedBy[i].Range)
                     {
                         enemy.AddHate(10000f, enemy.TauntedBy[i].TauntedBy, true);

@@ -1,4 +1,3 @@
-using Music;
 using UnityEngine;
 
 public class BaseUnit : Unit

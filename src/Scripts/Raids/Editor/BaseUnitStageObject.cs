@@ -803,7 +803,7 @@ public class BaseUnitStageObject : BaseUnit {
         bool soundPlayed = false;
         if (CharacterClass != null)
         {
-            List<BaseSkill> skillSounds = CharacterClass.GetSkills();
+            IList<BaseSkill> skillSounds = CharacterClass.GetSkills();
 
             foreach (BaseSkill s in skillSounds)
             {

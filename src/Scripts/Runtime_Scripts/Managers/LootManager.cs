@@ -115,7 +115,7 @@ public class LootManager
     /// <param name="city">City.</param>
     /// <param name="requiredReturnValue">If true it will forcefully return at least one item</param>
     /// <returns>List of regional items in region</returns>
-    public List<TradeGoodItem> GetRegionalResources(CityDetails city, bool requiredReturnValue, bool stackItems = false)
+    public List<TradeGoodItem> GetRegionalResources(CityDetails city, bool requiredReturnValue = true, bool stackItems = false)
     {
         if (city == null)
         {

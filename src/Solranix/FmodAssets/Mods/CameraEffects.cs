@@ -151,7 +151,7 @@ public class CameraEffects : MonoBehaviour
     
     public delegate void OnFinished();
 
-    public void DoBlur(OnFinished cb, float length, bool doVignette)
+    public void DoBlur(OnFinished cb, float length, bool doVignette = false)
     {
         StartCoroutine(_doBlur(cb, length, doVignette));
     }

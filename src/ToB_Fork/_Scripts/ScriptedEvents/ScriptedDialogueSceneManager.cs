@@ -195,7 +195,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 		}
 	}
 
-	public void MoveNpc(BaseUnitStageObject stageObj, Vector3 dx, float speed)
+	public void MoveNpc(BaseUnitStageObject stageObj, Vector3 dx, float speed = 1f)
 	{
 		if (speed == 0) speed = 0.1f;
 

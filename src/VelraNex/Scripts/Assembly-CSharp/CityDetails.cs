@@ -648,7 +648,7 @@ public class CityDetails
             }
         }
     }
-    public List<CityDistanceObject> GetNearbyCities(float distance, bool excludeThoseWithSameRuler)
+    public List<CityDistanceObject> GetNearbyCities(float distance, bool excludeThoseWithSameRuler = false)
     {
         List<CityDistanceObject> cities = new List<CityDistanceObject>();
         foreach (CityDistanceObject c in DistanceBetweenCities)
@@ -795,7 +795,7 @@ public class CityDetails
             p.Init(false, "", "", midLevel);
             for (int i=0;i< level; i++)
             {
-                p.ForceLevelUp(ignoreWaitUntilAvailable: true);
+                p.ForceLevelUp(true);
             }
             PotentialRecruits.Add(p);
         }

@@ -66,7 +66,7 @@ public class AbilityIcon : GridListItem, IPointerEnterHandler
         base.OnSelect();
     }
 
-    public void SetSkill(PlayerSkill skill, bool toggleAbilityAllowed, bool showAsUnlockable = false)
+    public void SetSkill(PlayerSkill skill, bool toggleAbilityAllowed = false, bool showAsUnlockable = false)
     {
         if( Preview != null )
         {

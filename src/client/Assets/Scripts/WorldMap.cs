@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DigitalRuby.AnimatedLineRenderer;
 using Pathfinding;
-using TSM;
 using UnityEngine;
 using TIO.Housing;
 using TIO.Quests;
@@ -447,7 +446,7 @@ public class WorldMap : InputHandlerBase
 
    
 
-    public void CreateDestination(Vector3 position, string eventName, string id, bool destroyOnArrival, string metaData)
+    public DynamicTravelDestinationObj CreateDestination(Vector3 position, string eventName, string id, bool destroyOnArrival, string metaData)
     {
         GameObject newNode =
             Instantiate(DynamicDestinationNodePrefab, Vector3.zero, Quaternion.identity, transform);
@@ -459,6 +458,7 @@ public class WorldMap : InputHandlerBase
         ddestination.MetaData = metaData;
         ddestination.ShowDungeon(QuestAndDialogueLoader.Instance.cachedQuestForCommand);
         DynamicTravelDestinationNodes.Add(ddestination);
+        return ddestination;
     }
 
     public void AssignDungeonToQuest(CachedQuest quest)

@@ -77,7 +77,7 @@ public class WorldMapCanvasUi : MonoBehaviour
         WorldInfo.Instance.UpdateCurrentDestinationNode(null);
         UpdateUiInfo();
         WorldInfo.Instance.WorldMap.SetCameraPos(GuildManager.Instance.GuildWorldMapLocation);
-        CameraAnimManager.Instance.Effects.ZoomOut(1.5f, 0.2f, 0f);
+        CameraAnimManager.Instance.Effects.ZoomOut(1.5f, 0.2f, 0f, TinyTween.ScaleFuncs.Linear);
         Loader.Instance.FadeIn((Loader.OnFadeComplete)null, 3f, .65f);
         yield return new WaitForSeconds(2f);
         if (GuildManager.Instance.LastCombatEncounterResult == EndOfCombatReason.DEFEAT && !GuildManager.Instance.LastEncounterInDungeon)

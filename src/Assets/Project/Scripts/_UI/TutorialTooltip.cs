@@ -387,7 +387,7 @@ public class TutorialTooltip : InputHandlerBase {
 		Destroy(transform.parent.gameObject);
 	}
 
-	public static void CreateTutorialTooltip(string txt, string header, DynamicDialogueObjectPrepared obj, bool overrideIsTutorial = false, string specialId = "")
+	public static void CreateTutorialTooltip(string txt, string header, DynamicDialogueObjectPrepared obj = null, bool overrideIsTutorial = false, string specialId = "")
 	{
 		SystemsManager.Instance.StartCoroutine(DisplayTutorial(txt, header, obj, overrideIsTutorial, specialId));
 	}

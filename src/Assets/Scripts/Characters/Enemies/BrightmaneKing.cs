@@ -213,7 +213,7 @@ public class BrightmaneKing : BaseEnemy
     }
     void ChannelingHeal()
     {
-        int healAmt = GetSubStat(CharacterEnums.CharacterSubStats.HP).MaxStat;
+        int healAmt = (int)GetSubStat(CharacterEnums.CharacterSubStats.HP).MaxStat;
         healAmt = Utility.RoundToInt((float)healAmt * 0.2f);
         HealSelf(healAmt);
     }
@@ -300,7 +300,7 @@ public class BrightmaneKing : BaseEnemy
             int chance = UnityEngine.Random.Range(0, 100);
             if (chance < 25 + (numOtherBrightmanes * 10))
             {
-                if (Type == EnemyType.BOSS)
+                if (TypeOfBrightmane == 0)
                 {
                     aiCombatDesires.Add(new AiCombatDesire(AiCombatDesireType.BuffSelf, SkillsByName.GetValue("KingsCall")));
                 }

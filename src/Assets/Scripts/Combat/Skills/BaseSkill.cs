@@ -350,7 +350,7 @@ public class BaseSkill
         if (CanWeCrit && !(this.mResourceSkillAnimation.Contains("Channel") || ATTACK_OF_OPPORTUNITY_IN_PROGRESS)) {
             float extraCritBonus = bonusCritChance;
             if (target != null) {
-                List<InjuryEffectReasonObject> results = InjuriesManager.Instance.HandleLogic(new InjuryEffectEnum[] { InjuryEffectEnum.IncreasedChanceToBeCrit }, target, 0.0f, null);
+                List<InjuryEffectReasonObject> results = InjuriesManager.Instance.HandleLogic(new InjuryEffectEnum[] { InjuryEffectEnum.IncreasedChanceToBeCrit }, target);
                 foreach (InjuryEffectReasonObject result in results) {
                     extraCritBonus += result.InjuryEffect.Amount * 100f;
                 }
@@ -433,7 +433,7 @@ public class BaseSkill
                         case ResistType.NECROTIC:
                         case ResistType.SLOW:
                         case ResistType.DECAY:
-                            if (CurrentSkillTypeClassification == SkillTypeClassification.MELEE) {
+                            if (CurrentSkillTypeClassification == SkillTypeClassification.MELEE_DMG) {
                                 go = GameObject.Instantiate(Loader.Instance.LoadAsset("Prefabs/Combat/SpriteEffects/MagicImpact/MagicImpact.prefab"), mLastTarget.CharacterClass.StageObject.GetCenterOfCharacterWorldPos(), Quaternion.identity);
                                 go.GetComponentInChildren<MagicHitEffect>().SetType(type);
                             }
@@ -476,10 +476,10 @@ public class BaseSkill
     {
         float bonusDamageFromDebuffs = GetBonusDamageFromDebuffs();
         float originalAmount = (user.GetCurrentSubStat(CharacterEnums.CharacterSubStats.ATK) * dmg) + bonusDamageFromDebuffs;
-        List<InjuryEffectReasonObject> results = InjuriesManager.Instance.HandleLogic(new InjuryEffectEnum[] { InjuryEffectEnum.MeleeAttackReduction, InjuryEffectEnum.SpellsDealLessDamage }, user, 0.0f, null);
+        List<InjuryEffectReasonObject> results = InjuriesManager.Instance.HandleLogic(new InjuryEffectEnum[] { InjuryEffectEnum.MeleeAttackReduction, InjuryEffectEnum.SpellsDealLessDamage }, user);
         float damageMultiplier = 1f;
         foreach (InjuryEffectReasonObject result in results) {
-            if ((result.InjuryEffect.TypeEnum == InjuryEffectEnum.MeleeAttackReduction && this.CurrentSkillTypeClassification == SkillTypeClassification.MELEE) ||
+            if ((result.InjuryEffect.TypeEnum == InjuryEffectEnum.MeleeAttackReduction && this.CurrentSkillTypeClassification == SkillTypeClassification.MELEE_DMG) ||
                 (result.InjuryEffect.TypeEnum == InjuryEffectEnum.SpellsDealLessDamage && this.CurrentSkillTypeClassification == SkillTypeClassification.SPELL_DMG)) {
                 damageMultiplier -= result.InjuryEffect.Amount;
             }
@@ -587,7 +587,7 @@ public class BaseSkill
         unit.CharacterClass.TakeDamage(this, null, mDamageType, dmgAmount, mLastUser, crit);
     }
 
-    public List<BaseClass> DoAttackAdjacentCells(float attackStrength, float delay) {
+    public List<BaseClass> DoAttackAdjacentCells(float attackStrength, float delay = 0f) {
         List<Cell> cells = GetTargettedCells(mLastCellTargetted, mLastUser.StageObject.CharacterUnit.Cell);
         float dmgAmount = GetDamageAmount(mLastUser, mDamageStrength * attackStrength);
         List<BaseClass> characters = new List<BaseClass>();
@@ -1010,7 +1010,7 @@ public class BaseSkill
                 damage *= .5f;
             }
 
-            damage = targetCell.Unit.CharacterClass.DamageReductionCalculation(damage, AreaDamage: false);
+            damage = targetCell.Unit.CharacterClass.DamageReductionCalculation(damage, currentlyAttacking: false);
 
             float def = (float)targetCell.Unit.CharacterClass.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF);
 

@@ -172,7 +172,7 @@ public class NullbeastPrime : BaseEnemy
     this.isSurging = true;
     HexDirection dir = (double) target.StageObject.Cell.transform.position.x > (double) caster.StageObject.Cell.transform.position.x ? HexDirection.RIGHT : HexDirection.LEFT;
     Cell celInDirection = caster.StageObject.Cell;
-    IList<BaseClass> aliveSortedByMostHated = PartyManager.Instance.GetCurrentAlivePartySortedByMostHated((BaseClass) this);
+    IList<BaseClass> aliveSortedByMostHated = PartyManager.Instance.GetCurrentAlivePartySortedByMostHated(this);
     List<NullbeastPrime.MyTestedCell> Cells = new List<NullbeastPrime.MyTestedCell>();
     if (!((UnityEngine.Object) celInDirection != (UnityEngine.Object) null))
       return;

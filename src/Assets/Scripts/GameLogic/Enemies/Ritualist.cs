@@ -91,7 +91,7 @@ public class Ritualist : SoulFragmentUser
         if (healTarget != null)
         {
             var healAmount = (float) GetMaxSubStat(CharacterSubStats.HP) * 0.75f;
-            healTarget.CharacterClass.HealSelf(healAmount.RoundToInt());
+            healTarget.CharacterClass.HealSelf(Utility.RoundToInt(healAmount));
         }
     }
 

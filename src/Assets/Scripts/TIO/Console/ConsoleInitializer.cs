@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Pathfinding;
-using TIOSimulation;
 using TIO.Quests;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -2196,7 +2196,7 @@ namespace TIO.Quests
             }
             if (town.ToLowerInvariant() == "closest")
             {
-                town = RealmSimManager.Instance.GetClosestCity(GuildManager.Instance.GuildWorldMapLocation).UniqueId;
+                town = RealmSimManager.Instance.GetClosestCity(GuildManager.Instance.GuildWorldMapLocation, new List<CityStatus>()).UniqueId;
             }
             else if (town.ToLowerInvariant() == "current")
             {
@@ -2617,7 +2617,7 @@ namespace TIO.Quests
         [YarnCommand("Talk")]
         public void Talk(string character, string text)
         {
-            DynamicDialogueObjectCatalyst cat = new DynamicDialogueObjectCatalyst(new string[] { text }, -1, -1, DialogueTriggerEnum.NONE, DialogueTriggerEnum.NONE, 0, false, "", true, -1, new List<string>(), false, "", new List<RandomDialogueRequirementTags>(), new List<RandomDialogueRequirementTags>(), PartyMakeupEnum.ANY, 0, 1000, null, false);
+            DynamicDialogueObjectCatalyst cat = new DynamicDialogueObjectCatalyst(new string[] { text }, -1, -1, DialogueTriggerEnum.NONE, DialogueTriggerEnum.NONE, 0, false, "", true, -1, new List<string>(), false, "", new List<RandomDialogueRequirementTags>(), new List<RandomDialogueRequirementTags>(), PartyMakeupEnum.ANY, 0, 1000, null, false, "");
             DynamicDialogueObjectPrepared prep = new DynamicDialogueObjectPrepared(cat);
             BaseUnitStageObject unit = ScriptedDialogueSceneManager.Instance.GetCharacter(character);
             if (unit != null)

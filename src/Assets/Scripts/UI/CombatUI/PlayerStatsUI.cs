@@ -574,7 +574,7 @@ public class PlayerStatsUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
             transform.SetAsLastSibling();
         }
         // Set all extra stats off
-        PartyManager.Instance.GetCurrentAliveParty(false).ForEach(c =>
+        PartyManager.Instance.GetCurrentAliveParty(false).ToList().ForEach(c =>
         {
             if (c != mCharacter)
             {
@@ -656,7 +656,7 @@ public class PlayerStatsUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         }
 
         bool foundSomethingHidden = false;
-        PartyManager.Instance.GetCurrentAliveParty(false).ForEach(c =>
+        PartyManager.Instance.GetCurrentAliveParty(false).ToList().ForEach(c =>
         {
             if (c != mCharacter)
             {

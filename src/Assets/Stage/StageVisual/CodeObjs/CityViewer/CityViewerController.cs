@@ -103,7 +103,7 @@ public class CityViewerController : MonoBehaviour
         InsideTownHubScreen.CityAnimator.SetTrigger("Exit");
 
         bool canContinue = false;
-        Loader.Instance.FadeOut(() => { canContinue = true; }, 0.4f, fadeColor: new Color(190, 190, 205));
+        Loader.Instance.FadeOut(() => { canContinue = true; }, 0.4f, new Color(190, 190, 205));
 
         while (!canContinue)
         {

@@ -100,26 +100,26 @@ public class SimpleSkillWithCallback : BaseSkill
         FModSounds.Instance.PlayOneShot(mSoundEvent);
     }
 
-    /// <summary>Rolls hit/crit against the unit on the cell and deals strength x the skill's damage. Returns the character hit, or null.</summary>
-    public BaseClass ApplyDmgToTarget(float strength, Cell cell)
+    /// <summary>Rolls hit/crit against the unit on the cell (or the given unit when no cell is given) and deals strength x the skill's damage.
+    /// forceHit: the target cannot block or dodge it. Returns the character hit, or null.</summary>
+    public BaseClass ApplyDmgToTarget(float strength, Cell cell, bool forceHit = false, Unit unit = null)
     {
-        if (cell == null)
+        if (cell != null)
         {
-            return null;
+            unit = CombatEngineTIO.Instance.CellGrid.GetUnitOfCell(cell);
+            if (unit == null)
+            {
+                DealDamageToObstacles(cell as MyHexagon);
+                return null;
+            }
         }
-        Unit unit = CombatEngineTIO.Instance.CellGrid.GetUnitOfCell(cell);
-        if (unit == null)
-        {
-            DealDamageToObstacles(cell as MyHexagon);
-            return null;
-        }
-        return ApplyDmgToTarget(strength, unit);
+        return ApplyDmgToTarget(strength, unit, forceHit);
     }
 
-    public BaseClass ApplyDmgToTarget(float strength, Unit unit)
+    public BaseClass ApplyDmgToTarget(float strength, Unit unit, bool forceHit = false)
     {
         BaseClass character = unit != null ? unit.CharacterClass : null;
-        if (character == null || !character.IsAlive || CheckForBlockOrDodge(character))
+        if (character == null || !character.IsAlive || (!forceHit && CheckForBlockOrDodge(character)))
         {
             return null;
         }

@@ -234,7 +234,7 @@ public class StoryBuilderEngine
             characterBackstory.Add(GetBackstoryElement(BackstoryCategoryEnum.ChildhoodEvent, characterBackstory, person));
             characterBackstory.Add(GetBackstoryElement(BackstoryCategoryEnum.YoungAdultEvent, characterBackstory, person));
             List<BackstoryForPerson> newBackstory = new List<BackstoryForPerson>();            
-            City tempCity = RealmSimManager.Instance.CitiesDictionary[person.PlaceOfBirth];
+            CityDetails tempCity = RealmSimManager.Instance.CitiesDictionary[person.PlaceOfBirth];
 
             int traitsToAssign = UnityEngine.Random.Range(3, 5);
             List<CharacterTraitTypeDescriptorObject> foundTraits = new List<CharacterTraitTypeDescriptorObject>();

@@ -152,7 +152,7 @@ public class Anguished : BaseEnemy
             co.TakeDamage(500);
         }
 
-        this.TakeDamage((DebuffBase)null, ResistType.NONE, 9999, this, false);
+        this.TakeDamage((DebuffBase)null, ResistType.NONE, 9999, this, false, false);
     }
 
     public override float ConsiderTargetViabilityFromCell(BaseSkill skill, Cell cell, BaseClass target)

@@ -1342,7 +1342,7 @@ public static class Utility
         }
     }
 
-    public static IEnumerator ShowHide(bool show, CanvasGroup group, float speed)
+    public static IEnumerator ShowHide(bool show, CanvasGroup group, float speed = 1f)
     {
         return ShowHide(show, group, speed, 0);
     }

@@ -91,7 +91,7 @@ public class AbilityTakeFlight : PlayerSkill
 			if (!hasPlayedLanding && Mathf.Abs(position2.x - mLastUser.StageObject.transform.position.x) < 200f)
 			{
 				hasPlayedLanding = true;
-				mLastUser.SetTriggerAnim("PlayExtraAnim0", overrideCurrentAnim: true);
+				mLastUser.SetTriggerAnim("PlayExtraAnim0", true);
 			}
 			yield return null;
 		}

@@ -1,0 +1,191 @@
+// What each scene the game loads holds, as its saved Unity scene would: the objects the code finds by name, tag or
+// type, and the serialized fields and button listeners the code relies on. Art, sound and video are left out; the
+// Unity stand-in fills the other serialized references with blank placeholders.
+// Scenes: "Boot" (the first one, holding Boot and the Loader), "MainMenu" (GameSceneManager.MAIN_MENU_SCENE),
+// "WorldMap", "Dungeon" and "Empty". Towns are no scene: they open over the world map (CityViewerController).
+using System;
+using System.Collections.Generic;
+using TIO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using static IronOath.Start.Build;
+
+namespace IronOath.Start
+{
+    static class Scenes
+    {
+        public const string Boot = "Boot";
+
+        public static void Register()
+        {
+            UnityHost.RegisterScene(Boot, BuildBoot);
+            UnityHost.RegisterScene(GameSceneManager.MAIN_MENU_SCENE, BuildMainMenu);
+            UnityHost.RegisterScene(GameSceneManager.WORLD_MAP_SCENE, BuildWorldMap);
+            UnityHost.RegisterScene(GameSceneManager.DUNGEON_SCENE, BuildDungeon);
+            UnityHost.RegisterScene("Empty", () => { });
+        }
+
+        /// <summary>The first scene: the Loader (kept for the whole run with everything under it: GlobalPrefabs,
+        /// FModSounds, TioInputManager, the debug console, the fader) and the splash (Boot).</summary>
+        static void BuildBoot()
+        {
+            GameObject root = Root("Loader");
+            Loader loader = root.AddComponent<Loader>();
+            loader.Version = SaveLoadManager.SAVE_VERSION_NUM.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture);
+            GameObject canvas = Go("LoaderCanvas", root.transform, true);
+            canvas.AddComponent<Canvas>();
+            CanvasGroup fader = Group(canvas.transform, "Fader", 0f);
+            fader.blocksRaycasts = false;
+            fader.gameObject.AddComponent<Image>().color = Color.black;
+            Set(loader, "Fader", fader);
+
+            GlobalPrefabs prefabs = Go("GlobalPrefabs", root.transform).AddComponent<GlobalPrefabs>();
+            CanvasGroup loading = Group(canvas.transform, "LoadingScreen", 0f, false);
+            prefabs.LoadingScreen = loading.gameObject;
+            prefabs.LoadingScreenAlpha = loading;
+            prefabs.Global = Prefab(Prefabs.Global);
+            prefabs.UiBlocker = Prefab("Prefabs/UI/UiBlocker.prefab");
+
+            Go("FModSounds", root.transform).AddComponent<FModSounds>();
+            TioInputManager input = Go("TioInputManager", root.transform).AddComponent<TioInputManager>();
+            input.VersionNumber = Tmp(canvas.transform, "VersionNumber");
+
+            GameObject console = Go("DebugConsole", root.transform);
+            Go("Input", console.transform);
+            Path(console.transform, "GUI/ConsoleGUI");
+            console.AddComponent<ConsoleInitializer>();
+            console.AddComponent<ConsoleToggler>();
+            Go("EventSystem", root.transform).AddComponent<EventSystem>();
+            root.SetActive(true);
+
+            GameObject boot = Canvas("Boot");
+            Boot b = boot.AddComponent<Boot>();
+            b.BG = Image(boot.transform, "BG");
+            b.VideoUI = Go("VideoUI", boot.transform);
+            b.VideoUI.AddComponent<RawImage>();
+            b.VideoPlayer = b.VideoUI.AddComponent<VideoPlayer>();
+            b.VideoPlayer.targetTexture = new RenderTexture(1920, 1080, 0);
+            b.Humble = Go("Humble", boot.transform);
+            b.Humble.AddComponent<Image>();
+            b.QUATAVELLogo = Go("QUATAVELLogo", boot.transform);
+            b.QUATAVELLogo.AddComponent<Image>();
+            b.QUATAVELLogo.SetActive(false);
+            b.LoadingScreen = Group(boot.transform, "LoadingScreen");
+            MainCamera();
+            boot.SetActive(true);
+        }
+
+        /// <summary>The title menu ("Mainmenu" under the Canvas), its buttons wired to MainMenu's handlers.</summary>
+        static void BuildMainMenu()
+        {
+            MainCamera();
+            GameObject canvas = Canvas("Canvas", "Canvas");
+            Transform c = canvas.transform;
+            GameObject go = Go("Mainmenu", c);
+            MainMenu m = go.AddComponent<MainMenu>();
+            Transform t = go.transform;
+            m.BackgroundImageTransform = Image(t, "Background").rectTransform;
+            m.ForegroundImageTransform3 = Image(t, "Foreground3").rectTransform;
+            m.ForegroundImageTransform2 = Image(t, "Foreground2").rectTransform;
+            m.ForegroundImageTransform1 = Image(t, "Foreground1").rectTransform;
+            m.LogoTransform = Image(t, "Logo").rectTransform;
+            m.Text = Tmp(t, "Text");
+            m.Text2 = Text(t, "Text2");
+            m.VersionNumber = Tmp(t, "VersionNumber");
+            m.PressAnyKeyText = Tmp(t, "PressAnyKeyText", "Press any key");
+
+            CanvasGroup menu = Group(t, "Menu");
+            m.Menu = (RectTransform)menu.transform;
+            Transform mt = menu.transform;
+            m.ContinueBtn = Button(mt, "Continue", m, nameof(MainMenu.OnContinue));
+            m.NewBtn = Button(mt, "New", m, nameof(MainMenu.StartNewGameFlow));
+            m.LoadBtn = Button(mt, "Load", m, nameof(MainMenu.LoadFile));
+            m.SettingsBtn = Button(mt, "Settings", m, nameof(MainMenu.OnSettings));
+            m.CreditsBtn = Button(mt, "Credits", m, nameof(MainMenu.OnCredits));
+            m.RoadmapBtn = Button(mt, "Roadmap", m, nameof(MainMenu.OnRoadmap));
+            Button(mt, "PatchNotes", m, nameof(MainMenu.OnPatchNotes));
+            m.QuitBtn = Button(mt, "Quit", m, nameof(MainMenu.OnQuit));
+            m.SkipPrologueBtn = Button(mt, "SkipPrologue", m, nameof(MainMenu.SkipPrologueButton));
+            m.CanvasGroupsToHideOnNewGame = new[] { menu };
+
+            m.PatchNotesContainer = Go("PatchNotesContainer", t);
+            m.PatchNotesText = Tmp(m.PatchNotesContainer.transform, "PatchNotesText");
+            Button(m.PatchNotesContainer.transform, "Close", m, nameof(MainMenu.OnPatchNotes));
+            m.CreditsContainer = Go("CreditsContainer", t);
+            Button(m.CreditsContainer.transform, "Close", m.CreditsContainer, nameof(GameObject.SetActive), false);
+            m.RoadmapContainer = Go("RoadmapContainer", t);
+            m.RoadmapContainer.SetActive(false);
+            Button(m.RoadmapContainer.transform, "Close", m, nameof(MainMenu.OnRoadmap));
+            m.DisclaimerBackground = Group(t, "DisclaimerBackground", 0f);
+            m.DisclaimerText = Group(t, "DisclaimerText", 0f);
+            m.IntroParticles = Go("IntroParticles", t);
+            m.IntroParticles.SetActive(false);
+
+            // the intro text shown after a new campaign is chosen
+            GameObject intro = Go("IntroScrollingText", t);
+            intro.SetActive(false);
+            StoryTextAnimation story = intro.AddComponent<StoryTextAnimation>();
+            Set(story, "ScrollingText", Tmp(intro.transform, "ScrollingText"));
+            Set(story, "BG", Image(intro.transform, "BG"));
+            Set(story, "ContainerAlpha", intro.AddComponent<CanvasGroup>());
+            Set(story, "ContinueText", Group(intro.transform, "ContinueText", 0f));
+            m.IntroScrollingText = story;
+            canvas.SetActive(true);
+        }
+
+        /// <summary>The world map's UI; the map itself (WorldView) is part of the Global object, which
+        /// WorldMapCanvasUi brings up through SystemsManager.Instance.</summary>
+        static void BuildWorldMap()
+        {
+            MainCamera();
+            GameObject canvas = Canvas("Canvas", "Canvas");
+            Transform c = canvas.transform;
+            Go("MapUi", c);
+            Tmp(Path(c, "WorldInfo", true).transform, "Info");
+            Tmp(Path(c, "Resources", true).transform, "Info");
+            Go("WorldCanvasUi", c).AddComponent<WorldCanvasUi>();
+            Go("WorldMapCanvasUi", c, true, "WorldMapCanvas").AddComponent<WorldMapCanvasUi>();
+            canvas.SetActive(true);
+        }
+
+        /// <summary>The dungeon: TioDungeons and the combat engine on "Systems", and the objects they find.</summary>
+        static void BuildDungeon()
+        {
+            MainCamera();
+            GameObject cam = Root("ReflectionCamera");
+            cam.AddComponent<Camera>();
+            cam.SetActive(true);
+            Go("MapGrid");
+            Go("CombatEncounters");
+            Go("PlayerTurnLight", Go("Lighting").transform);
+            GameObject floor = Root("DungeonFloor", false, "DungeonFloor");
+            Go("Units", floor.transform, false, "Units");
+            floor.SetActive(true);
+            GameObject grid = Root("CellGrid");
+            grid.AddComponent<CellGrid>();
+            grid.SetActive(true);
+
+            GameObject canvas = Canvas("Canvas", "Canvas");
+            Transform c = canvas.transform;
+            CanvasGroup fader = Group(c, "Fader", 0f);
+            fader.gameObject.AddComponent<Image>().color = Color.black;
+            GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
+            combatUi.AddComponent<CanvasGroup>();
+            Go("Skillbar", combatUi.transform).AddComponent<SkillbarUI>();
+            Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
+            Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
+            Go("TargetStatsUI", c, true, "TargetStatsUI").AddComponent<TargetStatsUI>();
+            Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            canvas.SetActive(true);
+
+            GameObject systems = Root("Systems", false, "Systems");
+            systems.AddComponent<DungeonTime>();
+            systems.AddComponent<PlayerControl>();
+            systems.AddComponent<CombatEngineTIO>();
+            systems.AddComponent<TioDungeons>();
+            systems.SetActive(true);
+        }
+    }
+}
