@@ -30,16 +30,45 @@ namespace IronOath.Start
                 ["Prefabs/UI/Screens/DifficultyOptionsScreen.prefab"] = BuildDifficultyOptionsScreen,
             };
             foreach (KeyValuePair<string, Func<GameObject>> b in builders) UnityHost.RegisterPrefab(b.Key, b.Value);
+
+            // each character class's and enemy's stage object (BaseClass.ResourceObject: <folder>/<ClassName>/<ClassName>.prefab)
+            foreach (Type t in typeof(BaseClass).Assembly.GetTypes())
+            {
+                if (t.IsAbstract || !typeof(BaseClass).IsAssignableFrom(t)) continue;
+                string name = t.Name;
+                bool enemy = typeof(BaseEnemy).IsAssignableFrom(t);
+                UnityHost.RegisterPrefab((enemy ? "Prefabs/Enemies/" : "Prefabs/CharacterClasses/") + name + "/" + name + ".prefab",
+                    () => BuildUnit(name, enemy));
+            }
         }
 
-        /// <summary>The managers kept for the whole run (GameSceneManager keeps this object across scene loads).</summary>
+        /// <summary>A unit on the stage: its stage object and the Render parts BaseUnitStageObject.SetStageObject finds.</summary>
+        static GameObject BuildUnit(string name, bool enemy)
+        {
+            GameObject g = Go(name);
+            Transform render = Go("Render", g.transform).transform;
+            GameObject character = Go("character", render);
+            character.AddComponent<SpriteRenderer>();
+            character.AddComponent<Animator>();
+            Go("feetCircle", render).AddComponent<SpriteRenderer>();
+            foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
+            if (enemy) g.AddComponent<BaseEnemyStageObject>();
+            else g.AddComponent<BaseUnitStageObject>();
+            return g;
+        }
+
+        /// <summary>The managers kept for the whole run (GameSceneManager keeps this object across scene loads).
+        /// TioInputManager is here, not in the first scene: its Awake reads the controller icons from the loaded bundles.</summary>
         static GameObject BuildMainSystems()
         {
             GameObject g = Go("MainSystems");
+            GameObject input = Go("TioInputManager", g.transform);
+            input.AddComponent<TioInputManager>().VersionNumber = Tmp(Go("VersionCanvas", input.transform, true).transform, "VersionNumber");
             g.AddComponent<GameSceneManager>();
             g.AddComponent<SaveLoadManager>();
             g.AddComponent<DynamicDataManager>();
             g.AddComponent<PopupManager>();
+            g.AddComponent<TileEngineHelper>();
             return g;
         }
 
@@ -51,7 +80,9 @@ namespace IronOath.Start
             g.AddComponent<GuildManager>();
             g.AddComponent<PartyManager>();
             WorldInfo world = g.AddComponent<WorldInfo>();
-            g.AddComponent<RealmSimManager>();
+            RealmSimManager realm = g.AddComponent<RealmSimManager>();
+            realm.LogText = Text(g.transform, "LogText");
+            realm.LogTextObject = realm.LogText.gameObject;
             g.AddComponent<DynamicDialogueManager>();
             g.AddComponent<ConversationManager>();
             ScriptedDialogueSceneManager scripted = g.AddComponent<ScriptedDialogueSceneManager>();
@@ -62,11 +93,10 @@ namespace IronOath.Start
                 Prefab("Prefabs/ScriptedEvents/FloorExplosion.prefab"),
             });
             g.AddComponent<NpcEventManager>();
-            g.AddComponent<InjuriesManager>();
-            g.AddComponent<ReligionDataManager>();
             g.AddComponent<PopulationManager>();
-            g.AddComponent<SeaTravelDataManager>();
-            g.AddComponent<RandomChatterManager>();
+            // internal classes of the game assembly, added by name
+            foreach (string name in new[] { "InjuriesManager", "ReligionDataManager", "SeaTravelDataManager", "RandomChatterManager" })
+                g.AddComponent(typeof(GuildManager).Assembly.GetType(name, true));
 
             GameObject quests = Go("QuestAndDialogue", g.transform);
             var storage = quests.AddComponent<TIOQuestAndDialogueVariableStorage>();
@@ -74,39 +104,46 @@ namespace IronOath.Start
             QuestAndDialogueLoader loader = quests.AddComponent<QuestAndDialogueLoader>();
             runner.variableStorage = storage;
             runner.dialogueUI = loader;
+            loader.Dialogue = runner;
 
+            // the world map view, shown by WorldMapCanvasUi when the world map scene opens, hidden in the dungeon
             GameObject view = Go("WorldView", g.transform);
+            view.SetActive(false);
             systems.WorldViewGameObject = view;
             Go("AStar", view.transform).AddComponent<AstarPath>();
             Go("TargetPos", view.transform);
             GameObject party = Go("AStarPathStart", view.transform);
             party.AddComponent<AIPath2DWorldMapPlayer>();
             world.PlayerMapIconTransform = party.transform;
-            Transform cities = Go("Cities", view.transform).transform;
+            // the map's city and faction nodes, one per city and faction of the realm data, named by its id
+            Transform nodes = Go("Cities", view.transform).transform;
             int i = 0;
-            foreach (string city in CityIds())
-            {
-                GameObject node = Go(city, cities, false, "City");
-                node.transform.localPosition = new Vector3(i % 6 * 200f, i / 6 * 200f, 0f);
-                node.AddComponent<CityStageObject>();
-                i++;
-            }
+            foreach (CitiesJson city in Read<CitiesJson>("WorldSim/cities.json"))
+                Node(nodes, city.Id, "City", i++).AddComponent<CityStageObject>();
+            foreach (WorldFactionDetails faction in Read<WorldFactionDetails>("WorldSim/worldFactions.json"))
+                Node(nodes, faction.UniqueId, "Faction", i++).AddComponent<WorldFactionStageObject>();
             WorldMap map = view.AddComponent<WorldMap>();
             map.PathNodesParent = Go("PathNodes", view.transform).transform;
             world.WorldMap = map;
-            view.AddComponent<CameraAnimManager>();
             Go("CityViewer", view.transform).AddComponent<CityViewerController>();
             return g;
         }
 
-        /// <summary>One world-map node per city of the realm data (WorldSim/cities.json), named by its id.</summary>
-        static IEnumerable<string> CityIds()
+        static GameObject Node(Transform parent, string id, string tag, int i)
         {
-            string file = Application.streamingAssetsPath + "/Data/WorldSim/cities.json";
+            GameObject node = Go(id.ToLowerInvariant(), parent, false, tag);
+            node.transform.localPosition = new Vector3(i % 6 * 200f, i / 6 * 200f, 0f);
+            return node;
+        }
+
+        /// <summary>The entries of a data file under StreamingAssets/Data, read as the game reads it.</summary>
+        static IEnumerable<T> Read<T>(string file)
+        {
+            file = Application.streamingAssetsPath + "/Data/" + file;
             if (!File.Exists(file)) yield break;
             foreach (string chunk in DynamicDataManager.GetDataFromFiles(file))
                 if (chunk.Trim().Length > 0)
-                    yield return JsonConvert.DeserializeObject<CitiesJson>(chunk).Id.ToLowerInvariant();
+                    yield return JsonConvert.DeserializeObject<T>(chunk);
         }
 
         /// <summary>The new-campaign screen: the company page (name, title, flag, starting point, iron man) and the
@@ -161,8 +198,14 @@ namespace IronOath.Start
         {
             GameObject g = Go(name, parent, true);
             TextSelector sel = g.AddComponent<TextSelector>();
-            Set(sel, "Label", Tmp(g.transform, "Label"));
-            Set(sel, "Text", Tmp(g.transform, "Text"));
+            foreach (string part in new[] { "Label", "Text" })
+            {
+                TextMeshProUGUI text = Tmp(g.transform, part);
+                Set(sel, part, text);
+                TextWithTooltip tip = text.gameObject.AddComponent<TextWithTooltip>();
+                tip.Text = text;
+                Set(sel, part == "Label" ? "Tooltip" : "TextTooltip", tip);
+            }
             sel.Left = Button(g.transform, "Left", sel, nameof(TextSelector.OnLeftPress));
             sel.Right = Button(g.transform, "Right", sel, nameof(TextSelector.OnRightPress));
             return sel;

@@ -4,7 +4,7 @@
 //
 // Typed input, one line at a time:
 //   /click <name or path>          click the active object so named, like a mouse click (Button, Toggle, handlers);
-//                                  a path is matched at its end, e.g. /click DifficultyOptionsScreen/Next
+//                                  a path is matched at its end, e.g. /click CreditsContainer/Close
 //   /key <Key>                     press a key for one frame (Space, Return, Escape, BackQuote, A, 1, ...)
 //   /type <name or path> <text>    put text in the input field on (or under) that object
 //   /wait [frames]                 run that many frames (default 50, one second of game time)
@@ -13,9 +13,9 @@
 //   /quit                          end the run
 //   anything else                  a line for the game's own debug console, e.g. `giveCoin 500`; the console is on
 //                                  when the game's Options.json (in the data folder below) has DebugEnabled "True".
-// Every line is followed by one frame. Piped input runs only on the frames the lines ask for, so a run repeats
-// exactly; at the end of input the game runs on until it quits or IRONOATH_FRAMES frames (default 1000) have run,
-// and the screen texts are printed. From a terminal the game runs on by itself between typed lines.
+// Each click, key, typed text or console line is followed by one frame. Piped input runs only on the frames the
+// lines ask for, so a run repeats exactly; at the end of input the game runs on until it quits or IRONOATH_FRAMES
+// frames (default 1000) have run, and the screen texts are printed. From a terminal the game runs on by itself between typed lines.
 // Application.persistentDataPath (saves, Options.json) is $IRONOATH_DATA, else ~/.ironoath.
 using System;
 using System.Collections.Concurrent;
@@ -129,9 +129,7 @@ namespace IronOath.Start
             GameObject go = FindActive(sp < 0 ? rest : rest.Substring(0, sp));
             string text = sp < 0 ? "" : rest.Substring(sp + 1);
             InputField field = go == null ? null : go.GetComponentInChildren<InputField>();
-            TMPro.TMP_InputField tmp = go == null ? null : go.GetComponentInChildren<TMPro.TMP_InputField>();
             if (field != null) field.text = text;
-            else if (tmp != null) tmp.text = text;
             else Console.WriteLine("no input field at " + rest);
         }
 

@@ -28,7 +28,7 @@ namespace IronOath.Start
         }
 
         /// <summary>The first scene: the Loader (kept for the whole run with everything under it: GlobalPrefabs,
-        /// FModSounds, TioInputManager, the debug console, the fader) and the splash (Boot).</summary>
+        /// FModSounds, the debug console, the fader) and the splash (Boot).</summary>
         static void BuildBoot()
         {
             GameObject root = Root("Loader");
@@ -46,11 +46,8 @@ namespace IronOath.Start
             prefabs.LoadingScreen = loading.gameObject;
             prefabs.LoadingScreenAlpha = loading;
             prefabs.Global = Prefab(Prefabs.Global);
-            prefabs.UiBlocker = Prefab("Prefabs/UI/UiBlocker.prefab");
 
             Go("FModSounds", root.transform).AddComponent<FModSounds>();
-            TioInputManager input = Go("TioInputManager", root.transform).AddComponent<TioInputManager>();
-            input.VersionNumber = Tmp(canvas.transform, "VersionNumber");
 
             GameObject console = Go("DebugConsole", root.transform);
             Go("Input", console.transform);
@@ -132,6 +129,7 @@ namespace IronOath.Start
             Set(story, "ContainerAlpha", intro.AddComponent<CanvasGroup>());
             Set(story, "ContinueText", Group(intro.transform, "ContinueText", 0f));
             m.IntroScrollingText = story;
+            Go("HintBar", c).AddComponent<HintBar>();
             canvas.SetActive(true);
         }
 
@@ -139,45 +137,58 @@ namespace IronOath.Start
         /// WorldMapCanvasUi brings up through SystemsManager.Instance.</summary>
         static void BuildWorldMap()
         {
-            MainCamera();
+            MainCamera().gameObject.AddComponent<CameraAnimManager>();
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;
-            Go("MapUi", c);
+            Image(c, "BlockInput").enabled = false;
+            Go("UiTop", c, true, "UiTop");
             Tmp(Path(c, "WorldInfo", true).transform, "Info");
             Tmp(Path(c, "Resources", true).transform, "Info");
+            GameObject mapUi = Go("MapUi", c, true, "WorldMapCanvas");
+            WorldMapCanvasUi ui = mapUi.AddComponent<WorldMapCanvasUi>();
+            GameObject town = Go("TownScreen", mapUi.transform);
+            ui.mTownScreen = town.AddComponent<TownScreen>();
+            Tmp(town.transform, "ResourcesTxt");
             Go("WorldCanvasUi", c).AddComponent<WorldCanvasUi>();
-            Go("WorldMapCanvasUi", c, true, "WorldMapCanvas").AddComponent<WorldMapCanvasUi>();
+            Go("HintBar", c).AddComponent<HintBar>();
             canvas.SetActive(true);
         }
 
         /// <summary>The dungeon: TioDungeons and the combat engine on "Systems", and the objects they find.</summary>
         static void BuildDungeon()
         {
-            MainCamera();
-            GameObject cam = Root("ReflectionCamera");
-            cam.AddComponent<Camera>();
-            cam.SetActive(true);
+            MainCamera().gameObject.AddComponent<CameraAnimManager>();
+            Go("ReflectionCamera").AddComponent<Camera>();
             Go("MapGrid");
             Go("CombatEncounters");
-            Go("PlayerTurnLight", Go("Lighting").transform);
-            GameObject floor = Root("DungeonFloor", false, "DungeonFloor");
-            Go("Units", floor.transform, false, "Units");
-            floor.SetActive(true);
-            GameObject grid = Root("CellGrid");
-            grid.AddComponent<CellGrid>();
-            grid.SetActive(true);
+            Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
+            Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
+            Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
+            Go("CellGrid").AddComponent<CellGrid>();
 
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;
-            CanvasGroup fader = Group(c, "Fader", 0f);
-            fader.gameObject.AddComponent<Image>().color = Color.black;
+            Tmp(Path(c, "WorldInfo", true).transform, "Info");
+            Tmp(Path(c, "Resources", true).transform, "Info");
             GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
             combatUi.AddComponent<CanvasGroup>();
-            Go("Skillbar", combatUi.transform).AddComponent<SkillbarUI>();
+            GameObject bar = Go("Skillbar", combatUi.transform);
+            bar.AddComponent<CanvasGroup>();
+            foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
+                Image(bar.transform, name);
+            for (int i = 0; i < 14; i++)   // the ability slots: basic attack, abilities, move, undo, item, flee, guard, wait, shortcuts
+                Go("Ability" + i, bar.transform).AddComponent<SkillUI>().AbilityIndex = i;
+            bar.AddComponent<SkillbarUI>();
             Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
-            Go("TargetStatsUI", c, true, "TargetStatsUI").AddComponent<TargetStatsUI>();
+            GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
+            foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
+                Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
+            target.AddComponent<TargetStatsUI>();
             Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            Go("HintBar", c).AddComponent<HintBar>();
+            CanvasGroup fader = Group(c, "Fader", 0f);
+            fader.gameObject.AddComponent<Image>().color = Color.black;
             canvas.SetActive(true);
 
             GameObject systems = Root("Systems", false, "Systems");

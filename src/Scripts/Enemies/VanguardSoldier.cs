@@ -57,7 +57,7 @@ public class VanguardSoldier : BaseEnemy
 	IEnumerator _throwJavelin(SimpleSkillWithCallback s, BaseClass caster, BaseClass target) {
 		float flip = (target.StageObject.transform.position.x < caster.StageObject.transform.position.x) ? -1 : 1;
 		Vector3 finalPos = target.StageObject.GetCenterOfCharacter().position;
-		GameObject effect = Instantiate(Loader.Instance.LoadAsset("Prefabs/Combat/CharacterAbilities/Enemies/Javelin/Javelin.prefab"), caster.StageObject.GetCenterOfCharacter().position, Quaternion.identity);
+		GameObject effect = GameObject.Instantiate(Loader.Instance.LoadAsset("Prefabs/Combat/CharacterAbilities/Enemies/Javelin/Javelin.prefab"), caster.StageObject.GetCenterOfCharacter().position, Quaternion.identity);
 		effect.transform.localScale = new Vector3(flip, 1, 1);
 		Vector3 difference = finalPos - effect.transform.position;
 		float rotationZ = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
@@ -76,7 +76,7 @@ public class VanguardSoldier : BaseEnemy
 		}
 		FModSounds.Instance.PlayOneShot(FModEvents.HitByArrow);
 		s.ApplyDmgToTarget(1f, target.StageObject);
-		Destroy(effect);
+		GameObject.Destroy(effect);
 		yield return new WaitForSeconds(0.25f);
 		caster.StageObject.GetComponentInChildren<CharacterAnimationHandler>().OnAnimComplete();
 	}

@@ -65,6 +65,8 @@ public class ES2Writer : IDisposable
         values.Add(value == null ? JValue.CreateNull() : JToken.FromObject(value, ES2.Serializer));
     }
 
+    public void Write<T>(List<T> value) => Write<List<T>>(value);
+
     // Writes everything written so far to the file (creating its folder), replacing what it held.
     public void Save()
     {

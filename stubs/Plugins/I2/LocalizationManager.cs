@@ -42,9 +42,16 @@ namespace I2.Loc
             return ApplyParams(GetTranslation(Term, FixForRTL, maxLineLengthForRTL, ignoreRTLnumbers, applyParameters, localParametersRoot, overrideLanguage), param0);
         }
 
-        public static string GetTranslation(string Term, string param0, string param1, string param2 = null)
+        public static string GetTranslation(string Term, string param0, string param1, bool FixForRTL = true, int maxLineLengthForRTL = 0,
+            bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
         {
-            return ApplyParams(GetTranslation(Term), param0, param1, param2);
+            return ApplyParams(GetTranslation(Term, FixForRTL, maxLineLengthForRTL, ignoreRTLnumbers, applyParameters, localParametersRoot, overrideLanguage), param0, param1);
+        }
+
+        public static string GetTranslation(string Term, string param0, string param1, string param2, bool FixForRTL = true, int maxLineLengthForRTL = 0,
+            bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
+        {
+            return ApplyParams(GetTranslation(Term, FixForRTL, maxLineLengthForRTL, ignoreRTLnumbers, applyParameters, localParametersRoot, overrideLanguage), param0, param1, param2);
         }
 
         private static string ApplyParams(string text, params string[] args)

@@ -8,7 +8,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
+        Material mat;
+        public Material material { get => mat ??= new Material((Shader)null); set => mat = value; }   // each renderer has its own material instance
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
@@ -95,7 +96,7 @@ namespace UnityEngine
         string state;
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public void Play(string stateName) => state = stateName;
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => state = stateName;
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value;

@@ -27,6 +27,7 @@ public class XmlPortraitContent
     public bool OldAge { get; set; }
 
 
+    [XmlIgnore]
     public Sprite SpriteImage;
 }
 [XmlRootAttribute(ElementName = "category")]

@@ -105,7 +105,7 @@ public class TurnOrderSlotUI : MonoBehaviour, IPointerEnterHandler, IPointerExit
         }
         else
         {
-            EliteIcon.gameObject.SetActive((bc as BaseEnemy).Variant == CharacterEnums.EnemyVariantType.Elite);
+            EliteIcon.gameObject.SetActive((bc as BaseEnemy).Variant == EnemyVariantType.Elite);
             ClassIcon.gameObject.SetActive(false);
             TioPortrait.gameObject.SetActive(false);
             Portrait.sprite = bc.PortraitImage;

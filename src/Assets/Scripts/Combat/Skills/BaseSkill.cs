@@ -758,7 +758,7 @@ public class BaseSkill
             if (didWeBlockOrDodge) {
                 FModSounds.Instance.PlayOneShot(character.BlockDodgeSoundEffect);
                 character.StageObject.SetFacing(!mLastUser.StageObject.IsFacingRight);
-                if (character.EvasionType == CharacterEnums.EvasionType.BLOCK) {
+                if (character.EvasionType == EvasionType.BLOCK) {
                     GameObject go = (GameObject)GameObject.Instantiate(GlobalPrefabs.Instance.BlockEffect, character.StageObject.GetCenterOfCharacterWorldPos(), Quaternion.identity);
                     if (!character.StageObject.IsFacingRight) {
                         go.transform.localScale = new Vector3(-1, 1, 1);
@@ -783,7 +783,7 @@ public class BaseSkill
         }
         else {
             this.LastAttackHit = false;
-            if (character.EvasionType != CharacterEnums.EvasionType.BLOCK) {
+            if (character.EvasionType != EvasionType.BLOCK) {
                 character.AddStatusText("Miss");
             }
         }

@@ -74,7 +74,7 @@ public class SpectralReaper : BaseEnemy
 	public void OnMarkedForDeath(SimpleSkillWithCallback s, BaseClass caster, BaseClass target)
 	{
 		if (s.ApplyDmgToTarget(1.0f, target.StageObject) != null) {
-			Instantiate(StageObject.EffectPrefabs[0], target.StageObject.transform.position, Quaternion.identity, target.StageObject.transform);
+			GameObject.Instantiate(StageObject.EffectPrefabs[0], target.StageObject.transform.position, Quaternion.identity, target.StageObject.transform);
 
 			target.AddDebuff(new DebuffMarked(target, null, 3));
 		}
@@ -193,7 +193,7 @@ public class SpectralReaper : BaseEnemy
 				break;
 			}
 			if (i < bladeCells.Count) {
-				var blade = Instantiate(StageObject.EffectPrefabs[1], bladeCells[i].transform.position, Quaternion.identity, bladeCells[i].transform).GetComponent<CullingBlades>();
+				var blade = GameObject.Instantiate(StageObject.EffectPrefabs[1], bladeCells[i].transform.position, Quaternion.identity, bladeCells[i].transform).GetComponent<CullingBlades>();
 				blade.OurCell = bladeCells[i];
 				Blades.Add(blade);
 			}

@@ -56,7 +56,7 @@ class GrassTile : EffectedTile
 
         if (CharacterOnTile != null)
         {
-            AccMod = new StatMod(CharacterEnums.StatModSource.LOCATIONHAZARD, 0, 0.85f);
+            AccMod = new StatMod(-1, 0, 0.85f); // -1: lasts until the unit leaves the tile
             CharacterOnTile.AddSubStatMod(CharacterEnums.CharacterSubStats.ACCURACY, AccMod);
         }
     }
