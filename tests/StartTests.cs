@@ -21,6 +21,7 @@ public class StartTests
     [Fact]
     public void C1_BootShowsTheMainMenuWithVersionAndPatchNotes()
     {
+        if (Isolated.Run()) return;
         BootToMainMenu();
         var texts = UnityHost.ScreenTexts();
         string notes = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Data", "PatchNotes.txt"))[0];
@@ -31,6 +32,7 @@ public class StartTests
     [Fact]
     public void C3_NewCampaignReachesTheWorldMapWithFourHeroes()
     {
+        if (Isolated.Run()) return;
         BootToMainMenu();
         foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
             Program.Handle(line);

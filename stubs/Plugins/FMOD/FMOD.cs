@@ -1,6 +1,7 @@
 // Stand-in for the FMOD audio device (FMOD, FMOD.Studio, FMODUnity): there is no sound output here.
 // Buses keep their volume, event instances their playing state and parameter values; nothing is played.
-// No banks are loaded, so the bank list is empty.
+// The banks are shipped as data in their plainest form: StreamingAssets/<bank>.bank.txt (at the root, where built
+// banks sit; a folder there would be taken for a data folder) lists the bank's event paths, one a line.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -72,6 +73,12 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        public RESULT getDescription(out EventDescription description)
+        {
+            description = new EventDescription { path = state?.path };
+            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
         public RESULT getPlaybackState(out PLAYBACK_STATE playbackState)
         {
             playbackState = isValid() && state.playing ? PLAYBACK_STATE.PLAYING : PLAYBACK_STATE.STOPPED;
@@ -131,10 +138,23 @@ namespace FMOD.Studio
 
     public class StudioSystem
     {
-        internal readonly List<Bank> banks = new List<Bank>();
+        private List<Bank> banks;
 
         public RESULT getBankList(out Bank[] array)
         {
+            if (banks == null)
+            {
+                banks = new List<Bank>();
+                string folder = Application.streamingAssetsPath;
+                if (System.IO.Directory.Exists(folder))
+                    foreach (string file in System.IO.Directory.GetFiles(folder, "*.bank.txt"))
+                    {
+                        var bank = new Bank { events = new List<EventDescription>() };
+                        foreach (string line in System.IO.File.ReadAllLines(file))
+                            if (line.Trim().StartsWith("event:/")) bank.events.Add(new EventDescription { path = line.Trim() });
+                        banks.Add(bank);
+                    }
+            }
             array = banks.ToArray();
             return RESULT.OK;
         }
