@@ -15,11 +15,18 @@ using static IronOath.Start.Build;
 
 namespace IronOath.Start
 {
-    static class Prefabs
+    static partial class Prefabs
     {
         /// <summary>GlobalPrefabs.Global: the campaign's object (tag "Global"), made by SystemsManager.Instance when the
         /// world map opens, kept across scene loads by GameSceneManager and destroyed by the title menu.</summary>
         public const string Global = "Prefabs/CodeObjects/Global.prefab";
+        const string OffscreenIndicator = "Prefabs/WorldMap/Misc/OffscreenIndicator.prefab";
+        public const string TravelConfirmPopPath = "Prefabs/UI/World/TravelConfirmPop.prefab";
+        /// <summary>The escape menu (SystemsManager.OptionsMenuPrefab) and the settings screen (SettingsScreenPrefab,
+        /// MainMenu.OptionsScreenPrefab).</summary>
+        public const string OptionsMenu = "Prefabs/UI/Screens/OptionsMenu.prefab", OptionsScreen = "Prefabs/UI/Screens/OptionsScreen.prefab";
+        /// <summary>A hint of the hint bar (HintBar.HintPrefab).</summary>
+        public const string UiHint = "Prefabs/UI/Hints/UiHint.prefab";
 
         public static void Register()
         {
@@ -28,8 +35,36 @@ namespace IronOath.Start
                 ["Prefabs/CodeObjects/MainSystems.prefab"] = BuildMainSystems,
                 [Global] = BuildGlobal,
                 ["Prefabs/UI/Screens/DifficultyOptionsScreen.prefab"] = BuildDifficultyOptionsScreen,
+                [LevelUp] = BuildLevelUpScreen,
+                [AbilityUpgrades] = BuildAbilityUpgrades,
+                [MentorSelector] = BuildMentorSelector,
+                [ContractNegotiations] = BuildContractNegotiations,
+                [GuildManagement] = BuildGuildManagementUi,
+                [RosterDetails] = BuildRosterDetails,
+                [RosterGear] = BuildRosterGear,
+                [OffscreenIndicator] = () =>   // the pointer to a city off screen: its quest to turn in, or its quest
+                {
+                    GameObject g = Go("OffscreenIndicator", null, true);
+                    Image(g.transform, "TurnIn");
+                    Image(g.transform, "Quest");
+                    return g;
+                },
+                [OptionsMenu] = BuildOptionsMenu,
+                [OptionsScreen] = BuildOptionsScreen,
+                [UiHint] = () => Hint(null, "UiHint").gameObject,
+                ["Prefabs/UI/Popup/Popup.prefab"] = () => BuildPopup(false),
+                ["Prefabs/UI/Popup/PopupWithHeader.prefab"] = () => BuildPopup(false),
+                ["Prefabs/UI/Popup/SimplePopup.prefab"] = () => BuildPopup(true),
+                ["Prefabs/UI/Popup/PopupButton.prefab"] = BuildPopupButton,
+                [TravelConfirmPopPath] = () => BuildPopup(false, typeof(TravelConfirmPop)),
+                [SaveLoadManager.SAVE_LIST_ITEM_PREFAB] = BuildSaveLoadListItem,
             };
             foreach (KeyValuePair<string, Func<GameObject>> b in builders) UnityHost.RegisterPrefab(b.Key, b.Value);
+            RegisterTown();
+            QuestPrefabs.Register();
+            CombatHudPrefabs.Register();
+            CombatPrefabs.Register();
+            DungeonPrefabs.Register();
 
             // each character class's and enemy's stage object (BaseClass.ResourceObject: <folder>/<ClassName>/<ClassName>.prefab)
             foreach (Type t in typeof(BaseClass).Assembly.GetTypes())
@@ -49,11 +84,14 @@ namespace IronOath.Start
             Transform render = Go("Render", g.transform).transform;
             GameObject character = Go("character", render);
             character.AddComponent<SpriteRenderer>();
-            character.AddComponent<Animator>();
+            Animator anim = character.AddComponent<Animator>();
+            character.AddComponent<CharacterAnimationHandler>();
+            foreach (string death in new[] { "IsDead", "ViolentDeath" })   // the death clips end by handing the fight on
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = death, functionName = nameof(CharacterAnimationHandler.OnDeathAnimComplete), time = 1f });
             Go("feetCircle", render).AddComponent<SpriteRenderer>();
             foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
-            if (enemy) g.AddComponent<BaseEnemyStageObject>();
-            else g.AddComponent<BaseUnitStageObject>();
+            BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();
+            unit.MovementSpeed = 4 * CellGrid.WIDTH_OF_CELL;   // walks a path at about five cells a second (Unit.MovementAnimation)
             return g;
         }
 
@@ -68,7 +106,13 @@ namespace IronOath.Start
             g.AddComponent<SaveLoadManager>();
             g.AddComponent<DynamicDataManager>();
             g.AddComponent<PopupManager>();
-            g.AddComponent<TileEngineHelper>();
+            // the dungeon tilesets, each with the picture its map tiles show (TioTileImage, art left out) and the stage
+            // its fights are played on
+            TileEngineHelper tiles = g.AddComponent<TileEngineHelper>();
+            foreach (TileSetType type in Enum.GetValues(typeof(TileSetType)))
+                tiles.TileSets.Add(new TileSet { TileSetType = type, Details = new TilesetDetails { Type = type, Name = type.ToString(),
+                    TilePrefabs = { Prefab("Prefabs/Dungeons/_Tiles/TileImage.prefab") },
+                    Themes = { ["Basic"] = new TilesetPrefabTheme { StagePrefabNames = { CombatPrefabs.Stage } } } } });
             return g;
         }
 
@@ -77,7 +121,9 @@ namespace IronOath.Start
         {
             GameObject g = Go("Global", null, false, "Global");
             SystemsManager systems = g.AddComponent<SystemsManager>();
-            g.AddComponent<GuildManager>();
+            systems.OptionsMenuPrefab = Prefab(OptionsMenu);
+            systems.SettingsScreenPrefab = Prefab(OptionsScreen);
+            GuildScreens(g.AddComponent<GuildManager>());
             g.AddComponent<PartyManager>();
             WorldInfo world = g.AddComponent<WorldInfo>();
             RealmSimManager realm = g.AddComponent<RealmSimManager>();
@@ -106,26 +152,41 @@ namespace IronOath.Start
             runner.dialogueUI = loader;
             loader.Dialogue = runner;
 
-            // the world map view, shown by WorldMapCanvasUi when the world map scene opens, hidden in the dungeon
+            // the world map view: active, as RealmSimManager lays out the realm from its city nodes and hides it
+            // when the world map is not shown; WorldMapCanvasUi shows it when the world map scene opens
             GameObject view = Go("WorldView", g.transform);
-            view.SetActive(false);
             systems.WorldViewGameObject = view;
-            Go("AStar", view.transform).AddComponent<AstarPath>();
-            Go("TargetPos", view.transform);
+            // the A* point graph's root holds the cities and the path and sea nodes; the code parks the nodes a
+            // path must not pass through under DisabledNodes while it searches
+            Transform graph = Go("MapGraph", view.transform).transform;
+            Go("AStar", view.transform).AddComponent<AstarPath>().data.pointGraph.root = graph;
+            realm.DisabledNodes = Go("DisabledNodes", view.transform).transform;
+            Go("_SEA", graph);
+            realm.PlayerPathfindingTarget = Go("TargetPos", view.transform);
             GameObject party = Go("AStarPathStart", view.transform);
-            party.AddComponent<AIPath2DWorldMapPlayer>();
+            realm.PlayerMapIcon = party.AddComponent<AIPath2DWorldMapPlayer>();
+            realm.InvisibleDistanceMarker = Go("InvisibleDistanceMarker", view.transform).AddComponent<AIPath2DWorldMapPlayer>();
             world.PlayerMapIconTransform = party.transform;
             // the map's city and faction nodes, one per city and faction of the realm data, named by its id
-            Transform nodes = Go("Cities", view.transform).transform;
+            Transform nodes = Go("Cities", graph).transform;
             int i = 0;
             foreach (CitiesJson city in Read<CitiesJson>("WorldSim/cities.json"))
-                Node(nodes, city.Id, "City", i++).AddComponent<CityStageObject>();
+                Node(nodes, city.Id, "City", i++).AddComponent<CityStageObject>().CanClickToTravelTo = true;
             foreach (WorldFactionDetails faction in Read<WorldFactionDetails>("WorldSim/worldFactions.json"))
-                Node(nodes, faction.UniqueId, "Faction", i++).AddComponent<WorldFactionStageObject>();
+            {
+                WorldFactionStageObject f = Node(nodes, faction.UniqueId, "Faction", i++).AddComponent<WorldFactionStageObject>();
+                f.CanClickToTravelTo = true;
+                f.Lights = Go("Lights", f.transform);   // its night lights: a glow sprite under a 2D light
+                f.Lights.AddComponent<UnityEngine.Experimental.Rendering.Universal.Light2D>();
+                Go("Glow", f.Lights.transform).AddComponent<SpriteRenderer>();
+            }
             WorldMap map = view.AddComponent<WorldMap>();
-            map.PathNodesParent = Go("PathNodes", view.transform).transform;
+            map.PathNodesParent = Go("PathNodes", graph).transform;
+            QuestPrefabs.AddQuestSites(map, nodes);
+            Go("TempTravelPathVisual", view.transform, false, "TempTravelPathVisual");   // the marks of the path shown while choosing
+            map.OffscreenIndicatorPrefab = Prefab(OffscreenIndicator);
             world.WorldMap = map;
-            Go("CityViewer", view.transform).AddComponent<CityViewerController>();
+            Set(Go("CityViewer", view.transform).AddComponent<CityViewerController>(), "InsideTownHubScreenPrefab", Prefab(InTownHub));
             return g;
         }
 
@@ -181,6 +242,90 @@ namespace IronOath.Start
             Preset(s, difficulty, "Custom", nameof(s.OnCustomDifficulty));
             Button(difficulty, "Back", s, nameof(DifficultyOptionsScreen.OnBack));
             Button(difficulty, "Start", s, nameof(DifficultyOptionsScreen.OnNext));
+            return g;
+        }
+
+        /// <summary>The escape menu: resume, save (hidden where saving is not allowed), load, settings, bug report, quit.</summary>
+        static GameObject BuildOptionsMenu()
+        {
+            GameObject g = Go("OptionsMenu", null, true);
+            global::OptionsMenu m = g.AddComponent<global::OptionsMenu>();
+            Set(m, "VersionNumber", Tmp(g.transform, "VersionNumber"));
+            foreach (string name in new[] { "Resume", "Save", "Load", "Settings", "ReportBug", "Quit" })
+                Button(g.transform, name, m, "On" + name);
+            Set(m, "SaveButton", g.transform.Find("Save").gameObject);
+            return g;
+        }
+
+        /// <summary>The settings screen: a content list of selectors per tab (video, audio, controls with the rebind
+        /// status text, other), the tab buttons, Apply, Reset, Close and the panel shown while a key is rebound.</summary>
+        static GameObject BuildOptionsScreen()
+        {
+            GameObject g = Go("OptionsScreen", null, true);
+            global::OptionsScreen s = g.AddComponent<global::OptionsScreen>();
+            Transform t = g.transform;
+            Set(s, "Header", Tmp(t, "Header"));
+            var lists = new Dictionary<string, string[]>
+            {
+                ["Video"] = new[] { "ResolutionSelector", "FullScreenSelector", "VsynkSelector", "BloomSelector", "PixelRatioSelector",
+                    "VfxSelector", "FpsSelector", "ScreenshakeSelector" },
+                ["Audio"] = new[] { "MasterVolumeSelector", "SfxVolume", "MusicVolume" },
+                ["Controls"] = new string[0],
+                ["Other"] = new[] { "TextSizeSelector", "TextScrollSpeedSelector", "ViolentDeathsSelector", "TutorialSelector",
+                    "SpeedUpCombatSelector", "PanToOnTurnSelector", "CameraSpeedWorldSelector", "CameraSpeedBattleSelector", "RunInBackgroundSelector" },
+            };
+            foreach (KeyValuePair<string, string[]> list in lists)
+            {
+                Transform content = Go(list.Key + "ContentList", t, true).transform;
+                Set(s, list.Key + "ContentList", content);
+                foreach (string name in list.Value) Set(s, name, Selector(content, name));
+                Button(t, list.Key + "Tab", s, "On" + list.Key + "Tab");
+            }
+            Text(t.Find("ControlsContentList"), "RebindStatus");
+            foreach (string name in new[] { "Apply", "Reset", "Close" }) Button(t, name, s, "On" + name);
+            s.RebindPanel = Go("RebindPanel", t, true);
+            return g;
+        }
+
+        /// <summary>A popup (PopupManager): a panel with header and text, and the scroll list its buttons go in.</summary>
+        static GameObject BuildPopup(bool simple, Type type = null)
+        {
+            GameObject g = Go("Popup", null, true);
+            GenPop pop = (GenPop)g.AddComponent(type ?? typeof(GenPop));
+            GameObject panel = Go("Panel", g.transform, true);
+            pop.mPanelRect = (RectTransform)panel.transform;
+            pop.mHeader = Tmp(panel.transform, "Header");
+            pop.mText = Tmp(panel.transform, "Text");
+            GameObject list = Go("List", panel.transform, true);
+            TioScrollRect tsr = list.AddComponent<TioScrollRect>();
+            tsr.content = (RectTransform)Go("Content", list.transform, true).transform;
+            tsr.content.gameObject.AddComponent<GridLayoutGroup>();
+            Set(pop, "Tsr", tsr);
+            Set(pop, "TsrRectTransform", list.transform);
+            Set(pop, "IsSimplePop", simple);
+            Set(pop, "CloseXButton", Button(panel.transform, "CloseX", pop, nameof(GenPop.OnCloseBtn)).gameObject);
+            return g;
+        }
+
+        static GameObject BuildPopupButton()
+        {
+            GameObject g = Go("PopupButton", null, true);
+            Tmp(g.transform, "Text");
+            // its popup is set by GenPop.AddButton; an inactive one here keeps a blank placeholder popup from taking input
+            GameObject none = Go("NoPopup", g.transform);
+            none.SetActive(false);
+            g.AddComponent<PopupButtonObject>().Popup = none.AddComponent<GenPop>();
+            return g;
+        }
+
+        /// <summary>A save file or campaign in the save and load lists: flag, name, date, info and its delete button.</summary>
+        static GameObject BuildSaveLoadListItem()
+        {
+            GameObject g = Go("SaveLoadListItem", null, true);
+            SaveLoadListItem item = g.AddComponent<SaveLoadListItem>();
+            foreach (string name in new[] { "FlagBG", "FlagSigil" }) Set(item, name, Image(g.transform, name));
+            foreach (string name in new[] { "Name", "Date", "Info" }) Set(item, name, Tmp(g.transform, name));
+            Button(g.transform, "Delete", item, nameof(SaveLoadListItem.OnDelete));
             return g;
         }
 

@@ -4,7 +4,9 @@
 //
 // Typed input, one line at a time:
 //   /click <name or path>          click the active object so named, like a mouse click (Button, Toggle, handlers);
-//                                  a path is matched at its end, e.g. /click CreditsContainer/Close
+//                                  a path is matched at its end, e.g. /click CreditsContainer/Close; name#n is
+//                                  the n-th active one in tree order, e.g. /click MapTileNormal(Clone)#2; with no
+//                                  object so named, the one showing that text, e.g. /click New Save (a popup button)
 //   /key <Key>                     press a key for one frame (Space, Return, Escape, BackQuote, A, 1, ...)
 //   /type <name or path> <text>    put text in the input field on (or under) that object
 //   /wait [frames]                 run that many frames (default 50, one second of game time)
@@ -94,7 +96,7 @@ namespace IronOath.Start
             switch (cmd)
             {
                 case "click":
-                    GameObject go = FindActive(rest);
+                    GameObject go = FindActive(rest) ?? FindByText(rest);
                     if (go == null) Console.WriteLine("no active object " + rest);
                     else if (!UnityHost.Click(go)) Console.WriteLine(rest + " takes no click");
                     break;
@@ -133,16 +135,34 @@ namespace IronOath.Start
             else Console.WriteLine("no input field at " + rest);
         }
 
+        /// <summary>The last active object showing exactly `text` (a button's label, e.g. a popup's "Cancel").</summary>
+        public static GameObject FindByText(string text)
+        {
+            GameObject found = null;
+            foreach (GameObject g in UnityHost.AllGameObjects())
+            {
+                if (!g.activeInHierarchy) continue;
+                TMPro.TMP_Text tmp = g.GetComponent<TMPro.TMP_Text>();
+                Text t = g.GetComponent<Text>();
+                if ((tmp != null && tmp.text == text) || (t != null && t.text == text)) found = g;
+            }
+            return found;
+        }
+
         /// <summary>The last active object in tree order (the newest, topmost one) whose name is `name`, or whose
-        /// path ends with `name` when it holds a '/'; else the same ignoring case.</summary>
+        /// path ends with `name` when it holds a '/'; else the same ignoring case. `name#n`: the n-th (any case).</summary>
         public static GameObject FindActive(string name)
         {
             GameObject exact = null, loose = null;
+            int hash = name.LastIndexOf('#'), nth = 0;   // name#n: the n-th such object in tree order (n from 1)
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
             foreach (GameObject g in UnityHost.AllGameObjects())
             {
                 if (!g.activeInHierarchy) continue;
                 string s = name.Contains("/") ? PathOf(g) : g.name;
-                if (s == name || s.EndsWith("/" + name)) exact = g;
+                if (nth > 0) { if ((s.Equals(name, StringComparison.OrdinalIgnoreCase) || s.EndsWith("/" + name,
+                    StringComparison.OrdinalIgnoreCase)) && --nth == 0) return g; }
+                else if (s == name || s.EndsWith("/" + name)) exact = g;
                 else if (string.Equals(s, name, StringComparison.OrdinalIgnoreCase)
                     || s.EndsWith("/" + name, StringComparison.OrdinalIgnoreCase)) loose = g;
             }

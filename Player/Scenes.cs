@@ -46,6 +46,7 @@ namespace IronOath.Start
             prefabs.LoadingScreen = loading.gameObject;
             prefabs.LoadingScreenAlpha = loading;
             prefabs.Global = Prefab(Prefabs.Global);
+            prefabs.UiBlocker = Prefab(CombatHudPrefabs.UiBlocker);
 
             Go("FModSounds", root.transform).AddComponent<FModSounds>();
 
@@ -106,6 +107,7 @@ namespace IronOath.Start
             m.QuitBtn = Button(mt, "Quit", m, nameof(MainMenu.OnQuit));
             m.SkipPrologueBtn = Button(mt, "SkipPrologue", m, nameof(MainMenu.SkipPrologueButton));
             m.CanvasGroupsToHideOnNewGame = new[] { menu };
+            m.OptionsScreenPrefab = Prefab(Prefabs.OptionsScreen);
 
             m.PatchNotesContainer = Go("PatchNotesContainer", t);
             m.PatchNotesText = Tmp(m.PatchNotesContainer.transform, "PatchNotesText");
@@ -129,7 +131,7 @@ namespace IronOath.Start
             Set(story, "ContainerAlpha", intro.AddComponent<CanvasGroup>());
             Set(story, "ContinueText", Group(intro.transform, "ContinueText", 0f));
             m.IntroScrollingText = story;
-            Go("HintBar", c).AddComponent<HintBar>();
+            Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
             canvas.SetActive(true);
         }
 
@@ -146,11 +148,14 @@ namespace IronOath.Start
             Tmp(Path(c, "Resources", true).transform, "Info");
             GameObject mapUi = Go("MapUi", c, true, "WorldMapCanvas");
             WorldMapCanvasUi ui = mapUi.AddComponent<WorldMapCanvasUi>();
+            Set(ui, "TravelConfirmPopPrefab", Prefab(Prefabs.TravelConfirmPopPath));
             GameObject town = Go("TownScreen", mapUi.transform);
             ui.mTownScreen = town.AddComponent<TownScreen>();
+            Set(ui, "TownHubScreenPrefab", Prefab(Prefabs.TownHub));
+            Go("WorldSpaceCanvas", null, true, "WorldSpaceCanvas");   // the town's backdrop art goes here
             Tmp(town.transform, "ResourcesTxt");
-            Go("WorldCanvasUi", c).AddComponent<WorldCanvasUi>();
-            Go("HintBar", c).AddComponent<HintBar>();
+            Set(Go("WorldCanvasUi", c).AddComponent<WorldCanvasUi>(), "GuildManagementPrefab", Prefab(Prefabs.GuildManagement));
+            Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
             canvas.SetActive(true);
         }
 
@@ -161,6 +166,7 @@ namespace IronOath.Start
             Go("ReflectionCamera").AddComponent<Camera>();
             Go("MapGrid");
             Go("CombatEncounters");
+            Go("_DeadUnits");   // where a fallen enemy's figure is moved (CombatEngineTIO.OnCharactersDeath)
             Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
             Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
             Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
@@ -168,8 +174,9 @@ namespace IronOath.Start
 
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;
-            Tmp(Path(c, "WorldInfo", true).transform, "Info");
+            Tmp(Path(c, "WorldInfo", true).transform, "Info").transform.parent.gameObject.AddComponent<CanvasGroup>();   // hidden in fights
             Tmp(Path(c, "Resources", true).transform, "Info");
+            Go("HealthBarOverlays", c, true, "HealthBarOverlays");
             GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
             combatUi.AddComponent<CanvasGroup>();
             GameObject bar = Go("Skillbar", combatUi.transform);
@@ -177,8 +184,8 @@ namespace IronOath.Start
             foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
                 Image(bar.transform, name);
             for (int i = 0; i < 14; i++)   // the ability slots: basic attack, abilities, move, undo, item, flee, guard, wait, shortcuts
-                Go("Ability" + i, bar.transform).AddComponent<SkillUI>().AbilityIndex = i;
-            bar.AddComponent<SkillbarUI>();
+                Image(bar.transform, "Ability" + i).gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
             Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
             GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
@@ -186,17 +193,36 @@ namespace IronOath.Start
                 Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
             target.AddComponent<TargetStatsUI>();
             Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
-            Go("HintBar", c).AddComponent<HintBar>();
+            Go("PlayerInventory", c, true).AddComponent<PlayerInventory>();   // the use-item window, closed at each turn's end
+            Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
             CanvasGroup fader = Group(c, "Fader", 0f);
             fader.gameObject.AddComponent<Image>().color = Color.black;
             canvas.SetActive(true);
 
             GameObject systems = Root("Systems", false, "Systems");
-            systems.AddComponent<DungeonTime>();
+            DungeonTime time = systems.AddComponent<DungeonTime>();
             systems.AddComponent<PlayerControl>();
-            systems.AddComponent<CombatEngineTIO>();
-            systems.AddComponent<TioDungeons>();
+            CombatEngineTIO engine = systems.AddComponent<CombatEngineTIO>();
+            engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
+            engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();   // the turn order bar
+            systems.GetComponent<CombatEngineTIO>().CombatUi = combatUi.transform;
+            // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
+            TioDungeons dungeon = systems.AddComponent<TioDungeons>();
+            dungeon.PartyFigures = Path(systems.transform, "PartyFigures/Image/PartyImage").transform.parent.parent;
+            dungeon.CharacterPointerAllyPrefab = dungeon.CharacterPointerEnemyPrefab = Prefab(CombatPrefabs.Pointer);
+            dungeon.PartyFigures.gameObject.AddComponent<Animator>();   // hides the figure ("Visible") while a tile's stage shows
+            // set only at run time (None in the saved scene): the time-mod popup shown and the tile under the pointer;
+            // held by an inactive object until the scene is up, so that the stand-in puts no live placeholder there
+            GameObject none = Go("(none)");
+            none.SetActive(false);
+            time.TimeModPopup = none.AddComponent<NewTimeModPop>();
+            dungeon.CurHighlightedTile = none.AddComponent<TioDungeonTile>();
             systems.SetActive(true);
+            UnityEngine.Object.Destroy(none);
+            time.TimeModPopup = null;
+            dungeon.CurHighlightedTile = null;
+            UnityEngine.Object.Destroy(dungeon.LastNonEndCapTile.gameObject);   // and the last tile walked through
+            dungeon.LastNonEndCapTile = null;
         }
     }
 }

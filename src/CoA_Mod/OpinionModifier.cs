@@ -40,7 +40,8 @@ public class OpinionModifier
 
     public void SaveData(ES2Writer writer)
     {
-        writer.Write(Data.Type);
+        writer.Write(Data != null); // a ruler trait's attribute mods come from no listed modifier
+        if (Data != null) writer.Write(Data.Type);
         writer.Write(CurrentValue);
         writer.Write(YearlyChange);
         writer.Write(LastDay);
@@ -49,7 +50,7 @@ public class OpinionModifier
 
     public void LoadData(ES2Reader reader)
     {
-        Data = DynamicDataManager.Instance.OpinionModifiers[reader.Read<OpinionModifierEnum>()];
+        Data = reader.Read<bool>() ? DynamicDataManager.Instance.OpinionModifiers[reader.Read<OpinionModifierEnum>()] : null;
         CurrentValue = reader.Read<float>();
         YearlyChange = reader.Read<float>();
         LastDay = reader.Read<int>();

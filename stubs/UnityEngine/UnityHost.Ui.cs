@@ -11,10 +11,12 @@ namespace UnityEngine
     {
         static partial void OnPressKey(string key) => InputSystem.InputHostSide.Press(key);
 
-        /// <summary>A left mouse click on `go`: pointer down, up and click go to the first object from `go` up its
-        /// parents that handles each (Button runs onClick, Toggle flips isOn, EventTrigger and the game's own
-        /// handlers run). Nothing happens to an inactive object or one under a CanvasGroup that blocks no raycasts.
-        /// Returns whether any handler was called.</summary>
+        static GameObject hovered;
+
+        /// <summary>A left mouse click on `go`: the pointer enters it (and exits the one it was over), then pointer
+        /// down, up and click go to the first object from `go` up its parents that handles each (Button runs onClick,
+        /// Toggle flips isOn, EventTrigger and the game's own handlers run). Nothing happens to an inactive object or
+        /// one under a CanvasGroup that blocks no raycasts. Returns whether any handler was called.</summary>
         public static bool Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy || !ReachesPointer(go)) return false;
@@ -25,6 +27,12 @@ namespace UnityEngine
                 pointerEnter = go,
             };
             bool any = false;
+            if (hovered != go)   // the pointer moves onto it first: exit the object it was over, enter this one
+            {
+                if (hovered != null && hovered.activeInHierarchy) Send<IPointerExitHandler>(hovered, data, (h, d) => h.OnPointerExit(d));
+                hovered = go;
+                any |= Send<IPointerEnterHandler>(go, data, (h, d) => h.OnPointerEnter(d));
+            }
             any |= Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
             any |= Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d));
             any |= Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d));

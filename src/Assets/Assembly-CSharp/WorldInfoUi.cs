@@ -51,7 +51,7 @@ public class WorldInfoUi : MonoBehaviour
         {
             float totalRotation = 360f;
             float start = WheelIcon.eulerAngles.z;
-            TinyTween.FloatTween tween = default(TinyTween.FloatTween);
+            TinyTween.FloatTween tween = new TinyTween.FloatTween();
             tween.Start(start, start - totalRotation, 1.5f, TinyTween.ScaleFuncs.Linear);
             while (tween.State == TinyTween.TweenState.Running)
             {

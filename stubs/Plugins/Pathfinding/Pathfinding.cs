@@ -27,6 +27,7 @@ namespace Pathfinding
         public Vector3 position;
     }
 
+    [Serializable]   // saved with the AstarPath component (its root), as the graph settings are
     public class PointGraph
     {
         public Transform root;
@@ -78,6 +79,7 @@ namespace Pathfinding
         }
     }
 
+    [Serializable]
     public class AstarData
     {
         public PointGraph pointGraph = new PointGraph();

@@ -580,6 +580,8 @@ namespace UnityEngine
                 if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
                 GameObject g = LooksLikePrefab(name) ? PlaceholderPrefab(name) : PlaceholderChild(name, owner, depth);
                 g.placeholderDepth = depth;
+                // a game behaviour the scene leaves unset stands idle (inactive): none of it runs until something shows it
+                if (ft.Assembly != stubAsm && typeof(MonoBehaviour).IsAssignableFrom(ft) && !LooksLikePrefab(name)) g.SetActive(false);
                 return g.AddComponent(ft);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) { var so = ScriptableObject.CreateInstance(ft); so.name = name; return so; }

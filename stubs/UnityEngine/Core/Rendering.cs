@@ -1,7 +1,9 @@
 // Stand-ins for Unity's renderers, lights, particles, animators and audio sources: plain property holders
-// (nothing is drawn, animated or played). An Animator keeps its parameters and the state last played.
+// (nothing is drawn, animated or played). An Animator keeps its parameters and the state last played,
+// and a trigger runs the events of the clip it starts (methods called by name, as Unity's animation events are).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -89,6 +91,13 @@ namespace UnityEngine
         public bool IsName(string name) => state == name || (state != null && state.EndsWith("." + name));
     }
 
+    /// <summary>An animation event of a clip: the trigger that starts the clip, the method called and when.</summary>
+    public class AnimatorClipEvent
+    {
+        public string trigger, functionName;
+        public float time;
+    }
+
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -97,7 +106,18 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => state = stateName;
-        public void SetTrigger(string name) => triggers.Add(name);
+        /// <summary>The events of the controller's clips, as the saved controller holds them (said by the start): the
+        /// clip a trigger starts calls a method by name on the object's scripts when it reaches the event's time.</summary>
+        public List<AnimatorClipEvent> clipEvents = new List<AnimatorClipEvent>();
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            foreach (AnimatorClipEvent e in clipEvents)
+                if (e.trigger == name)
+                    foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+                        if (mb.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+                            mb.Invoke(e.functionName, e.time);
+        }
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;

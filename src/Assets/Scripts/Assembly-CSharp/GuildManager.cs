@@ -498,6 +498,7 @@ public class GuildManager : MonoBehaviour
 	public void Awake()
 	{
 		this.GuildCouncil = new GuildCouncil();
+		Upgrades.LoadUpgradeData();
 		GuildWorldMapLocation = WorldInfo.Instance.PlayerMapIconTransform.position;
 		PrevGuildWorldMapLocation = GuildWorldMapLocation;
 		CurrentCity = RealmSimManager.Instance.GetClosestCity(GuildWorldMapLocation, new List<CityStatus>());
@@ -1638,7 +1639,7 @@ public class GuildManager : MonoBehaviour
 			bounty.Bounty.LastDateFinished = WorldInfo.Instance.CurrentDaySinceStartOfTime;
 			mFinishedBounties.Add(bounty);
 			mActiveBounties.Remove(bounty);
-			ModifyGold(100, GoldOriginType.MissionReward);
+			ModifyGold(bounty.Rewards.goldReward, GoldOriginType.MissionReward);
 		}
 		else
 		{

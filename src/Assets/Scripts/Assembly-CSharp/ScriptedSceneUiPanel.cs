@@ -762,7 +762,7 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 	{
 		FadingIn = true;
 		yield return null;
-		if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP)
+		if (GameSceneManager.Instance.CurrentWorldState != WorldState.WORLD_MAP)
 		{
 			while (TioDungeons.Instance.MapManager.DungeonTime.IsAnimating)
 			{

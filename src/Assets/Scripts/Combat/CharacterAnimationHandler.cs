@@ -42,4 +42,10 @@ public class CharacterAnimationHandler : MonoBehaviour
         AssociatedSkill = null;
         CombatEngineTIO.Instance.OnAttackAnimComplete();
     }
+
+    // The death animation's last event: the fight may go on (CombatEngineTIO waits on WaitingOnDeathAnim).
+    public void OnDeathAnimComplete()
+    {
+        CombatEngineTIO.WaitingOnDeathAnim = false;
+    }
 }

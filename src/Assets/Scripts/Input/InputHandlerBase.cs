@@ -70,7 +70,8 @@ public class InputHandlerBase : MonoBehaviour
     public virtual void UpdateHints()
     {
         TioInputManager manager = TioInputManager.Instance;
-        if (!NeedsHintBar || manager == null || Hints == null)
+        // a hidden hint bar takes no hints (its new hint objects would be inactive); they go in when it is shown
+        if (!NeedsHintBar || manager == null || Hints == null || (manager.HintBar != null && !manager.HintBar.gameObject.activeInHierarchy))
             return;
 
         foreach (HintObject hint in Hints)

@@ -338,7 +338,7 @@ public class SaveLoadManager : MonoBehaviour
                 ShowCampaignFiles(files, onClose);
             });
         }
-        pop.AddCancelButton(delegate { if (onClose != null) onClose(); });
+        pop.AddCancelButton(delegate { pop.Shutdown(); if (onClose != null) onClose(); });
         pop.Show();
     }
 

@@ -11,13 +11,20 @@ using UnityEngine;
 public class SimHouseDataManager
 {
     private static SimHouseDataManager _instance;
+    private static List<SimHouseData> sHouseData = new List<SimHouseData>();
+    private RealmSimManager mRealm;
+
+    /// <summary>The houses of the current realm: each realm (the campaign's Global object) starts from the data file's houses.</summary>
     public static SimHouseDataManager Instance
     {
         get
         {
-            if (_instance == null)
+            RealmSimManager realm = RealmSimManager.Instance;
+            if (_instance == null || (realm != null && _instance.mRealm != realm))
             {
                 _instance = new SimHouseDataManager();
+                _instance.mRealm = realm;
+                _instance.InitHouses(sHouseData);
             }
             return _instance;
         }
@@ -35,6 +42,7 @@ public class SimHouseDataManager
     /// <summary>Creates the houses of the data file (a new campaign starts from them).</summary>
     public void InitHouses(List<SimHouseData> houseData)
     {
+        sHouseData = houseData;
         Houses = new Dictionary<string, SimRulingHouse>();
         HouseRep = new Dictionary<string, Dictionary<string, SimHouseReputationData>>();
         Factions = new List<SimFaction>();
@@ -61,12 +69,10 @@ public class SimHouseDataManager
         {
             HouseRep[house.UNIQUE_ID] = new Dictionary<string, SimHouseReputationData>();
         }
+        // every pair, a house with itself too: the faction code reads it when a liege leaves its own vassals
+        // and a ruler weighs its own holdings
         foreach (SimRulingHouse other in Houses.Values)
         {
-            if (other == house)
-            {
-                continue;
-            }
             if (!HouseRep[house.UNIQUE_ID].ContainsKey(other.UNIQUE_ID))
             {
                 HouseRep[house.UNIQUE_ID][other.UNIQUE_ID] = new SimHouseReputationData { Us = house, Them = other };
@@ -102,7 +108,7 @@ public class SimHouseDataManager
     /// <summary>What this house thinks of every other house, worst opinion first.</summary>
     public List<SimHouseReputationData> GetHouseRepBetweenOtherHousesSorted(SimRulingHouse house)
     {
-        return HouseRep[house.UNIQUE_ID].Values.OrderBy(r => r.Rep).ToList();
+        return HouseRep[house.UNIQUE_ID].Values.Where(r => r.Them != house).OrderBy(r => r.Rep).ToList();
     }
 
     // ------------------- factions -------------------
@@ -247,6 +253,10 @@ public class SimHouseDataManager
             SexEnum sex = Random.Range(0, 100) >= 50 ? SexEnum.MALE : SexEnum.FEMALE;
             string firstName = sex == SexEnum.MALE ? IronOathNameGenerator.Instance.GetHumanMaleFirstName() : IronOathNameGenerator.Instance.GetHumanFemaleFirstName();
             RulerPerson ruler = PopulationManager.Instance.CreateNewMemberOfHouse(house, firstName, house.HouseNameDisplay, sex, ShortGuid.Empty, ShortGuid.Empty, Random.Range(20, 55));
+            if (!string.IsNullOrEmpty(house.Data.Religion))   // a house of the data file keeps its faith
+            {
+                ruler.Religion = new ReligionDetails(ReligionDataManager.Instance.ReligionsDictionary[house.Data.Religion]);
+            }
             house.SetPersonInCharge(ruler);
         }
         house.SetSeat(city);

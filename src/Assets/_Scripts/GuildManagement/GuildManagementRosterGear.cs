@@ -310,7 +310,7 @@ public class GuildManagementRosterGear : BaseGuildManagementScreen, IEquipmentIt
             this.ItemsScrollRect.SetCurSelection();
         }
         int count = 0;
-        IList<Item> items = GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && !CityViewerController.Instance.IsInCity
+        IList<Item> items = GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && !CityViewerController.Instance.IsInCity
             ? PartyManager.Instance.InventoryItemsNotEquipped
             : GuildManager.Instance.GuildInventoryItemsNotEquipped;
 

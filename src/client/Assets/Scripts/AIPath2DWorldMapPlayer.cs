@@ -7,7 +7,8 @@ using UnityEngine;
 // known, and, while canMove, walks it; the party's marker arrives at its destination at the end.
 public class AIPath2DWorldMapPlayer : AIPath
 {
-    public TravelDestinationObj Destination;
+    [System.NonSerialized]
+    public TravelDestinationObj Destination;   // set at run time by the destination travelled to
     public List<Vector3> CurrentPath = new List<Vector3>();
     public List<GraphNode> CurrentNodePath = new List<GraphNode>();
 

@@ -157,7 +157,7 @@ public class GuildUpgrades
             {
                 renownAmount += RenownNeededPerLevel[i];
 
-                if (RenownPoints <= renownAmount)
+                if (RenownPoints < renownAmount)
                 {
                     break;
                 }

@@ -72,6 +72,7 @@ namespace TIO.Quests
             VariableStorage = GetComponent<TIOQuestAndDialogueVariableStorage>();
             FeatureEnabled[FeatureNameEnum.ExitCity] = new FeatureBlocker(FeatureNameEnum.ExitCity);
             ForceTilesetType = TileSetType.none;
+            IS_FULLY_LOADED = false; // until this campaign's loader has read the scripts, not a destroyed one's
             Invoke("Initialize",0.1f);
         }
 
@@ -3850,6 +3851,25 @@ namespace TIO.Quests
                 evt.TerrainType = reqTerrainType;
 
                 ScriptedDialogueSceneManager.Instance.AddEvent(evt);
+            }
+
+            //Dynamic dialogue nodes become the dynamic dialogue manager's catalysts: their lines are the barks, their
+            //variables (named as in DynamicDialogueJsonObject) say when they fire
+            foreach (string nodeName in dynamicDialogue)
+            {
+                VariableStorage.ResetToDefaults();
+                List<string> lines = new List<string>();
+                foreach (Yarn.Dialogue.RunnerResult content in Dialogue.dialogue.Run(nodeName))
+                {
+                    if (content is Yarn.Dialogue.LineResult line) lines.Add(line.line.text);
+                }
+                string catalyst = VariableStorage.GetValue("$Catalyst").AsString, trigger = VariableStorage.GetValue("$Trigger").AsString;
+                DynamicDialogueManager.Instance.AddDynamicDialogue(new DynamicDialogueObjectCatalyst(lines.ToArray(), -1, -1,
+                    DynamicDialogueManager.GetEnumFromTriggerString(trigger != "" ? trigger : "NONE"), DynamicDialogueManager.GetEnumFromTriggerString(catalyst != "" ? catalyst : "NONE"),
+                    (int)VariableStorage.GetValue("$Priority").AsNumber, true, VariableStorage.GetValue("$QuestName").AsString, VariableStorage.GetValue("$FireImmediately").AsString != "false",
+                    VariableStorage.GetValue("$DaysUntilRepeat").AsString != "" ? (int)VariableStorage.GetValue("$DaysUntilRepeat").AsNumber : -1, new List<string>(), false, "",
+                    new List<RandomDialogueRequirementTags>(), new List<RandomDialogueRequirementTags>(), PartyMakeupEnum.ANY, 1,
+                    VariableStorage.GetValue("$AutoAdvanceTime").AsString != "" ? (int)VariableStorage.GetValue("$AutoAdvanceTime").AsNumber : 4, new string[0], false, nodeName));
             }
 
             ScriptedDialogueSceneManager.Instance.RandomizeEventOrder();

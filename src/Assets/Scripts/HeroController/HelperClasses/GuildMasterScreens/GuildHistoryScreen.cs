@@ -78,7 +78,7 @@ public class GuildHistoryScreen : BaseGuildManagementScreen
 
         int renownNeeded = GuildManager.Instance.Upgrades.RenownToNextLevel;
         int totalRenownNeeded = GuildManager.Instance.Upgrades.NextLevelRenown;
-        GuildXpMeter.SetFillPercent((totalRenownNeeded - renownNeeded) + "/" + totalRenownNeeded, (float)renownNeeded / (float)totalRenownNeeded);
+        GuildXpMeter.SetFillPercent((totalRenownNeeded - renownNeeded) + "/" + totalRenownNeeded, (float)(totalRenownNeeded - renownNeeded) / (float)totalRenownNeeded);
 
         Tabs.SetTabSelected(0);
     }

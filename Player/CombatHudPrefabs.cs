@@ -1,0 +1,85 @@
+// The combat HUD prefabs (jobs B7, B10, B11): a party member's and an enemy's stat box and the end-of-combat screen,
+// as their saved Unity prefabs hold them. Only what the code finds by name, counts as children, or links back are said here; the texts, bars and
+// icons the boxes fill are the Unity stand-in's placeholders.
+using UnityEngine;
+using UnityEngine.UI;
+using static IronOath.Start.Build;
+
+namespace IronOath.Start
+{
+    static class CombatHudPrefabs
+    {
+        public const string PostCombat = "Prefabs/UI/Combat/PostCombatScreen.prefab", UiBlocker = "Prefabs/UI/UiBlocker.prefab";
+        const string PartyXp = "Prefabs/UI/Combat/EndOfCombatPartyXPGet.prefab", LootItem = "Prefabs/UI/Combat/LootItem.prefab";
+
+        public static void Register()
+        {
+            UnityHost.RegisterPrefab(PostCombat, BuildPostCombat);
+            // GlobalPrefabs.UiBlocker: the full-screen image a modal screen is put under (GlobalPrefabs.CreateUiBlocker)
+            UnityHost.RegisterPrefab(UiBlocker, () => Image(null, "UiBlocker").gameObject);
+            UnityHost.RegisterPrefab(PartyXp, () =>   // a survivor's XP panel: its portrait (the rest are placeholders)
+            {
+                GameObject g = Go("EndOfCombatPartyXPGet", null, true);
+                EndOfCombatPartyXPGet panel = g.AddComponent<EndOfCombatPartyXPGet>();
+                Set(panel, "Portrait", Go("Portrait", g.transform, true).AddComponent<TioPortraits>());
+                panel.TioSR = Off<TioScrollRect>(g.transform);
+                return g;
+            });
+            UnityHost.RegisterPrefab(LootItem, () =>   // a looted item's slot in the list (its icon and count are placeholders)
+            {
+                GameObject g = Go("LootItem", null, true);
+                g.AddComponent<InvItemGraphic>().TioSR = Off<TioScrollRect>(g.transform);
+                return g;
+            });
+            UnityHost.RegisterPrefab("Prefabs/UI/Combat/TioPlayerStats.prefab", () => StatBox<PlayerStatsUI>("TioPlayerStats"));
+            UnityHost.RegisterPrefab("Prefabs/UI/Combat/EnemyStats.prefab", () => StatBox<EnemyStatsUI>("EnemyStats"));
+        }
+
+        /// <summary>The end-of-combat screen (CombatEngineTIO.PostCombatScreenPrefab): the loot list, its Continue
+        /// button, the survivors' XP panel, and the animator whose exit clip ends by calling OnExit.</summary>
+        static GameObject BuildPostCombat()
+        {
+            GameObject g = Go("PostCombatScreen", null, true);
+            g.AddComponent<Animator>().clipEvents.Add(new AnimatorClipEvent { trigger = "Exit", functionName = nameof(PostCombatUI.OnExit), time = 0.5f });
+            PostCombatUI ui = g.AddComponent<PostCombatUI>();
+            GameObject loot = Go("Loot", g.transform, true);
+            TioScrollRect list = loot.AddComponent<TioScrollRect>();
+            list.content = (RectTransform)Go("Content", loot.transform, true).transform;
+            Set(ui, "ScrollRect", list);
+            Set(ui, "ListItemPrefab", Prefab(LootItem));
+            Set(ui, "Layout", Go("Layout", g.transform, true).AddComponent<HorizontalLayoutGroup>());
+            foreach (string f in new[] { "CurrentHighlight", "CurrentSelection" })   // set when an item is highlighted
+                Set(list, f, Off<InvItemGraphic>(loot.transform));
+            Set(ui, "EndOfCombatPartyXPGetPrefab", Prefab(PartyXp).GetComponent<EndOfCombatPartyXPGet>());
+            Button(g.transform, "Continue", ui, nameof(PostCombatUI.CloseScreen));
+            return g;
+        }
+
+        /// <summary>An inactive object holding a T: a link the saved prefab leaves empty (GridListItem.Awake sets
+        /// its list), so that no live placeholder is made for it.</summary>
+        static T Off<T>(Transform parent) where T : Component
+        {
+            GameObject g = Go("(none)", parent, true);
+            g.SetActive(false);
+            return g.AddComponent<T>();
+        }
+
+        /// <summary>A stat box: its name text, the portrait that links back to the box, and the bleed-out pips
+        /// (six slots, as many as a character has, each with the filled pip as its first child).</summary>
+        static GameObject StatBox<T>(string name) where T : PlayerStatsUI
+        {
+            GameObject g = Go(name, null, true);
+            g.AddComponent<CanvasGroup>();
+            T box = g.AddComponent<T>();
+            Tmp(g.transform, "CharacterName");
+            CharacterPortraitUI portrait = Go("CharacterPortrait", g.transform, true).AddComponent<CharacterPortraitUI>();
+            Set(portrait, "TioPlayerStats", box);
+            Set(box, "CharacterPortrait", portrait);
+            Transform pips = Go("BleedOut", Go("Status", g.transform, true).transform, true).transform;
+            for (int i = 0; i < 6; i++)
+                Image(Go("Pip" + i, pips, true).transform, "Filled");
+            Set(box, "mBleedOutContainer", pips);
+            return g;
+        }
+    }
+}

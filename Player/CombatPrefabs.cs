@@ -1,0 +1,55 @@
+// The combat stage prefabs (jobs B1 to B6): the stage a dungeon tile's fight is played on, as its saved Unity prefab
+// holds it. Its art is left out; the combat grid (the Dungeon scene's CellGrid) is moved onto it for each fight.
+using UnityEngine;
+using static IronOath.Start.Build;
+
+namespace IronOath.Start
+{
+    static class CombatPrefabs
+    {
+        /// <summary>The stage of every tileset's "Basic" theme (TilesetDetails.Themes, TileEngineHelper.GetTilePrefab).</summary>
+        public const string Stage = "Prefabs/Dungeons/_SCENES/Stage.prefab";
+
+        /// <summary>The arrow at the screen's edge pointing at a unit off screen (TioDungeons.CharacterPointer*Prefab).</summary>
+        public const string Pointer = "Prefabs/UI/Combat/CharacterPointer.prefab";
+
+        public static void Register()
+        {
+            UnityHost.RegisterPrefab(Stage, BuildStage);
+            UnityHost.RegisterPrefab(Pointer, () => Go("CharacterPointer", null, true));
+            // the deployment panel: its button starts the fight (as the "Confirm Action" key does)
+            UnityHost.RegisterPrefab("Prefabs/UI/Combat/DeploymentPhaseUI.prefab", () =>
+            {
+                GameObject g = Go("DeploymentPhaseUI", null, true);
+                Button(g.transform, "StartCombat", g.AddComponent<DeploymentPhaseUI>(), nameof(DeploymentPhaseUI.OnStartButton));
+                return g;
+            });
+            // a unit's health bar over its head, put under the canvas's HealthBarOverlays
+            UnityHost.RegisterPrefab("Prefabs/UI/Combat/HealthOverlay.prefab", () =>
+            {
+                GameObject g = Go("HealthOverlay", null, true);
+                g.AddComponent<PlayerHealthbarOverlay>();
+                return g;
+            });
+        }
+
+        /// <summary>The stage: its layout (DungeonTile) the size of the grid, and the spots the party and an event's
+        /// people stand on, left and right of the grid (CombatEngineTIO.PositionCellGrid puts the grid at -1071,-1717).</summary>
+        static GameObject BuildStage()
+        {
+            GameObject g = Go("Stage");
+            DungeonTile tile = g.AddComponent<DungeonTile>();
+            g.AddComponent<TioDungeonSceneTheme>().Layout.Scene = tile;
+            GameObject tutorial = Go("Tutorial", g.transform);   // switched off: only the tutorial's stage runs one
+            tutorial.SetActive(false);
+            tile.Tutorial = tutorial.AddComponent<CombatTutorial>();
+            tile.TileWidth = 2200f;
+            tile.TileHeight = 1200f;
+            tile.SpawnLocation = Go("SpawnLocation", g.transform).transform;
+            tile.SpawnLocation.localPosition = new Vector3(-1071f + 2 * CellGrid.WIDTH_OF_CELL, -1717f + 4 * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
+            tile.SpawnLocationAlt = Go("SpawnLocationAlt", g.transform).transform;
+            tile.SpawnLocationAlt.localPosition = new Vector3(-1071f + 17 * CellGrid.WIDTH_OF_CELL, -1717f + 4 * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
+            return g;
+        }
+    }
+}

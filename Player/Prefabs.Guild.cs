@@ -1,0 +1,325 @@
+// The company-management prefabs (jobs G1 to G7): what each holds, as its saved Unity prefab would. The texts, meters
+// and portraits the screens fill are left to the Unity stand-in's placeholders; only what the code finds by name, the
+// prefab links and the back links placeholders cannot stand for are said here.
+using System;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static IronOath.Start.Build;
+
+namespace IronOath.Start
+{
+    static partial class Prefabs
+    {
+        public const string GuildManagement = "Prefabs/UI/Guild/GuildManagementUi.prefab";
+        public const string RosterDetails = "Prefabs/UI/Guild/RosterDetails.prefab";
+        public const string RosterGear = "Prefabs/UI/Guild/RosterGear.prefab";
+        public const string LevelUp = "Prefabs/UI/Screens/LevelUpScreen.prefab";
+        public const string AbilityUpgrades = "Prefabs/UI/Guild/GuildCharacterAbilityUpgradesScreen.prefab";
+        public const string MentorSelector = "Prefabs/UI/Guild/GuildMentorSelectorScreen.prefab";
+        public const string ContractNegotiations = "Prefabs/UI/Screens/ContractNegotiationsScreen.prefab";
+
+        /// <summary>The member screens GuildManager opens (its serialized prefab links).</summary>
+        static void GuildScreens(GuildManager gm)
+        {
+            Set(gm, "RosterDetailsScreenPrefab", Prefab(RosterDetails));
+            Set(gm, "RosterEquippmentScreenPrefab", Prefab(RosterGear));
+            Set(gm, "LevelupPrefab", Prefab(LevelUp));
+        }
+
+        /// <summary>The company-management window (key G): the tab buttons and the views the tab screens open in.</summary>
+        static GameObject BuildGuildManagementUi()
+        {
+            GameObject g = Go("GuildManagementUi", null, true);
+            GuildManagementUi ui = g.AddComponent<GuildManagementUi>();
+            Transform t = g.transform;
+            ui.Views = Go("Views", t, true).transform;
+            ui.CurrentSelection = Image(t, "CurrentSelection").rectTransform;
+            ui.RosterButton = Tab(t, "Roster", ui, nameof(GuildManagementUi.OnRoster));
+            ui.StorageButton = Tab(t, "Storage", ui, nameof(GuildManagementUi.OnStorage));
+            ui.ReputationButton = Tab(t, "Reputation", ui, nameof(GuildManagementUi.OnReputation));
+            ui.CouncilButton = Tab(t, "Council", ui, nameof(GuildManagementUi.OnCouncil));
+            ui.UpgradesButton = Tab(t, "Upgrades", ui, nameof(GuildManagementUi.OnUpgrades));
+            ui.HistoryButton = Tab(t, "History", ui, nameof(GuildManagementUi.OnHistory));
+            Button(t, "Close", ui, nameof(GuildManagementUi.OnClose));
+            ui.CurrentScreen = None<BaseGuildManagementScreen>(t);
+
+            GuildManagementRoster roster = Screen<GuildManagementRoster>("RosterScreen", ui);
+            Set(ui, "RosterScreenPrefab", roster.gameObject);
+            Set(roster, "Tsr", List(roster.transform, "RosterList"));
+            Set(roster, "TopHint", Hint(roster.transform, "TopHint"));
+            Set(roster, "RosterCardPrefab", RosterCard("RosterCard"));
+            Set(roster, "RosterDetailsScreenPrefab", Prefab(RosterDetails));
+            GuildManagementStorageScreen storage = Screen<GuildManagementStorageScreen>("StorageScreen", ui);
+            Set(ui, "GuildStorageScreenPrefab", storage.gameObject);
+            Set(storage, "ItemsScrollRect", List(storage.transform, "Items"));
+            Set(storage, "ListItemPrefab", ItemSlot<EquipScreenItemGraphic>("Item", null).gameObject);
+            Set(storage, "SortHint", Hint(storage.transform, "SortHint"));
+            Set(storage, "ItemDescriptionComponent", ItemDetails(storage.transform));
+            Set(storage, "RepairPrefab", RepairScreen());
+            foreach (string f in new[] { "All", "Weapons", "Armor", "Accessories", "Resources", "Other" })
+                Button(storage.transform, f, storage, "OnFilter" + f);
+            Set(ui, "GuildReputationScreenPrefab", Reputation(Screen<GuildReputationScreen>("ReputationScreen", ui)));
+            Set(ui, "CouncilScreenPrefab", Screen<GuildManagementCouncil>("CouncilScreen", ui).gameObject);
+            Set(ui, "HistoryScreenPrefab", History(Screen<GuildHistoryScreen>("HistoryScreen", ui)));
+            Set(ui, "GuildPerkUpgradeScreenPrefab", Upgrades(Screen<GuildPerkUpgradeScreen>("UpgradesScreen", ui)));
+            return g;
+        }
+
+        /// <summary>A member's page: the card, the buttons to the contract, affinity, gear, abilities and mentor
+        /// screens, and the lists of traits, ailments and history.</summary>
+        static GameObject BuildRosterDetails()
+        {
+            GuildManagementRosterDetails d = Screen<GuildManagementRosterDetails>("RosterDetails", None<GuildManagementUi>(null));
+            Transform t = d.transform;
+            GuildMemberRosterCard card = RosterCard("Card", t).GetComponent<GuildMemberRosterCard>();
+            Set(d, "RosterCard", card);
+            TioScrollRect buttons = List(t, "Buttons");
+            Set(d, "ButtonsScrollRect", buttons);
+            Set(d, "ContractButton", Button(buttons.content, "Contract", d, nameof(GuildManagementRosterDetails.OnContractButton)).gameObject);
+            Set(d, "AffinityButton", Button(buttons.content, "Affinity", d, nameof(GuildManagementRosterDetails.OnAffinity)).gameObject);
+            Button(buttons.content, "Gear", d, nameof(GuildManagementRosterDetails.OnGearTab));
+            Button(buttons.content, "Abilities", d, nameof(GuildManagementRosterDetails.OnAbilitiesTab));
+            Button(buttons.content, "Mentor", d, nameof(GuildManagementRosterDetails.OnShowMentorshipScreen));
+            Button(t, "Close", d, nameof(BaseGuildManagementScreen.CloseButtonCallback));
+            Set(d, "MentorScreenPrefab", Prefab(MentorSelector));
+            foreach (string f in new[] { "TraitsScrollRect", "AilmentsScrollRect", "HistoryRect" })
+                Set(d, f, List(t, f));
+            // the six core attributes are the items of the attributes list (SetCharacter hands them the character)
+            TioScrollRect attributes = List(t, "AttributesScrollRect");
+            Set(d, "AttributesScrollRect", attributes);
+            foreach (string f in new[] { "Physique", "Finesse", "Toughness", "Conviction", "Insight", "Mind" })
+                Set(d, f, Go(f, attributes.content, true).AddComponent<AttributeListItem>());
+            return d.gameObject;
+        }
+
+        /// <summary>A member's gear: the card, the four equipped slots and the stash items that member can wear.</summary>
+        static GameObject BuildRosterGear()
+        {
+            GuildManagementRosterGear s = Screen<GuildManagementRosterGear>("RosterGear", None<GuildManagementUi>(null));
+            Transform t = s.transform;
+            Set(s, "RosterCard", RosterCard("Card", t).GetComponent<GuildMemberRosterCard>());
+            Set(s, "ItemsScrollRect", List(t, "Items"));
+            Set(s, "ListItemPrefab", ItemSlot<EquipScreenItemGraphic>("Item", null).gameObject);
+            foreach (string f in new[] { "CurWeaponItem", "CurArmorItem", "CurOffhandItem", "CurOtherItem" })
+                Set(s, f, ItemSlot<EquipScreenItemGraphic>(f, t));
+            Set(s, "ItemDetails", ItemDetails(t));
+            Set(s, "RepairPrefab", RepairScreen());
+            Button(t, "Details", s, nameof(GuildManagementRosterGear.OnDetailsTab));
+            Button(t, "Abilities", s, nameof(GuildManagementRosterGear.OnAbilitiesTab));
+            Button(t, "Repair", s, nameof(GuildManagementRosterGear.OnRepairButtonClicked));
+            Button(t, "Close", s, nameof(BaseGuildManagementScreen.CloseButtonCallback));
+            return s.gameObject;
+        }
+
+        /// <summary>The level-up window (tag LevelUpScreen): the six core attributes, each with its add and undo
+        /// buttons, the class's six abilities, and Close.</summary>
+        static GameObject BuildLevelUpScreen()
+        {
+            GameObject g = Go("LevelUpScreen", null, true, "LevelUpScreen");
+            LevelUpScreen s = g.AddComponent<LevelUpScreen>();
+            TioScrollRect attributes = List(g.transform, "Attributes");
+            Set(s, "AttributesScrollRect", attributes);
+            foreach (string stat in new[] { "STR", "DEX", "CON", "CHA", "WIS", "INT" })
+            {
+                GameObject row = Go(stat, attributes.content, true);
+                LevelUpAttributeListItem item = row.AddComponent<LevelUpAttributeListItem>();
+                Set(item, "Value", Tmp(row.transform, "Value"));
+                Button(row.transform, "Add", item, nameof(LevelUpAttributeListItem.OnAddPointButton));
+                Set(item, "UndoButton", Button(row.transform, "Undo", item, nameof(LevelUpAttributeListItem.OnUndo)));
+                item.RT = (RectTransform)row.transform;
+                item.TioSR = None<TioScrollRect>(row.transform);
+            }
+            var icons = new AbilityIcon[6];
+            for (int i = 0; i < icons.Length; i++)
+            {
+                icons[i] = Go("Ability" + (i + 1), g.transform, true).AddComponent<AbilityIcon>();
+                icons[i].TioSR = None<TioScrollRect>(icons[i].transform);
+            }
+            Set(s, "Icons", icons);
+            s.CloseButtonGameObject = Button(g.transform, "Close", s, nameof(LevelUpScreen.CloseButton)).gameObject;
+            s.AbilityUpgradeScreenPrefab = Prefab(AbilityUpgrades);
+            return g;
+        }
+
+        /// <summary>A contract talk with a recruit or a member whose contract ends: the card, what they say, the offers
+        /// (dialogue choices, keys 1-5) and Close once it is settled.</summary>
+        static GameObject BuildContractNegotiations()
+        {
+            GameObject g = Go("ContractNegotiationsScreen", null, true);
+            ContractNegotiationsScreen s = g.AddComponent<ContractNegotiationsScreen>();
+            Set(s, "ListItemPrefab", Prefab("Prefabs/UI/Dialogue/ScriptedEvents/ScriptedEventTextChoice.prefab"));
+            Set(s, "Tsr", List(g.transform, "Offers"));
+            Set(s, "RosterCard", RosterCard("Card", g.transform).GetComponent<GuildMemberRosterCard>());
+            Set(s, "CloseButton", Button(g.transform, "Close", s, nameof(ContractNegotiationsScreen.OnCloseButtonPressed)));
+            Set(s, "RosterDetailsScreenPrefab", Prefab(RosterDetails));
+            return g;
+        }
+
+        /// <summary>The mentor choice: the members able to teach (one item each; a click shows that member, Enter
+        /// confirms), and End Mentorship when the member already has a mentor.</summary>
+        static GameObject BuildMentorSelector()
+        {
+            GameObject g = Go("GuildMentorSelectorScreen", null, true);
+            GuildMentorSelectorScreen s = g.AddComponent<GuildMentorSelectorScreen>();
+            Set(s, "ScrollRect", List(g.transform, "Members"));
+            GameObject item = Go("MentorCandidate", null, true);
+            GuildMentorMemberListItem m = item.AddComponent<GuildMentorMemberListItem>();
+            Set(m, "Name", Tmp(item.transform, "Name"));
+            Set(m, "BG", Image(item.transform, "BG").gameObject);
+            m.Screen = None<GuildMentorSelectorScreen>(item.transform);   // set by the screen that lists it
+            m.RT = (RectTransform)item.transform;
+            m.TioSR = None<TioScrollRect>(item.transform);
+            Set(s, "ListItemPrefab", item);
+            Set(s, "EndMentorshipButton", Button(g.transform, "EndMentorship", s, nameof(GuildMentorSelectorScreen.OnEndMentorshipButton)));
+            return g;
+        }
+
+        /// <summary>The tavern's recruit (TownInnScreen.ListItemPrefab, job G4): name, class and age, level, yearly fee,
+        /// and the details button; a click on it opens the contract talk.</summary>
+        internal static GameObject Recruits(GameObject inn)
+        {
+            GameObject g = Go("Recruit", null, true);
+            RecruitCompactListItem r = g.AddComponent<RecruitCompactListItem>();
+            Set(r, "Name", Tmp(g.transform, "Name"));
+            Set(r, "ExtraInfo", Tmp(g.transform, "ExtraInfo"));
+            TextWithTooltip cost = Go("Cost", g.transform, true).AddComponent<TextWithTooltip>();
+            cost.Text = Tmp(cost.transform, "Text");
+            Set(r, "Cost", cost);
+            CharacterLevelObject level = Go("Level", g.transform, true).AddComponent<CharacterLevelObject>();
+            Set(level, "Level", Tmp(level.transform, "Text"));
+            Set(r, "Level", level);
+            Set(r, "Details", Button(g.transform, "RosterDetailsButton", r, nameof(RecruitCompactListItem.GetAdditionalInfo)).gameObject.AddComponent<UiElementWithTooltip>());
+            r.RT = (RectTransform)g.transform;
+            r.TioSR = None<TioScrollRect>(g.transform);
+            Set(inn.GetComponent<TownInnScreen>(), "ListItemPrefab", r);
+            return inn;
+        }
+
+        /// <summary>An ability's upgrade tree: the ability, its twelve upgrades (Tier0_0 … Tier3_1, a click unlocks one),
+        /// Apply, Undo, Revert All and Close.</summary>
+        static GameObject BuildAbilityUpgrades()
+        {
+            GameObject g = Go("GuildCharacterAbilityUpgradesScreen", null, true);
+            GuildCharacterAbilityUpgradesScreen s = g.AddComponent<GuildCharacterAbilityUpgradesScreen>();
+            AbilityIcon icon = Go("AbilityIcon", g.transform, true).AddComponent<AbilityIcon>();
+            icon.TioSR = None<TioScrollRect>(icon.transform);
+            Set(s, "AbilityIcon", icon);
+            foreach (string tier in new[] { "0_0", "0_1", "1_0", "1_1", "1_2", "1_3", "2_0", "2_1", "2_2", "2_3", "3_0", "3_1" })
+            {
+                AbilityUpgradeScreenItem item = Go("Tier" + tier, g.transform, true).AddComponent<AbilityUpgradeScreenItem>();
+                item.Screen = None<GuildCharacterAbilityUpgradesScreen>(item.transform);   // set by SetAbility
+                item.TioSR = None<TioScrollRect>(item.transform);
+                Set(s, "Tier" + tier, item);
+            }
+            Set(s, "ApplyButton", Button(g.transform, "Apply", s, nameof(GuildCharacterAbilityUpgradesScreen.OnApplyButton)).gameObject);
+            Set(s, "UndoButton", Button(g.transform, "Undo", s, nameof(GuildCharacterAbilityUpgradesScreen.OnUndoButton)).gameObject);
+            Set(s, "RevertAllButton", Button(g.transform, "RevertAll", s, nameof(GuildCharacterAbilityUpgradesScreen.RevertAll)).gameObject);
+            Button(g.transform, "Close", s, nameof(GuildCharacterAbilityUpgradesScreen.OnClose));
+            return g;
+        }
+
+        /// <summary>The repair window: the item, the materials and scrap to spend (selectors), Repair and Close.</summary>
+        static GameObject RepairScreen()
+        {
+            GameObject g = Go("RepairItemScreen", null, true);
+            RepairItemScreen r = g.AddComponent<RepairItemScreen>();
+            Set(r, "RepairButton", Button(g.transform, "Repair", r, nameof(RepairItemScreen.OnApply)));
+            Button(g.transform, "Close", r, nameof(RepairItemScreen.OnClose));
+            return g;
+        }
+
+        /// <summary>The description of the item under the pointer, with its slot and repair button.</summary>
+        static ItemDescriptionDetailsComponent ItemDetails(Transform parent)
+        {
+            GameObject g = Go("ItemDetails", parent, true);
+            ItemDescriptionDetailsComponent d = g.AddComponent<ItemDescriptionDetailsComponent>();
+            d.ItemGraphic = ItemSlot<InvItemGraphic>("Item", g.transform);
+            return d;
+        }
+
+        /// <summary>An item's slot: its icon, count, rarity frames and broken mark.</summary>
+        static T ItemSlot<T>(string name, Transform parent) where T : InvItemGraphic
+        {
+            GameObject g = Go(name, parent, true);
+            g.AddComponent<CanvasGroup>();
+            T slot = g.AddComponent<T>();
+            Set(slot, "Icon", Image(g.transform, "Icon"));
+            Set(slot, "Count", Tmp(g.transform, "Count"));
+            slot.BrokenIcon = Image(g.transform, "BrokenIcon").gameObject;
+            foreach (string f in new[] { "RarityCommon", "RarityRare", "RarityEpic", "RarityLegendary", "RarityMasterwork" })
+                Set(slot, f, Go(f, g.transform, true));
+            slot.RT = (RectTransform)g.transform;
+            slot.TioSR = None<TioScrollRect>(g.transform);
+            return slot;
+        }
+
+        /// <summary>An inactive object holding a T: stands for a link the saved prefab leaves empty, where the Unity
+        /// stand-in would otherwise put a live placeholder (a second screen or window) that takes input.</summary>
+        static T None<T>(Transform parent) where T : Component
+        {
+            GameObject g = Go("(none)", parent, true);
+            g.SetActive(false);
+            return g.AddComponent<T>();
+        }
+
+        static GuildMenuButton Tab(Transform parent, string name, GuildManagementUi ui, string method)
+        {
+            Button b = Button(parent, name, ui, method);
+            GameObject g = b.gameObject;
+            UnityEngine.Object.DestroyImmediate(b);
+            return g.AddComponent<GuildMenuButton>();
+        }
+
+        /// <summary>A tab screen: its own object with the screen and its hint tabs; its link to the window stands for
+        /// the one its OnEnable finds (GetComponentInParent), so no placeholder window is made for it.</summary>
+        static T Screen<T>(string name, GuildManagementUi ui) where T : BaseGuildManagementScreen
+        {
+            GameObject g = Go(name, null, true);
+            T s = g.AddComponent<T>();
+            s.GuildManagementUiScreen = ui;
+            Tmp(g.transform, "Header");
+            GameObject tabs = Go("Tabs", g.transform, true);
+            TioTabs tt = tabs.AddComponent<TioTabs>();
+            Set(tt, "LeftHint", Hint(tabs.transform, "PrevTab"));
+            Set(tt, "RightHint", Hint(tabs.transform, "NextTab"));
+            Set(s, "Tabs", tt);
+            return s;
+        }
+
+        /// <summary>A scrolling list (TioScrollRect) with its viewport and its content, where the list's items go.</summary>
+        static TioScrollRect List(Transform parent, string name)
+        {
+            GameObject g = Go(name, parent, true);
+            TioScrollRect sr = g.AddComponent<TioScrollRect>();
+            sr.viewport = (RectTransform)Go("Viewport", g.transform, true).transform;
+            sr.content = (RectTransform)Go("Content", sr.viewport, true).transform;
+            return sr;
+        }
+
+        /// <summary>An input hint: the key's icon, and the key's name when there is no icon.</summary>
+        static UiHintObject Hint(Transform parent, string name)
+        {
+            GameObject g = Go(name, parent, true);
+            UiHintObject h = g.AddComponent<UiHintObject>();
+            g.AddComponent<LayoutElement>();
+            h.Image = Image(g.transform, "Icon");
+            Tmp(g.transform, "Text");
+            h.Fallback = Tmp(g.transform, "Key");
+            return h;
+        }
+
+        /// <summary>A member's card in the roster: name, class and age, availability, salary and loyalty, level.</summary>
+        static GameObject RosterCard(string name, Transform parent = null)
+        {
+            GameObject g = Go(name, parent, true);
+            GuildMemberRosterCard card = g.AddComponent<GuildMemberRosterCard>();
+            foreach (string f in new[] { "Name", "ExtraInfo", "Available", "Injuries", "CostAndLoyalty", "ClassIcon" })
+                Set(card, f, Tmp(g.transform, f));
+            card.transform.Find("CostAndLoyalty").gameObject.AddComponent<UiElementWithTooltip>();
+            card.RT = (RectTransform)g.transform;
+            card.TioSR = None<TioScrollRect>(g.transform);   // set by its Awake to the list it is in
+            return g;
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using IronOath.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The dungeon map (job C11) and the party's run (job C12), through the Player: a new campaign with the prologue
+// goes to the Dungeon scene, whose floor TioDungeons lays out from StreamingAssets/Data/Dungeons/LevelEditor/
+// Quest.CampaignPrologue.json (four rooms in a row: start, an event, a fight, the boss's event).
+public class DungeonMapTests
+{
+    internal static void NewCampaign(bool skipPrologue, string options = "{ DebugEnabled: \"True\" }")
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), options);   // as a user edits it
+        Program.Start();
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(150);
+        Program.Handle("/click New");
+        Program.Handle("/type CompanyName Iron Wolves");
+        if (skipPrologue) Program.Handle("/click SkipPrologueSelector/Right");
+        Program.Handle("/click Next");
+        Program.Handle("/click Start");
+        string scene = skipPrologue ? "WorldMap" : "Dungeon";
+        for (int i = 0; i < 40 && (Loader.Instance.IsNewGame || SceneManager.GetActiveScene().name != scene); i++)
+        {
+            UnityHost.PressKey("Space");   // through the intro text
+            UnityHost.Run(100);
+        }
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        UnityHost.Run(200);
+    }
+
+    static TioDungeonTile[] Tiles() => UnityEngine.Object.FindObjectsOfType<TioDungeonTile>().OrderBy(t => t.TileObject.x).ToArray();
+
+    static DungeonMapManager Map => TioDungeons.Instance.MapManager;
+
+    // walks to the second room (clicking its tile) and takes the event's first choice
+    static void WalkToTheCartAndSearchIt()
+    {
+        Program.Handle("/click MapTileNormal(Clone)#2");
+        UnityHost.Run(300);
+        for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+        Program.Handle("/click TextChoice0");
+        UnityHost.Run(300);
+        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+    }
+
+    [Fact]
+    public void C11_FloorFromLevelDataFogLiftsEventsRunAndTheExitLeadsToTheWorldMap()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign(false);
+        TioDungeonTile[] tiles = Tiles();
+        Assert.Equal(4, tiles.Length);   // the level's four rooms, in one row, two cells apart
+        Assert.Equal(new[] { 1, 3, 5, 7 }, tiles.Select(t => t.TileObject.x));
+        Assert.True(tiles[0].TileObject.isEntrance && Map.CurrentTile == tiles[0] && Map.IsIdle);
+        Assert.Equal(new[] { true, true, false, false }, tiles.Select(t => t.IsVisible));   // fog beyond the next room
+        Assert.Equal("SE.PrologueRoadside", tiles[1].TileObject.scriptedEventName);   // the quest's events on the level's numbered rooms
+        Assert.Equal("SE.PrologueOutlawChief", tiles[3].TileObject.scriptedEventName);
+
+        Program.Handle("/click MapTileNormal(Clone)#4");   // a room still in the fog takes no click
+        UnityHost.Run(100);
+        Assert.Same(tiles[0], Map.CurrentTile);
+
+        Program.Handle("/click MapTileNormal(Clone)#2");
+        UnityHost.Run(300);
+        Assert.Same(tiles[1], Map.CurrentTile);
+        Assert.True(ScriptedDialogueSceneManager.Instance.IsEventRunning);
+        Assert.Contains(UnityHost.ScreenTexts(), t => t.text == "An Overturned Cart");
+        for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+        Program.Handle("/click TextChoice0");
+        UnityHost.Run(300);
+        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+        Assert.False(ScriptedDialogueSceneManager.Instance.IsEventRunning);
+        Assert.True(tiles[1].TileObject.hasPartyVisitedHere && tiles[2].IsVisible && !tiles[3].IsVisible);
+
+        Program.Handle("DungeonComplete");   // the console's shortcut past the fight and the boss: the exit opens
+        UnityHost.Run(100);
+        Program.Handle("/click ExitAnimPrefab(Clone)");
+        UnityHost.Run(100);
+        Assert.Contains(UnityHost.ScreenTexts(), t => t.path.EndsWith("ExpeditionSummary(Clone)/Header") && t.text == "Expedition Summary");
+        Program.Handle("/click ExpeditionSummary(Clone)/Continue");   // the party, then the objectives
+        UnityHost.Run(100);
+        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
+        UnityHost.Run(600);
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+        Assert.Equal(WorldState.WORLD_MAP, GameSceneManager.Instance.CurrentWorldState);
+    }
+
+    [Fact]
+    public void C12_PartyPositionsRunInventoryAndQuestGoIntoTheDungeonAndBack()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign(false);
+        PartyManager party = PartyManager.Instance;
+        Assert.Equal(4, party.GetCurrentParty().Count);
+        Assert.Equal(GuildManager.Instance.GetRoster().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v),
+            party.GetCurrentParty().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v));   // the four heroes hired
+        var positions = party.GetCurrentParty().Select(m => string.Join(",", party.GetCombatPos(m.UNIQUE_ID))).ToList();
+        Assert.Equal(4, positions.Distinct().Count());   // each member on a cell of its own of the 3x3 formation
+        Assert.Equal("Quest.CampaignPrologue", party.CurrentlActiveQuestBeingRun);
+        Assert.Equal("Quest.CampaignPrologue", QuestEngine.Instance.CurrentlyActiveQuest.Quest.NodeName);
+        Func<int> potions = () => party.InventoryItems.Where(i => i.uniqueID == "tio_smallHealthPotion").Sum(i => i.itenCount);
+        int carried = potions();
+
+        WalkToTheCartAndSearchIt();
+        Assert.Equal(carried + 1, potions());   // the flask found on the way joins the run's inventory
+        var gear = party.InventoryItems.Where(i => !(i is ConsumableEquipment)).Select(i => i.uniqueID).ToList();
+
+        Program.Handle("DungeonComplete");
+        UnityHost.Run(100);
+        Program.Handle("/click ExitAnimPrefab(Clone)");
+        UnityHost.Run(100);
+        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
+        UnityHost.Run(100);
+        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
+        UnityHost.Run(600);
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+        Assert.Empty(party.InventoryItems);   // the run's gear goes back to the company's storage
+        foreach (string id in gear)
+            Assert.Contains(GuildManager.Instance.GuildInventoryItems, i => i.uniqueID == id);
+        Assert.Equal(4, GuildManager.Instance.GetRoster().Count);
+    }
+}

@@ -1,0 +1,284 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IronOath.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+// The company's own jobs through the Player: the roster and its members (G1), gear (G2), level-ups (G3), recruiting
+// (G4), daily upkeep and the month's end (G5), the council (G6) and mentorship (G7); then the rules they rest on.
+public class GuildTests
+{
+    readonly ITestOutputHelper output;
+    public GuildTests(ITestOutputHelper o) { output = o; }
+
+    static GuildManager GM => GuildManager.Instance;
+
+    /// <summary>A new campaign on the world map (prologue skipped), with the debug console on as Options.json says.</summary>
+    static void NewCampaign()
+    {
+        UnityHost.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
+        Program.Start();
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(150);
+        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
+            Program.Handle(line);
+        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && WorldInfo.Instance.WorldMap.WorldMapIsLoaded); i++)
+        {
+            UnityHost.PressKey("Space");
+            UnityHost.Run(100);
+        }
+        Assert.True(WorldInfo.Instance.WorldMap.WorldMapIsLoaded);
+    }
+
+    static void Do(params string[] lines)
+    {
+        foreach (string line in lines) Program.Handle(line);
+    }
+
+    /// <summary>The texts shown under objects whose path ends with `suffix`, in screen order.</summary>
+    static List<string> Shown(string suffix) =>
+        UnityHost.ScreenTexts().Where(t => t.path.EndsWith(suffix)).Select(t => t.text).ToList();
+
+    static BaseClass Member(string firstLast) => GM.GetRoster().First(c => c.CharacterInfo.FirstLastName == firstLast);
+
+    [Fact]
+    public void G1_RosterSortsAndAMemberTakesABonusThenIsBoughtOut()
+    {
+        NewCampaign();
+        Do("giveCoin 2000", "/key G");
+        List<string> names = Shown("RosterCard(Clone)/Name");
+        Assert.Equal(4, names.Count);
+        Do("/key Tab", "/key Tab");   // sort: Available → CostHigh → ... by age
+        names = Shown("RosterCard(Clone)/Name");
+        List<int> ages = names.Select(n => Member(n).CharacterInfo.GetAge()).ToList();
+        Assert.Equal(ages.OrderByDescending(a => a).ToList(), ages);
+
+        // a bonus of 1000 to the youngest (loyalty under 65: +12), then a buy-out of that member's contract at 75%
+        BaseClass m = Member(names[3]);
+        int gold = GM.Gold;
+        float loyalty = m.Loyalty;
+        Do("/click RosterCard(Clone)#4", "/click Contract", "/click Give Bonus");
+        Assert.Equal(new[] { "100", "500", "1000", "Cancel" }, Shown("PopupButton(Clone)/Text").Select(t => t.Split('<')[0].Trim()));
+        Do("/click PopupButton(Clone)#3");
+        Assert.Equal(gold - 1000, GM.Gold);
+        Assert.Equal(loyalty + 12, m.Loyalty);
+        int buyout = Utility.RoundToInt(Utility.RoundToInt(m.Contract.YearlySalaryAfterPerks / 4f * m.Contract.RemainingContractTime) * 0.75f);
+        Do("/click Contract", "/click Dismiss From Company", "/click PopupButton(Clone)#1");
+        Assert.DoesNotContain(m, GM.GetRoster());
+        Assert.Equal(3, GM.GetRoster().Count);
+        Assert.Equal(gold - 1000 - buyout, GM.Gold);
+        Assert.Equal(3, Shown("RosterCard(Clone)/Name").Count);   // back on the roster
+    }
+
+    [Fact]
+    public void G2_GearIsEquippedFromTheStashRepairedWithMaterialsAndDiscarded()
+    {
+        NewCampaign();
+        Do("giveItem tio_brigandine", "giveItem tio_iron 4", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
+        BaseClass m = Member(Shown("RosterGear(Clone)/Card/Name")[0]);
+        Assert.Equal("tio_chainShirt", m.GetEquippedItem(ItemType.Armor).uniqueID);
+        float def = m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF);
+        Do("/click Items/Viewport/Content/Item(Clone)#1");   // the brigandine from the stash
+        var armor = (Equipment)m.GetEquippedItem(ItemType.Armor);
+        Assert.Equal("tio_brigandine", armor.uniqueID);
+        Assert.Equal(def + 2, m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF));   // def 8 against 6
+        Assert.Contains(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
+
+        // worn by 60 of 120: each of the 4 iron ingots the brigandine takes restores 30, so 2 are spent
+        armor.Durability.DurabilityDmgTracker = 60;
+        Do("/click Repair");
+        Assert.Equal("2/2 Iron Ingot", Shown("RepairItemScreen(Clone)/MatSelector/Text").Single());
+        Do("/click RepairItemScreen(Clone)/Repair");
+        Assert.Equal(120f, armor.Durability.CurrentDurability);
+        Assert.Equal(2, GM.GetItemFromGuildInventory("tio_iron").itenCount);
+
+        // the stash: 3 kinds of item of 25 places; the chain shirt discarded
+        Do("/key Escape", "/click Storage", "/wait 2");
+        Assert.Equal("Total (3/25)", Shown("StorageScreen(Clone)/FilterName").Single());
+        Do("/click Armor", "/click StorageScreen(Clone)/Items/Viewport/Content/Item(Clone)#1", "/click Discard");
+        Assert.DoesNotContain(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
+        Assert.Equal("Armor (2/25)", Shown("StorageScreen(Clone)/FilterName").Single());
+    }
+
+    [Fact]
+    public void G3_ALevelUpSpendsAttributePointsUpToTwentyAndUnlocksAnAbilityUpgrade()
+    {
+        NewCampaign();
+        var m = (PlayerBaseClass)GM.GetRoster()[1];
+        m.AddXp(GuildManager.GetXpForLevel(m.CurrentCharacterLevel + 1) - m.XP, true);   // as a won battle hands out XP
+        UnityHost.Run(1);
+        Assert.NotNull(Program.FindActive("LevelUpScreen(Clone)"));
+        Assert.Equal(2, m.AttributePointsAvailable);
+        CharacterStatObject str = m.GetCoreStat(CharacterEnums.CharacterStats.STR), con = m.GetCoreStat(CharacterEnums.CharacterStats.CON);
+        float baseStr = str.BaseValue;
+        Do("/click STR/Add", "/click STR/Add", "/click STR/Add");   // the third is refused: two points to spend
+        Assert.Equal(baseStr + 2, str.BaseValue);
+        Assert.Equal((baseStr + 2).ToString(), Shown("STR/Value").Single());
+        Do("/click STR/Undo");
+        Assert.Equal(baseStr, str.BaseValue);
+        con.SetStartingValue(19);
+        Do("/click CON/Add", "/click CON/Add");   // no attribute rises above 20
+        Assert.Equal(20f, con.BaseValue);
+
+        // an upgrade of the first ability: tier 0 takes one of the two ability points
+        PlayerSkill skill = m.GetPlayerSkills()[0];
+        Do("/click Ability1", "/click Tier0_0", "/click GuildCharacterAbilityUpgradesScreen(Clone)/Apply");
+        Assert.True(skill.UpgradeData.GetUpgrade(0, 0).IsUnlocked);
+        Assert.Equal(1, m.AbilityUpgradePoints);
+        Do("/click LevelUpScreen(Clone)/Close", "/click Close menu");   // a point left: the screen asks first
+        Assert.Null(Program.FindActive("LevelUpScreen(Clone)"));
+        Assert.Equal(1, m.AttributePointsAvailable);
+    }
+
+    [Fact]
+    public void G4_ARecruitAtTheTavernSignsForYearsWithABonusUntilTheRosterIsFull()
+    {
+        NewCampaign();
+        Do("giveCoin 1000", "/click haestenhold", "/wait 5", "/click EnterCity", "/wait 60", "/click Tavern", "/wait 5", "/click RecruitNewMember", "/wait 50");
+        int gold = GM.Gold;
+        BaseClass recruit = GuildManager.Instance.GetCurrentCity().PotentialRecruits[0];
+        int baseSalary = CharacterContract.CalculateBaseSalary(recruit);
+        Do("/click Recruit(Clone)#1");
+        List<string> offers = Shown("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)");
+        Assert.Equal(3, offers.Count);
+        Assert.Equal(baseSalary + " for 1 year.", offers[0].Split('<')[0]);
+        Assert.Equal("I'll have to think it over.", offers[2]);
+        Do("/click ContractNegotiationsScreen(Clone)/Offers/Viewport/Content/ScriptedEventTextChoice(Clone)#2");   // years, with a sign-on bonus
+        int bonus = (int)Mathf.Round(Utility.RoundToInt(baseSalary * 0.4f) / 10f) * 10;
+        Assert.Contains(recruit, GM.GetRoster());
+        Assert.Equal(gold - bonus, GM.Gold);
+        Assert.InRange(recruit.Contract.RemainingContractTime, 12, 20);
+        Assert.InRange(recruit.Contract.YearlySalaryBase, Utility.RoundToInt(baseSalary * 0.75f), Utility.RoundToInt(baseSalary * 0.8f));
+        Assert.Equal(40f, recruit.Loyalty);
+        Assert.DoesNotContain(recruit, GuildManager.Instance.GetCurrentCity().PotentialRecruits);
+
+        // a full roster: the tavern says so and opens no talk
+        Do("/click Close", "addPlayer 3");
+        Assert.Equal(GM.Upgrades.GetRosterCapacity(), GM.GetRoster().Count);
+        Do("/click Recruit(Clone)#1");
+        Assert.Contains("You are at the limit of troops your company can sustain currently.", Shown("Popup(Clone)/Panel/Text"));
+        Assert.Null(Program.FindActive("ContractNegotiationsScreen(Clone)"));
+    }
+
+    /// <summary>Days pass as the world's day tick runs them (travel, rest), to the next first of the month.</summary>
+    static int ToMonthsEnd()
+    {
+        int days = 0;
+        do { WorldInfo.Instance.AdvanceDay(); days++; } while (WorldInfo.Instance.CurrentDay != 1);
+        UnityHost.Run(5);
+        return days;
+    }
+
+    static int CouncilCost()
+    {
+        GuildCouncil c = GM.GuildCouncil;
+        return (c.Battlemaster?.CostPerMonth ?? 0) + (c.Emissary?.CostPerMonth ?? 0) + (c.Spymaster?.CostPerMonth ?? 0);
+    }
+
+    [Fact]
+    public void G5_DaysChargeUpkeepAndTheMonthsEndPaysSalariesAndRenewsAnEndingContract()
+    {
+        NewCampaign();
+        Do("giveCoin 3000");
+        BaseClass ending = GM.GetRoster()[2];
+        ending.Contract.RemainingContractTime = 1;   // a contract in its last month
+        int gold = GM.Gold;
+        WorldInfo.Instance.AdvanceDay();
+        Assert.Equal(gold - GM.GetDailyUpkeepCost(), GM.Gold);   // 4 members: 4 / 3 = 1 a day
+        Assert.Equal(1, GM.GetDailyUpkeepCost());
+
+        int salaries = GM.GetRoster().Where(c => (c.Contract.RemainingContractTime - 1) % 4 == 0).Sum(c => c.Contract.YearlySalaryAfterPerks);
+        int council = CouncilCost(), reports = GM.MonthlyReports.Count, before = GM.Gold;
+        int days = ToMonthsEnd();
+        GuildMonthlyReportData report = GM.MonthlyReports.Last();
+        Assert.Equal(reports + 1, GM.MonthlyReports.Count);
+        Assert.Equal(salaries, report.SalaryCosts);
+        Assert.Equal(days + 1, report.DailyUpkeep);
+        Assert.Equal(before - days - salaries - council, GM.Gold);
+
+        // the ended contract: its renewal talk, 12 months at 5% more
+        Assert.Equal("Here are my new contract terms I'd like you to look over.", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
+        int salary = ending.Contract.YearlySalaryBase;
+        Do("/key 1");
+        Assert.Equal(12, ending.Contract.RemainingContractTime);
+        Assert.True(ending.Contract.YearlySalaryBase >= Utility.RoundToInt(salary * 1.05f));
+        Assert.Contains(ending, GM.GetRoster());
+    }
+
+    [Fact]
+    public void G5_AMemberTheCompanyCannotPayLosesLoyaltyAndLeavesOnARefusal()
+    {
+        NewCampaign();
+        BaseClass unpaid = GM.GetRoster()[3];
+        unpaid.Contract.RemainingContractTime = 5;   // the yearly salary falls due at this month's end
+        Do("giveCoin -" + GM.Gold);
+        float loyalty = unpaid.Loyalty;
+        ToMonthsEnd();
+        Assert.Equal(loyalty - 40, unpaid.Loyalty);
+        Assert.StartsWith("Where's my money?", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
+        Do("/key 2");   // "Maybe it's best if we part ways here actually."
+        Assert.DoesNotContain(unpaid, GM.GetRoster());
+    }
+
+    [Fact]
+    public void G6_TheCouncilTeachesATraitSendsTheEmissaryAndIsPaidMonthly()
+    {
+        NewCampaign();
+        Do("giveCoin 3000");
+        GuildCouncilBattlemaster bm = GM.GuildCouncil.Battlemaster;
+        Assert.NotNull(bm);
+        Assert.NotNull(GM.GuildCouncil.Emissary);
+        BaseClass m = GM.GetRoster()[1];
+        int traits = m.GetTraits().Count;
+        Do("BattlemasterTeachTrait 1 Combat");   // no such trait category: the console says so
+        Assert.Empty(bm.CharactersLearningTraits);
+        Do("BattlemasterTeachTrait 1 Development", "SendEmissaryToCity andilon");
+        Assert.True(bm.IsLearningTrait(m));
+        int lastDay = bm.CharactersLearningTraits[0].LastDay;
+        int council = CouncilCost(), gold = GM.Gold, days = 0;
+        while (WorldInfo.Instance.CurrentDaySinceStartOfTime < lastDay || GM.GuildCouncil.Emissary.NextReputationDayCheck != -1)
+        {
+            int before = GM.Gold;
+            WorldInfo.Instance.AdvanceDay();
+            if (WorldInfo.Instance.CurrentDay == 1) Assert.Equal(before - 1 - council - GM.MonthlyReports.Last().SalaryCosts, GM.Gold);
+            Assert.True(++days < 150);
+        }
+        Assert.False(bm.IsLearningTrait(m));
+        Assert.Equal(traits + 1, m.GetTraits().Count);
+        Assert.Contains(NotificationManager.Instance.Notifications, n => n.Text.StartsWith("Your emissary has returned") && n.Text.Contains("Andilon"));
+    }
+
+    [Fact]
+    public void G7_AMentorChosenOnTheRosterRaisesTheStudentsXp()
+    {
+        NewCampaign();
+        Do("forceLevelUp 0", "/key G");   // Euric, 38, reaches level 5: old and able enough to teach
+        BaseClass mentor = GM.GetRoster(true)[0];
+        List<string> names = Shown("RosterCard(Clone)/Name");
+        BaseClass student = Member(names.Last());
+        float rate = GM.GetXpRate() * (student.AreWeRested() ? 1.25f : 1f) * (student.FatigueDays > 0 ? 0.75f : 1f);
+        int xp = student.XP;
+        student.AddXp(100, false);
+        Assert.Equal(Utility.RoundToInt(100 * rate), student.XP - xp);
+
+        Do("/click RosterCard(Clone)#" + names.Count, "/click Mentor");
+        Assert.Equal(new[] { mentor.CharacterInfo.FirstLastName }, Shown("MentorCandidate(Clone)/Name"));
+        Do("/click MentorCandidate(Clone)", "/key Return");
+        Assert.True(student.HasMentor);
+        Assert.Same(mentor, GM.ActiveMentorshipsStudent[student.UNIQUE_ID].Mentor);
+        xp = student.XP;
+        student.AddXp(100, false);
+        bool together = PartyManager.Instance.GetCurrentAliveParty(true, true).Contains(mentor);
+        Assert.Equal(Utility.RoundToInt(100 * rate * (together ? 1.25f : 1f) * 1.1f), student.XP - xp);
+
+        Do("/click Mentor");   // a second mentor is refused
+        Assert.StartsWith("This character is already someone's mentor", Shown("Popup(Clone)/Panel/Text").Single());
+    }
+}

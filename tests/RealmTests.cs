@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using IronOath.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The realm through the Player: its start-up from the shipped realm data (job W1), travel on the world map by
+// clicking a city and confirming (W2), the days passing with the calendar (W3), politics at the month's end (W4),
+// the cities' economy (W5) and the scourge dragon (W6).
+public class RealmTests
+{
+    static RealmSimManager Realm => RealmSimManager.Instance;
+    static WorldInfo World => WorldInfo.Instance;
+
+    static void NewCampaign()
+    {
+        UnityHost.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
+        Program.Start();
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(150);
+        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
+            Program.Handle(line);
+        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && World.WorldMap.WorldMapIsLoaded); i++)
+        {
+            UnityHost.PressKey("Space");
+            UnityHost.Run(100);
+        }
+        Assert.True(UnityHost.RunUntil(() => Realm.WorldFinishedLoading && World.WorldMap.WorldMapIsLoaded, 500));
+    }
+
+    static string Screen() => string.Join("\n", UnityHost.ScreenTexts().Select(t => t.text));
+
+    [Fact]
+    public void W1_W2_RealmStartsAndTheCompanyTravelsToAClickedCity()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign();
+
+        // W1: every city of the data, each with its kingdom, ruling house and faith; distances measured on the map
+        Assert.Equal(9, Realm.GetCities().Count);
+        foreach (string id in new[] { "NorthernHold", "Dragate", "Midland", "Westmire", "Redlands" })
+            Assert.Contains(Realm.GetKingdom(id).Capital, Realm.GetKingdom(id).counties);
+        CityDetails start = Realm.GetCityDetails("haestenhold"), terham = Realm.GetCityDetails("terham");
+        Assert.Equal("Andil", terham.Ruler.HouseNameDisplay);
+        Assert.Equal(Realm.GetCityDetails("andilon").Ruler, terham.kingdom.Capital.Ruler);
+        Assert.All(Realm.GetCities(), c => Assert.NotNull(c.MajorReligion));
+        float distance = Vector3.Distance(start.stageObject.transform.position, terham.stageObject.transform.position);
+        Assert.Equal(distance, start.DistanceBetweenCities.Find(d => d.City == terham).Distance, 1);
+        Assert.Equal(CityStatus.DESTROYED, Realm.GetCityDetails("wealden").Status);   // left in ruins by the last scourge
+
+        // W2: click a city, the travel popup estimates the days; cancelled, nothing moves
+        int day = World.CurrentDaySinceStartOfTime;
+        int estimate = Mathf.RoundToInt(distance / GuildManager.Instance.Upgrades.GetDistanceWeCanTravelInDay());
+        string question = "Travel to Terham? It will take about " + estimate + " days.";
+        Program.Handle("/click terham");
+        UnityHost.Run(5);
+        Assert.Contains(question, Screen());
+        Program.Handle("/key Escape");
+        UnityHost.Run(5);
+        Assert.DoesNotContain(question, Screen());
+        Assert.Equal(day, World.CurrentDaySinceStartOfTime);
+        Assert.Equal(start.stageObject.transform.position, World.PlayerMapIconTransform.position);
+
+        // confirmed, the days pass on the way and the company arrives at the town's gate
+        Program.Handle("/click terham");
+        UnityHost.Run(5);
+        Program.Handle("/key Return");
+        Assert.True(UnityHost.RunUntil(() => !World.IsSimRunning && World.CurrentDaySinceStartOfTime > day, 3000));
+        Assert.Equal(terham.stageObject.transform.position, World.PlayerMapIconTransform.position);
+        Assert.InRange(World.CurrentDaySinceStartOfTime - day, estimate - 5, estimate + 1);
+        UnityHost.Run(20);
+        Assert.Contains(texts(), t => t.path.EndsWith("TownHubScreen(Clone)/CityNameText") && t.text == "Terham");
+    }
+
+    static (string path, string text)[] texts() => UnityHost.ScreenTexts().ToArray();
+
+    [Fact]
+    public void W3_W4_W5_DaysTurnTheCalendarRunPoliticsAndTheEconomy()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign();
+        var months = 0;
+        EventManager.Instance.OnEndOfMonth += () => months++;
+        CityDetails terham = Realm.GetCityDetails("terham");
+        RulerPerson oldRuler = terham.Ruler.PersonInCharge;
+        oldRuler.Deathday = World.CurrentDaySinceStartOfTime;   // the ruler dies of old age at the month's end
+        float grain = terham.CityResources.GetResource(ResourceId.Grain).ResourceCur;
+        int month = World.CurrentMonth, year = World.CurrentYear;
+
+        for (int i = 0; i < 30; i++) Realm.SimulateDay();   // W3: a year is 4 months of 30 days
+        // W4: the ruler died at the month's end; the succession is under way in the house's cities
+        Assert.Equal(CauseOfDeath.NATURAL_CAUSES, oldRuler.CauseOfDeath);
+        Assert.Contains(World.GetActiveRegionalEvents("terham"), e => e.EventData.EventId == RegionalWorldEventEnum.Succession);
+
+        for (int i = 30; i < 120; i++) Realm.SimulateDay();
+        UnityHost.Run(5);
+        Assert.Equal(4, months);
+        Assert.Equal(month, World.CurrentMonth);
+        Assert.Equal(year + 1, World.CurrentYear);
+        Assert.Contains(texts(), t => t.path.EndsWith("DaysText") && t.text.Contains("Year " + (year + 1)));
+        // regional events were started in the cities over the year (only Wealden's ruins at the start)
+        Assert.True(Realm.GetCities().Count(c => World.GetActiveRegionalEvents(c.UniqueId).Count > 0) > 1);
+
+        // W5: the cities use and produce their goods day by day
+        Assert.NotEqual(grain, terham.CityResources.GetResource(ResourceId.Grain).ResourceCur);
+        // and a city short of grain buys it from a city that has plenty: goods one way, wealth the other
+        CityDetails andilon = Realm.GetCityDetails("andilon");
+        ResourceTracker need = terham.GetResource(ResourceId.Grain), stock = andilon.GetResource(ResourceId.Grain);
+        need.ResourceCur = 0;
+        stock.ResourceCur = stock.ResourceMax;
+        float wealth = andilon.GetResource(ResourceId.Wealth).ResourceCur;
+        terham.CityResources.RequestTradeDeal(ResourceId.Grain, andilon, 1f);
+        Assert.True(need.ResourceCur > 0);
+        Assert.Equal(stock.ResourceMax - need.ResourceCur, stock.ResourceCur, 2);
+        Assert.True(andilon.GetResource(ResourceId.Wealth).ResourceCur > wealth);
+    }
+
+    [Fact]
+    public void W6_TheScourgeAttacksACityAndEnds()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign();
+        ScourgeDragonManager scourge = Realm.ScourgeDragonManager;
+        Assert.Equal(ScourgeWorldState.None, scourge.WorldState);
+
+        scourge.ForceScourge("terham");   // as the Yarn command <<ForceScourge terham>> does
+        Assert.True(UnityHost.RunUntil(() => !World.WorldMap._animatingScourgeAttackCamera
+            && World.GetActiveRegionalEvents("terham").Any(e => e.EventData.EventId == RegionalWorldEventEnum.DragonAttack), 3000));
+        Assert.Equal(ScourgeWorldState.ScourgeActive, scourge.WorldState);
+        Assert.Contains(NotificationManager.Instance.Notifications, n => n.Text == "The dragon has attacked Terham");
+        Realm.SimulateDay();   // the next day every city lives under the scourge
+        Assert.All(Realm.GetCities(), c => Assert.Contains(World.GetActiveRegionalEvents(c.UniqueId), e => e.EventData.EventId == RegionalWorldEventEnum.Scourge));
+
+        CityDetails terham = Realm.GetCityDetails("terham");
+        // the second attack, 25 to 30 days later, goes to a neighbour of Terham; then the scourge is over
+        for (int i = 0; i < 30 && scourge.WorldState == ScourgeWorldState.ScourgeActive && !World.WorldMap._animatingScourgeAttackCamera; i++)
+        {
+            Realm.SimulateDay();
+            UnityHost.Step();
+        }
+        Assert.True(UnityHost.RunUntil(() => scourge.WorldState != ScourgeWorldState.ScourgeActive, 3000));
+        Assert.Contains(terham.NeighborCities, c => World.GetActiveRegionalEvents(c.UniqueId).Any(e => e.EventData.EventId == RegionalWorldEventEnum.DragonAttack));
+    }
+}

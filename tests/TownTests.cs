@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IronOath.Start;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Towns and the company's renown through the Player's scenes, prefabs and typed input (jobs G8 and G11 to G14):
+// company upgrades bought with renown, a town's hub and its services (merchant, infirmary, inn, bounty board).
+public class TownTests
+{
+    // a new campaign on the world map, the debug console on (as a user sets it in Options.json)
+    static void NewCampaign()
+    {
+        UnityHost.Reset();
+        Boot.ALLOW_DEBUG = false;   // as at a fresh launch: the options read by the last boot set it
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"),
+            JsonConvert.SerializeObject(new GameOptionsJsonObject { DebugEnabled = true }));
+        Program.Start();
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(150);
+        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
+            Program.Handle(line);
+        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && WorldInfo.Instance.WorldMap.WorldMapIsLoaded); i++)
+        {
+            UnityHost.PressKey("Space");   // through the intro text
+            UnityHost.Run(100);
+        }
+        Assert.True(WorldInfo.Instance.WorldMap.WorldMapIsLoaded);
+    }
+
+    static void Do(params string[] lines)
+    {
+        foreach (string line in lines) Program.Handle(line);
+        UnityHost.Run(60);
+    }
+
+    static void EnterTown(string city) => Do("/click " + city, "/click EnterCity");
+
+    // the text shown at the end of `path` (the last one so named), or null
+    static string Text(string path) => UnityHost.ScreenTexts().LastOrDefault(t => t.path.EndsWith(path)).text;
+
+    // clicks the first active T that `which` picks, as a click on it on screen
+    static void Click<T>(Func<T, bool> which) where T : Component
+    {
+        T target = UnityEngine.Object.FindObjectsOfType<T>().First(which);
+        Assert.True(UnityHost.Click(target.gameObject));
+        UnityHost.Run(10);
+    }
+
+    static void ClickPopupButton(string label) =>
+        Click<PopupButtonObject>(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == label);
+
+    [Fact]
+    public void G11_TownHubShowsTheCityAndItsServicesOpenInside()
+    {
+        NewCampaign();
+        Do("/click haestenhold");
+        Assert.Equal("Haestenhold", Text("TownHubScreen(Clone)/CityNameText"));
+        Assert.Equal("Northern Hold", Text("TownHubScreen(Clone)/KingdomText"));
+        Assert.Equal("Peaceful", Text("Status/Value"));
+        Assert.Equal("Haest", Text("RulingHouse/Value"));
+        Assert.Contains("Iron", Text("MainExport/Value"));
+
+        Do("/click EnterCity");
+        Assert.True(CityViewerController.Instance.IsInCity);
+        Assert.Equal("haestenhold", CityViewerController.Instance.InsideTownHubScreen.City.UniqueId);
+        Assert.Equal("Haestenhold", Text("InTownHubScreen(Clone)/CityNameText"));
+        Do("/click Tavern");
+        Assert.Equal("Buy A Round", Text("TownInnScreen(Clone)/BuyRoundText"));
+        Do("/click Exit");
+        UnityHost.Run(100);
+        Assert.False(CityViewerController.Instance.IsInCity);
+
+        // a second town: the company moves to Andilon, where the citizens think well of it
+        Do("travelTo andilon", "/click andilon");
+        Assert.Equal("Andilon", Text("TownHubScreen(Clone)/CityNameText"));
+        Assert.Equal("Friendly", Text("TownHubScreen(Clone)/CitizenMeter/Text"));
+    }
+
+    [Fact]
+    public void G12_MerchantSellsAtTheCityPriceAndBuysBack()
+    {
+        NewCampaign();
+        EnterTown("haestenhold");
+        Do("/click Merchant");
+        CityDetails city = GuildManager.Instance.GetCurrentCity();
+        int gold = GuildManager.Instance.Gold, cityCoin = city.CoinOnHand;
+        InvItemGraphic ware = UnityEngine.Object.FindObjectsOfType<InvItemGraphic>()
+            .First(g => g.item != null && g.GetComponentInParent<TioScrollRect>().name == "StoreScrollList");
+        string id = ware.item.uniqueID;
+        int price = Utility.RoundToInt(ware.item.GetCost(false, true) * (1f - city.GetReputationDiscount()));
+        Assert.True(UnityHost.Click(ware.gameObject));
+        UnityHost.Run(10);
+        Assert.Equal(gold - price, GuildManager.Instance.Gold);
+        Assert.Equal(cityCoin + price, city.CoinOnHand);
+        Assert.Contains(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == id);
+
+        // sold back from the stash: the merchant pays its sale value
+        InvItemGraphic mine = UnityEngine.Object.FindObjectsOfType<InvItemGraphic>()
+            .First(g => g.item != null && g.item.uniqueID == id && g.GetComponentInParent<TioScrollRect>().name == "StashScrollList");
+        int value = mine.item.GetCost(true, true);
+        Assert.True(UnityHost.Click(mine.gameObject));
+        UnityHost.Run(10);
+        Assert.Equal(gold - price + value, GuildManager.Instance.Gold);
+
+        // with no coin left nothing is sold
+        Do("giveCoin " + -GuildManager.Instance.Gold);
+        int stash = GuildManager.Instance.GuildInventoryItemsNotEquipped.Count;
+        Click<InvItemGraphic>(g => g.item != null && g.GetComponentInParent<TioScrollRect>().name == "StoreScrollList");
+        Assert.Equal(0, GuildManager.Instance.Gold);
+        Assert.Equal(stash, GuildManager.Instance.GuildInventoryItemsNotEquipped.Count);
+    }
+
+    [Fact]
+    public void G13_InfirmaryAdmitsForAFeeAndRestAtTheInnPassesTheDays()
+    {
+        NewCampaign();
+        Do("applyInjury");
+        BaseClass patient = GuildManager.Instance.GetRoster().First(c => c.GetInjuries().Count > 0);
+        EnterTown("haestenhold");
+        Do("/click Infirmary", "/click Patient(Clone)");
+        CityDetails city = GuildManager.Instance.GetCurrentCity();
+        int cost = patient.CostToTreatInjuries(city.GetReputationDiscount()), gold = GuildManager.Instance.Gold;
+        ClickPopupButton("Confirm");
+        Assert.Equal(gold - cost, GuildManager.Instance.Gold);
+        Assert.Contains(patient, city.Infirmary.Patients);
+
+        // a night at the inn for the tired company: the days pass and the fee is paid
+        Do("/click Close", "giveFatigue", "/click Tavern", "/click TextChoice1", "/click Rest");
+        float day = WorldInfo.Instance.TotalDaysPlayed;
+        gold = GuildManager.Instance.Gold;
+        ClickPopupButton("Confirm");
+        UnityHost.Run(400);
+        Assert.Equal(day + 1, WorldInfo.Instance.TotalDaysPlayed);
+        Assert.True(GuildManager.Instance.Gold < gold);
+    }
+
+    [Fact]
+    public void G14_BountyNoticeTakenCountsItsItemsAndPaysTheRewardShown()
+    {
+        NewCampaign();
+        EnterTown("haestenhold");
+        Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");
+        CachedBounty bounty = Assert.Single(GuildManager.Instance.ActiveBounties);
+        Assert.Empty(GuildManager.Instance.GetCurrentCity().BountyBoardNotices);
+        Assert.Equal("tio_furs", bounty.Bounty.BountyItem);
+
+        int gold = GuildManager.Instance.Gold;
+        Do("giveItem tio_furs " + (bounty.ProgressGoal - 1));
+        Assert.False(bounty.IsBountyFinished);
+        Do("giveItem tio_furs 1");
+        Assert.True(bounty.IsBountyFinished);
+        Assert.Equal("Bounty Complete", Text("AdvisorMessage(Clone)/mHeader"));
+        Do("/click Button0");
+        Assert.Empty(GuildManager.Instance.ActiveBounties);
+        // the reward shown on the notice (80), less the owners' share of income
+        Assert.InRange(GuildManager.Instance.Gold - gold, bounty.Rewards.goldReward * 9 / 10, bounty.Rewards.goldReward);
+        Assert.DoesNotContain(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_furs");
+    }
+
+    [Fact]
+    public void G8_RenownGrantsAPerkPointThatBuysATierAndItsBonus()
+    {
+        NewCampaign();
+        GuildUpgrades upgrades = GuildManager.Instance.Upgrades;
+        Do("giveRenown 99");
+        Assert.Equal((0, 0), (upgrades.RenownLevel, upgrades.PerkPoints));
+        Do("giveRenown 1");   // exactly the 100 the first level needs
+        Assert.Equal((1, 1), (upgrades.RenownLevel, upgrades.PerkPoints));
+
+        Do("/click Button1");   // the adviser's "Show me the upgrades"
+        Assert.Equal("Company Upgrades", Text("UpgradesScreen(Clone)/Header"));
+        Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
+        Assert.Equal((10, 0), (GuildManager.Instance.MaxRosterSize, upgrades.PerkPoints));
+        Do("/click Undo");
+        Assert.Equal((8, 1), (GuildManager.Instance.MaxRosterSize, upgrades.PerkPoints));
+        Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
+        Do("/click Apply");
+
+        // the next tier needs renown level 2 and a point: refused
+        Do("giveRenown 124");
+        Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
+        Assert.Equal((1, 10), (upgrades.RenownLevel, GuildManager.Instance.MaxRosterSize));
+        Do("giveRenown 1");
+        Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
+        Assert.Equal((2, 12), (upgrades.RenownLevel, GuildManager.Instance.MaxRosterSize));
+    }
+}
