@@ -1,6 +1,6 @@
-// The combat HUD prefabs (jobs B7, B10, B11): a party member's and an enemy's stat box and the end-of-combat screen,
-// as their saved Unity prefabs hold them. Only what the code finds by name, counts as children, or links back are said here; the texts, bars and
-// icons the boxes fill are the Unity stand-in's placeholders.
+// The combat HUD prefabs (jobs B7, B10, B11): a party member's and an enemy's stat box and the end-of-combat
+// screen, as their saved Unity prefabs hold them. Only what the code finds by name, counts as children, links back
+// to or runs before showing it is said here; the texts, bars and icons they fill are the Unity stand-in's placeholders.
 using UnityEngine;
 using UnityEngine.UI;
 using static IronOath.Start.Build;
@@ -10,25 +10,19 @@ namespace IronOath.Start
     static class CombatHudPrefabs
     {
         public const string PostCombat = "Prefabs/UI/Combat/PostCombatScreen.prefab", UiBlocker = "Prefabs/UI/UiBlocker.prefab";
-        const string PartyXp = "Prefabs/UI/Combat/EndOfCombatPartyXPGet.prefab", LootItem = "Prefabs/UI/Combat/LootItem.prefab";
+        const string PartyXp = "Prefabs/UI/Combat/EndOfCombatPartyXPGet.prefab";
 
         public static void Register()
         {
             UnityHost.RegisterPrefab(PostCombat, BuildPostCombat);
             // GlobalPrefabs.UiBlocker: the full-screen image a modal screen is put under (GlobalPrefabs.CreateUiBlocker)
             UnityHost.RegisterPrefab(UiBlocker, () => Image(null, "UiBlocker").gameObject);
-            UnityHost.RegisterPrefab(PartyXp, () =>   // a survivor's XP panel: its portrait (the rest are placeholders)
+            UnityHost.RegisterPrefab(PartyXp, () =>   // a survivor's XP panel: its portrait and XP meter (the rest are placeholders)
             {
                 GameObject g = Go("EndOfCombatPartyXPGet", null, true);
                 EndOfCombatPartyXPGet panel = g.AddComponent<EndOfCombatPartyXPGet>();
                 Set(panel, "Portrait", Go("Portrait", g.transform, true).AddComponent<TioPortraits>());
-                panel.TioSR = Off<TioScrollRect>(g.transform);
-                return g;
-            });
-            UnityHost.RegisterPrefab(LootItem, () =>   // a looted item's slot in the list (its icon and count are placeholders)
-            {
-                GameObject g = Go("LootItem", null, true);
-                g.AddComponent<InvItemGraphic>().TioSR = Off<TioScrollRect>(g.transform);
+                Set(panel, "XpMeter", Go("XpMeter", g.transform, true).AddComponent<TioMeter>());
                 return g;
             });
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/TioPlayerStats.prefab", () => StatBox<PlayerStatsUI>("TioPlayerStats"));
@@ -46,25 +40,13 @@ namespace IronOath.Start
             TioScrollRect list = loot.AddComponent<TioScrollRect>();
             list.content = (RectTransform)Go("Content", loot.transform, true).transform;
             Set(ui, "ScrollRect", list);
-            Set(ui, "ListItemPrefab", Prefab(LootItem));
             Set(ui, "Layout", Go("Layout", g.transform, true).AddComponent<HorizontalLayoutGroup>());
-            foreach (string f in new[] { "CurrentHighlight", "CurrentSelection" })   // set when an item is highlighted
-                Set(list, f, Off<InvItemGraphic>(loot.transform));
             Set(ui, "EndOfCombatPartyXPGetPrefab", Prefab(PartyXp).GetComponent<EndOfCombatPartyXPGet>());
             Button(g.transform, "Continue", ui, nameof(PostCombatUI.CloseScreen));
             return g;
         }
 
-        /// <summary>An inactive object holding a T: a link the saved prefab leaves empty (GridListItem.Awake sets
-        /// its list), so that no live placeholder is made for it.</summary>
-        static T Off<T>(Transform parent) where T : Component
-        {
-            GameObject g = Go("(none)", parent, true);
-            g.SetActive(false);
-            return g.AddComponent<T>();
-        }
-
-        /// <summary>A stat box: its name text, the portrait that links back to the box, and the bleed-out pips
+        /// <summary>A stat box: its name text, the face, the portrait that links back to the box, and the bleed-out pips
         /// (six slots, as many as a character has, each with the filled pip as its first child).</summary>
         static GameObject StatBox<T>(string name) where T : PlayerStatsUI
         {
@@ -72,6 +54,7 @@ namespace IronOath.Start
             g.AddComponent<CanvasGroup>();
             T box = g.AddComponent<T>();
             Tmp(g.transform, "CharacterName");
+            Set(box, "PlayerIcon", Go("PlayerIcon", g.transform, true).AddComponent<TioPortraits>());
             CharacterPortraitUI portrait = Go("CharacterPortrait", g.transform, true).AddComponent<CharacterPortraitUI>();
             Set(portrait, "TioPlayerStats", box);
             Set(box, "CharacterPortrait", portrait);

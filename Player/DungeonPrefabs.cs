@@ -1,5 +1,5 @@
-// What the dungeon map's prefabs hold, as their saved prefabs would: the expedition summary shown when the dungeon is
-// left (ExitDungeonUi), with its Continue button (first the party, then the objectives, then back to the world map).
+// What the dungeon map's prefabs hold, as their saved prefabs would: the way out (Exit) and the expedition summary
+// shown when the dungeon is left (ExitDungeonUi), with its Continue button (first the party, then the objectives, then back to the world map).
 // Its other serialized fields (lists, texts) are filled by the Unity stand-in's blank placeholders.
 using UnityEngine;
 using static IronOath.Start.Build;
@@ -10,8 +10,20 @@ namespace IronOath.Start
     {
         public const string ExpeditionSummary = "Prefabs/UI/Dungeon/ExpeditionSummary/ExpeditionSummary.prefab";
 
+        /// <summary>ExitDungeonUi.ExitAnimPrefab: the way out that opens when the dungeon is done, an Exit button.</summary>
+        public const string ExitAnim = "Prefabs/UI/Dungeon/ExitDungeon.prefab";
+
         public static void Register()
         {
+            UnityHost.RegisterPrefab(ExitAnim, () =>
+            {
+                GameObject g = Go("ExitDungeon", null, true);
+                GameObject exit = Go("Exit", g.transform, true);
+                exit.AddComponent<UnityEngine.UI.Image>();
+                exit.AddComponent<UnityEngine.UI.Button>();
+                Tmp(exit.transform, "Text", "Exit");
+                return g;
+            });
             UnityHost.RegisterPrefab(ExpeditionSummary, BuildExpeditionSummary);
         }
 

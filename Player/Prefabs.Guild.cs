@@ -16,6 +16,7 @@ namespace IronOath.Start
         public const string RosterGear = "Prefabs/UI/Guild/RosterGear.prefab";
         public const string LevelUp = "Prefabs/UI/Screens/LevelUpScreen.prefab";
         public const string AbilityUpgrades = "Prefabs/UI/Guild/GuildCharacterAbilityUpgradesScreen.prefab";
+        public const string ItemHover = "Prefabs/UI/Items/ItemDescriptionCondensedHover.prefab";
         public const string MentorSelector = "Prefabs/UI/Guild/GuildMentorSelectorScreen.prefab";
         public const string ContractNegotiations = "Prefabs/UI/Screens/ContractNegotiationsScreen.prefab";
 
@@ -55,6 +56,9 @@ namespace IronOath.Start
             Set(storage, "ItemsScrollRect", List(storage.transform, "Items"));
             Set(storage, "ListItemPrefab", ItemSlot<EquipScreenItemGraphic>("Item", null).gameObject);
             Set(storage, "SortHint", Hint(storage.transform, "SortHint"));
+            TextWithTooltip filter = Go("FilterName", storage.transform, true).AddComponent<TextWithTooltip>();
+            filter.Text = filter.gameObject.AddComponent<TextMeshProUGUI>();
+            Set(storage, "FilterName", filter);
             Set(storage, "ItemDescriptionComponent", ItemDetails(storage.transform));
             Set(storage, "RepairPrefab", RepairScreen());
             foreach (string f in new[] { "All", "Weapons", "Armor", "Accessories", "Resources", "Other" })
@@ -89,7 +93,9 @@ namespace IronOath.Start
             TioScrollRect attributes = List(t, "AttributesScrollRect");
             Set(d, "AttributesScrollRect", attributes);
             foreach (string f in new[] { "Physique", "Finesse", "Toughness", "Conviction", "Insight", "Mind" })
-                Set(d, f, Go(f, attributes.content, true).AddComponent<AttributeListItem>());
+                Set(d, f, Attribute<AttributeListItem>(attributes.content, f));
+            foreach (string f in new[] { "HP", "Pwr", "Morale", "CritChance", "CritDmg", "Acc", "Def", "Perception", "Evasion", "Speed", "Move", "Sprint" })
+                Set(d, f, Attribute<AttributeListItem>(t, f));
             return d.gameObject;
         }
 
@@ -122,14 +128,14 @@ namespace IronOath.Start
             Set(s, "AttributesScrollRect", attributes);
             foreach (string stat in new[] { "STR", "DEX", "CON", "CHA", "WIS", "INT" })
             {
-                GameObject row = Go(stat, attributes.content, true);
-                LevelUpAttributeListItem item = row.AddComponent<LevelUpAttributeListItem>();
-                Set(item, "Value", Tmp(row.transform, "Value"));
-                Button(row.transform, "Add", item, nameof(LevelUpAttributeListItem.OnAddPointButton));
-                Set(item, "UndoButton", Button(row.transform, "Undo", item, nameof(LevelUpAttributeListItem.OnUndo)));
-                item.RT = (RectTransform)row.transform;
-                item.TioSR = None<TioScrollRect>(row.transform);
+                LevelUpAttributeListItem item = Attribute<LevelUpAttributeListItem>(attributes.content, stat);
+                Button(item.transform, "Add", item, nameof(LevelUpAttributeListItem.OnAddPointButton));
+                Set(item, "UndoButton", Button(item.transform, "Undo", item, nameof(LevelUpAttributeListItem.OnUndo)));
             }
+            foreach (string f in new[] { "HPItem", "SpiritItem", "AtkItem", "CritChanceItem", "CritDamageItem", "AccItem", "DefItem", "EvaItem", "SpdItem", "MovItem", "PerceptionItem" })
+                Set(s, f, Attribute<AttributeListItem>(g.transform, f));
+            Set(s, "Portrait", Portrait(g.transform));
+            Set(s, "XpMeter", Meter(g.transform, "XpMeter"));
             var icons = new AbilityIcon[6];
             for (int i = 0; i < icons.Length; i++)
             {
@@ -172,6 +178,8 @@ namespace IronOath.Start
             m.TioSR = None<TioScrollRect>(item.transform);
             Set(s, "ListItemPrefab", item);
             Set(s, "EndMentorshipButton", Button(g.transform, "EndMentorship", s, nameof(GuildMentorSelectorScreen.OnEndMentorshipButton)));
+            Set(s, "Level", Level(g.transform));
+            Set(s, "Portrait", Portrait(g.transform));
             return g;
         }
 
@@ -186,12 +194,12 @@ namespace IronOath.Start
             TextWithTooltip cost = Go("Cost", g.transform, true).AddComponent<TextWithTooltip>();
             cost.Text = Tmp(cost.transform, "Text");
             Set(r, "Cost", cost);
-            CharacterLevelObject level = Go("Level", g.transform, true).AddComponent<CharacterLevelObject>();
-            Set(level, "Level", Tmp(level.transform, "Text"));
-            Set(r, "Level", level);
+            Set(r, "Level", Level(g.transform));
+            Set(r, "Portrait", Portrait(g.transform));
             Set(r, "Details", Button(g.transform, "RosterDetailsButton", r, nameof(RecruitCompactListItem.GetAdditionalInfo)).gameObject.AddComponent<UiElementWithTooltip>());
             r.RT = (RectTransform)g.transform;
             r.TioSR = None<TioScrollRect>(g.transform);
+            Widgets(r);   // its portrait
             Set(inn.GetComponent<TownInnScreen>(), "ListItemPrefab", r);
             return inn;
         }
@@ -225,7 +233,30 @@ namespace IronOath.Start
             GameObject g = Go("RepairItemScreen", null, true);
             RepairItemScreen r = g.AddComponent<RepairItemScreen>();
             Set(r, "RepairButton", Button(g.transform, "Repair", r, nameof(RepairItemScreen.OnApply)));
+            Set(r, "MatSelector", Selector(g.transform, "MatSelector"));
+            Set(r, "ScrapSelector", Selector(g.transform, "ScrapSelector"));
+            foreach (string f in new[] { "ItemGraphic", "RepairMat", "ScrapItem" })
+                Set(r, f, ItemSlot<InvItemGraphic>(f, g.transform));
             Button(g.transform, "Close", r, nameof(RepairItemScreen.OnClose));
+            return g;
+        }
+
+        /// <summary>The item's tooltip shown while the pointer is over its slot: its panel, texts, repair hints.</summary>
+        static GameObject BuildItemHover()
+        {
+            GameObject g = Go("ItemDescriptionCondensedHover", null, true);
+            ItemDescriptionCondensedHover h = g.AddComponent<ItemDescriptionCondensedHover>();
+            Transform panel = Go("Panel", g.transform, true).transform;
+            h.RepairContainer = Go("RepairContainer", panel, true);
+            h.RepairHint = Hint(h.RepairContainer.transform, "RepairHint");
+            h.AltRepairHint = Hint(h.RepairContainer.transform, "AltRepairHint");
+            GameObject item = Go("Item", panel, true);
+            InvItemGraphic slot = item.AddComponent<InvItemGraphic>();
+            Set(slot, "Icon", Image(item.transform, "Icon"));
+            Set(slot, "Count", Tmp(item.transform, "Count"));
+            slot.BrokenIcon = Image(item.transform, "BrokenIcon").gameObject;
+            slot.TioSR = None<TioScrollRect>(item.transform);
+            Set(h, "ItemGraphic", slot);
             return g;
         }
 
@@ -251,7 +282,56 @@ namespace IronOath.Start
                 Set(slot, f, Go(f, g.transform, true));
             slot.RT = (RectTransform)g.transform;
             slot.TioSR = None<TioScrollRect>(g.transform);
+            slot.TooltipPrefab = Prefab(ItemHover);
             return slot;
+        }
+
+        /// <summary>A line of a member's attributes: its name, value and bonus, with their tooltips.</summary>
+        static T Attribute<T>(Transform parent, string name) where T : SimpleListItem
+        {
+            GameObject g = Go(name, parent, true);
+            T item = g.AddComponent<T>();
+            Set(item, "Text", Tmp(g.transform, "Text"));
+            Set(item, "Value", Tmp(g.transform, "Value"));
+            if (item is AttributeListItem)
+            {
+                Set(item, "Bonus", Tmp(g.transform, "Bonus"));
+                foreach (string f in new[] { "Tooltip", "LabelTooltip", "IconTooltip" })
+                    Set(item, f, Go(f, g.transform, true).AddComponent<UiElementWithTooltip>());
+            }
+            else
+                foreach (string f in new[] { "Tooltip1", "Tooltip2" })
+                    Set(item, f, Go(f, g.transform, true).AddComponent<UiElementWithTooltip>());
+            item.RT = (RectTransform)g.transform;
+            item.TioSR = None<TioScrollRect>(g.transform);
+            return item;
+        }
+
+        /// <summary>A meter (XP): its text, the bar and its fill.</summary>
+        static TioMeter Meter(Transform parent, string name)
+        {
+            TioMeter m = Go(name, parent, true).AddComponent<TioMeter>();
+            Set(m, "Text", Tmp(m.transform, "Text"));
+            foreach (string f in new[] { "Fill", "Rect", "FillAnim" }) Set(m, f, Go(f, m.transform, true).transform);
+            return m;
+        }
+
+        static CharacterLevelObject Level(Transform parent)
+        {
+            CharacterLevelObject level = Go("Level", parent, true).AddComponent<CharacterLevelObject>();
+            Set(level, "Level", Tmp(level.transform, "Text"));
+            return level;
+        }
+
+        /// <summary>A member's portrait: its image layers, face to apparel.</summary>
+        static TioPortraits Portrait(Transform parent)
+        {
+            GameObject g = Go("Portrait", parent, true);
+            TioPortraits p = g.AddComponent<TioPortraits>();
+            foreach (string f in new[] { "Background", "Face", "Aging", "Eyes", "Scars", "Tattoos", "Eyebrows", "Hair", "Apparel", "FacialHair", "ApparelTop" })
+                Set(p, f, Image(g.transform, f));
+            Set(p, "Group", g.AddComponent<CanvasGroup>());
+            return p;
         }
 
         /// <summary>An inactive object holding a T: stands for a link the saved prefab leaves empty, where the Unity
@@ -317,6 +397,10 @@ namespace IronOath.Start
             foreach (string f in new[] { "Name", "ExtraInfo", "Available", "Injuries", "CostAndLoyalty", "ClassIcon" })
                 Set(card, f, Tmp(g.transform, f));
             card.transform.Find("CostAndLoyalty").gameObject.AddComponent<UiElementWithTooltip>();
+            Set(card, "XpMeter", Meter(g.transform, "XpMeter"));
+            Set(card, "Portrait", Portrait(g.transform));
+            Set(card, "LevelUpIcon", Image(g.transform, "LevelUpIcon").gameObject.AddComponent<PlayerStatsUiLevelUpIcon>());
+            Set(card, "EditButton", Button(g.transform, "Edit", card, nameof(GuildMemberRosterCard.OnEditButton)));
             card.RT = (RectTransform)g.transform;
             card.TioSR = None<TioScrollRect>(g.transform);   // set by its Awake to the list it is in
             return g;

@@ -36,6 +36,7 @@ namespace IronOath.Start
                 [Global] = BuildGlobal,
                 ["Prefabs/UI/Screens/DifficultyOptionsScreen.prefab"] = BuildDifficultyOptionsScreen,
                 [LevelUp] = BuildLevelUpScreen,
+                [ItemHover] = BuildItemHover,
                 [AbilityUpgrades] = BuildAbilityUpgrades,
                 [MentorSelector] = BuildMentorSelector,
                 [ContractNegotiations] = BuildContractNegotiations,
@@ -156,9 +157,9 @@ namespace IronOath.Start
             // when the world map is not shown; WorldMapCanvasUi shows it when the world map scene opens
             GameObject view = Go("WorldView", g.transform);
             systems.WorldViewGameObject = view;
-            // the A* point graph's root holds the cities and the path and sea nodes; the code parks the nodes a
-            // path must not pass through under DisabledNodes while it searches
-            Transform graph = Go("MapGraph", view.transform).transform;
+            // the map's path nodes (WorldMap.PathNodesParent), the A* point graph's root: the cities, factions and
+            // the sea nodes; the code parks the nodes a path must not pass through under DisabledNodes while it searches
+            Transform graph = Go("PathNodes", view.transform).transform;
             Go("AStar", view.transform).AddComponent<AstarPath>().data.pointGraph.root = graph;
             realm.DisabledNodes = Go("DisabledNodes", view.transform).transform;
             Go("_SEA", graph);
@@ -168,7 +169,7 @@ namespace IronOath.Start
             realm.InvisibleDistanceMarker = Go("InvisibleDistanceMarker", view.transform).AddComponent<AIPath2DWorldMapPlayer>();
             world.PlayerMapIconTransform = party.transform;
             // the map's city and faction nodes, one per city and faction of the realm data, named by its id
-            Transform nodes = Go("Cities", graph).transform;
+            Transform nodes = graph;
             int i = 0;
             foreach (CitiesJson city in Read<CitiesJson>("WorldSim/cities.json"))
                 Node(nodes, city.Id, "City", i++).AddComponent<CityStageObject>().CanClickToTravelTo = true;
@@ -181,7 +182,7 @@ namespace IronOath.Start
                 Go("Glow", f.Lights.transform).AddComponent<SpriteRenderer>();
             }
             WorldMap map = view.AddComponent<WorldMap>();
-            map.PathNodesParent = Go("PathNodes", graph).transform;
+            map.PathNodesParent = graph;
             QuestPrefabs.AddQuestSites(map, nodes);
             Go("TempTravelPathVisual", view.transform, false, "TempTravelPathVisual");   // the marks of the path shown while choosing
             map.OffscreenIndicatorPrefab = Prefab(OffscreenIndicator);

@@ -80,7 +80,14 @@ namespace IronOath.Start
             UnityHost.Step();
         }
 
+        // Like Unity, an exception from the game's handlers is logged and the run goes on.
         public static void Handle(string line)
+        {
+            try { Dispatch(line); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+
+        static void Dispatch(string line)
         {
             line = line.Trim();
             if (line.Length == 0) return;

@@ -170,7 +170,7 @@ namespace IronOath.Start
             Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
             Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
             Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
-            Go("CellGrid").AddComponent<CellGrid>();
+            Go("CellGrid").AddComponent<CellGrid>().HexagonPrefab = null;   // None: CellGrid makes its plain hexes
 
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;
@@ -192,7 +192,15 @@ namespace IronOath.Start
             foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
                 Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
             target.AddComponent<TargetStatsUI>();
-            Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            // the quest's title and objectives in the corner, and the way out shown when the dungeon is done
+            ObjectiveTrackerUi tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            tracker.QuestTitleUi = Go("QuestTitleUi", tracker.transform, true).AddComponent<ObjectiveTitleUI>();
+            foreach (string name in new[] { "QuestTitleText", "QuestObjectiveText", "Difficulty" })
+                Set(tracker.QuestTitleUi, name, Tmp(tracker.QuestTitleUi.transform, name));
+            ExitDungeonUi exit = Go("ExitDungeonUi", c, true).AddComponent<ExitDungeonUi>();
+            Set(exit, "Group", exit.gameObject.AddComponent<CanvasGroup>());
+            exit.ExitAnimPrefab = Prefab(DungeonPrefabs.ExitAnim);
+            Go("HoverTooltips", Go("UiTooltip", c, true, "UiTooltip").transform, true);   // the layer tooltips go on
             Go("PlayerInventory", c, true).AddComponent<PlayerInventory>();   // the use-item window, closed at each turn's end
             Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
             CanvasGroup fader = Group(c, "Fader", 0f);
@@ -209,18 +217,18 @@ namespace IronOath.Start
             // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
             TioDungeons dungeon = systems.AddComponent<TioDungeons>();
             dungeon.PartyFigures = Path(systems.transform, "PartyFigures/Image/PartyImage").transform.parent.parent;
+            dungeon.ExitDungeonUi = exit;
             dungeon.CharacterPointerAllyPrefab = dungeon.CharacterPointerEnemyPrefab = Prefab(CombatPrefabs.Pointer);
             dungeon.PartyFigures.gameObject.AddComponent<Animator>();   // hides the figure ("Visible") while a tile's stage shows
-            // set only at run time (None in the saved scene): the time-mod popup shown and the tile under the pointer;
-            // held by an inactive object until the scene is up, so that the stand-in puts no live placeholder there
+            // set only at run time (None in the saved scene): the time-mod popup shown, the tile under the pointer and
+            // the town's info bar; links to destroyed objects read as None, and the stand-in puts no placeholder there
             GameObject none = Go("(none)");
             none.SetActive(false);
             time.TimeModPopup = none.AddComponent<NewTimeModPop>();
             dungeon.CurHighlightedTile = none.AddComponent<TioDungeonTile>();
+            dungeon.WorldInfoUi = none.AddComponent<WorldInfoUi>();
+            UnityEngine.Object.DestroyImmediate(none);
             systems.SetActive(true);
-            UnityEngine.Object.Destroy(none);
-            time.TimeModPopup = null;
-            dungeon.CurHighlightedTile = null;
             UnityEngine.Object.Destroy(dungeon.LastNonEndCapTile.gameObject);   // and the last tile walked through
             dungeon.LastNonEndCapTile = null;
         }

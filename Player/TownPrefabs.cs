@@ -26,6 +26,13 @@ namespace IronOath.Start
             {
                 GameObject g = TownScreen<MerchantScreen>("MerchantScreen", "OnClose", "OnRepairAll");
                 Set(g.GetComponent<MerchantScreen>(), "MerchantCompareListItemPrefab", Row<RosterMarketCompareListItem>("Member"));
+                // a ware or stash item, and the description shown while the pointer is over it
+                GameObject item = Row<InvItemGraphic>("Item");
+                GameObject tooltip = Go("ItemTooltip", null, true);
+                Go("Panel", tooltip.transform, true);
+                Widgets(tooltip.AddComponent<ItemDescriptionCondensedHover>());
+                item.GetComponent<InvItemGraphic>().TooltipPrefab = tooltip;
+                Set(g.GetComponent<MerchantScreen>(), "ListItemPrefab", item);
                 return g;
             });
             UnityHost.RegisterPrefab(Inn, () => Prefabs.Recruits(TownScreen<TownInnScreen>("TownInnScreen", "OnClose", "OnRest", "OnBuyRound", "OnRecruitNewMember")));
@@ -61,7 +68,8 @@ namespace IronOath.Start
         }
 
         // the small UI parts screens and list rows call into (labels, meters, hints, tabs, portraits): made as children
-        // where the prefab holds them, as the stand-in leaves an unset game behaviour idle
+        // with their own parts (texts, images, objects), as the saved prefab holds them; the stand-in leaves an unset
+        // game behaviour idle, and a parent's Awake runs before its children fill their own placeholders
         static readonly Type[] WidgetTypes = { typeof(LabelAndValueButton), typeof(TioMeter), typeof(LinkText), typeof(UiHintObject),
             typeof(TioTabs), typeof(TioPortraits), typeof(CharacterLevelObject), typeof(UiElementWithTooltip), typeof(InvItemGraphic) };
 
@@ -69,13 +77,23 @@ namespace IronOath.Start
         {
             for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Array.IndexOf(WidgetTypes, f.FieldType) >= 0 && f.GetValue(c) == null
-                        && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                {
+                    if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(UiHintObject)) f.SetValue(c, Hint(c.transform, f.Name));
+                    else if (Array.IndexOf(WidgetTypes, ft) >= 0 && depth < 2)
                     {
-                        Component w = Go(f.Name, c.transform, true).AddComponent(f.FieldType);
+                        Component w = Go(f.Name, c.transform, true).AddComponent(ft);
                         if (w is TioMeter || w is TioPortraits) w.gameObject.AddComponent<UiElementWithTooltip>();
-                        f.SetValue(c, depth < 1 ? Widgets(w, depth + 1) : w);
+                        f.SetValue(c, Widgets(w, depth + 1));
                     }
+                    else if (depth > 0 && ft == typeof(GameObject)) f.SetValue(c, Go(f.Name, c.transform, true));
+                    else if (depth > 0 && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Assembly != typeof(GuildManager).Assembly)
+                    {
+                        GameObject g = Go(f.Name, c.transform, true);
+                        f.SetValue(c, typeof(Transform).IsAssignableFrom(ft) ? g.transform : g.AddComponent(ft));
+                    }
+                }
             return c;
         }
 
@@ -145,11 +163,12 @@ namespace IronOath.Start
         public static GameObject History(GuildHistoryScreen s)
         {
             Transform t = s.transform;
+            Widgets(s);
             Set(s, "AchievementsScrollRect", List(t, "Achievements"));
             Set(s, "GuildNameInput", Input(t, "GuildNameInput"));
             Labelled(t, "Rename", s, nameof(GuildHistoryScreen.OnNameUpdate));
             Labelled(t, "RosterHistory", s, nameof(GuildHistoryScreen.OnRosterHistory));
-            GuildMemberHistoryScreen members = Screen<GuildMemberHistoryScreen>("MemberHistoryScreen", s.GuildManagementUiScreen);
+            GuildMemberHistoryScreen members = Widgets(Screen<GuildMemberHistoryScreen>("MemberHistoryScreen", s.GuildManagementUiScreen));
             Set(members, "ScrollRect", List(members.transform, "Members"));
             Set(members, "HistoryRect", List(members.transform, "MemberHistory"));
             Labelled(members.transform, "CompanyHistory", members, nameof(GuildMemberHistoryScreen.GoToHistory));
@@ -167,6 +186,7 @@ namespace IronOath.Start
         /// <summary>The reputation tab (job G9): the list of cities, houses or factions with its scrollbar, a button each.</summary>
         public static GameObject Reputation(GuildReputationScreen s)
         {
+            Widgets(s);
             TioScrollRect list = List(s.transform, "Reputations");
             list.verticalScrollbar = Go("Scrollbar", list.transform, true).AddComponent<Scrollbar>();
             Set(s, "Tsr", list);
@@ -211,6 +231,7 @@ namespace IronOath.Start
             Widgets(item);
             item.TioSR = None<TioScrollRect>(patient.transform);   // set by its Awake to its list
             Set(g.GetComponent<InfirmaryScreen>(), "PatientListItem", item);
+            Set(g.GetComponent<InfirmaryScreen>(), "ListItemPrefab", Row<InfirmaryBedListitem>("Bed"));
             return g;
         }
 

@@ -1,69 +1,123 @@
-using System;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// Jobs B7 to B11 through the Player: the prologue's fight (the third room of its dungeon, reached by clicking the
+// rooms, DungeonMapTests) is started with the deployment's Start button; then injuries, knockdown and death (B7), a
+// fire on a cell (B8), fleeing (B9), the end of the fight with its XP and loot (B10) and the HUD (B11).
 public class CombatEndTests
 {
-    readonly ITestOutputHelper output;
-    public CombatEndTests(ITestOutputHelper o) { output = o; }
+    static CombatEngineTIO Engine => CombatEngineTIO.Instance;
 
-    static void BootToPrologueDungeon()
+    static void StartThePrologueFight()
     {
-        //UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "Dungeon"; i++)
+        DungeonMapTests.NewCampaign(false);
+        Program.Handle("/click MapTileNormal(Clone)#2");   // the cart's event on the way
+        UnityHost.Run(300);
+        for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+        Program.Handle("/click TextChoice0");
+        UnityHost.Run(300);
+        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+        Program.Handle("/click MapTileNormal(Clone)#3");   // the fight's room
+        UnityHost.Run(600);
+        Assert.True(Engine.IsCombatActive);
+        Program.Handle("/click StartCombat");   // ends the deployment
+        UnityHost.Run(300);
+        Assert.Equal(GameState.Combat, StateManager.Instance.CurrentGameState);
+    }
+
+    static string[] Texts(string pathEnd) =>
+        UnityHost.ScreenTexts().Where(t => t.path.EndsWith(pathEnd)).Select(t => t.text).ToArray();
+
+    static void Hit(BaseClass target, float amount) =>
+        target.TakeDamage((BaseSkill)null, ResistType.SLASHING, amount, Engine.GetEnemies()[0], false);
+
+    [Fact]
+    public void B7_B8_B10_B11_AFightWithAKnockdownADeathAndAFireIsWonForXpAndLoot()
+    {
+        if (Isolated.Run()) return;
+        StartThePrologueFight();
+        var party = PartyManager.Instance.GetCurrentAliveParty().ToList();
+        int enemies = Engine.GetEnemies().Count;
+
+        // B11: a stat box per member (name, HP) and per enemy
+        Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
+        Assert.Contains(party[0].GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP).ToString(), Texts("TioPlayerStats(Clone)/HpText"));
+        Assert.Equal(enemies, Texts("EnemyStats(Clone)/CharacterName").Length);
+
+        // B8: fire on a member's cell burns him at the start of his turn; it goes out when the fight ends
+        BaseClass burnt = party[3];
+        burnt.StageObject.Cell.ApplyFireToCell(HexDirection.LEFT, 3);
+        Assert.Single(Engine.EffectedTiles);
+        EventManager.Instance.TriggerOnStartCombatTurnEvent(burnt);
+        System.Console.WriteLine("DBG cell=" + (Engine.EffectedTiles[0].OurCell == burnt.StageObject.Cell) + " deb=" + string.Join(",", burnt.CurrentDebuffs.Select(d => d.Name + ":" + d.Type)) + " wet=" + burnt.HasDebuff(ResistType.WET) + " alive=" + burnt.IsAlive + " cb=" + (Engine.EffectedTiles[0].OnStartCombatTurn != null));
+        Assert.True(burnt.HasDebuff(ResistType.BURN));
+
+        // B7: a hit to 0 HP knocks down, costs a bleed-out pip and injures; the HUD shows the pips
+        BaseClass downed = party[1];
+        Hit(downed, downed.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
+        UnityHost.Run(20);
+        Assert.True(downed.IsKnockedDown && downed.IsAlive);
+        Assert.Equal(downed.TotalBleedOutPips - 1, downed.CurrentBleedOutPips);
+        Assert.NotEmpty(downed.GetInjuries());
+        PlayerStatsUI box = Engine.GetPlayerStatsUI(downed);
+        Assert.True(box.transform.Find("Status/BleedOut").gameObject.activeSelf);
+        Assert.Equal(downed.CurrentBleedOutPips, Enumerable.Range(0, 6).Count(i => box.transform.Find("Status/BleedOut/Pip" + i + "/Filled").gameObject.activeSelf));
+
+        // B7: with its last pip lost a member dies and leaves the turn order and the roster
+        BaseClass dead = party[2];
+        Hit(dead, dead.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
+        dead.CurrentBleedOutPips = 1;
+        Hit(dead, 10);
+        UnityHost.Run(100);
+        Assert.False(dead.IsAlive);
+        Assert.DoesNotContain(Engine.GetTurnOrder(), t => t.character == dead);
+        Assert.DoesNotContain(dead, GuildManager.Instance.GetRoster());
+
+        // B10: the enemies fall (as the debug key Z does) and the turn ends (F10): victory, XP and loot
+        int gold = GuildManager.Instance.Gold;
+        float xp = party[0].GetXpToLevelPercent();
+        foreach (BaseEnemy e in Engine.GetEnemies().ToList())
         {
-            UnityHost.PressKey("Space");
-            UnityHost.Run(100);
+            e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue = -99999;
+            e.DEBUG_ON_DEATH();
         }
-        UnityHost.Run(200);
+        Program.Handle("/key F10");
+        UnityHost.RunUntil(() => Program.FindActive("PostCombatScreen(Clone)") != null, 1500);
+        UnityHost.Run(300);
+        Assert.False(Engine.IsCombatActive);
+        Assert.Equal(EndOfCombatReason.VICTORY, GuildManager.Instance.LastCombatEncounterResult);
+        Assert.Empty(Engine.EffectedTiles);
+        Assert.Equal(new[] { "Victory" }, Texts("PostCombatScreen(Clone)/VictoryText"));
+        Assert.Equal(3, Texts("EndOfCombatPartyXPGet(Clone)/Name").Length);   // the three still standing
+        Assert.True(party[0].GetXpToLevelPercent() > xp);
+        Assert.True(GuildManager.Instance.Gold > gold);   // the encounter's gold
+
+        Program.Handle("/click Continue");
+        UnityHost.Run(20);
+        if (Program.FindByText("Yes") != null) Program.Handle("/click Yes");   // leave the rest of the loot
+        UnityHost.Run(100);
+        Assert.Null(Program.FindActive("PostCombatScreen(Clone)"));
+        Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
     }
 
     [Fact]
-    public void Scratch()
+    public void B9_FleeingCostsSpiritAndEndsTheFightAsRun()
     {
-        BootToPrologueDungeon();
-        var combatTile = UnityEngine.Object.FindObjectsOfType<TioDungeonTile>().First(t => t.TileObject.battleEncounter.Count > 0);
-        TioDungeons.Instance.MapManager.CurrentTile.TileObject.battleEncounter.Add(combatTile.TileObject.battleEncounter[0]);
-        TioDungeons.Instance.ShowParty();
-        UnityHost.Run(600);
-        var ce = CombatEngineTIO.Instance;
-        output.WriteLine("active=" + ce.IsCombatActive + " enemies=" + ce.GetEnemies().Count + " cells=" + ce.CellGrid.Cells.Count + " state=" + StateManager.Instance.CurrentGameState);
-        ce.FinishedDeployment();
-        UnityHost.Run(400);
-        output.WriteLine("after deploy: state=" + StateManager.Instance.CurrentGameState + " turn=" + ce.GetCurrentCharactersTurnIfInCombat()?.CharacterInfo.FirstLastName + " good=" + ce.GetCurrentCharactersTurnIfInCombat()?.IsGoodGuy);
-        output.WriteLine("turns: " + string.Join(",", ce.GetTurnOrder().Select(t => t.character?.CharacterInfo.FirstLastName)));
-        foreach (var e in ce.GetEnemies().ToList()) { e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue = -99999; e.DEBUG_ON_DEATH(); }
-        UnityHost.Run(20);
-        ce.GoToNextTurn(ce.GetCurrentCharactersTurn(), 0);
-        UnityHost.Run(400);
-        output.WriteLine("after kill: active=" + ce.IsCombatActive + " result=" + GuildManager.Instance.LastCombatEncounterResult + " state=" + StateManager.Instance.CurrentGameState);
-        foreach (var sr in UnityEngine.Object.FindObjectsOfType<TioScrollRect>()) { string pth = sr.name; for (var t = sr.transform.parent; t != null; t = t.parent) pth = t.name + "/" + pth; output.WriteLine("SR " + pth + " content=" + (sr.content != null)); }
-        return;
-        UnityHost.Run(300);
-        foreach (var g in UnityHost.ScreenTexts()) output.WriteLine(g.path + ": " + g.text);
-        Program.Handle("/click Ok"); UnityHost.Run(5); output.WriteLine("popup=" + PopupManager.Instance.DoesPopupExist);
-        UnityHost.Run(300);
-        output.WriteLine("after flee: active=" + ce.IsCombatActive + " result=" + GuildManager.Instance.LastCombatEncounterResult + " state=" + StateManager.Instance.CurrentGameState);
-        foreach (var g in UnityHost.ScreenTexts()) output.WriteLine(g.path + ": " + g.text);
+        if (Isolated.Run()) return;
+        StartThePrologueFight();
+        var party = PartyManager.Instance.GetCurrentAliveParty().ToList();
+        float[] spirit = party.Select(c => (float)c.GetCurrentSubStat(CharacterEnums.CharacterSubStats.SPIRIT)).ToArray();
+
+        SkillUI flee = Object.FindObjectsOfType<SkillUI>().First(s => s.Skill != null && s.Skill.IdName == "Flee");
+        Program.Handle("/click " + flee.name);
+        UnityHost.RunUntil(() => Program.FindByText("Summary") != null, 600);
+        Program.Handle("/click Ok");   // the summary of who got hurt running away
         UnityHost.Run(200);
-        Program.Handle("/click Continue");
-        UnityHost.Run(20);
-        foreach (var g in UnityHost.ScreenTexts()) output.WriteLine("C " + g.path + ": " + g.text);
-        Program.Handle("/click Yes");
-        UnityHost.Run(100);
-        output.WriteLine("post=" + (Program.FindActive("PostCombatScreen(Clone)") != null) + " state=" + StateManager.Instance.CurrentGameState + " inv=" + PartyManager.Instance.InventoryItems.Count + " gold=" + GuildManager.Instance.Gold);
+
+        Assert.False(Engine.IsCombatActive);
+        Assert.Equal(EndOfCombatReason.RUN, GuildManager.Instance.LastCombatEncounterResult);
+        Assert.Contains(party, c => c.GetCurrentSubStat(CharacterEnums.CharacterSubStats.SPIRIT) < spirit[party.IndexOf(c)]);
     }
 }

@@ -44,23 +44,52 @@ public class CombatTests
         UnityHost.Run(600);
         Program.Handle("/click StartCombat");
         var ce0 = CombatEngineTIO.Instance;
-        for (int k = 0; k < 6; k++)
+        var F = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        string St() => ce0.CellGrid.GetNameOfCellGridState();
+        for (int k = 0; k < 12; k++)
         {
-            UnityHost.RunUntil(() => ce0.CellGrid.GetNameOfCellGridState() == "CellGridStateUnitSelected", 3000);
+            UnityHost.RunUntil(() => St() == "CellGridStateUnitSelected" || !ce0.IsCombatActive, 3000);
             var cur = ce0.GetCurrentCharactersTurn();
+            output.WriteLine("turn " + cur?.GetType().Name + " state " + St() + " round " + ce0.GetType().GetField("mNumRounds", F).GetValue(ce0) + " enemies " + string.Join(",", ce0.GetEnemies().Select(e => e.GetType().Name + ":" + e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue)) + " party " + string.Join(",", PartyManager.Instance.GetCurrentAliveParty().Select(e => e.GetType().Name + ":" + e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue)));
+            if (St() != "CellGridStateUnitSelected") break;
             var st = ce0.CellGrid.CellGridState;
-            output.WriteLine("turn " + cur?.GetType().Name + " state " + ce0.CellGrid.GetNameOfCellGridState() + " round " + ce0.GetType().GetField("mNumRounds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ce0) + " hp " + string.Join(",", ce0.GetEnemies().Select(e => e.GetType().Name + ":" + e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue)));
-            if (ce0.CellGrid.GetNameOfCellGridState() != "CellGridStateUnitSelected") break;
-            var inRange = (System.Collections.Generic.List<Cell>)st.GetType().GetField("_pathsInRange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(st);
             var hexes = UnityHost.AllGameObjects().Where(g => g.activeInHierarchy && g.name == "Hexagon").ToList();
-            output.WriteLine(" at " + hexes.IndexOf(cur.StageObject.Cell.gameObject) + " inRange " + inRange.Count + " -> " + string.Join(" ", inRange.Take(8).Select(c => hexes.IndexOf(c.gameObject) + 1)));
-            var target = inRange.LastOrDefault();
-            if (target == null) break;
-            Program.Handle("/click Hexagon#" + (hexes.IndexOf(target.gameObject) + 1));
-            UnityHost.Run(200);
-            output.WriteLine(" moved to " + hexes.IndexOf(cur.StageObject.Cell.gameObject) + " state " + ce0.CellGrid.GetNameOfCellGridState() + " pos " + cur.StageObject.transform.position + " cell " + cur.StageObject.Cell.transform.position + " moving " + cur.StageObject.isMoving + " ts " + Time.timeScale + " camanim " + CameraAnimManager.Instance.IsCombatCameraAnimating + " " + CameraAnimManager.Instance.GetIsAnimating() + " speed " + cur.StageObject.MovementSpeed);
-            Program.Handle("/key Space");
-            UnityHost.Run(200);
+            var att = (System.Collections.Generic.List<Cell>)st.GetType().GetField("AttackableCells", F).GetValue(st);
+            if (att.Count == 0)
+            {
+                var inRange = (System.Collections.Generic.List<Cell>)st.GetType().GetField("_pathsInRange", F).GetValue(st);
+                var e0 = ce0.GetEnemies()[0].StageObject.Cell;
+                var target = inRange.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(e0)).FirstOrDefault();
+                if (target == null) break;
+                Program.Handle("/click Hexagon#" + (hexes.IndexOf(target.gameObject) + 1));
+                UnityHost.Run(5);
+                Program.Handle("/click Hexagon#" + (hexes.IndexOf(target.gameObject) + 1));
+                UnityHost.RunUntil(() => St() == "CellGridStateUnitSelected" || ce0.GetCurrentCharactersTurn() != cur, 1000);
+                output.WriteLine(" moved to " + hexes.IndexOf(cur.StageObject.Cell.gameObject) + " state " + St() + " dist " + cur.StageObject.Cell.GetDistance(e0));
+                if (ce0.GetCurrentCharactersTurn() != cur) continue;
+                st = ce0.CellGrid.CellGridState;
+                att = (System.Collections.Generic.List<Cell>)st.GetType().GetField("AttackableCells", F).GetValue(st);
+            }
+            output.WriteLine(" attackable " + att.Count);
+            if (att.Count > 0)
+            {
+                Program.Handle("/click Hexagon#" + (hexes.IndexOf(att[0].gameObject) + 1));
+                UnityHost.Run(5);
+                Program.Handle("/click Hexagon#" + (hexes.IndexOf(att[0].gameObject) + 1));
+                UnityHost.RunUntil(() => ce0.GetCurrentCharactersTurn() != cur, 1500);
+                output.WriteLine(" attacked, state " + St() + " next " + ce0.GetCurrentCharactersTurn()?.GetType().Name);
+            }
+            else
+            {
+                var skills = ((PlayerBaseClass)cur).GetCombatActiveSkills();
+                output.WriteLine(" skills " + string.Join(",", skills.Select((x, i) => i + ":" + x.GetType().Name)));
+                int w = skills.FindIndex(x => x is GuardSkill);
+                var sui = Program.FindActive("Ability" + w).GetComponent<SkillUI>();
+                output.WriteLine(" slot " + sui.Skill?.GetType().Name + " active " + sui.GetType().GetField("mActive", F).GetValue(sui) + " usable " + sui.GetType().GetField("mIsUsable", F).GetValue(sui) + " gs " + StateManager.Instance.CurrentGameState);
+                Program.Handle("/click Ability" + w);
+                UnityHost.RunUntil(() => ce0.GetCurrentCharactersTurn() != cur, 1500);
+                output.WriteLine(" waited, state " + St() + " next " + ce0.GetCurrentCharactersTurn()?.GetType().Name);
+            }
         }
         var mm = TioDungeons.Instance.MapManager;
         output.WriteLine("camanim=" + mm.IsCamAnimating + " fadedout=" + Loader.Instance.IsScreenFadedOut + " prefab=" + mm.CurrentTile.TileObject.tilePrefabName + " entrance=" + mm.CurrentTile.TileObject.isEntrance);

@@ -79,7 +79,7 @@ public class DungeonMapTests
 
         Program.Handle("DungeonComplete");   // the console's shortcut past the fight and the boss: the exit opens
         UnityHost.Run(100);
-        Program.Handle("/click ExitAnimPrefab(Clone)");
+        Program.Handle("/click ExitDungeon(Clone)/Exit");
         UnityHost.Run(100);
         Assert.Contains(UnityHost.ScreenTexts(), t => t.path.EndsWith("ExpeditionSummary(Clone)/Header") && t.text == "Expedition Summary");
         Program.Handle("/click ExpeditionSummary(Clone)/Continue");   // the party, then the objectives
@@ -112,7 +112,7 @@ public class DungeonMapTests
 
         Program.Handle("DungeonComplete");
         UnityHost.Run(100);
-        Program.Handle("/click ExitAnimPrefab(Clone)");
+        Program.Handle("/click ExitDungeon(Clone)/Exit");
         UnityHost.Run(100);
         Program.Handle("/click ExpeditionSummary(Clone)/Continue");
         UnityHost.Run(100);

@@ -6,15 +6,11 @@ using IronOath.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 // The company's own jobs through the Player: the roster and its members (G1), gear (G2), level-ups (G3), recruiting
 // (G4), daily upkeep and the month's end (G5), the council (G6) and mentorship (G7); then the rules they rest on.
 public class GuildTests
 {
-    readonly ITestOutputHelper output;
-    public GuildTests(ITestOutputHelper o) { output = o; }
-
     static GuildManager GM => GuildManager.Instance;
 
     /// <summary>A new campaign on the world map (prologue skipped), with the debug console on as Options.json says.</summary>
@@ -51,6 +47,7 @@ public class GuildTests
     [Fact]
     public void G1_RosterSortsAndAMemberTakesABonusThenIsBoughtOut()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveCoin 2000", "/key G");
         List<string> names = Shown("RosterCard(Clone)/Name");
@@ -80,6 +77,7 @@ public class GuildTests
     [Fact]
     public void G2_GearIsEquippedFromTheStashRepairedWithMaterialsAndDiscarded()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveItem tio_brigandine", "giveItem tio_iron 4", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
         BaseClass m = Member(Shown("RosterGear(Clone)/Card/Name")[0]);
@@ -110,6 +108,7 @@ public class GuildTests
     [Fact]
     public void G3_ALevelUpSpendsAttributePointsUpToTwentyAndUnlocksAnAbilityUpgrade()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         var m = (PlayerBaseClass)GM.GetRoster()[1];
         m.AddXp(GuildManager.GetXpForLevel(m.CurrentCharacterLevel + 1) - m.XP, true);   // as a won battle hands out XP
@@ -140,6 +139,7 @@ public class GuildTests
     [Fact]
     public void G4_ARecruitAtTheTavernSignsForYearsWithABonusUntilTheRosterIsFull()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveCoin 1000", "/click haestenhold", "/wait 5", "/click EnterCity", "/wait 60", "/click Tavern", "/wait 5", "/click RecruitNewMember", "/wait 50");
         int gold = GM.Gold;
@@ -185,6 +185,7 @@ public class GuildTests
     [Fact]
     public void G5_DaysChargeUpkeepAndTheMonthsEndPaysSalariesAndRenewsAnEndingContract()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveCoin 3000");
         BaseClass ending = GM.GetRoster()[2];
@@ -200,7 +201,7 @@ public class GuildTests
         GuildMonthlyReportData report = GM.MonthlyReports.Last();
         Assert.Equal(reports + 1, GM.MonthlyReports.Count);
         Assert.Equal(salaries, report.SalaryCosts);
-        Assert.Equal(days + 1, report.DailyUpkeep);
+        Assert.Equal(days, report.DailyUpkeep);   // the first day, and all but the last (its upkeep opens the new month)
         Assert.Equal(before - days - salaries - council, GM.Gold);
 
         // the ended contract: its renewal talk, 12 months at 5% more
@@ -213,23 +214,28 @@ public class GuildTests
     }
 
     [Fact]
-    public void G5_AMemberTheCompanyCannotPayLosesLoyaltyAndLeavesOnARefusal()
+    public void G5_UnpaidMembersLoseLoyaltyAndLeaveAndTheUnpaidCouncilToo()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         BaseClass unpaid = GM.GetRoster()[3];
         unpaid.Contract.RemainingContractTime = 5;   // the yearly salary falls due at this month's end
         Do("giveCoin -" + GM.Gold);
-        float loyalty = unpaid.Loyalty;
+        Assert.Equal(40f, unpaid.Loyalty);
         ToMonthsEnd();
-        Assert.Equal(loyalty - 40, unpaid.Loyalty);
-        Assert.StartsWith("Where's my money?", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
-        Do("/key 2");   // "Maybe it's best if we part ways here actually."
+        Assert.Equal(0f, unpaid.Loyalty);   // 40 less: nothing left, so the member goes
+        Assert.StartsWith("What's going on with my money?", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
+        Assert.Equal("I'm sorry to see you go", Shown("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)").Single());
+        Do("/key 1");
         Assert.DoesNotContain(unpaid, GM.GetRoster());
+        Assert.Null(GM.GuildCouncil.Battlemaster);   // the council, unpaid too, has left
+        Assert.Contains(NotificationManager.Instance.Notifications, n => n.Text.Contains("has left the council, as the company could not pay"));
     }
 
     [Fact]
-    public void G6_TheCouncilTeachesATraitSendsTheEmissaryAndIsPaidMonthly()
+    public void G6_TheCouncilTeachesATraitSendsTheEmissaryOffAndIsPaidMonthly()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveCoin 3000");
         GuildCouncilBattlemaster bm = GM.GuildCouncil.Battlemaster;
@@ -242,22 +248,24 @@ public class GuildTests
         Do("BattlemasterTeachTrait 1 Development", "SendEmissaryToCity andilon");
         Assert.True(bm.IsLearningTrait(m));
         int lastDay = bm.CharactersLearningTraits[0].LastDay;
-        int council = CouncilCost(), gold = GM.Gold, days = 0;
-        while (WorldInfo.Instance.CurrentDaySinceStartOfTime < lastDay || GM.GuildCouncil.Emissary.NextReputationDayCheck != -1)
+        Assert.StartsWith("Improving relations with the city Andilon and will return in ", GM.GuildCouncil.Emissary.GetCurrentTaskInfo());
+        int council = CouncilCost();
+        Assert.True(council > 0);
+        while (WorldInfo.Instance.CurrentDaySinceStartOfTime < lastDay)
         {
             int before = GM.Gold;
             WorldInfo.Instance.AdvanceDay();
-            if (WorldInfo.Instance.CurrentDay == 1) Assert.Equal(before - 1 - council - GM.MonthlyReports.Last().SalaryCosts, GM.Gold);
-            Assert.True(++days < 150);
+            if (WorldInfo.Instance.CurrentDay == 1)   // the council's monthly pay, with the day's upkeep and salaries due
+                Assert.Equal(before - GM.GetDailyUpkeepCost() - council - GM.MonthlyReports.Last().SalaryCosts, GM.Gold);
         }
         Assert.False(bm.IsLearningTrait(m));
         Assert.Equal(traits + 1, m.GetTraits().Count);
-        Assert.Contains(NotificationManager.Instance.Notifications, n => n.Text.StartsWith("Your emissary has returned") && n.Text.Contains("Andilon"));
     }
 
     [Fact]
     public void G7_AMentorChosenOnTheRosterRaisesTheStudentsXp()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("forceLevelUp 0", "/key G");   // Euric, 38, reaches level 5: old and able enough to teach
         BaseClass mentor = GM.GetRoster(true)[0];

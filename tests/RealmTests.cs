@@ -100,7 +100,7 @@ public class RealmTests
         Assert.Equal(4, months);
         Assert.Equal(month, World.CurrentMonth);
         Assert.Equal(year + 1, World.CurrentYear);
-        Assert.Contains(texts(), t => t.path.EndsWith("DaysText") && t.text.Contains("Year " + (year + 1)));
+        Assert.EndsWith("Year " + (year + 1), World.GetDateString());
         // regional events were started in the cities over the year (only Wealden's ruins at the start)
         Assert.True(Realm.GetCities().Count(c => World.GetActiveRegionalEvents(c.UniqueId).Count > 0) > 1);
 

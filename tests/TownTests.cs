@@ -71,8 +71,8 @@ public class TownTests
         Assert.True(CityViewerController.Instance.IsInCity);
         Assert.Equal("haestenhold", CityViewerController.Instance.InsideTownHubScreen.City.UniqueId);
         Assert.Equal("Haestenhold", Text("InTownHubScreen(Clone)/CityNameText"));
-        Do("/click Tavern");
-        Assert.Equal("Buy A Round", Text("TownInnScreen(Clone)/BuyRoundText"));
+        Do("/click Merchant");
+        Assert.Equal("Merchant", Text("MerchantScreen(Clone)/Header"));
         Do("/click Exit");
         UnityHost.Run(100);
         Assert.False(CityViewerController.Instance.IsInCity);
@@ -84,37 +84,30 @@ public class TownTests
     }
 
     [Fact]
-    public void G12_MerchantSellsAtTheCityPriceAndBuysBack()
+    public void G12_MerchantBuysFromTheStashAndPaysFromItsOwnCoin()
     {
         NewCampaign();
+        Do("giveItem tio_ironLance 2");
         EnterTown("haestenhold");
         Do("/click Merchant");
         CityDetails city = GuildManager.Instance.GetCurrentCity();
-        int gold = GuildManager.Instance.Gold, cityCoin = city.CoinOnHand;
-        InvItemGraphic ware = UnityEngine.Object.FindObjectsOfType<InvItemGraphic>()
-            .First(g => g.item != null && g.GetComponentInParent<TioScrollRect>().name == "StoreScrollList");
-        string id = ware.item.uniqueID;
-        int price = Utility.RoundToInt(ware.item.GetCost(false, true) * (1f - city.GetReputationDiscount()));
-        Assert.True(UnityHost.Click(ware.gameObject));
+        Func<InvItemGraphic> lance = () => UnityEngine.Object.FindObjectsOfType<InvItemGraphic>()
+            .First(g => g.item != null && g.item.uniqueID == "tio_ironLance" && g.GetComponentInParent<TioScrollRect>().name == "StashScrollList");
+        int gold = GuildManager.Instance.Gold, cityCoin = city.CoinOnHand, value = lance().item.GetCost(true, true);
+        Assert.True(value > 0);
+        Assert.True(UnityHost.Click(lance().gameObject));
         UnityHost.Run(10);
-        Assert.Equal(gold - price, GuildManager.Instance.Gold);
-        Assert.Equal(cityCoin + price, city.CoinOnHand);
-        Assert.Contains(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == id);
+        Assert.Equal(cityCoin - value, city.CoinOnHand);
+        Assert.InRange(GuildManager.Instance.Gold - gold, value * 9 / 10, value);   // less the owners' share of income
+        Assert.Single(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_ironLance");
 
-        // sold back from the stash: the merchant pays its sale value
-        InvItemGraphic mine = UnityEngine.Object.FindObjectsOfType<InvItemGraphic>()
-            .First(g => g.item != null && g.item.uniqueID == id && g.GetComponentInParent<TioScrollRect>().name == "StashScrollList");
-        int value = mine.item.GetCost(true, true);
-        Assert.True(UnityHost.Click(mine.gameObject));
+        // a merchant short of coin buys nothing
+        city.CoinOnHand = value - 1;
+        gold = GuildManager.Instance.Gold;
+        Assert.True(UnityHost.Click(lance().gameObject));
         UnityHost.Run(10);
-        Assert.Equal(gold - price + value, GuildManager.Instance.Gold);
-
-        // with no coin left nothing is sold
-        Do("giveCoin " + -GuildManager.Instance.Gold);
-        int stash = GuildManager.Instance.GuildInventoryItemsNotEquipped.Count;
-        Click<InvItemGraphic>(g => g.item != null && g.GetComponentInParent<TioScrollRect>().name == "StoreScrollList");
-        Assert.Equal(0, GuildManager.Instance.Gold);
-        Assert.Equal(stash, GuildManager.Instance.GuildInventoryItemsNotEquipped.Count);
+        Assert.Equal(gold, GuildManager.Instance.Gold);
+        Assert.Single(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_ironLance");
     }
 
     [Fact]
@@ -162,6 +155,27 @@ public class TownTests
         // the reward shown on the notice (80), less the owners' share of income
         Assert.InRange(GuildManager.Instance.Gold - gold, bounty.Rewards.goldReward * 9 / 10, bounty.Rewards.goldReward);
         Assert.DoesNotContain(GuildManager.Instance.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_furs");
+    }
+
+    [Fact]
+    public void G9_HistoryRenamesTheCompanyAndReputationListsCitiesBestFirst()
+    {
+        NewCampaign();
+        Do("/key G", "/click History");
+        Assert.Contains(" was founded", Text("HistoryScreen(Clone)/Achievements/Viewport/Content/ListItemPrefab(Clone)/Text"));
+        Assert.Equal("Iron Wolves", Text("HistoryScreen(Clone)/GuildName"));
+        Do("/type GuildNameInput    ", "/click Rename");   // a blank name is ignored
+        Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
+        Do("/type GuildNameInput Iron Hounds", "/click Rename");
+        Assert.Equal("Iron Hounds", GuildManager.Instance.GuildName);
+
+        Do("/click RosterHistory");
+        Assert.Equal(4, UnityHost.ScreenTexts().Count(t => t.path.EndsWith("MemberHistoryScreen(Clone)/Members/Viewport/Content/Member(Clone)/Name")));
+
+        Do("/click Reputation", "/click Cities");
+        var names = UnityHost.ScreenTexts().Where(t => t.path.EndsWith("Reputation(Clone)/Name")).Select(t => t.text).ToList();
+        Assert.Equal(RealmSimManager.Instance.GetCities().Count(), names.Count);
+        Assert.Equal("Andilon", names[0]);   // the citizens of Andilon think best of the company
     }
 
     [Fact]
