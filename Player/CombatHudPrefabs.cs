@@ -10,11 +10,19 @@ namespace IronOath.Start
     static class CombatHudPrefabs
     {
         public const string PostCombat = "Prefabs/UI/Combat/PostCombatScreen.prefab", UiBlocker = "Prefabs/UI/UiBlocker.prefab";
+        public const string DeathBloodSpray = "Prefabs/Combat/DeathBloodSpray.prefab";
         const string PartyXp = "Prefabs/UI/Combat/EndOfCombatPartyXPGet.prefab";
 
         public static void Register()
         {
             UnityHost.RegisterPrefab(PostCombat, BuildPostCombat);
+            // CombatEngineTIO.DeathBloodSpray: the spray over a fallen unit, its drops placed at the body's height
+            UnityHost.RegisterPrefab(DeathBloodSpray, () =>
+            {
+                GameObject g = Go("DeathBloodSpray");
+                Go("Drops", g.transform).AddComponent<SpriteRenderer>();
+                return g;
+            });
             // GlobalPrefabs.UiBlocker: the full-screen image a modal screen is put under (GlobalPrefabs.CreateUiBlocker)
             UnityHost.RegisterPrefab(UiBlocker, () => Image(null, "UiBlocker").gameObject);
             UnityHost.RegisterPrefab(PartyXp, () =>   // a survivor's XP panel: its portrait and XP meter (the rest are placeholders)

@@ -27,7 +27,7 @@ namespace IronOath.Start
             // a unit's health bar over its head, put under the canvas's HealthBarOverlays
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/HealthOverlay.prefab", () =>
             {
-                GameObject g = Go("HealthOverlay", null, true);
+                GameObject g = Go("HealthOverlay", null, true, "HPOverlay");   // found by its tag (BaseClass.GetHpBarOverlay)
                 g.AddComponent<PlayerHealthbarOverlay>();
                 return g;
             });

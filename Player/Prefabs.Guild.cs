@@ -1,6 +1,5 @@
-// The company-management prefabs (jobs G1 to G7): what each holds, as its saved Unity prefab would. The texts, meters
-// and portraits the screens fill are left to the Unity stand-in's placeholders; only what the code finds by name, the
-// prefab links and the back links placeholders cannot stand for are said here.
+// The company-management prefabs (jobs G1 to G7): what each holds, as its saved Unity prefab would: the buttons, lists,
+// texts, meters and portraits the screens fill; the rest is left to the Unity stand-in's placeholders.
 using System;
 using TMPro;
 using UnityEngine;
@@ -43,7 +42,6 @@ namespace IronOath.Start
             ui.UpgradesButton = Tab(t, "Upgrades", ui, nameof(GuildManagementUi.OnUpgrades));
             ui.HistoryButton = Tab(t, "History", ui, nameof(GuildManagementUi.OnHistory));
             Button(t, "Close", ui, nameof(GuildManagementUi.OnClose));
-            ui.CurrentScreen = None<BaseGuildManagementScreen>(t);
 
             GuildManagementRoster roster = Screen<GuildManagementRoster>("RosterScreen", ui);
             Set(ui, "RosterScreenPrefab", roster.gameObject);
@@ -74,7 +72,7 @@ namespace IronOath.Start
         /// screens, and the lists of traits, ailments and history.</summary>
         static GameObject BuildRosterDetails()
         {
-            GuildManagementRosterDetails d = Screen<GuildManagementRosterDetails>("RosterDetails", None<GuildManagementUi>(null));
+            GuildManagementRosterDetails d = Screen<GuildManagementRosterDetails>("RosterDetails", null);
             Transform t = d.transform;
             GuildMemberRosterCard card = RosterCard("Card", t).GetComponent<GuildMemberRosterCard>();
             Set(d, "RosterCard", card);
@@ -102,7 +100,7 @@ namespace IronOath.Start
         /// <summary>A member's gear: the card, the four equipped slots and the stash items that member can wear.</summary>
         static GameObject BuildRosterGear()
         {
-            GuildManagementRosterGear s = Screen<GuildManagementRosterGear>("RosterGear", None<GuildManagementUi>(null));
+            GuildManagementRosterGear s = Screen<GuildManagementRosterGear>("RosterGear", null);
             Transform t = s.transform;
             Set(s, "RosterCard", RosterCard("Card", t).GetComponent<GuildMemberRosterCard>());
             Set(s, "ItemsScrollRect", List(t, "Items"));
@@ -138,10 +136,7 @@ namespace IronOath.Start
             Set(s, "XpMeter", Meter(g.transform, "XpMeter"));
             var icons = new AbilityIcon[6];
             for (int i = 0; i < icons.Length; i++)
-            {
                 icons[i] = Go("Ability" + (i + 1), g.transform, true).AddComponent<AbilityIcon>();
-                icons[i].TioSR = None<TioScrollRect>(icons[i].transform);
-            }
             Set(s, "Icons", icons);
             s.CloseButtonGameObject = Button(g.transform, "Close", s, nameof(LevelUpScreen.CloseButton)).gameObject;
             s.AbilityUpgradeScreenPrefab = Prefab(AbilityUpgrades);
@@ -173,9 +168,7 @@ namespace IronOath.Start
             GuildMentorMemberListItem m = item.AddComponent<GuildMentorMemberListItem>();
             Set(m, "Name", Tmp(item.transform, "Name"));
             Set(m, "BG", Image(item.transform, "BG").gameObject);
-            m.Screen = None<GuildMentorSelectorScreen>(item.transform);   // set by the screen that lists it
             m.RT = (RectTransform)item.transform;
-            m.TioSR = None<TioScrollRect>(item.transform);
             Set(s, "ListItemPrefab", item);
             Set(s, "EndMentorshipButton", Button(g.transform, "EndMentorship", s, nameof(GuildMentorSelectorScreen.OnEndMentorshipButton)));
             Set(s, "Level", Level(g.transform));
@@ -198,7 +191,6 @@ namespace IronOath.Start
             Set(r, "Portrait", Portrait(g.transform));
             Set(r, "Details", Button(g.transform, "RosterDetailsButton", r, nameof(RecruitCompactListItem.GetAdditionalInfo)).gameObject.AddComponent<UiElementWithTooltip>());
             r.RT = (RectTransform)g.transform;
-            r.TioSR = None<TioScrollRect>(g.transform);
             Widgets(r);   // its portrait
             Set(inn.GetComponent<TownInnScreen>(), "ListItemPrefab", r);
             return inn;
@@ -211,13 +203,10 @@ namespace IronOath.Start
             GameObject g = Go("GuildCharacterAbilityUpgradesScreen", null, true);
             GuildCharacterAbilityUpgradesScreen s = g.AddComponent<GuildCharacterAbilityUpgradesScreen>();
             AbilityIcon icon = Go("AbilityIcon", g.transform, true).AddComponent<AbilityIcon>();
-            icon.TioSR = None<TioScrollRect>(icon.transform);
             Set(s, "AbilityIcon", icon);
             foreach (string tier in new[] { "0_0", "0_1", "1_0", "1_1", "1_2", "1_3", "2_0", "2_1", "2_2", "2_3", "3_0", "3_1" })
             {
                 AbilityUpgradeScreenItem item = Go("Tier" + tier, g.transform, true).AddComponent<AbilityUpgradeScreenItem>();
-                item.Screen = None<GuildCharacterAbilityUpgradesScreen>(item.transform);   // set by SetAbility
-                item.TioSR = None<TioScrollRect>(item.transform);
                 Set(s, "Tier" + tier, item);
             }
             Set(s, "ApplyButton", Button(g.transform, "Apply", s, nameof(GuildCharacterAbilityUpgradesScreen.OnApplyButton)).gameObject);
@@ -255,7 +244,6 @@ namespace IronOath.Start
             Set(slot, "Icon", Image(item.transform, "Icon"));
             Set(slot, "Count", Tmp(item.transform, "Count"));
             slot.BrokenIcon = Image(item.transform, "BrokenIcon").gameObject;
-            slot.TioSR = None<TioScrollRect>(item.transform);
             Set(h, "ItemGraphic", slot);
             return g;
         }
@@ -281,7 +269,6 @@ namespace IronOath.Start
             foreach (string f in new[] { "RarityCommon", "RarityRare", "RarityEpic", "RarityLegendary", "RarityMasterwork" })
                 Set(slot, f, Go(f, g.transform, true));
             slot.RT = (RectTransform)g.transform;
-            slot.TioSR = None<TioScrollRect>(g.transform);
             slot.TooltipPrefab = Prefab(ItemHover);
             return slot;
         }
@@ -303,7 +290,6 @@ namespace IronOath.Start
                 foreach (string f in new[] { "Tooltip1", "Tooltip2" })
                     Set(item, f, Go(f, g.transform, true).AddComponent<UiElementWithTooltip>());
             item.RT = (RectTransform)g.transform;
-            item.TioSR = None<TioScrollRect>(g.transform);
             return item;
         }
 
@@ -323,6 +309,14 @@ namespace IronOath.Start
             return level;
         }
 
+        /// <summary>An inactive object holding a T: a link the saved prefab leaves empty, set by the code later.</summary>
+        static T None<T>(Transform parent) where T : Component
+        {
+            GameObject g = Go("(none)", parent, true);
+            g.SetActive(false);
+            return g.AddComponent<T>();
+        }
+
         /// <summary>A member's portrait: its image layers, face to apparel.</summary>
         static TioPortraits Portrait(Transform parent)
         {
@@ -334,15 +328,6 @@ namespace IronOath.Start
             return p;
         }
 
-        /// <summary>An inactive object holding a T: stands for a link the saved prefab leaves empty, where the Unity
-        /// stand-in would otherwise put a live placeholder (a second screen or window) that takes input.</summary>
-        static T None<T>(Transform parent) where T : Component
-        {
-            GameObject g = Go("(none)", parent, true);
-            g.SetActive(false);
-            return g.AddComponent<T>();
-        }
-
         static GuildMenuButton Tab(Transform parent, string name, GuildManagementUi ui, string method)
         {
             Button b = Button(parent, name, ui, method);
@@ -351,8 +336,8 @@ namespace IronOath.Start
             return g.AddComponent<GuildMenuButton>();
         }
 
-        /// <summary>A tab screen: its own object with the screen and its hint tabs; its link to the window stands for
-        /// the one its OnEnable finds (GetComponentInParent), so no placeholder window is made for it.</summary>
+        /// <summary>A tab screen: its own object with the screen and its hint tabs (Q, E); its link to the window is the
+        /// one its OnEnable finds (GetComponentInParent).</summary>
         static T Screen<T>(string name, GuildManagementUi ui) where T : BaseGuildManagementScreen
         {
             GameObject g = Go(name, null, true);
@@ -402,7 +387,6 @@ namespace IronOath.Start
             Set(card, "LevelUpIcon", Image(g.transform, "LevelUpIcon").gameObject.AddComponent<PlayerStatsUiLevelUpIcon>());
             Set(card, "EditButton", Button(g.transform, "Edit", card, nameof(GuildMemberRosterCard.OnEditButton)));
             card.RT = (RectTransform)g.transform;
-            card.TioSR = None<TioScrollRect>(g.transform);   // set by its Awake to the list it is in
             return g;
         }
     }

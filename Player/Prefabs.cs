@@ -89,6 +89,11 @@ namespace IronOath.Start
             character.AddComponent<CharacterAnimationHandler>();
             foreach (string death in new[] { "IsDead", "ViolentDeath" })   // the death clips end by handing the fight on
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = death, functionName = nameof(CharacterAnimationHandler.OnDeathAnimComplete), time = 1f });
+            for (int i = 0; i <= 5; i++)   // an attack clip (BaseSkill.DoAnimation): the blow lands, then the clip ends
+            {
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.3f });
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAnimComplete), time = 0.6f });
+            }
             Go("feetCircle", render).AddComponent<SpriteRenderer>();
             foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
             BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();

@@ -212,6 +212,7 @@ namespace IronOath.Start
             systems.AddComponent<PlayerControl>();
             CombatEngineTIO engine = systems.AddComponent<CombatEngineTIO>();
             engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
+            Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
             engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();   // the turn order bar
             systems.GetComponent<CombatEngineTIO>().CombatUi = combatUi.transform;
             // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)

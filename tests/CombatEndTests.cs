@@ -31,7 +31,7 @@ public class CombatEndTests
         UnityHost.ScreenTexts().Where(t => t.path.EndsWith(pathEnd)).Select(t => t.text).ToArray();
 
     static void Hit(BaseClass target, float amount) =>
-        target.TakeDamage((BaseSkill)null, ResistType.SLASHING, amount, Engine.GetEnemies()[0], false);
+        target.TakeDamage(null, null, ResistType.SLASHING, amount, Engine.GetEnemies()[0], false, ignoresDefense: true);
 
     [Fact]
     public void B7_B8_B10_B11_AFightWithAKnockdownADeathAndAFireIsWonForXpAndLoot()
@@ -47,15 +47,15 @@ public class CombatEndTests
         Assert.Equal(enemies, Texts("EnemyStats(Clone)/CharacterName").Length);
 
         // B8: fire on a member's cell burns him at the start of his turn; it goes out when the fight ends
-        BaseClass burnt = party[3];
+        BaseClass burnt = party.First(c => !(c is Pyrolancer));   // a fire mage does not burn
+        var others = party.Where(c => c != burnt).ToList();
         burnt.StageObject.Cell.ApplyFireToCell(HexDirection.LEFT, 3);
         Assert.Single(Engine.EffectedTiles);
         EventManager.Instance.TriggerOnStartCombatTurnEvent(burnt);
-        System.Console.WriteLine("DBG cell=" + (Engine.EffectedTiles[0].OurCell == burnt.StageObject.Cell) + " deb=" + string.Join(",", burnt.CurrentDebuffs.Select(d => d.Name + ":" + d.Type)) + " wet=" + burnt.HasDebuff(ResistType.WET) + " alive=" + burnt.IsAlive + " cb=" + (Engine.EffectedTiles[0].OnStartCombatTurn != null));
         Assert.True(burnt.HasDebuff(ResistType.BURN));
 
         // B7: a hit to 0 HP knocks down, costs a bleed-out pip and injures; the HUD shows the pips
-        BaseClass downed = party[1];
+        BaseClass downed = others[0];
         Hit(downed, downed.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
         UnityHost.Run(20);
         Assert.True(downed.IsKnockedDown && downed.IsAlive);
@@ -66,7 +66,7 @@ public class CombatEndTests
         Assert.Equal(downed.CurrentBleedOutPips, Enumerable.Range(0, 6).Count(i => box.transform.Find("Status/BleedOut/Pip" + i + "/Filled").gameObject.activeSelf));
 
         // B7: with its last pip lost a member dies and leaves the turn order and the roster
-        BaseClass dead = party[2];
+        BaseClass dead = others[1];
         Hit(dead, dead.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
         dead.CurrentBleedOutPips = 1;
         Hit(dead, 10);
@@ -77,7 +77,7 @@ public class CombatEndTests
 
         // B10: the enemies fall (as the debug key Z does) and the turn ends (F10): victory, XP and loot
         int gold = GuildManager.Instance.Gold;
-        float xp = party[0].GetXpToLevelPercent();
+        float xp = burnt.GetXpToLevelPercent();
         foreach (BaseEnemy e in Engine.GetEnemies().ToList())
         {
             e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue = -99999;
@@ -91,7 +91,7 @@ public class CombatEndTests
         Assert.Empty(Engine.EffectedTiles);
         Assert.Equal(new[] { "Victory" }, Texts("PostCombatScreen(Clone)/VictoryText"));
         Assert.Equal(3, Texts("EndOfCombatPartyXPGet(Clone)/Name").Length);   // the three still standing
-        Assert.True(party[0].GetXpToLevelPercent() > xp);
+        Assert.True(burnt.GetXpToLevelPercent() > xp);
         Assert.True(GuildManager.Instance.Gold > gold);   // the encounter's gold
 
         Program.Handle("/click Continue");

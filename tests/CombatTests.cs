@@ -77,6 +77,9 @@ public class CombatTests
                 UnityHost.Run(5);
                 Program.Handle("/click Hexagon#" + (hexes.IndexOf(att[0].gameObject) + 1));
                 UnityHost.RunUntil(() => ce0.GetCurrentCharactersTurn() != cur, 1500);
+                var inUse = (BaseSkill)typeof(SystemsManager).GetField("mCurrentlyInUseSkill", F).GetValue(SystemsManager.Instance);
+                var anim = cur.StageObject.CharacterObject.GetComponent<Animator>();
+                output.WriteLine(" inuse " + inUse?.IdName + " zoom " + CameraAnimManager.Instance.Effects.IsZooming + " paused " + inUse?.AnimationPaused + " anim " + (anim == null ? "null" : string.Join(",", ((System.Collections.Generic.HashSet<string>)typeof(Animator).GetField("triggers", F).GetValue(anim)))) + " handler " + (cur.StageObject.CharacterObject.GetComponent<CharacterAnimationHandler>() != null) + " obj " + cur.StageObject.CharacterObject.name + " events " + anim?.clipEvents.Count);
                 output.WriteLine(" attacked, state " + St() + " next " + ce0.GetCurrentCharactersTurn()?.GetType().Name);
             }
             else

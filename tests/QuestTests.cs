@@ -39,7 +39,7 @@ public class QuestTests
 
     static string Screen() => string.Join("\n", UnityHost.ScreenTexts().Select(t => t.path + ": " + t.text));
 
-    static float Gold => GuildManager.Instance.Gold;
+    static int Gold => GuildManager.Instance.Gold;
 
     [Fact]
     public void W7_W11_W12_W13_ScriptsLoadAndEventsBarksAndNoticesShow()
@@ -59,7 +59,7 @@ public class QuestTests
         Assert.Equal(3, RealmSimManager.Instance.GetCities().Count(c => c.QuestByLoc[QuestGiverLoc.Citizen].Contains(bandits)));
 
         // W11: an event shows its title, text and choices; a choice runs its commands (a drink costs 5 coin)
-        float gold = Gold;
+        int gold = Gold;
         Type("runEvent SE.Inn.Rumours", "/wait 300");
         string screen = Screen();
         Assert.Contains("ScriptedEventUi(Clone)/Content/Header: Talk at the Inn", screen);
@@ -134,7 +134,7 @@ public class QuestTests
         Type("/key Escape", "/wait 60", "/key Escape", "/wait 30");
 
         // W9: the prologue, done, is turned in at Andilon for its reward
-        float gold = Gold;
+        int gold = Gold;
         Type("travelTo andilon", "/click andilon", "/wait 30", "/click EnterCity", "/wait 60", "/click CompleteQuestNotification(Clone)", "/wait 60");
         Assert.Contains("missioncompletescreen", Screen().ToLowerInvariant());
         Assert.True(Gold >= gold + 200);   // its 200 coin, and any coin among the loot
@@ -174,14 +174,15 @@ public class QuestTests
         bounties.AddBounty(new System.Collections.Generic.List<BaseClass>(GuildManager.Instance.GetRoster()), BountySource.REALM, BountySeverity.LIGHT, kingdoms, "Wanted", "House Haest");
         bounties.AddBounty(new System.Collections.Generic.List<BaseClass>(GuildManager.Instance.GetRoster()), BountySource.INDIVIDUAL, BountySeverity.LIGHT, kingdoms, "Wanted", "a farmer");
         BountyAgainstPlayer bribed = bounties.Bounties[0], expiring = bounties.Bounties[1];
-        GuildManager.Instance.ModifyGold(bribed.GetPayoffAmount() - 1 - (int)Gold, GuildManager.GoldOriginType.MiscIncome);
+        GuildManager.Instance.ModifyGold(5000, GuildManager.GoldOriginType.MiscIncome);   // (members' ownership shares take their cut)
+        GuildManager.Instance.ModifyGold(bribed.GetPayoffAmount() - 1 - Gold, GuildManager.GoldOriginType.MiscExpenses);
         bounties.PayOffBounty(bribed);   // a coin short
         Assert.Contains(bribed, bounties.Bounties);
         GuildManager.Instance.ModifyGold(1, GuildManager.GoldOriginType.MiscIncome);
         bounties.PayOffBounty(bribed);
         Assert.DoesNotContain(bribed, bounties.Bounties);
         Assert.Equal(0, Gold);
-        expiring.ExpirationDate = WorldInfo.Instance.CurrentDaySinceStartOfTime + 1;
+        expiring.ExpirationDate = WorldInfo.Instance.CurrentDaySinceStartOfTime + 2;   // it ends on that day
         realm.SimulateDay();
         Assert.Contains(expiring, bounties.Bounties);
         realm.SimulateDay();

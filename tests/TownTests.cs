@@ -59,6 +59,7 @@ public class TownTests
     [Fact]
     public void G11_TownHubShowsTheCityAndItsServicesOpenInside()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("/click haestenhold");
         Assert.Equal("Haestenhold", Text("TownHubScreen(Clone)/CityNameText"));
@@ -86,6 +87,7 @@ public class TownTests
     [Fact]
     public void G12_MerchantBuysFromTheStashAndPaysFromItsOwnCoin()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("giveItem tio_ironLance 2");
         EnterTown("haestenhold");
@@ -113,6 +115,7 @@ public class TownTests
     [Fact]
     public void G13_InfirmaryAdmitsForAFeeAndRestAtTheInnPassesTheDays()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("applyInjury");
         BaseClass patient = GuildManager.Instance.GetRoster().First(c => c.GetInjuries().Count > 0);
@@ -137,6 +140,7 @@ public class TownTests
     [Fact]
     public void G14_BountyNoticeTakenCountsItsItemsAndPaysTheRewardShown()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         EnterTown("haestenhold");
         Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");
@@ -160,6 +164,7 @@ public class TownTests
     [Fact]
     public void G9_HistoryRenamesTheCompanyAndReputationListsCitiesBestFirst()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         Do("/key G", "/click History");
         Assert.Contains(" was founded", Text("HistoryScreen(Clone)/Achievements/Viewport/Content/ListItemPrefab(Clone)/Text"));
@@ -181,6 +186,7 @@ public class TownTests
     [Fact]
     public void G8_RenownGrantsAPerkPointThatBuysATierAndItsBonus()
     {
+        if (Isolated.Run()) return;
         NewCampaign();
         GuildUpgrades upgrades = GuildManager.Instance.Upgrades;
         Do("giveRenown 99");
