@@ -33,6 +33,22 @@ namespace IronOath.Start
             });
         }
 
+        /// <summary>The fight's grid in the Dungeon scene: 9 rows of 20 hexes, every other row shifted half a hex, each
+        /// with its outline (the collider clicks and the pointer reach) and its MyHexagon. CellGrid collects them.</summary>
+        public static void Hexes(Transform grid)
+        {
+            float w = CellGrid.WIDTH_OF_CELL * 0.5f, h = CellGrid.HEIGHT_OF_CELL / 3f;   // rows are HEIGHT_OF_CELL / 2 apart
+            var outline = new[] { new Vector2(0, h), new Vector2(w, h * 0.5f), new Vector2(w, -h * 0.5f), new Vector2(0, -h), new Vector2(-w, -h * 0.5f), new Vector2(-w, h * 0.5f) };
+            for (int row = 0; row < 9; row++)
+                for (int col = 0; col < 20; col++)
+                {
+                    GameObject hex = Go("Hexagon", grid);
+                    hex.transform.localPosition = new Vector3(col * CellGrid.WIDTH_OF_CELL + (row % 2) * w, row * CellGrid.HEIGHT_OF_CELL * 0.5f, 0);
+                    hex.AddComponent<PolygonCollider2D>().points = outline;
+                    hex.AddComponent<MyHexagon>();
+                }
+        }
+
         /// <summary>The stage: its layout (DungeonTile) the size of the grid, and the spots the party and an event's
         /// people stand on, left and right of the grid (CombatEngineTIO.PositionCellGrid puts the grid at -1071,-1717).</summary>
         static GameObject BuildStage()

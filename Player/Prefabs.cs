@@ -27,6 +27,8 @@ namespace IronOath.Start
         public const string OptionsMenu = "Prefabs/UI/Screens/OptionsMenu.prefab", OptionsScreen = "Prefabs/UI/Screens/OptionsScreen.prefab";
         /// <summary>A hint of the hint bar (HintBar.HintPrefab).</summary>
         public const string UiHint = "Prefabs/UI/Hints/UiHint.prefab";
+        /// <summary>The world map's company bar: coin, renown, roster, place and day (WorldMapCanvasUi.WorldUiPrefab).</summary>
+        public const string WorldUi = "Prefabs/UI/World/WorldUi.prefab";
 
         public static void Register()
         {
@@ -53,6 +55,7 @@ namespace IronOath.Start
                 [OptionsMenu] = BuildOptionsMenu,
                 [OptionsScreen] = BuildOptionsScreen,
                 [UiHint] = () => Hint(null, "UiHint").gameObject,
+                [WorldUi] = () => Widgets(Go("WorldUi", null, true).AddComponent<WorldInfoUi>()).gameObject,
                 ["Prefabs/UI/Popup/Popup.prefab"] = () => BuildPopup(false),
                 ["Prefabs/UI/Popup/PopupWithHeader.prefab"] = () => BuildPopup(false),
                 ["Prefabs/UI/Popup/SimplePopup.prefab"] = () => BuildPopup(true),
@@ -66,6 +69,7 @@ namespace IronOath.Start
             CombatHudPrefabs.Register();
             CombatPrefabs.Register();
             DungeonPrefabs.Register();
+            RegisterMission();
 
             // each character class's and enemy's stage object (BaseClass.ResourceObject: <folder>/<ClassName>/<ClassName>.prefab)
             foreach (Type t in typeof(BaseClass).Assembly.GetTypes())

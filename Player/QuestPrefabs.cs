@@ -113,7 +113,9 @@ namespace IronOath.Start
                 CitiesJson city = Newtonsoft.Json.JsonConvert.DeserializeObject<CitiesJson>(chunk);
                 GameObject site = Go("site_" + city.Id.ToLowerInvariant(), inactive);
                 site.transform.position = cities.Find(city.Id.ToLowerInvariant()).position + new Vector3(60f, -60f, 0f);
-                site.AddComponent<DungeonTravelDestinationObj>().Region = city.Kingdom;
+                DungeonTravelDestinationObj d = site.AddComponent<DungeonTravelDestinationObj>();
+                d.Region = city.Kingdom;
+                d.CanClickToTravelTo = true;   // a click on it sets out for it
             }
         }
 

@@ -149,6 +149,7 @@ namespace IronOath.Start
             GameObject mapUi = Go("MapUi", c, true, "WorldMapCanvas");
             WorldMapCanvasUi ui = mapUi.AddComponent<WorldMapCanvasUi>();
             Set(ui, "TravelConfirmPopPrefab", Prefab(Prefabs.TravelConfirmPopPath));
+            Set(ui, "WorldUiPrefab", Prefab(Prefabs.WorldUi));
             GameObject town = Go("TownScreen", mapUi.transform);
             ui.mTownScreen = town.AddComponent<TownScreen>();
             Set(ui, "TownHubScreenPrefab", Prefab(Prefabs.TownHub));
@@ -162,7 +163,8 @@ namespace IronOath.Start
         /// <summary>The dungeon: TioDungeons and the combat engine on "Systems", and the objects they find.</summary>
         static void BuildDungeon()
         {
-            MainCamera().gameObject.AddComponent<CameraAnimManager>();
+            GameObject camera = MainCamera().gameObject;   // its effects zoom in on a fall and out for the next turn
+            camera.AddComponent<CameraAnimManager>().Effects = camera.AddComponent<CameraEffects>();
             Go("ReflectionCamera").AddComponent<Camera>();
             Go("MapGrid");
             Go("CombatEncounters");
@@ -170,7 +172,9 @@ namespace IronOath.Start
             Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
             Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
             Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
-            Go("CellGrid").AddComponent<CellGrid>().HexagonPrefab = null;   // None: CellGrid makes its plain hexes
+            GameObject grid = Go("CellGrid");
+            grid.AddComponent<CellGrid>();
+            CombatPrefabs.Hexes(grid.transform);
 
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;

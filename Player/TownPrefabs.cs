@@ -71,7 +71,8 @@ namespace IronOath.Start
         // with their own parts (texts, images, objects), as the saved prefab holds them; the stand-in leaves an unset
         // game behaviour idle, and a parent's Awake runs before its children fill their own placeholders
         static readonly Type[] WidgetTypes = { typeof(LabelAndValueButton), typeof(TioMeter), typeof(LinkText), typeof(UiHintObject),
-            typeof(TioTabs), typeof(TioPortraits), typeof(CharacterLevelObject), typeof(UiElementWithTooltip), typeof(InvItemGraphic) };
+            typeof(TioTabs), typeof(TioPortraits), typeof(CharacterLevelObject), typeof(UiElementWithTooltip), typeof(InvItemGraphic),
+            typeof(TextWithTooltip) };
 
         static T Widgets<T>(T c, int depth = 0) where T : Component
         {

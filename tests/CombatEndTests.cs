@@ -4,15 +4,17 @@ using UnityEngine;
 using Xunit;
 
 // Jobs B7 to B11 through the Player: the prologue's fight (the third room of its dungeon, reached by clicking the
-// rooms, DungeonMapTests) is started with the deployment's Start button; then injuries, knockdown and death (B7), a
-// fire on a cell (B8), fleeing (B9), the end of the fight with its XP and loot (B10) and the HUD (B11).
+// rooms as DungeonMapTests does) is started with the deployment's Start button; then injuries, knockdown and death
+// (B7), a fire and a breakable obstacle on the grid (B8), fleeing by the Flee slot (B9), the end of the fight with
+// its XP and loot (B10) and the HUD's stat boxes (B11). Hits, kills and cell events go through the game's own calls.
 public class CombatEndTests
 {
     static CombatEngineTIO Engine => CombatEngineTIO.Instance;
 
     static void StartThePrologueFight()
     {
-        DungeonMapTests.NewCampaign(false);
+        Game.NewCampaign(true, false);   // the debug console on, the prologue not skipped
+        UnityHost.Run(200);
         Program.Handle("/click MapTileNormal(Clone)#2");   // the cart's event on the way
         UnityHost.Run(300);
         for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
@@ -27,14 +29,11 @@ public class CombatEndTests
         Assert.Equal(GameState.Combat, StateManager.Instance.CurrentGameState);
     }
 
-    static string[] Texts(string pathEnd) =>
-        UnityHost.ScreenTexts().Where(t => t.path.EndsWith(pathEnd)).Select(t => t.text).ToArray();
-
     static void Hit(BaseClass target, float amount) =>
         target.TakeDamage(null, null, ResistType.SLASHING, amount, Engine.GetEnemies()[0], false, ignoresDefense: true);
 
     [Fact]
-    public void B7_B8_B10_B11_AFightWithAKnockdownADeathAndAFireIsWonForXpAndLoot()
+    public void B7_B8_B10_B11_AFightWithAKnockdownADeathFireAndAnObstacleIsWonForXpAndLoot()
     {
         if (Isolated.Run()) return;
         StartThePrologueFight();
@@ -42,17 +41,31 @@ public class CombatEndTests
         int enemies = Engine.GetEnemies().Count;
 
         // B11: a stat box per member (name, HP) and per enemy
-        Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
-        Assert.Contains(party[0].GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP).ToString(), Texts("TioPlayerStats(Clone)/HpText"));
-        Assert.Equal(enemies, Texts("EnemyStats(Clone)/CharacterName").Length);
+        Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Game.Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
+        Assert.Contains(party[0].GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP).ToString(), Game.Texts("TioPlayerStats(Clone)/HpText"));
+        Assert.Equal(enemies, Game.Texts("EnemyStats(Clone)/CharacterName").Count);
 
         // B8: fire on a member's cell burns him at the start of his turn; it goes out when the fight ends
-        BaseClass burnt = party.First(c => !(c is Pyrolancer));   // a fire mage does not burn
-        var others = party.Where(c => c != burnt).ToList();
+        var waiting = party.Where(c => c != Engine.GetCurrentCharactersTurn()).ToList();   // not the one whose turn it is
+        BaseClass burnt = waiting.First(c => !(c is Pyrolancer));   // a fire mage does not burn
+        var others = waiting.Where(c => c != burnt).ToList();
         burnt.StageObject.Cell.ApplyFireToCell(HexDirection.LEFT, 3);
         Assert.Single(Engine.EffectedTiles);
         EventManager.Instance.TriggerOnStartCombatTurnEvent(burnt);
         Assert.True(burnt.HasDebuff(ResistType.BURN));
+
+        // B8: a breakable obstacle holds a free cell until its health is gone
+        MyHexagon free = Engine.CellGrid.Cells.OfType<MyHexagon>().First(c => c.ValidHexInCombat && !c.IsTaken);
+        CombatGridObstacle crate = new GameObject("Crate").AddComponent<CombatGridObstacle>();
+        crate.IsTargettable = true;
+        crate.Health = 2;
+        crate.SetHex(free);
+        Assert.True(free.IsTaken && free.Obstacle == crate);
+        crate.TakeDamage(1);
+        Assert.Same(crate, free.Obstacle);
+        crate.TakeDamage(1);
+        Assert.Null(free.Obstacle);
+        Assert.False(free.IsTaken);
 
         // B7: a hit to 0 HP knocks down, costs a bleed-out pip and injures; the HUD shows the pips
         BaseClass downed = others[0];
@@ -77,6 +90,7 @@ public class CombatEndTests
 
         // B10: the enemies fall (as the debug key Z does) and the turn ends (F10): victory, XP and loot
         int gold = GuildManager.Instance.Gold;
+        int worth = Engine.GetEnemies().Sum(e => e.GetXpWorth());
         float xp = burnt.GetXpToLevelPercent();
         foreach (BaseEnemy e in Engine.GetEnemies().ToList())
         {
@@ -89,8 +103,9 @@ public class CombatEndTests
         Assert.False(Engine.IsCombatActive);
         Assert.Equal(EndOfCombatReason.VICTORY, GuildManager.Instance.LastCombatEncounterResult);
         Assert.Empty(Engine.EffectedTiles);
-        Assert.Equal(new[] { "Victory" }, Texts("PostCombatScreen(Clone)/VictoryText"));
-        Assert.Equal(3, Texts("EndOfCombatPartyXPGet(Clone)/Name").Length);   // the three still standing
+        Assert.Equal(new[] { "Victory" }, Game.Texts("PostCombatScreen(Clone)/VictoryText"));
+        Assert.Equal(3, Game.Texts("EndOfCombatPartyXPGet(Clone)/Name").Count);   // the three still standing
+        Assert.Equal(new[] { "Each survivor gains " + worth * 4 / 3 + " XP." }, Game.Texts("PostCombatScreen(Clone)/DescriptionText"));   // shared as by four
         Assert.True(burnt.GetXpToLevelPercent() > xp);
         Assert.True(GuildManager.Instance.Gold > gold);   // the encounter's gold
 
@@ -119,5 +134,31 @@ public class CombatEndTests
         Assert.False(Engine.IsCombatActive);
         Assert.Equal(EndOfCombatReason.RUN, GuildManager.Instance.LastCombatEncounterResult);
         Assert.Contains(party, c => c.GetCurrentSubStat(CharacterEnums.CharacterSubStats.SPIRIT) < spirit[party.IndexOf(c)]);
+    }
+
+    [Fact]
+    public void B7_InjuriesWorsenByTheirTiersAndTheWorstKills()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(true, false);   // the debug console on, the prologue not skipped
+        UnityHost.Run(200);
+        BaseClass cut = PartyManager.Instance.GetCurrentAliveParty()[0], hit = PartyManager.Instance.GetCurrentAliveParty()[1];
+
+        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);
+        Assert.Equal("Left Arm Laceration", cut.GetInjuries().Single().InjuryLabel);
+        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);   // an untreated cut festers
+        Assert.Contains(cut.GetInjuries(), j => j.TypeEnum == BodyPartLocationEnum.LeftArmComplication && j.Description == "The cut has festered.");
+
+        Program.Handle("setBleedOutPips two");   // a bad argument: the console reports the failure, nothing changes
+        Assert.Equal(cut.TotalBleedOutPips, cut.CurrentBleedOutPips);
+        Program.Handle("setBleedOutPips 2");
+        Assert.Equal(2, cut.CurrentBleedOutPips);
+
+        for (int i = 0; i < 3 && hit.IsAlive; i++)   // each blow to the skull is at least a tier worse; the last kills
+            hit.ApplyInjuryToBodyPart(BodyPartLocationEnum.Skull, false);
+        UnityHost.Run(50);
+        Assert.False(hit.IsAlive);
+        Assert.DoesNotContain(hit, GuildManager.Instance.GetRoster());
+        Assert.Contains(UnityHost.ScreenTexts(), t => t.text.StartsWith(hit.CharacterInfo.FirstLastName + " has succumbed"));
     }
 }

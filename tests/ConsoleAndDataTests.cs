@@ -16,7 +16,7 @@ public class ConsoleAndDataTests
     public void C8_ConsoleCommandsRunAndAnswerAndMistakesAreReported()
     {
         if (Isolated.Run()) return;
-        DungeonMapTests.NewCampaign(true);   // Options.json with DebugEnabled "True": the console is on
+        Game.NewCampaign(true);   // Options.json with DebugEnabled "True": the console is on
         int gold = GuildManager.Instance.Gold, lances = Count("tio_emberLance");
         int level = GuildManager.Instance.GetRoster(true)[0].CurrentCharacterLevel;
 
@@ -46,10 +46,7 @@ public class ConsoleAndDataTests
     public void C9_UiTextComesFromTheShippedTerms()
     {
         if (Isolated.Run()) return;
-        Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ironoath-tests", System.Guid.NewGuid().ToString("N"));
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
+        Game.BootToMainMenu();
         Program.Handle("/click New");
         UnityHost.Run(50);
         Assert.Contains(UnityHost.ScreenTexts(), t => t.text == LocalizationManager.GetTranslation("tio_CompanyName"));
@@ -61,7 +58,7 @@ public class ConsoleAndDataTests
     public void C10_LootTablesGiveItemsByClassRarityAndShop()
     {
         if (Isolated.Run()) return;
-        DungeonMapTests.NewCampaign(true);
+        Game.NewCampaign(true);
         LootManager loot = DynamicDataManager.Instance.LootManager;
         for (int i = 0; i < 2; i++)
         {
@@ -88,12 +85,9 @@ public class ConsoleAndDataTests
     public void C13_MusicAndVolumesReachTheAudioDevice()
     {
         if (Isolated.Run()) return;
-        Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ironoath-tests", System.Guid.NewGuid().ToString("N"));
-        System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "Options.json"),
-            "{ MUSIC: \"80\", SFX: \"40\", MASTER_VOLUME: \"50\", FPS: \"60\" }");
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
+        string data = Game.NewDataFolder();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(data, "Options.json"), "{ MUSIC: \"80\", SFX: \"40\", MASTER_VOLUME: \"50\", FPS: \"60\" }");
+        Game.BootToMainMenu(data: data);
 
         RuntimeManager.GetBus("bus:/Music").getVolume(out float music);
         RuntimeManager.GetBus("bus:/SFX").getVolume(out float sfx);

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using EasyFeedback;
@@ -12,43 +11,14 @@ using Xunit;
 // load, delete), the pause menu, the settings screen and key rebinding, and the input routing between screens.
 public class CoreMenuTests
 {
-    static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-
-    static void Boot(string data)
-    {
-        UnityHost.Reset();
-        Application.persistentDataPath = data;
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-    }
-
-    static void Type(params string[] lines)
-    {
-        foreach (string line in lines) Program.Handle(line);
-    }
-
     static bool Active(string name) => Program.FindActive(name) != null;
 
-    // New → the company page (name, then `company` choices) → Next → the difficulty page (`difficulty` choices) → Start,
-    // then through the intro text to the world map.
-    static void NewCampaign(string[] company, string[] difficulty)
+    // from the title menu to the world map, with the `company` and `difficulty` page choices (Game.StartCampaign)
+    static void NewCampaign(string[] company = null, string[] difficulty = null)
     {
-        Type("/click New", "/type CompanyName Iron Wolves");
-        Type(company);
-        Type("/click Next");
-        Type(difficulty);
-        Type("/click Start");
-        for (int i = 0; i < 40 && (Loader.Instance.IsNewGame || SceneManager.GetActiveScene().name != "WorldMap"); i++)
-        {
-            UnityHost.PressKey("Space");
-            UnityHost.Run(100);
-        }
-        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+        Game.StartCampaign(true, company, difficulty);
         UnityHost.Run(50);
     }
-
-    static void NewCampaign() => NewCampaign(new[] { "/click SkipPrologueSelector/Right" }, new string[0]);
 
     static string[] SaveFiles(string data) =>
         Directory.GetFiles(Path.Combine(data, SaveLoadManager.FILE_LOCATION), "*.txt").Select(Path.GetFileNameWithoutExtension).ToArray();
@@ -57,26 +27,26 @@ public class CoreMenuTests
     public void C2_TitleMenuOpensAndClosesItsPanelsAndQuits()
     {
         if (Isolated.Run()) return;
-        Boot(NewDataFolder());
+        Game.BootToMainMenu();
         Assert.False(Active("Continue"));   // no save yet
         Assert.False(Active("Load"));
 
-        Type("/click Credits");
+        Game.Do("/click Credits");
         Assert.True(Active("CreditsContainer"));
-        Type("/click CreditsContainer/Close");
+        Game.Do("/click CreditsContainer/Close");
         Assert.False(Active("CreditsContainer"));
 
         bool notes = Active("PatchNotesContainer");
-        Type("/click PatchNotes");
+        Game.Do("/click PatchNotes");
         Assert.NotEqual(notes, Active("PatchNotesContainer"));
 
-        Type("/click Settings");
+        Game.Do("/click Settings");
         Assert.True(Active("OptionsScreen(Clone)"));
-        Type("/click OptionsScreen(Clone)/Close");
+        Game.Do("/click OptionsScreen(Clone)/Close");
         UnityHost.Run(2);
         Assert.False(Active("OptionsScreen(Clone)"));
 
-        Type("/click Quit");
+        Game.Do("/click Quit");
         Assert.True(UnityHost.QuitRequested);
     }
 
@@ -84,15 +54,15 @@ public class CoreMenuTests
     public void C3_PresetIronManAndAnEmptyNameAreHeeded()
     {
         if (Isolated.Run()) return;
-        Boot(NewDataFolder());
-        Type("/click New", "/type CompanyName  ", "/click Next");
+        Game.BootToMainMenu();
+        Game.Do("/click New", "/type CompanyName  ", "/click Next");
         Assert.True(Active("CompanyList"));   // no name: the company page stays
         Assert.False(Active("DifficultyList"));
-        Type("/click DifficultyOptionsScreen(Clone)/Close");
+        Game.Do("/click DifficultyOptionsScreen(Clone)/Close");
         UnityHost.Run(2);
         Assert.False(Active("DifficultyOptionsScreen(Clone)"));
 
-        NewCampaign(new[] { "/click IronmanSelector/Right", "/click SkipPrologueSelector/Right" }, new[] { "/click Easy" });
+        NewCampaign(new[] { "/click IronmanSelector/Right" }, new[] { "/click Easy" });
         DifficultyOptions options = SystemsManager.Instance.DifficultyOptions;
         Assert.Equal(DifficultyPresetEnum.Adventurer, options.DifficultyPreset);
         Assert.Equal(1500f, options.StartingCoin);
@@ -101,7 +71,7 @@ public class CoreMenuTests
         Assert.False(options.AllowMultipleSaveFiles);
 
         // an iron man campaign keeps one file: saving writes the autosave file again
-        Type("/key Escape", "/click Save");
+        Game.Do("/key Escape", "/click Save");
         Assert.Single(SaveFiles(Application.persistentDataPath));
         Assert.EndsWith("_auto", SaveFiles(Application.persistentDataPath)[0]);
         Assert.NotNull(Program.FindByText("Saved"));
@@ -111,32 +81,32 @@ public class CoreMenuTests
     public void C4_SaveFromThePauseMenuThenContinueAndLoadFromTheTitleMenu()
     {
         if (Isolated.Run()) return;
-        string data = NewDataFolder();
-        Boot(data);
+        string data = Game.NewDataFolder();
+        Game.BootToMainMenu(data: data);
         NewCampaign();
         Assert.True(UnityHost.RunUntil(() => SaveFiles(data).Length == 1, 1000));   // the autosave on reaching the world map
 
         GuildManager.Instance.ModifyGold(250, GuildManager.GoldOriginType.SoldItems);
         int gold = GuildManager.Instance.Gold;
         int day = WorldInfo.Instance.CurrentDaySinceStartOfTime;
-        Type("/key Escape", "/click Save");
+        Game.Do("/key Escape", "/click Save");
         Assert.NotNull(Program.FindByText("Iron Wolves (Auto Save)"));
-        Type("/click New Save");
+        Game.Do("/click New Save");
         Assert.Equal(2, SaveFiles(data).Length);
 
         GuildManager.Instance.ModifyGold(-100, GuildManager.GoldOriginType.MiscExpenses);   // spent after saving
-        Type("/click Quit", "/click 退出至主菜单");
+        Game.Do("/click Quit", "/click 退出至主菜单");
         Assert.True(UnityHost.RunUntil(() => Active("Mainmenu"), 1500));
         UnityHost.Run(50);
         Assert.True(Active("Continue"));   // a save exists now
         Assert.True(Active("Load"));
-        Type("/click Load");
+        Game.Do("/click Load");
         Assert.NotNull(Program.FindByText("Load Game"));
-        Type("/key Escape");   // Cancel closes the load screen
+        Game.Do("/key Escape");   // Cancel closes the load screen
         UnityHost.Run(2);
         Assert.Null(Program.FindByText("Load Game"));
 
-        Type("/click Continue");   // loads the newest file: the one saved by hand
+        Game.Do("/click Continue");   // loads the newest file: the one saved by hand
         Assert.True(UnityHost.RunUntil(() => !SaveLoadManager.Instance.IsCurrentlyLoadingFile && SceneManager.GetActiveScene().name == "WorldMap", 3000));
         Assert.Equal(gold, GuildManager.Instance.Gold);
         Assert.Equal(day, WorldInfo.Instance.CurrentDaySinceStartOfTime);
@@ -145,9 +115,9 @@ public class CoreMenuTests
         Assert.NotNull(GuildManager.Instance.GetActiveOrFinishedQuestByNodeName("Quest.CampaignPrologue"));
 
         // the load screen: the campaign, then its files; delete one of them
-        Type("/key Escape", "/click Load", "/click Iron Wolves");
+        Game.Do("/key Escape", "/click Load", "/click Iron Wolves");
         Assert.NotNull(Program.FindByText("Iron Wolves (Auto Save)"));
-        Type("/click Delete", "/click Delete");
+        Game.Do("/click Delete", "/click Delete");
         Assert.Single(SaveFiles(data));
     }
 
@@ -155,10 +125,10 @@ public class CoreMenuTests
     public void C4_AnUnreadableFileIsLeftOutOfTheSaveList()
     {
         if (Isolated.Run()) return;
-        string data = NewDataFolder();
+        string data = Game.NewDataFolder();
         Directory.CreateDirectory(Path.Combine(data, SaveLoadManager.FILE_LOCATION));
         File.WriteAllText(Path.Combine(data, SaveLoadManager.FILE_LOCATION, "broken_1.txt"), "not a save");
-        Boot(data);
+        Game.BootToMainMenu(data: data);
         Assert.Null(SaveLoadManager.Instance.GetNewestSave());
         Assert.False(Active("Continue"));
     }
@@ -167,20 +137,20 @@ public class CoreMenuTests
     public void C5_PauseMenuOpensClosesAndReachesSettingsAndTheBugReport()
     {
         if (Isolated.Run()) return;
-        Boot(NewDataFolder());
+        Game.BootToMainMenu();
         NewCampaign();
-        Type("/key Escape");
+        Game.Do("/key Escape");
         Assert.True(Active("OptionsMenu(Clone)"));
         Assert.True(Active("OptionsMenu(Clone)/Save"));
-        Type("/key Escape");   // Cancel closes it
+        Game.Do("/key Escape");   // Cancel closes it
         UnityHost.Run(2);
         Assert.False(Active("OptionsMenu(Clone)"));
 
-        Type("/key Escape", "/click OptionsMenu(Clone)/Settings");
+        Game.Do("/key Escape", "/click OptionsMenu(Clone)/Settings");
         Assert.True(Active("OptionsScreen(Clone)"));
-        Type("/click OptionsScreen(Clone)/Close");
+        Game.Do("/click OptionsScreen(Clone)/Close");
 
-        Type("/click ReportBug");
+        Game.Do("/click ReportBug");
         try
         {
             Assert.True(FeedbackForm.IS_VISIBLE);
@@ -189,7 +159,7 @@ public class CoreMenuTests
         }
         finally { GlobalPrefabs.Instance.Feedback.Hide(); }
 
-        Type("/key Escape", "/click OptionsMenu(Clone)/Quit", "/click 退出至主菜单");
+        Game.Do("/key Escape", "/click OptionsMenu(Clone)/Quit", "/click 退出至主菜单");
         Assert.True(UnityHost.RunUntil(() => Active("Mainmenu"), 1500));
     }
 
@@ -197,9 +167,9 @@ public class CoreMenuTests
     public void C6_SettingsAreAppliedSavedAndReadOnTheNextStart()
     {
         if (Isolated.Run()) return;
-        string data = NewDataFolder();
-        Boot(data);
-        Type("/click Settings", "/click AudioTab", "/click MusicVolume/Left", "/click MusicVolume/Left", "/click OtherTab",
+        string data = Game.NewDataFolder();
+        Game.BootToMainMenu(data: data);
+        Game.Do("/click Settings", "/click AudioTab", "/click MusicVolume/Left", "/click MusicVolume/Left", "/click OtherTab",
             "/click CameraSpeedWorldSelector/Right", "/click Apply");
         string json = File.ReadAllText(Path.Combine(data, "Options.json"));
         Assert.Contains("MUSIC: \"30\"", json);
@@ -207,7 +177,7 @@ public class CoreMenuTests
         FMODUnity.RuntimeManager.GetBus("bus:/Music").getVolume(out float volume);
         Assert.Equal(0.3f * 0.5f, volume, 3);
 
-        Boot(data);
+        Game.BootToMainMenu(data: data);
         UnityHost.Run(20);
         Assert.Equal(30f, GlobalPrefabs.Instance.SystemOptions.MUSIC);
         Assert.Equal(3, GlobalPrefabs.Instance.SystemOptions.CameraSpeedWorld);
@@ -217,24 +187,24 @@ public class CoreMenuTests
     public void C6_AReboundKeyActsIsKeptAndResets()
     {
         if (Isolated.Run()) return;
-        string data = NewDataFolder();
-        Boot(data);
+        string data = Game.NewDataFolder();
+        Game.BootToMainMenu(data: data);
         try
         {
-            Type("/click Settings", "/click ControlsTab");
+            Game.Do("/click Settings", "/click ControlsTab");
             TioInputManager.StartRebind("OpenMenu", 0, Program.FindActive("RebindStatus").GetComponent<UnityEngine.UI.Text>());
             Assert.True(Active("RebindPanel"));
-            Type("/key P");
+            Game.Do("/key P");
             Assert.False(Active("RebindPanel"));
             Assert.Equal("<Keyboard>/p", TioInputManager.InputActions.asset.FindAction("OpenMenu").bindings[0].effectivePath);
-            Type("/click OptionsScreen(Clone)/Close");
+            Game.Do("/click OptionsScreen(Clone)/Close");
 
             TioInputManager.InputActions = null;   // a new start: the bindings come from PlayerPrefs again
-            Boot(data);
+            Game.BootToMainMenu(data: data);
             NewCampaign();
-            Type("/key P");
+            Game.Do("/key P");
             Assert.True(Active("OptionsMenu(Clone)"));
-            Type("/click OptionsMenu(Clone)/Settings", "/click ControlsTab", "/click Reset", "/click Yes");
+            Game.Do("/click OptionsMenu(Clone)/Settings", "/click ControlsTab", "/click Reset", "/click Yes");
             Assert.Equal("<Keyboard>/escape", TioInputManager.InputActions.asset.FindAction("OpenMenu").bindings[0].effectivePath);
         }
         finally { TioInputManager.Instance.ResetAllBindings(); }
@@ -244,16 +214,16 @@ public class CoreMenuTests
     public void C7_InputGoesToTheTopScreenOnlyAndItsHintsFillTheHintBar()
     {
         if (Isolated.Run()) return;
-        Boot(NewDataFolder());
+        Game.BootToMainMenu();
         NewCampaign();
-        Type("/key Escape", "/click OptionsMenu(Clone)/Settings");
+        Game.Do("/key Escape", "/click OptionsMenu(Clone)/Settings");
         Assert.True(Active("OptionsScreen(Clone)"));
 
-        Type("/key Escape");   // Cancel reaches the settings screen only: the pause menu under it stays
+        Game.Do("/key Escape");   // Cancel reaches the settings screen only: the pause menu under it stays
         UnityHost.Run(2);
         Assert.False(Active("OptionsScreen(Clone)"));
         Assert.True(Active("OptionsMenu(Clone)"));
-        Type("/key Escape");
+        Game.Do("/key Escape");
         UnityHost.Run(2);
         Assert.False(Active("OptionsMenu(Clone)"));
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
@@ -11,25 +10,10 @@ using Xunit;
 // Quest.CampaignPrologue.json (four rooms in a row: start, an event, a fight, the boss's event).
 public class DungeonMapTests
 {
-    internal static void NewCampaign(bool skipPrologue, string options = "{ DebugEnabled: \"True\" }")
+    // a new campaign with the debug console on, to the prologue's dungeon (or the world map), and 200 frames more
+    internal static void NewCampaign(bool skipPrologue)
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), options);   // as a user edits it
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        Program.Handle("/click New");
-        Program.Handle("/type CompanyName Iron Wolves");
-        if (skipPrologue) Program.Handle("/click SkipPrologueSelector/Right");
-        Program.Handle("/click Next");
-        Program.Handle("/click Start");
-        string scene = skipPrologue ? "WorldMap" : "Dungeon";
-        for (int i = 0; i < 40 && (Loader.Instance.IsNewGame || SceneManager.GetActiveScene().name != scene); i++)
-        {
-            UnityHost.PressKey("Space");   // through the intro text
-            UnityHost.Run(100);
-        }
-        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        Game.NewCampaign(true, skipPrologue);
         UnityHost.Run(200);
     }
 

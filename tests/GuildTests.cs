@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The company's own jobs through the Player: the roster and its members (G1), gear (G2), level-ups (G3), recruiting
@@ -13,47 +10,18 @@ public class GuildTests
 {
     static GuildManager GM => GuildManager.Instance;
 
-    /// <summary>A new campaign on the world map (prologue skipped), with the debug console on as Options.json says.</summary>
-    static void NewCampaign()
-    {
-        UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && WorldInfo.Instance.WorldMap.WorldMapIsLoaded); i++)
-        {
-            UnityHost.PressKey("Space");
-            UnityHost.Run(100);
-        }
-        Assert.True(WorldInfo.Instance.WorldMap.WorldMapIsLoaded);
-    }
-
-    static void Do(params string[] lines)
-    {
-        foreach (string line in lines) Program.Handle(line);
-    }
-
-    /// <summary>The texts shown under objects whose path ends with `suffix`, in screen order.</summary>
-    static List<string> Shown(string suffix) =>
-        UnityHost.ScreenTexts().Where(t => t.path.EndsWith(suffix)).Select(t => t.text).ToList();
-
     static BaseClass Member(string firstLast) => GM.GetRoster().First(c => c.CharacterInfo.FirstLastName == firstLast);
 
     [Fact]
     public void G1_RosterSortsAndAMemberTakesABonusThenIsBoughtOut()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("giveCoin 2000", "/key G");
-        List<string> names = Shown("RosterCard(Clone)/Name");
+        Game.NewCampaign(true);
+        Game.Do("giveCoin 2000", "/key G");
+        List<string> names = Game.Texts("RosterCard(Clone)/Name");
         Assert.Equal(4, names.Count);
-        Do("/key Tab", "/key Tab");   // sort: Available → CostHigh → ... by age
-        names = Shown("RosterCard(Clone)/Name");
+        Game.Do("/key Tab", "/key Tab");   // sort: Available → CostHigh → ... by age
+        names = Game.Texts("RosterCard(Clone)/Name");
         List<int> ages = names.Select(n => Member(n).CharacterInfo.GetAge()).ToList();
         Assert.Equal(ages.OrderByDescending(a => a).ToList(), ages);
 
@@ -61,29 +29,29 @@ public class GuildTests
         BaseClass m = Member(names[3]);
         int gold = GM.Gold;
         float loyalty = m.Loyalty;
-        Do("/click RosterCard(Clone)#4", "/click Contract", "/click Give Bonus");
-        Assert.Equal(new[] { "100", "500", "1000", "Cancel" }, Shown("PopupButton(Clone)/Text").Select(t => t.Split('<')[0].Trim()));
-        Do("/click PopupButton(Clone)#3");
+        Game.Do("/click RosterCard(Clone)#4", "/click Contract", "/click Give Bonus");
+        Assert.Equal(new[] { "100", "500", "1000", "Cancel" }, Game.Texts("PopupButton(Clone)/Text").Select(t => t.Split('<')[0].Trim()));
+        Game.Do("/click PopupButton(Clone)#3");
         Assert.Equal(gold - 1000, GM.Gold);
         Assert.Equal(loyalty + 12, m.Loyalty);
         int buyout = Utility.RoundToInt(Utility.RoundToInt(m.Contract.YearlySalaryAfterPerks / 4f * m.Contract.RemainingContractTime) * 0.75f);
-        Do("/click Contract", "/click Dismiss From Company", "/click PopupButton(Clone)#1");
+        Game.Do("/click Contract", "/click Dismiss From Company", "/click PopupButton(Clone)#1");
         Assert.DoesNotContain(m, GM.GetRoster());
         Assert.Equal(3, GM.GetRoster().Count);
         Assert.Equal(gold - 1000 - buyout, GM.Gold);
-        Assert.Equal(3, Shown("RosterCard(Clone)/Name").Count);   // back on the roster
+        Assert.Equal(3, Game.Texts("RosterCard(Clone)/Name").Count);   // back on the roster
     }
 
     [Fact]
     public void G2_GearIsEquippedFromTheStashRepairedWithMaterialsAndDiscarded()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("giveItem tio_brigandine", "giveItem tio_iron 4", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
-        BaseClass m = Member(Shown("RosterGear(Clone)/Card/Name")[0]);
+        Game.NewCampaign(true);
+        Game.Do("giveItem tio_brigandine", "giveItem tio_iron 4", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
+        BaseClass m = Member(Game.Texts("RosterGear(Clone)/Card/Name")[0]);
         Assert.Equal("tio_chainShirt", m.GetEquippedItem(ItemType.Armor).uniqueID);
         float def = m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF);
-        Do("/click Items/Viewport/Content/Item(Clone)#1");   // the brigandine from the stash
+        Game.Do("/click Items/Viewport/Content/Item(Clone)#1");   // the brigandine from the stash
         var armor = (Equipment)m.GetEquippedItem(ItemType.Armor);
         Assert.Equal("tio_brigandine", armor.uniqueID);
         Assert.Equal(def + 2, m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF));   // def 8 against 6
@@ -91,25 +59,25 @@ public class GuildTests
 
         // worn by 60 of 120: each of the 4 iron ingots the brigandine takes restores 30, so 2 are spent
         armor.Durability.DurabilityDmgTracker = 60;
-        Do("/click Repair");
-        Assert.Equal("2/2 Iron Ingot", Shown("RepairItemScreen(Clone)/MatSelector/Text").Single());
-        Do("/click RepairItemScreen(Clone)/Repair");
+        Game.Do("/click Repair");
+        Assert.Equal("2/2 Iron Ingot", Game.Texts("RepairItemScreen(Clone)/MatSelector/Text").Single());
+        Game.Do("/click RepairItemScreen(Clone)/Repair");
         Assert.Equal(120f, armor.Durability.CurrentDurability);
         Assert.Equal(2, GM.GetItemFromGuildInventory("tio_iron").itenCount);
 
         // the stash: 3 kinds of item of 25 places; the chain shirt discarded
-        Do("/key Escape", "/click Storage", "/wait 2");
-        Assert.Equal("Total (3/25)", Shown("StorageScreen(Clone)/FilterName").Single());
-        Do("/click Armor", "/click StorageScreen(Clone)/Items/Viewport/Content/Item(Clone)#1", "/click Discard");
+        Game.Do("/key Escape", "/click Storage", "/wait 2");
+        Assert.Equal("Total (3/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
+        Game.Do("/click Armor", "/click StorageScreen(Clone)/Items/Viewport/Content/Item(Clone)#1", "/click Discard");
         Assert.DoesNotContain(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
-        Assert.Equal("Armor (2/25)", Shown("StorageScreen(Clone)/FilterName").Single());
+        Assert.Equal("Armor (2/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
     }
 
     [Fact]
     public void G3_ALevelUpSpendsAttributePointsUpToTwentyAndUnlocksAnAbilityUpgrade()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         var m = (PlayerBaseClass)GM.GetRoster()[1];
         m.AddXp(GuildManager.GetXpForLevel(m.CurrentCharacterLevel + 1) - m.XP, true);   // as a won battle hands out XP
         UnityHost.Run(1);
@@ -117,21 +85,21 @@ public class GuildTests
         Assert.Equal(2, m.AttributePointsAvailable);
         CharacterStatObject str = m.GetCoreStat(CharacterEnums.CharacterStats.STR), con = m.GetCoreStat(CharacterEnums.CharacterStats.CON);
         float baseStr = str.BaseValue;
-        Do("/click STR/Add", "/click STR/Add", "/click STR/Add");   // the third is refused: two points to spend
+        Game.Do("/click STR/Add", "/click STR/Add", "/click STR/Add");   // the third is refused: two points to spend
         Assert.Equal(baseStr + 2, str.BaseValue);
-        Assert.Equal((baseStr + 2).ToString(), Shown("STR/Value").Single());
-        Do("/click STR/Undo");
+        Assert.Equal((baseStr + 2).ToString(), Game.Texts("STR/Value").Single());
+        Game.Do("/click STR/Undo");
         Assert.Equal(baseStr, str.BaseValue);
         con.SetStartingValue(19);
-        Do("/click CON/Add", "/click CON/Add");   // no attribute rises above 20
+        Game.Do("/click CON/Add", "/click CON/Add");   // no attribute rises above 20
         Assert.Equal(20f, con.BaseValue);
 
         // an upgrade of the first ability: tier 0 takes one of the two ability points
         PlayerSkill skill = m.GetPlayerSkills()[0];
-        Do("/click Ability1", "/click Tier0_0", "/click GuildCharacterAbilityUpgradesScreen(Clone)/Apply");
+        Game.Do("/click Ability1", "/click Tier0_0", "/click GuildCharacterAbilityUpgradesScreen(Clone)/Apply");
         Assert.True(skill.UpgradeData.GetUpgrade(0, 0).IsUnlocked);
         Assert.Equal(1, m.AbilityUpgradePoints);
-        Do("/click LevelUpScreen(Clone)/Close", "/click Close menu");   // a point left: the screen asks first
+        Game.Do("/click LevelUpScreen(Clone)/Close", "/click Close menu");   // a point left: the screen asks first
         Assert.Null(Program.FindActive("LevelUpScreen(Clone)"));
         Assert.Equal(1, m.AttributePointsAvailable);
     }
@@ -140,17 +108,17 @@ public class GuildTests
     public void G4_ARecruitAtTheTavernSignsForYearsWithABonusUntilTheRosterIsFull()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("giveCoin 1000", "/click haestenhold", "/wait 5", "/click EnterCity", "/wait 60", "/click Tavern", "/wait 5", "/click RecruitNewMember", "/wait 50");
+        Game.NewCampaign(true);
+        Game.Do("giveCoin 1000", "/click haestenhold", "/wait 5", "/click EnterCity", "/wait 60", "/click Tavern", "/wait 5", "/click RecruitNewMember", "/wait 50");
         int gold = GM.Gold;
         BaseClass recruit = GuildManager.Instance.GetCurrentCity().PotentialRecruits[0];
         int baseSalary = CharacterContract.CalculateBaseSalary(recruit);
-        Do("/click Recruit(Clone)#1");
-        List<string> offers = Shown("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)");
+        Game.Do("/click Recruit(Clone)#1");
+        List<string> offers = Game.Texts("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)");
         Assert.Equal(3, offers.Count);
         Assert.Equal(baseSalary + " for 1 year.", offers[0].Split('<')[0]);
         Assert.Equal("I'll have to think it over.", offers[2]);
-        Do("/click ContractNegotiationsScreen(Clone)/Offers/Viewport/Content/ScriptedEventTextChoice(Clone)#2");   // years, with a sign-on bonus
+        Game.Do("/click ContractNegotiationsScreen(Clone)/Offers/Viewport/Content/ScriptedEventTextChoice(Clone)#2");   // years, with a sign-on bonus
         int bonus = (int)Mathf.Round(Utility.RoundToInt(baseSalary * 0.4f) / 10f) * 10;
         Assert.Contains(recruit, GM.GetRoster());
         Assert.Equal(gold - bonus, GM.Gold);
@@ -160,10 +128,10 @@ public class GuildTests
         Assert.DoesNotContain(recruit, GuildManager.Instance.GetCurrentCity().PotentialRecruits);
 
         // a full roster: the tavern says so and opens no talk
-        Do("/click Close", "addPlayer 3");
+        Game.Do("/click Close", "addPlayer 3");
         Assert.Equal(GM.Upgrades.GetRosterCapacity(), GM.GetRoster().Count);
-        Do("/click Recruit(Clone)#1");
-        Assert.Contains("You are at the limit of troops your company can sustain currently.", Shown("Popup(Clone)/Panel/Text"));
+        Game.Do("/click Recruit(Clone)#1");
+        Assert.Contains("You are at the limit of troops your company can sustain currently.", Game.Texts("Popup(Clone)/Panel/Text"));
         Assert.Null(Program.FindActive("ContractNegotiationsScreen(Clone)"));
     }
 
@@ -186,8 +154,8 @@ public class GuildTests
     public void G5_DaysChargeUpkeepAndTheMonthsEndPaysSalariesAndRenewsAnEndingContract()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("giveCoin 3000");
+        Game.NewCampaign(true);
+        Game.Do("giveCoin 3000");
         BaseClass ending = GM.GetRoster()[2];
         ending.Contract.RemainingContractTime = 1;   // a contract in its last month
         int gold = GM.Gold;
@@ -205,9 +173,9 @@ public class GuildTests
         Assert.Equal(before - days - salaries - council, GM.Gold);
 
         // the ended contract: its renewal talk, 12 months at 5% more
-        Assert.Equal("Here are my new contract terms I'd like you to look over.", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
+        Assert.Equal("Here are my new contract terms I'd like you to look over.", Game.Texts("ContractNegotiationsScreen(Clone)/Dialogue").Single());
         int salary = ending.Contract.YearlySalaryBase;
-        Do("/key 1");
+        Game.Do("/key 1");
         Assert.Equal(12, ending.Contract.RemainingContractTime);
         Assert.True(ending.Contract.YearlySalaryBase >= Utility.RoundToInt(salary * 1.05f));
         Assert.Contains(ending, GM.GetRoster());
@@ -217,16 +185,16 @@ public class GuildTests
     public void G5_UnpaidMembersLoseLoyaltyAndLeaveAndTheUnpaidCouncilToo()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         BaseClass unpaid = GM.GetRoster()[3];
         unpaid.Contract.RemainingContractTime = 5;   // the yearly salary falls due at this month's end
-        Do("giveCoin -" + GM.Gold);
+        Game.Do("giveCoin -" + GM.Gold);
         Assert.Equal(40f, unpaid.Loyalty);
         ToMonthsEnd();
         Assert.Equal(0f, unpaid.Loyalty);   // 40 less: nothing left, so the member goes
-        Assert.StartsWith("What's going on with my money?", Shown("ContractNegotiationsScreen(Clone)/Dialogue").Single());
-        Assert.Equal("I'm sorry to see you go", Shown("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)").Single());
-        Do("/key 1");
+        Assert.StartsWith("What's going on with my money?", Game.Texts("ContractNegotiationsScreen(Clone)/Dialogue").Single());
+        Assert.Equal("I'm sorry to see you go", Game.Texts("Offers/Viewport/Content/ScriptedEventTextChoice(Clone)").Single());
+        Game.Do("/key 1");
         Assert.DoesNotContain(unpaid, GM.GetRoster());
         Assert.Null(GM.GuildCouncil.Battlemaster);   // the council, unpaid too, has left
         Assert.Contains(NotificationManager.Instance.Notifications, n => n.Text.Contains("has left the council, as the company could not pay"));
@@ -236,16 +204,16 @@ public class GuildTests
     public void G6_TheCouncilTeachesATraitSendsTheEmissaryOffAndIsPaidMonthly()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("giveCoin 3000");
+        Game.NewCampaign(true);
+        Game.Do("giveCoin 3000");
         GuildCouncilBattlemaster bm = GM.GuildCouncil.Battlemaster;
         Assert.NotNull(bm);
         Assert.NotNull(GM.GuildCouncil.Emissary);
         BaseClass m = GM.GetRoster()[1];
         int traits = m.GetTraits().Count;
-        Do("BattlemasterTeachTrait 1 Combat");   // no such trait category: the console says so
+        Game.Do("BattlemasterTeachTrait 1 Combat");   // no such trait category: the console says so
         Assert.Empty(bm.CharactersLearningTraits);
-        Do("BattlemasterTeachTrait 1 Development", "SendEmissaryToCity andilon");
+        Game.Do("BattlemasterTeachTrait 1 Development", "SendEmissaryToCity andilon");
         Assert.True(bm.IsLearningTrait(m));
         int lastDay = bm.CharactersLearningTraits[0].LastDay;
         Assert.StartsWith("Improving relations with the city Andilon and will return in ", GM.GuildCouncil.Emissary.GetCurrentTaskInfo());
@@ -266,19 +234,19 @@ public class GuildTests
     public void G7_AMentorChosenOnTheRosterRaisesTheStudentsXp()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        Do("forceLevelUp 0", "/key G");   // Euric, 38, reaches level 5: old and able enough to teach
+        Game.NewCampaign(true);
+        Game.Do("forceLevelUp 0", "/key G");   // Euric, 38, reaches level 5: old and able enough to teach
         BaseClass mentor = GM.GetRoster(true)[0];
-        List<string> names = Shown("RosterCard(Clone)/Name");
+        List<string> names = Game.Texts("RosterCard(Clone)/Name");
         BaseClass student = Member(names.Last());
         float rate = GM.GetXpRate() * (student.AreWeRested() ? 1.25f : 1f) * (student.FatigueDays > 0 ? 0.75f : 1f);
         int xp = student.XP;
         student.AddXp(100, false);
         Assert.Equal(Utility.RoundToInt(100 * rate), student.XP - xp);
 
-        Do("/click RosterCard(Clone)#" + names.Count, "/click Mentor");
-        Assert.Equal(new[] { mentor.CharacterInfo.FirstLastName }, Shown("MentorCandidate(Clone)/Name"));
-        Do("/click MentorCandidate(Clone)", "/key Return");
+        Game.Do("/click RosterCard(Clone)#" + names.Count, "/click Mentor");
+        Assert.Equal(new[] { mentor.CharacterInfo.FirstLastName }, Game.Texts("MentorCandidate(Clone)/Name"));
+        Game.Do("/click MentorCandidate(Clone)", "/key Return");
         Assert.True(student.HasMentor);
         Assert.Same(mentor, GM.ActiveMentorshipsStudent[student.UNIQUE_ID].Mentor);
         xp = student.XP;
@@ -286,7 +254,7 @@ public class GuildTests
         bool together = PartyManager.Instance.GetCurrentAliveParty(true, true).Contains(mentor);
         Assert.Equal(Utility.RoundToInt(100 * rate * (together ? 1.25f : 1f) * 1.1f), student.XP - xp);
 
-        Do("/click Mentor");   // a second mentor is refused
-        Assert.StartsWith("This character is already someone's mentor", Shown("Popup(Clone)/Panel/Text").Single());
+        Game.Do("/click Mentor");   // a second mentor is refused
+        Assert.StartsWith("This character is already someone's mentor", Game.Texts("Popup(Clone)/Panel/Text").Single());
     }
 }

@@ -1,9 +1,6 @@
-using System;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The realm through the Player: its start-up from the shipped realm data (job W1), travel on the world map by
@@ -14,20 +11,10 @@ public class RealmTests
     static RealmSimManager Realm => RealmSimManager.Instance;
     static WorldInfo World => WorldInfo.Instance;
 
+    // a new campaign on the world map, once the realm has loaded
     static void NewCampaign()
     {
-        UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && World.WorldMap.WorldMapIsLoaded); i++)
-        {
-            UnityHost.PressKey("Space");
-            UnityHost.Run(100);
-        }
+        Game.NewCampaign();
         Assert.True(UnityHost.RunUntil(() => Realm.WorldFinishedLoading && World.WorldMap.WorldMapIsLoaded, 500));
     }
 

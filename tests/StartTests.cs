@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using IronOath.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -9,20 +7,11 @@ using Xunit;
 // through DifficultyOptionsScreen to the world map with the four heroes hired (job C3).
 public class StartTests
 {
-    static void BootToMainMenu()
-    {
-        UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-    }
-
     [Fact]
     public void C1_BootShowsTheMainMenuWithVersionAndPatchNotes()
     {
         if (Isolated.Run()) return;
-        BootToMainMenu();
+        Game.BootToMainMenu();
         var texts = UnityHost.ScreenTexts();
         string notes = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Data", "PatchNotes.txt"))[0];
         Assert.Contains(texts, t => t.path == "Canvas/Mainmenu/VersionNumber" && t.text == "Early Access " + Loader.Instance.Version);
@@ -33,14 +22,7 @@ public class StartTests
     public void C3_NewCampaignReachesTheWorldMapWithFourHeroes()
     {
         if (Isolated.Run()) return;
-        BootToMainMenu();
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && (Loader.Instance.IsNewGame || SceneManager.GetActiveScene().name != "WorldMap"); i++)
-        {
-            UnityHost.PressKey("Space");   // through the intro text
-            UnityHost.Run(100);
-        }
+        Game.NewCampaign();
         Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
         Assert.Equal(4, GuildManager.Instance.GetRoster().Count);

@@ -1,49 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using IronOath.Start;
-using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Towns and the company's renown through the Player's scenes, prefabs and typed input (jobs G8 and G11 to G14):
 // company upgrades bought with renown, a town's hub and its services (merchant, infirmary, inn, bounty board).
 public class TownTests
 {
-    // a new campaign on the world map, the debug console on (as a user sets it in Options.json)
-    static void NewCampaign()
-    {
-        UnityHost.Reset();
-        Boot.ALLOW_DEBUG = false;   // as at a fresh launch: the options read by the last boot set it
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"),
-            JsonConvert.SerializeObject(new GameOptionsJsonObject { DebugEnabled = true }));
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && !(SceneManager.GetActiveScene().name == "WorldMap" && WorldInfo.Instance.WorldMap.WorldMapIsLoaded); i++)
-        {
-            UnityHost.PressKey("Space");   // through the intro text
-            UnityHost.Run(100);
-        }
-        Assert.True(WorldInfo.Instance.WorldMap.WorldMapIsLoaded);
-    }
-
+    // typed lines, then 60 frames
     static void Do(params string[] lines)
     {
-        foreach (string line in lines) Program.Handle(line);
+        Game.Do(lines);
         UnityHost.Run(60);
     }
 
     static void EnterTown(string city) => Do("/click " + city, "/click EnterCity");
-
-    // the text shown at the end of `path` (the last one so named), or null
-    static string Text(string path) => UnityHost.ScreenTexts().LastOrDefault(t => t.path.EndsWith(path)).text;
 
     // clicks the first active T that `which` picks, as a click on it on screen
     static void Click<T>(Func<T, bool> which) where T : Component
@@ -60,35 +31,35 @@ public class TownTests
     public void G11_TownHubShowsTheCityAndItsServicesOpenInside()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         Do("/click haestenhold");
-        Assert.Equal("Haestenhold", Text("TownHubScreen(Clone)/CityNameText"));
-        Assert.Equal("Northern Hold", Text("TownHubScreen(Clone)/KingdomText"));
-        Assert.Equal("Peaceful", Text("Status/Value"));
-        Assert.Equal("Haest", Text("RulingHouse/Value"));
-        Assert.Contains("Iron", Text("MainExport/Value"));
+        Assert.Equal("Haestenhold", Game.Text("TownHubScreen(Clone)/CityNameText"));
+        Assert.Equal("Northern Hold", Game.Text("TownHubScreen(Clone)/KingdomText"));
+        Assert.Equal("Peaceful", Game.Text("Status/Value"));
+        Assert.Equal("Haest", Game.Text("RulingHouse/Value"));
+        Assert.Contains("Iron", Game.Text("MainExport/Value"));
 
         Do("/click EnterCity");
         Assert.True(CityViewerController.Instance.IsInCity);
         Assert.Equal("haestenhold", CityViewerController.Instance.InsideTownHubScreen.City.UniqueId);
-        Assert.Equal("Haestenhold", Text("InTownHubScreen(Clone)/CityNameText"));
+        Assert.Equal("Haestenhold", Game.Text("InTownHubScreen(Clone)/CityNameText"));
         Do("/click Merchant");
-        Assert.Equal("Merchant", Text("MerchantScreen(Clone)/Header"));
+        Assert.Equal("Merchant", Game.Text("MerchantScreen(Clone)/Header"));
         Do("/click Exit");
         UnityHost.Run(100);
         Assert.False(CityViewerController.Instance.IsInCity);
 
         // a second town: the company moves to Andilon, where the citizens think well of it
         Do("travelTo andilon", "/click andilon");
-        Assert.Equal("Andilon", Text("TownHubScreen(Clone)/CityNameText"));
-        Assert.Equal("Friendly", Text("TownHubScreen(Clone)/CitizenMeter/Text"));
+        Assert.Equal("Andilon", Game.Text("TownHubScreen(Clone)/CityNameText"));
+        Assert.Equal("Friendly", Game.Text("TownHubScreen(Clone)/CitizenMeter/Text"));
     }
 
     [Fact]
     public void G12_MerchantBuysFromTheStashAndPaysFromItsOwnCoin()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         Do("giveItem tio_ironLance 2");
         EnterTown("haestenhold");
         Do("/click Merchant");
@@ -116,7 +87,7 @@ public class TownTests
     public void G13_InfirmaryAdmitsForAFeeAndRestAtTheInnPassesTheDays()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         Do("applyInjury");
         BaseClass patient = GuildManager.Instance.GetRoster().First(c => c.GetInjuries().Count > 0);
         EnterTown("haestenhold");
@@ -141,7 +112,7 @@ public class TownTests
     public void G14_BountyNoticeTakenCountsItsItemsAndPaysTheRewardShown()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         EnterTown("haestenhold");
         Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");
         CachedBounty bounty = Assert.Single(GuildManager.Instance.ActiveBounties);
@@ -153,7 +124,7 @@ public class TownTests
         Assert.False(bounty.IsBountyFinished);
         Do("giveItem tio_furs 1");
         Assert.True(bounty.IsBountyFinished);
-        Assert.Equal("Bounty Complete", Text("AdvisorMessage(Clone)/mHeader"));
+        Assert.Equal("Bounty Complete", Game.Text("AdvisorMessage(Clone)/mHeader"));
         Do("/click Button0");
         Assert.Empty(GuildManager.Instance.ActiveBounties);
         // the reward shown on the notice (80), less the owners' share of income
@@ -165,10 +136,10 @@ public class TownTests
     public void G9_HistoryRenamesTheCompanyAndReputationListsCitiesBestFirst()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         Do("/key G", "/click History");
-        Assert.Contains(" was founded", Text("HistoryScreen(Clone)/Achievements/Viewport/Content/ListItemPrefab(Clone)/Text"));
-        Assert.Equal("Iron Wolves", Text("HistoryScreen(Clone)/GuildName"));
+        Assert.Contains(" was founded", Game.Text("HistoryScreen(Clone)/Achievements/Viewport/Content/ListItemPrefab(Clone)/Text"));
+        Assert.Equal("Iron Wolves", Game.Text("HistoryScreen(Clone)/GuildName"));
         Do("/type GuildNameInput    ", "/click Rename");   // a blank name is ignored
         Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
         Do("/type GuildNameInput Iron Hounds", "/click Rename");
@@ -187,7 +158,7 @@ public class TownTests
     public void G8_RenownGrantsAPerkPointThatBuysATierAndItsBonus()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
+        Game.NewCampaign(true);
         GuildUpgrades upgrades = GuildManager.Instance.Upgrades;
         Do("giveRenown 99");
         Assert.Equal((0, 0), (upgrades.RenownLevel, upgrades.PerkPoints));
@@ -195,7 +166,7 @@ public class TownTests
         Assert.Equal((1, 1), (upgrades.RenownLevel, upgrades.PerkPoints));
 
         Do("/click Button1");   // the adviser's "Show me the upgrades"
-        Assert.Equal("Company Upgrades", Text("UpgradesScreen(Clone)/Header"));
+        Assert.Equal("Company Upgrades", Game.Text("UpgradesScreen(Clone)/Header"));
         Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
         Assert.Equal((10, 0), (GuildManager.Instance.MaxRosterSize, upgrades.PerkPoints));
         Do("/click Undo");

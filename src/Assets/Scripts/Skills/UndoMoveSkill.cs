@@ -27,8 +27,15 @@ public class UndoMoveSkill : BaseSkill
 		base.OnSelectedOnTaskBar(user);
 		if (user.StageObject != null)
 		{
+			// the stage object undoes only while the grid waits on it, and then shows its move again
+			CellGrid grid = CombatEngineTIO.Instance.CellGrid;
+			grid.CellGridState = new CellGridStateWaitingForInput(grid, user.StageObject);
 			user.StageObject.AttemptUndoMovement();
+			if (grid.CellGridState is CellGridStateWaitingForInput)
+			{
+				grid.CellGridState = new CellGridStateUnitSelected(grid, user.StageObject);
+			}
 		}
-		return true;
+		return false;   // no target to pick: the grid keeps the state the undo left
 	}
 }

@@ -72,7 +72,9 @@ internal class InjuriesManager : MonoBehaviour {
                 BodyPartInjuryTierJsonObject bodyPartInjuryTierJsonObject = JsonConvert.DeserializeObject<BodyPartInjuryTierJsonObject>(dataFromFiles[j]);
                 if (bodyPartInjuryTierJsonObject != null) {
                     if (bodyPartInjuryTierJsonObject.Name == "Laceration" || bodyPartInjuryTierJsonObject.Name == "Complication") {
+                        BodyPartInjuryTierJsonObject generic = bodyPartInjuryTierJsonObject;
                         for (int k = 0; k < 6; k++) {
+                            bodyPartInjuryTierJsonObject = new BodyPartInjuryTierJsonObject(generic);   // one per body part
                             bodyPartInjuryTierJsonObject.TypeEnum = Utility.GetEnumFromString<BodyPartLocationEnum>(((BodyPartCategoryEnum)k).ToString() + bodyPartInjuryTierJsonObject.Name);
                             if (!this.Injuries.ContainsKey(bodyPartInjuryTierJsonObject.TypeEnum)) {
                                 this.Injuries[bodyPartInjuryTierJsonObject.TypeEnum] = new List<BodyPartInjuryTierJsonObject>();

@@ -17,11 +17,6 @@ public class CellGrid : MonoBehaviour
     public static float FarLeftX;
     public static float FarRightX;
 
-    // Size of the grid laid out when the scene holds no cells.
-    public int Columns = 20;
-    public int Rows = 9;
-
-    public GameObject HexagonPrefab;
     public GameObject MovePathPrefab;
     public GameObject MovePathDotPrefab;
     public GameObject PushPullArrowPrefab;
@@ -73,7 +68,7 @@ public class CellGrid : MonoBehaviour
 
     #region Setup
     /// <summary>
-    /// Collects the cells under the grid (laying them out when there are none), resets them and gives them coordinates.
+    /// Collects the cells under the grid (the scene holds them), resets them and gives them coordinates.
     /// </summary>
     public IEnumerator Initialize()
     {
@@ -81,10 +76,6 @@ public class CellGrid : MonoBehaviour
         IsCellGridSetup = false;
 
         Cells = new List<Cell>(GetComponentsInChildren<Cell>(true));
-        if (Cells.Count == 0)
-        {
-            LayOutCells();
-        }
 
         // units keep no cell from the last place the grid was laid on; they get one from where they stand
         foreach (Cell cell in Cells)
@@ -132,41 +123,6 @@ public class CellGrid : MonoBehaviour
         CellsToAvoid = new List<Cell>();
         yield return null;
         yield return CheckIfGridSetup();
-    }
-
-    private void LayOutCells()
-    {
-        for (int row = 0; row < Rows; row++)
-        {
-            for (int col = 0; col < Columns; col++)
-            {
-                GameObject go = HexagonPrefab != null ? Instantiate(HexagonPrefab) : new GameObject("Hexagon");
-                go.name = "Hexagon";
-                go.transform.SetParent(transform, false);
-                go.transform.localPosition = new Vector3(col * WIDTH_OF_CELL + ((row & 1) != 0 ? WIDTH_OF_CELL * 0.5f : 0f), row * HEIGHT_OF_CELL * 0.5f, 0);
-                PolygonCollider2D outline = go.GetComponent<PolygonCollider2D>();
-                if (outline == null)
-                {
-                    outline = go.AddComponent<PolygonCollider2D>();
-                }
-                if (outline.points == null || outline.points.Length < 3)
-                {
-                    // the hex's outline: rows are HEIGHT_OF_CELL / 2 apart, so the points are a third of it up and down
-                    float w = WIDTH_OF_CELL * 0.5f, h = HEIGHT_OF_CELL / 3f;
-                    outline.points = new Vector2[]
-                    {
-                        new Vector2(0, h), new Vector2(w, h * 0.5f), new Vector2(w, -h * 0.5f),
-                        new Vector2(0, -h), new Vector2(-w, -h * 0.5f), new Vector2(-w, h * 0.5f)
-                    };
-                }
-                MyHexagon hex = go.GetComponent<MyHexagon>();
-                if (hex == null)
-                {
-                    hex = go.AddComponent<MyHexagon>();
-                }
-                Cells.Add(hex);
-            }
-        }
     }
 
     public IEnumerator CheckIfGridSetup()
@@ -255,6 +211,7 @@ public class CellGrid : MonoBehaviour
 
         if (spawnUnits)
         {
+            RecalculateTopAndBottomY();   // the grid may have moved with the stage since it was set up
             IUnitGenerator generator = GetComponent<IUnitGenerator>();
             if (generator == null)
             {
@@ -310,6 +267,7 @@ public class CellGrid : MonoBehaviour
     {
         if (mCurrentTurnUnit != null && mCurrentTurnUnit.CharacterClass != null && mCurrentTurnUnit.CharacterClass.IsAlive)
         {
+            mCurrentTurnUnit.CharacterClass.EndOfTurn();   // its buffs and debuffs count the turn and run out
             mCurrentTurnUnit.OnTurnEnd();
         }
         mCurrentTurnUnit = null;

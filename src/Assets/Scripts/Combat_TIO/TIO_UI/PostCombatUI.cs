@@ -290,7 +290,7 @@ public class PostCombatUI : InputHandlerBase
             int otherp = PartyManager.Instance.GetCurrentAliveParty(false, false).Count;
             if (otherp > 0)
             {
-                XPGained *= 4 / otherp;
+                XPGained = XPGained * 4 / otherp;
             }
         }
         DescriptionText.SetText(I2.Loc.LocalizationManager.GetTranslation("tio_PostCombatUiMsg",

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IronOath.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// What the tests share to drive the game through the Player: a start to the title menu, a new campaign to the world
+// map (or to the prologue's dungeon), typed lines, and the texts on screen.
+public static class Game
+{
+    // A new, empty persistentDataPath.
+    public static string NewDataFolder() =>
+        Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"))).FullName;
+
+    // Starts the game as a fresh launch on the data folder `data` (a new one if null) and waits for the title menu.
+    // With debugConsole, Options.json turns the debug console on first, as a user edits it.
+    public static void BootToMainMenu(bool debugConsole = false, string data = null)
+    {
+        UnityHost.Reset();
+        Boot.ALLOW_DEBUG = false;   // as at a fresh launch: the options read by the boot set it
+        Application.persistentDataPath = data ?? NewDataFolder();
+        if (debugConsole)
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
+        Program.Start();
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(150);
+    }
+
+    // From the title menu: New, the company's name (then the `company` lines), Next, (the `difficulty` lines), Start,
+    // then Space through the intro text until the world map is loaded, or the prologue's dungeon if not skipped.
+    public static void StartCampaign(bool skipPrologue = true, string[] company = null, string[] difficulty = null)
+    {
+        Do("/click New", "/type CompanyName Iron Wolves");
+        Do(company ?? new string[0]);
+        if (skipPrologue) Do("/click SkipPrologueSelector/Right");
+        Do("/click Next");
+        Do(difficulty ?? new string[0]);
+        Do("/click Start");
+        string scene = skipPrologue ? "WorldMap" : "Dungeon";
+        Func<bool> there = () => !Loader.Instance.IsNewGame && SceneManager.GetActiveScene().name == scene
+            && (!skipPrologue || WorldInfo.Instance.WorldMap.WorldMapIsLoaded);
+        for (int i = 0; i < 40 && !there(); i++)
+        {
+            UnityHost.PressKey("Space");
+            UnityHost.Run(100);
+        }
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        Assert.True(there());
+    }
+
+    // A new campaign on a new data folder (see BootToMainMenu and StartCampaign).
+    public static void NewCampaign(bool debugConsole = false, bool skipPrologue = true)
+    {
+        BootToMainMenu(debugConsole);
+        StartCampaign(skipPrologue);
+    }
+
+    // Typed lines, as the Player reads them.
+    public static void Do(params string[] lines)
+    {
+        foreach (string line in lines) Program.Handle(line);
+    }
+
+    // The texts shown under objects whose path ends with `pathEnd`, in screen order.
+    public static List<string> Texts(string pathEnd) =>
+        UnityHost.ScreenTexts().Where(t => t.path.EndsWith(pathEnd)).Select(t => t.text).ToList();
+
+    // The text shown at the end of `pathEnd` (the last one so named), or null.
+    public static string Text(string pathEnd) => Texts(pathEnd).LastOrDefault();
+}
