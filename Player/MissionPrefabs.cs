@@ -31,6 +31,7 @@ namespace IronOath.Start
             Set(s, "Tsr", List(select.transform, "Roster"));
             foreach (string f in new[] { "Header", "QuestNameText", "QuestDescriptionText", "AdvanceButtonText", "ObjectiveText", "RewardText" })
                 Set(s, f, Tmp(select.transform, f));
+            Set(s, "TopHint", Hint(select.transform, "SortHint"));
             Set(s, "RosterCardPrefab", RosterListCard());
             Set(s, "PartyCardPrefab", PartyCard());
             Button(select.transform, "Continue", p, nameof(PrepareForDungeonScreen.OnPartySelectedContinue));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
@@ -42,12 +41,11 @@ public class MissionPartyTests
     {
         if (Isolated.Run()) return;
         NewCampaign();
-        var log = new StringWriter(); Console.SetOut(log);
         TakeContractAndGoToItsSite();
 
         // the party page: the contract's brief and the roster; two members clicked join the party, each in a position
         string screen = Screen();
-        Assert.True(screen.Contains("PartySelect/QuestNameText: Bandits on the Road"), log.ToString());
+        Assert.Contains("PartySelect/QuestNameText: Bandits on the Road", screen);
         Assert.Contains("PartySelect/AdvanceButtonText: Select Provisions", screen);
         var roster = GuildManager.Instance.GetRoster();
         Type("giveFatigue", "/click PartySelectCard(Clone)", "/click PartySelectCard(Clone)", "/wait 5");
