@@ -1,11 +1,8 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using IronOath.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Combat (jobs B1 to B6) through the Player: a new campaign that plays the prologue reaches its dungeon; the party
@@ -20,18 +17,7 @@ public class CombatTests
 
     static void StartPrologueFight()
     {
-        UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        foreach (string line in new[] { "/click New", "/type CompanyName Iron Wolves", "/click Next", "/click Start" })
-            Program.Handle(line);
-        for (int i = 0; i < 40 && SceneManager.GetActiveScene().name != "Dungeon"; i++)
-        {
-            UnityHost.PressKey("Space");   // through the intro text
-            UnityHost.Run(100);
-        }
+        Game.NewCampaign(skipPrologue: false);   // the prologue played: to its dungeon
         UnityHost.Run(100);
         // the walk to the level's combat tile: the roadside event on the way (its first choice), then the fight
         Program.Handle("/click MapTileNormal(Clone)#2");

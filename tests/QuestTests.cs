@@ -1,9 +1,6 @@
-using System;
-using System.IO;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Quests and dialogue through the Player: the Yarn scripts (StreamingAssets/Data/Dialogue) load into the quest, bounty,
@@ -13,28 +10,12 @@ using Xunit;
 // notices are posted and codex phrases linked (W13).
 public class QuestTests
 {
+    // a new campaign with the debug console on, once the world and its scripts are loaded
     static void NewCampaign()
     {
-        UnityHost.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"));
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
-        Program.Start();
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
-        UnityHost.Run(150);
-        Type("/click New", "/type CompanyName Iron Wolves", "/click SkipPrologueSelector/Right", "/click Next", "/click Start");
-        for (int i = 0; i < 40 && (Loader.Instance.IsNewGame || SceneManager.GetActiveScene().name != "WorldMap"); i++)
-        {
-            UnityHost.PressKey("Space");
-            UnityHost.Run(100);
-        }
-        Assert.True(UnityHost.RunUntil(() => RealmSimManager.Instance.WorldFinishedLoading && WorldInfo.Instance.WorldMap.WorldMapIsLoaded
-            && TIO.Quests.QuestAndDialogueLoader.IS_FULLY_LOADED, 500));
+        Game.NewCampaign(debugConsole: true);
+        Assert.True(UnityHost.RunUntil(() => RealmSimManager.Instance.WorldFinishedLoading && TIO.Quests.QuestAndDialogueLoader.IS_FULLY_LOADED, 500));
         UnityHost.Run(200);
-    }
-
-    static void Type(params string[] lines)
-    {
-        foreach (string line in lines) Program.Handle(line);
     }
 
     static string Screen() => string.Join("\n", UnityHost.ScreenTexts().Select(t => t.path + ": " + t.text));
@@ -60,43 +41,43 @@ public class QuestTests
 
         // W11: an event shows its title, text and choices; a choice runs its commands (a drink costs 5 coin)
         int gold = Gold;
-        Type("runEvent SE.Inn.Rumours", "/wait 300");
+        Game.Do("runEvent SE.Inn.Rumours", "/wait 300");
         string screen = Screen();
         Assert.Contains("ScriptedEventUi(Clone)/Content/Header: Talk at the Inn", screen);
         Assert.Contains("Outlaws on the old roads again.", screen);
         Assert.Contains("TextChoice0: Buy him a drink.", screen);
         Assert.Contains("TextChoice2: Throw him out.", screen);
-        Type("/click TextChoice0", "/wait 300");
+        Game.Do("/click TextChoice0", "/wait 300");
         Assert.Equal(gold - 5, Gold);
         Assert.Null(Program.FindActive("ScriptedEventUi(Clone)"));
         Assert.Equal(GameState.PlayerControl, StateManager.Instance.CurrentGameState);
 
         // a mistake: an event no script holds shows nothing and leaves the map in control
-        Type("runEvent SE.NoSuchEvent", "/wait 50");
+        Game.Do("runEvent SE.NoSuchEvent", "/wait 50");
         Assert.Null(Program.FindActive("ScriptedEventUi(Clone)"));
         Assert.Equal(GameState.PlayerControl, StateManager.Instance.CurrentGameState);
 
         // W10: the third choice makes an enemy, who puts a bounty on members of the company in this kingdom
-        Type("runEvent SE.Inn.Rumours", "/wait 300", "/click TextChoice2", "/wait 300");
+        Game.Do("runEvent SE.Inn.Rumours", "/wait 300", "/click TextChoice2", "/wait 300");
         BountyAgainstPlayer bounty = RealmSimManager.Instance.BountiesManager.Bounties.Single();
         Assert.Equal("the Traveller", bounty.BountyCreator);
         Assert.Contains(GuildManager.Instance.GetCurrentKingdom(), bounty.EffectedKingdoms);
         Assert.True(bounty.ExpirationDate > WorldInfo.Instance.CurrentDaySinceStartOfTime);
 
         // W13: a codex phrase in an event's text is linked; a posted notice is listed and logged
-        Type("runEvent SE.PathOfVengenceSetup", "/wait 300");
+        Game.Do("runEvent SE.PathOfVengenceSetup", "/wait 300");
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<EventTextListItem>(),   // the text as set, tags and all
             line => line.GetComponentInChildren<TMPro.TextMeshProUGUI>().text.Contains("<link=\"Andilon\">Andilon</link>"));
-        Type("/click TextChoice0", "/wait 300");
+        Game.Do("/click TextChoice0", "/wait 300");
         Assert.Equal("Leader of the raiders who burned the company's old hall in Andilon.",   // the script's codex update
             CodexDatabase.Instance.GetLinkInfo("Torin Bloodhand").GetEntryUpdates().Single().Text);
-        Type("PostWorldEvent Wolves_seen_near_Terham");
+        Game.Do("PostWorldEvent Wolves_seen_near_Terham");
         NotificationEvent notice = NotificationManager.Instance.Notifications.Last();
         Assert.Equal(NotificationType.WorldEvent, notice.Type);
         Assert.Equal("Wolves_seen_near_Terham", notice.Text);
 
         // W12: confirming a journey makes a member bark, shown in the dialogue bubble
-        Type("/click terham", "/wait 5");
+        Game.Do("/click terham", "/wait 5");
         Assert.Contains("DialogueUi(Clone)/Text: Pack it up, we march at first light.", Screen());
     }
 
@@ -105,14 +86,14 @@ public class QuestTests
     {
         if (Isolated.Run()) return;
         NewCampaign();
-        Type("addQuestToCurrentCity Quest.Repeatable.RoadBandits", "/click haestenhold", "/wait 30", "/click EnterCity", "/wait 60");
+        Game.Do("addQuestToCurrentCity Quest.Repeatable.RoadBandits", "/click haestenhold", "/wait 30", "/click EnterCity", "/wait 60");
 
         // W8: the town's notice lists the contract; taking it plays its intro event, whose first choice assigns it
-        Type("/click NewQuestNotification(Clone)", "/wait 10");
+        Game.Do("/click NewQuestNotification(Clone)", "/wait 10");
         Assert.Contains("QuestContractButton(Clone)/Name: Bandits on the Road", Screen());
-        Type("/click QuestContractButton(Clone)", "/wait 300");
+        Game.Do("/click QuestContractButton(Clone)", "/wait 300");
         Assert.Contains("TextChoice0: Take the contract.", Screen());
-        Type("/click TextChoice0", "/wait 300");
+        Game.Do("/click TextChoice0", "/wait 300");
         CachedQuest quest = GuildManager.Instance.GetActiveQuestByNodeName("Quest.Repeatable.RoadBandits");
         Assert.Equal(QuestState.ACTIVE, quest.CurrentQuestState);
         Assert.Equal("site_haestenhold", quest.DungeonLocation);   // the hideout beside the town, shown on the map
@@ -121,21 +102,21 @@ public class QuestTests
         Assert.Empty(GuildManager.Instance.GetCurrentCity().QuestByLoc[QuestGiverLoc.Citizen]);
 
         // W9: the journal (J) lists it; selecting it shows its objective and rewards; abandoning fails it
-        Type("/click Exit", "/wait 30", "/key J", "/wait 30", "/click QuestTitle(Clone)#2", "/wait 10");
+        Game.Do("/click Exit", "/wait 30", "/key J", "/wait 30", "/click QuestTitle(Clone)#2", "/wait 10");
         string screen = Screen();
         Assert.Contains("QuestInfo/QuestName: Bandits on the Road", screen);
         Assert.Contains("Clear the bandit hideout near Haestenhold", screen);
-        Type("/click Abandon", "/wait 10");
+        Game.Do("/click Abandon", "/wait 10");
         Assert.Contains("Are you sure you want to abandon this quest?", Screen());
-        Type("/click Yes", "/wait 30");
+        Game.Do("/click Yes", "/wait 30");
         Assert.True(quest.DidWeFailQuest);
         Assert.Null(GuildManager.Instance.GetActiveQuestByNodeName("Quest.Repeatable.RoadBandits"));
         Assert.False(site.gameObject.activeSelf);
-        Type("/key Escape", "/wait 60", "/key Escape", "/wait 30");
+        Game.Do("/key Escape", "/wait 60", "/key Escape", "/wait 30");
 
         // W9: the prologue, done, is turned in at Andilon for its reward
         int gold = Gold;
-        Type("travelTo andilon", "/click andilon", "/wait 30", "/click EnterCity", "/wait 60", "/click CompleteQuestNotification(Clone)", "/wait 60");
+        Game.Do("travelTo andilon", "/click andilon", "/wait 30", "/click EnterCity", "/wait 60", "/click CompleteQuestNotification(Clone)", "/wait 60");
         Assert.Contains("missioncompletescreen", Screen().ToLowerInvariant());
         Assert.True(Gold >= gold + 200);   // its 200 coin, and any coin among the loot
         Assert.Equal(QuestState.CLOSED, GuildManager.Instance.GetActiveOrFinishedQuestByNodeName("Quest.CampaignPrologue").CurrentQuestState);
@@ -151,11 +132,11 @@ public class QuestTests
         int today = WorldInfo.Instance.CurrentDaySinceStartOfTime;
 
         // a declined contract is not taken, and its kind is not offered again before its repeat delay (20 days)
-        Type("addQuestToCurrentCity Quest.Repeatable.RoadBandits", "/click haestenhold", "/wait 30", "/click EnterCity", "/wait 60",
+        Game.Do("addQuestToCurrentCity Quest.Repeatable.RoadBandits", "/click haestenhold", "/wait 30", "/click EnterCity", "/wait 60",
             "/click NewQuestNotification(Clone)", "/wait 10", "/click QuestContractButton(Clone)", "/wait 300", "/click TextChoice1", "/wait 300");
         Assert.Null(GuildManager.Instance.GetActiveQuestByNodeName("Quest.Repeatable.RoadBandits"));
         Assert.Null(QuestEngine.Instance.GetRepeatableQuestByType(WorldEventsMissionsGeneratedEnum.RetrieveStolenGoods, RepeatableQuestVariant.Common));
-        Type("/click Exit", "/wait 30");
+        Game.Do("/click Exit", "/wait 30");
 
         // a contract not done in its 30 days expires and fails
         loader.AssignQuestToParty("Quest.Repeatable.RoadBandits");
