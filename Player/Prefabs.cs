@@ -52,6 +52,8 @@ namespace IronOath.Start
                     Image(g.transform, "Quest");
                     return g;
                 },
+                ["Prefabs/WorldMap/Misc/OverheadText.prefab"] = () =>   // a city's name, house flag and reputation meters
+                    Widgets(Go("OverheadText", null, true).AddComponent<OverheadText>()).gameObject,
                 [OptionsMenu] = BuildOptionsMenu,
                 [OptionsScreen] = BuildOptionsScreen,
                 [UiHint] = () => Hint(null, "UiHint").gameObject,
@@ -180,8 +182,16 @@ namespace IronOath.Start
             // the map's city and faction nodes, one per city and faction of the realm data, named by its id
             Transform nodes = graph;
             int i = 0;
+            // with a road node beside each, where the road's encounters and events happen (TravelPathNode, grassland;
+            // the nearest such node to the company is GuildManager.LastWorldMapNode, whose terrain picks the tileset)
+            Transform roads = Go("Roads", view.transform).transform;
             foreach (CitiesJson city in Read<CitiesJson>("WorldSim/cities.json"))
-                Node(nodes, city.Id, "City", i++).AddComponent<CityStageObject>().CanClickToTravelTo = true;
+            {
+                Node(nodes, city.Id, "City", i).AddComponent<CityStageObject>().CanClickToTravelTo = true;
+                GameObject road = Node(roads, "road_" + city.Id, "Untagged", i++);
+                road.transform.localPosition += new Vector3(100f, 0f, 0f);
+                road.AddComponent<TravelPathNode>().CanTriggerEncounters = true;
+            }
             foreach (WorldFactionDetails faction in Read<WorldFactionDetails>("WorldSim/worldFactions.json"))
             {
                 WorldFactionStageObject f = Node(nodes, faction.UniqueId, "Faction", i++).AddComponent<WorldFactionStageObject>();

@@ -139,7 +139,8 @@ namespace IronOath.Start
         /// WorldMapCanvasUi brings up through SystemsManager.Instance.</summary>
         static void BuildWorldMap()
         {
-            MainCamera().gameObject.AddComponent<CameraAnimManager>();
+            GameObject camera = MainCamera().gameObject;   // with its effects (the bloom turned off once the realm is loaded)
+            camera.AddComponent<CameraAnimManager>().Effects = camera.AddComponent<CameraEffects>();
             GameObject canvas = Canvas("Canvas", "Canvas");
             Transform c = canvas.transform;
             Image(c, "BlockInput").enabled = false;
