@@ -103,6 +103,7 @@ namespace IronOath.Start
             Go("feetCircle", render).AddComponent<SpriteRenderer>();
             foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
             BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();
+            if (unit is BaseEnemyStageObject e) Enum.TryParse(name, out e.EnemyId);   // the enemy an event's NPC of this prefab is
             unit.MovementSpeed = 4 * CellGrid.WIDTH_OF_CELL;   // walks a path at about five cells a second (Unit.MovementAnimation)
             return g;
         }

@@ -1,25 +1,38 @@
-using System;
 using System.Linq;
+using IronOath.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The debug console's startBattle typed on the world map (jobs C8, B1): the party is taken to a one-tile regional
-// dungeon, whose debug event creates the named encounter and starts the fight on the hex grid.
+// The debug console's startBattle typed on the world map (jobs C8, B1): the preparation screen, a one-tile regional
+// dungeon whose tileset comes from the nearest road node, and its debug event (SE.DEBUG_BATTLE) that puts the named
+// encounter group on the hex grid and starts the deployment.
 public class BattleConsoleTests
 {
     [Fact]
-    public void StartBattleFromTheWorldMapReachesDeployment()
+    public void StartBattleFromTheWorldMapPutsTheGroupOnTheGrid()
     {
         if (Isolated.Run()) return;
         Game.NewCampaign(debugConsole: true);
-        Game.Do("startBattle Outlaws");
-        for (int i = 0; i < 40 && StateManager.Instance.CurrentGameState != GameState.Deployment; i++)
-        {
-            Console.WriteLine("PROBE " + SceneManager.GetActiveScene().name + " " + StateManager.Instance.CurrentGameState + " | "
-                + string.Join(" ; ", UnityHost.ScreenTexts().Select(t => t.path + "=" + t.text).Where(s => s.Length < 200).TakeLast(6)));
-            UnityHost.Run(100);
-        }
-        Assert.Equal(GameState.Deployment, StateManager.Instance.CurrentGameState);
+
+        // without the group's name the command fails and the company stays on the world map
+        Game.Do("startBattle", "/wait 30");
+        Assert.Contains(ConsoleLog.Instance.Lines, l => l.StartsWith("Command startBattle failed"));
+        Assert.Equal(GameState.PlayerControl, StateManager.Instance.CurrentGameState);
+
+        // with it: the party is picked on the preparation screen, then the dungeon and its event lead to the fight
+        Game.Do("startBattle Outlaws", "/wait 30");
+        Assert.NotNull(Program.FindActive("PrepareForDungeonScreen(Clone)"));
+        Game.Do("/click PartySelectCard(Clone)", "/click PartySelectCard(Clone)", "/click Continue");
+        Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
+        Assert.Equal("Dungeon", SceneManager.GetActiveScene().name);
+        Assert.Equal(TileSetType.plains, TioDungeons.Instance.GetCurrentTileSettingsDetails().Type);   // the road node's grassland
+
+        var enemies = CombatEngineTIO.Instance.GetEnemies();
+        Assert.True(enemies.Count >= 3);   // every Outlaws encounter has three; the difficulty adjusting may add more
+        Assert.All(enemies, e => Assert.StartsWith("Outlaw", ((BaseEnemyStageObject)e.StageObject).EnemyId.ToString()));
+        Assert.All(enemies, e => Assert.True(e.StageObject.Cell != null && e.StageObject.Cell.ValidHexInCombat));
+        Assert.Equal(2, PartyManager.Instance.GetCurrentParty().Count);
+        Assert.All(PartyManager.Instance.GetCurrentParty(), m => Assert.NotNull(m.StageObject.Cell));
     }
 }

@@ -12,9 +12,7 @@ public class MissionPartyTests
 {
     static void NewCampaign()
     {
-        Game.BootToMainMenu(debugConsole: true);
-        Boot.ALLOW_DEBUG = true;
-        Game.StartCampaign();
+        Game.NewCampaign(debugConsole: true);
         Assert.True(UnityHost.RunUntil(() => RealmSimManager.Instance.WorldFinishedLoading && TIO.Quests.QuestAndDialogueLoader.IS_FULLY_LOADED, 500));
         UnityHost.Run(200);
     }
