@@ -63,6 +63,8 @@ namespace IronOath.Start
             tile.TileHeight = 1200f;
             tile.SpawnLocation = Go("SpawnLocation", g.transform).transform;
             tile.SpawnLocation.localPosition = new Vector3(-1071f + 2 * CellGrid.WIDTH_OF_CELL, -1717f + 4 * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
+            for (int i = 0; i < 6; i++)   // the spots an event's people take (BasicEvent.AddNPC: NPC<n>), mid-grid whichever side the party is on
+                Go("NPC" + i, tile.SpawnLocation).transform.localPosition = new Vector3((7 + i % 3) * CellGrid.WIDTH_OF_CELL, (i / 3 * 2 - 1) * CellGrid.HEIGHT_OF_CELL, 0f);
             tile.SpawnLocationAlt = Go("SpawnLocationAlt", g.transform).transform;
             tile.SpawnLocationAlt.localPosition = new Vector3(-1071f + 17 * CellGrid.WIDTH_OF_CELL, -1717f + 4 * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
             return g;

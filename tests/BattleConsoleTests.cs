@@ -6,7 +6,7 @@ using Xunit;
 
 // The debug console's startBattle typed on the world map (jobs C8, B1): the preparation screen, a one-tile regional
 // dungeon whose tileset comes from the nearest road node, and its debug event (SE.DEBUG_BATTLE) that puts the named
-// encounter group on the hex grid and starts the deployment.
+// encounter group on the hex grid; the deployment panel starts the fight.
 public class BattleConsoleTests
 {
     [Fact]
@@ -34,5 +34,10 @@ public class BattleConsoleTests
         Assert.All(enemies, e => Assert.True(e.StageObject.Cell != null && e.StageObject.Cell.ValidHexInCombat));
         Assert.Equal(2, PartyManager.Instance.GetCurrentParty().Count);
         Assert.All(PartyManager.Instance.GetCurrentParty(), m => Assert.NotNull(m.StageObject.Cell));
+
+        // the deployment panel's button begins the fight
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("StartCombat") != null, 500));
+        Game.Do("/click StartCombat");
+        Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Combat, 500));
     }
 }
