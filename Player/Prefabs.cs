@@ -117,7 +117,6 @@ namespace IronOath.Start
             input.AddComponent<TioInputManager>().VersionNumber = Tmp(Go("VersionCanvas", input.transform, true).transform, "VersionNumber");
             g.AddComponent<GameSceneManager>();
             g.AddComponent<SaveLoadManager>();
-            g.AddComponent<DynamicDataManager>();
             g.AddComponent<PopupManager>();
             // the dungeon tilesets, each with the picture its map tiles show (TioTileImage, art left out) and the stage
             // its fights are played on

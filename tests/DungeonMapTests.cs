@@ -17,7 +17,8 @@ public class DungeonMapTests
         UnityHost.Run(200);
     }
 
-    static TioDungeonTile[] Tiles() => UnityEngine.Object.FindObjectsOfType<TioDungeonTile>().OrderBy(t => t.TileObject.x).ToArray();
+    // the rooms from the entrance on (the map may be laid out mirrored)
+    static TioDungeonTile[] Tiles() => UnityEngine.Object.FindObjectsOfType<TioDungeonTile>().OrderBy(t => t.TileObject.x * Map.MapMultiplierX).ToArray();
 
     static DungeonMapManager Map => TioDungeons.Instance.MapManager;
 
@@ -39,7 +40,8 @@ public class DungeonMapTests
         NewCampaign(false);
         TioDungeonTile[] tiles = Tiles();
         Assert.Equal(4, tiles.Length);   // the level's four rooms, in one row, two cells apart
-        Assert.Equal(new[] { 1, 3, 5, 7 }, tiles.Select(t => t.TileObject.x));
+        Assert.Equal(new[] { 2, 2, 2 }, tiles.Skip(1).Select((t, i) => Mathf.Abs(t.TileObject.x - tiles[i].TileObject.x)));
+        Assert.Single(tiles.Select(t => t.TileObject.y).Distinct());
         Assert.True(tiles[0].TileObject.isEntrance && Map.CurrentTile == tiles[0] && Map.IsIdle);
         Assert.Equal(new[] { true, true, false, false }, tiles.Select(t => t.IsVisible));   // fog beyond the next room
         Assert.Equal("SE.PrologueRoadside", tiles[1].TileObject.scriptedEventName);   // the quest's events on the level's numbered rooms

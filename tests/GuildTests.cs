@@ -21,12 +21,13 @@ public class GuildTests
         List<string> names = Game.Texts("RosterCard(Clone)/Name");
         Assert.Equal(4, names.Count);
         Game.Do("/key Tab", "/key Tab");   // sort: Available → CostHigh → ... by age
-        names = Game.Texts("RosterCard(Clone)/Name");
-        List<int> ages = names.Select(n => Member(n).CharacterInfo.GetAge()).ToList();
+        List<BaseClass> cards = Object.FindObjectsOfType<GuildMemberRosterCard>().OrderBy(c => c.transform.GetSiblingIndex())
+            .Select(c => c.Character).ToList();   // the cards' members: names may repeat
+        List<int> ages = cards.Select(c => c.CharacterInfo.GetAge()).ToList();
         Assert.Equal(ages.OrderByDescending(a => a).ToList(), ages);
 
         // a bonus of 1000 to the youngest (loyalty under 65: +12), then a buy-out of that member's contract at 75%
-        BaseClass m = Member(names[3]);
+        BaseClass m = cards[3];
         int gold = GM.Gold;
         float loyalty = m.Loyalty;
         Game.Do("/click RosterCard(Clone)#4", "/click Contract", "/click Give Bonus");

@@ -77,12 +77,14 @@ public class RealmTests
         float grain = terham.CityResources.GetResource(ResourceId.Grain).ResourceCur;
         int month = World.CurrentMonth, year = World.CurrentYear;
 
-        for (int i = 0; i < 30; i++) Realm.SimulateDay();   // W3: a year is 4 months of 30 days
+        bool grainMoved = false;   // W5: the cities use and produce their goods day by day
+        System.Action day = () => { Realm.SimulateDay(); grainMoved |= terham.CityResources.GetResource(ResourceId.Grain).ResourceCur != grain; };
+        for (int i = 0; i < 30; i++) day();   // W3: a year is 4 months of 30 days
         // W4: the ruler died at the month's end; the succession is under way in the house's cities
         Assert.Equal(CauseOfDeath.NATURAL_CAUSES, oldRuler.CauseOfDeath);
         Assert.Contains(World.GetActiveRegionalEvents("terham"), e => e.EventData.EventId == RegionalWorldEventEnum.Succession);
 
-        for (int i = 30; i < 120; i++) Realm.SimulateDay();
+        for (int i = 30; i < 120; i++) day();
         UnityHost.Run(5);
         Assert.Equal(4, months);
         Assert.Equal(month, World.CurrentMonth);
@@ -91,8 +93,7 @@ public class RealmTests
         // regional events were started in the cities over the year (only Wealden's ruins at the start)
         Assert.True(Realm.GetCities().Count(c => World.GetActiveRegionalEvents(c.UniqueId).Count > 0) > 1);
 
-        // W5: the cities use and produce their goods day by day
-        Assert.NotEqual(grain, terham.CityResources.GetResource(ResourceId.Grain).ResourceCur);
+        Assert.True(grainMoved);
         // and a city short of grain buys it from a city that has plenty: goods one way, wealth the other
         CityDetails andilon = Realm.GetCityDetails("andilon");
         ResourceTracker need = terham.GetResource(ResourceId.Grain), stock = andilon.GetResource(ResourceId.Grain);

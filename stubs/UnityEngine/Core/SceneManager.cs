@@ -73,6 +73,7 @@ namespace UnityEngine.SceneManagement
             {
                 if (!p.op.allowSceneActivation) { p.op.progressValue = 0.9f; continue; }
                 pending.Remove(p);
+                Time.sceneLoadedThisFrame = true;
                 int index = IndexOf(p.name);
                 if (p.mode == LoadSceneMode.Single)
                 {
