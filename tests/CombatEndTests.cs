@@ -13,17 +13,7 @@ public class CombatEndTests
 
     static void StartThePrologueFight()
     {
-        Game.NewCampaign(true, false);   // the debug console on, the prologue not skipped
-        UnityHost.Run(200);
-        Program.Handle("/click MapTileNormal(Clone)#2");   // the cart's event on the way
-        UnityHost.Run(300);
-        for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-        Program.Handle("/click TextChoice0");
-        UnityHost.Run(300);
-        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-        Program.Handle("/click MapTileNormal(Clone)#3");   // the fight's room
-        UnityHost.Run(600);
-        Assert.True(Engine.IsCombatActive);
+        Game.StartPrologueFight(debugConsole: true);
         Program.Handle("/click StartCombat");   // ends the deployment
         UnityHost.Run(300);
         Assert.Equal(GameState.Combat, StateManager.Instance.CurrentGameState);

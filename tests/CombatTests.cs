@@ -15,20 +15,6 @@ public class CombatTests
     static string GridState => Engine.CellGrid.GetNameOfCellGridState();
     static float Hp(BaseClass c) => c.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue;
 
-    static void StartPrologueFight()
-    {
-        Game.NewCampaign(skipPrologue: false);   // the prologue played: to its dungeon
-        UnityHost.Run(100);
-        // the walk to the level's combat tile: the roadside event on the way (its first choice), then the fight
-        Program.Handle("/click MapTileNormal(Clone)#2");
-        Assert.True(UnityHost.RunUntil(() => Program.FindActive("TextChoice0") != null, 1500));
-        Program.Handle("/click TextChoice0");
-        UnityHost.RunUntil(() => !ScriptedDialogueSceneManager.Instance.IsEventRunning, 1500);
-        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-        Program.Handle("/click MapTileNormal(Clone)#3");
-        Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
-    }
-
     // the grid's cells as the Player names them: Hexagon#n, n from 1 in tree order
     static string CellName(Cell cell) =>
         "Hexagon#" + (UnityHost.AllGameObjects().Where(g => g.activeInHierarchy && g.name == "Hexagon").ToList().IndexOf(cell.gameObject) + 1);
@@ -61,7 +47,7 @@ public class CombatTests
     public void B1_B2_B5_TheCombatTileStartsTheFightTurnsGoBySpeedAndBuffsRunOut()
     {
         if (Isolated.Run()) return;
-        StartPrologueFight();
+        Game.StartPrologueFight();
 
         // B1: the encounter's enemies on the grid, the party on its other side, no ambush (so a deployment)
         Assert.True(Engine.IsCombatActive);
@@ -103,7 +89,7 @@ public class CombatTests
     public void B3_B4_B5_B6_MoveUndoAttackGuardAndTheEnemiesTurns()
     {
         if (Isolated.Run()) return;
-        StartPrologueFight();
+        Game.StartPrologueFight();
         Program.Handle("/click StartCombat");
         List<BaseEnemy> enemies = Engine.GetEnemies();
         float enemyHpBefore = enemies.Sum(Hp);

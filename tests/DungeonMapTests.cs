@@ -22,17 +22,6 @@ public class DungeonMapTests
 
     static DungeonMapManager Map => TioDungeons.Instance.MapManager;
 
-    // walks to the second room (clicking its tile) and takes the event's first choice
-    static void WalkToTheCartAndSearchIt()
-    {
-        Program.Handle("/click MapTileNormal(Clone)#2");
-        UnityHost.Run(300);
-        for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-        Program.Handle("/click TextChoice0");
-        UnityHost.Run(300);
-        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-    }
-
     [Fact]
     public void C11_FloorFromLevelDataFogLiftsEventsRunAndTheExitLeadsToTheWorldMap()
     {
@@ -92,7 +81,7 @@ public class DungeonMapTests
         Func<int> potions = () => party.InventoryItems.Where(i => i.uniqueID == "tio_smallHealthPotion").Sum(i => i.itenCount);
         int carried = potions();
 
-        WalkToTheCartAndSearchIt();
+        Game.WalkToTheCart();
         Assert.Equal(carried + 1, potions());   // the flask found on the way joins the run's inventory
         var gear = party.InventoryItems.Where(i => !(i is ConsumableEquipment)).Select(i => i.uniqueID).ToList();
 

@@ -58,6 +58,27 @@ public static class Game
         StartCampaign(skipPrologue);
     }
 
+    // In the prologue's dungeon: walks to the second room (clicking its tile), where the overturned cart's event
+    // runs, takes its first choice (search the cart) and reads on to the event's end.
+    public static void WalkToTheCart()
+    {
+        Program.Handle("/click MapTileNormal(Clone)#2");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("TextChoice0") != null, 1500));
+        Program.Handle("/click TextChoice0");
+        UnityHost.RunUntil(() => !ScriptedDialogueSceneManager.Instance.IsEventRunning, 1500);
+        for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
+    }
+
+    // A new campaign that plays the prologue, walked to the third room of its dungeon: the fight's deployment.
+    public static void StartPrologueFight(bool debugConsole = false)
+    {
+        NewCampaign(debugConsole, skipPrologue: false);
+        UnityHost.Run(200);
+        WalkToTheCart();
+        Program.Handle("/click MapTileNormal(Clone)#3");
+        Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
+    }
+
     // Typed lines, as the Player reads them.
     public static void Do(params string[] lines)
     {
