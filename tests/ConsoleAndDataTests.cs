@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using FMOD.Studio;
 using FMODUnity;
-using I2.Loc;
 using IronOath.Start;
 using UnityEngine;
 using Xunit;
@@ -43,15 +42,17 @@ public class ConsoleAndDataTests
     }
 
     [Fact]
-    public void C9_UiTextComesFromTheShippedTerms()
+    public void C9_ScreensShowTheTermsInEnglishNotTheirKeys()
     {
         if (Isolated.Run()) return;
-        Game.BootToMainMenu();
-        Program.Handle("/click New");
-        UnityHost.Run(50);
-        Assert.Contains(UnityHost.ScreenTexts(), t => t.text == LocalizationManager.GetTranslation("tio_CompanyName"));
-        Assert.Equal("Company Name", ScriptLocalization.tio_CompanyName);   // the generated accessor reads the same term
-        Assert.Equal("Yes", ScriptLocalization.tio_yes);
+        Game.NewCampaign();
+        Game.Do("/key G");   // the company screen, its actions in the hint bar
+        Assert.Equal("Manage Roster", Game.Text("RosterScreen(Clone)/Header"));
+        Assert.Equal(new[] { "Navigate", "Manage Character", "Sort", "Close" }, Game.Texts("HintBar/UiHint(Clone)/Text"));
+        Game.Do("/click RosterCard(Clone)#1");   // a member's details: headers, attributes, the history's labels
+        Assert.Equal("Strength", Game.Text("Physique/Text"));
+        Assert.Equal("Time in Company\nMissions\nKills\nDamage Dealt", Game.Text("RosterDetails(Clone)/DetailLabels"));
+        Assert.DoesNotContain(UnityHost.ScreenTexts(), t => t.text.Contains("tio_"));
     }
 
     [Fact]

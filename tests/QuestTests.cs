@@ -64,13 +64,21 @@ public class QuestTests
         Assert.Contains(GuildManager.Instance.GetCurrentKingdom(), bounty.EffectedKingdoms);
         Assert.True(bounty.ExpirationDate > WorldInfo.Instance.CurrentDaySinceStartOfTime);
 
-        // W13: a codex phrase in an event's text is linked; a posted notice is listed and logged
+        // W13: a codex phrase in an event's text is a link, whose hover shows its entry; the script's command adds a
+        // dated entry, and the name links to it in the event's text from then on; a posted notice is listed and logged
+        string[] ShownLinks() => UnityEngine.Object.FindObjectsOfType<EventTextListItem>()
+            .SelectMany(line => line.GetComponentInChildren<TMPro.TextMeshProUGUI>().textInfo.linkInfo)
+            .Select(link => link.GetLinkText()).ToArray();
+        string Hover(string link) => CodexDatabase.Instance.GetLinkInfo(link).GetText().Trim();   // as LinkText shows it
         Game.Do("runEvent SE.PathOfVengenceSetup", "/wait 300");
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<EventTextListItem>(),   // the text as set, tags and all
-            line => line.GetComponentInChildren<TMPro.TextMeshProUGUI>().text.Contains("<link=\"Andilon\">Andilon</link>"));
+        Assert.Equal(new[] { "Andilon" }, ShownLinks());
+        Assert.Equal("The crown city of the Midland, where the company began.", Hover("Andilon"));   // its city's
+        Game.Do("/click TextChoice0", "/wait 300", "runEvent SE.PathOfVengenceSetup", "/wait 300");
+        Assert.Equal(new[] { "Andilon", "Torin Bloodhand" }, ShownLinks());
+        Assert.Equal("Leader of the raiders who burned the company's old hall in Andilon.", Hover("Torin Bloodhand"));
+        Assert.Equal(WorldInfo.Instance.GetDateStringSimple(),
+            CodexDatabase.Instance.GetLinkInfo("Torin Bloodhand").GetEntryUpdates().Single().DateOfEntry);
         Game.Do("/click TextChoice0", "/wait 300");
-        Assert.Equal("Leader of the raiders who burned the company's old hall in Andilon.",   // the script's codex update
-            CodexDatabase.Instance.GetLinkInfo("Torin Bloodhand").GetEntryUpdates().Single().Text);
         Game.Do("PostWorldEvent Wolves_seen_near_Terham");
         NotificationEvent notice = NotificationManager.Instance.Notifications.Last();
         Assert.Equal(NotificationType.WorldEvent, notice.Type);
