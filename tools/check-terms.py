@@ -48,9 +48,9 @@ for text in src.values():
 # tio_upgrade_<ClassName><ability's IdName><tier>_<index>Name/Description/Tooltip, for each skill a player class adds
 ids = dict(re.findall(r'class\s+(Ability\w+)\b(?:(?!\bclass\s).)*?\bIdName\s*=\s*"(\w+)"', code, re.S))
 tiers = [int(n) for n in re.search(r"NODES_PER_TIER\s*=\s*\{([^}]*)\}", code).group(1).split(",")]
-for cls in re.split(r"\bclass\s+(?=\w+\s*:\s*PlayerBaseClass\b)", code)[1:]:
-    name = re.search(r'\bClassName\s*=\s*"(\w+)"', cls.split("\nclass ")[0])
-    for ability in set(re.findall(r"new\s+(Ability\w+)\s*\(", cls.split("\nclass ")[0])) if name else ():
+for body in (b for text in src.values() for b in re.split(r"\bclass\s+(?=\w+\s*:)", text)[1:]):
+    name = re.match(r"\w+\s*:\s*PlayerBaseClass\b", body) and re.search(r'\bClassName\s*=\s*"(\w+)"', body)
+    for ability in set(re.findall(r"new\s+(Ability\w+)\s*\(", body)) if name else ():
         terms |= {"tio_upgrade_%s%s%d_%d%s" % (name.group(1), ids[ability], t, i, part) for t, n in enumerate(tiers)
                   for i in range(n) for part in ("Name", "Description", "Tooltip")}
 
