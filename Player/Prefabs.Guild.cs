@@ -230,15 +230,16 @@ namespace IronOath.Start
             return g;
         }
 
-        /// <summary>The item's tooltip shown while the pointer is over its slot: its panel, texts, repair hints.</summary>
+        /// <summary>The item's tooltip shown while the pointer is over its slot: its panel, texts, the repair hints
+        /// (on the panel: SetItem sets their text while the repair materials' container is still hidden) and that container.</summary>
         static GameObject BuildItemHover()
         {
             GameObject g = Go("ItemDescriptionCondensedHover", null, true);
             ItemDescriptionCondensedHover h = g.AddComponent<ItemDescriptionCondensedHover>();
             Transform panel = Go("Panel", g.transform, true).transform;
             h.RepairContainer = Go("RepairContainer", panel, true);
-            h.RepairHint = Hint(h.RepairContainer.transform, "RepairHint");
-            h.AltRepairHint = Hint(h.RepairContainer.transform, "AltRepairHint");
+            h.RepairHint = Hint(panel, "RepairHint");
+            h.AltRepairHint = Hint(panel, "AltRepairHint");
             GameObject item = Go("Item", panel, true);
             InvItemGraphic slot = item.AddComponent<InvItemGraphic>();
             Set(slot, "Icon", Image(item.transform, "Icon"));
@@ -258,7 +259,7 @@ namespace IronOath.Start
         }
 
         /// <summary>An item's slot: its icon, count, rarity frames and broken mark.</summary>
-        static T ItemSlot<T>(string name, Transform parent) where T : InvItemGraphic
+        internal static T ItemSlot<T>(string name, Transform parent) where T : InvItemGraphic
         {
             GameObject g = Go(name, parent, true);
             g.AddComponent<CanvasGroup>();
@@ -294,7 +295,7 @@ namespace IronOath.Start
         }
 
         /// <summary>A meter (XP): its text, the bar and its fill.</summary>
-        static TioMeter Meter(Transform parent, string name)
+        internal static TioMeter Meter(Transform parent, string name)
         {
             TioMeter m = Go(name, parent, true).AddComponent<TioMeter>();
             Set(m, "Text", Tmp(m.transform, "Text"));
@@ -318,7 +319,7 @@ namespace IronOath.Start
         }
 
         /// <summary>A member's portrait: its image layers, face to apparel.</summary>
-        static TioPortraits Portrait(Transform parent)
+        internal static TioPortraits Portrait(Transform parent)
         {
             GameObject g = Go("Portrait", parent, true);
             TioPortraits p = g.AddComponent<TioPortraits>();
@@ -363,7 +364,7 @@ namespace IronOath.Start
         }
 
         /// <summary>An input hint: the key's icon, and the key's name when there is no icon.</summary>
-        static UiHintObject Hint(Transform parent, string name)
+        internal static UiHintObject Hint(Transform parent, string name)
         {
             GameObject g = Go(name, parent, true);
             UiHintObject h = g.AddComponent<UiHintObject>();
