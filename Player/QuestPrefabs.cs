@@ -120,7 +120,7 @@ namespace IronOath.Start
         }
 
         // the quest journal (key J): its categories of quests on the left, the chosen quest's details, objectives,
-        // and the buttons to find it on the map or abandon it
+        // the buttons to find it on the map or abandon it, and the sort hint
         static GameObject BuildQuestLog()
         {
             GameObject g = Go("QuestLog", null, true, "QuestLogUi");
@@ -136,6 +136,7 @@ namespace IronOath.Start
             Set(log, "mDestinationButton", Button(info, "Locate", log, nameof(QuestLogUi.OnDestinationButtonClicked)));
             Set(log, "mAbandonButton", Button(info, "Abandon", log, nameof(QuestLogUi.OnAbandon)));
             Button(g.transform, "Close", log, nameof(QuestLogUi.OnCloseXPressed));
+            Set(log, "SortHint", Prefabs.Hint(g.transform, "SortHint"));   // Tab: the quests' order
             GameObject objective = Go("Objective", null, true);   // one line per objective
             objective.AddComponent<TMPro.TextMeshProUGUI>();
             Set(log, "ObjectivesPrefab", objective);

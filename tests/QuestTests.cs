@@ -101,8 +101,13 @@ public class QuestTests
         Assert.Equal(quest.Quest.NodeName, site.QuestNodeName);
         Assert.Empty(GuildManager.Instance.GetCurrentCity().QuestByLoc[QuestGiverLoc.Citizen]);
 
-        // W9: the journal (J) lists it; selecting it shows its objective and rewards; abandoning fails it
-        Game.Do("/click Exit", "/wait 30", "/key J", "/wait 30", "/click QuestTitle(Clone)#2", "/wait 10");
+        // W9: the journal (J) lists it, sorted newest first (Tab: oldest), with nothing chosen yet (no Abandon);
+        // selecting it shows its objective and rewards; abandoning fails it
+        Game.Do("/click Exit", "/wait 30", "/key J", "/wait 30");
+        Assert.Equal("Sort: Newest", Game.Text("QuestLog(Clone)/SortHint/Text"));
+        Assert.Null(Program.FindActive("Abandon"));
+        Game.Do("/key Tab", "/click QuestTitle(Clone)#2", "/wait 10");
+        Assert.Equal("Sort: Oldest", Game.Text("QuestLog(Clone)/SortHint/Text"));
         string screen = Screen();
         Assert.Contains("QuestInfo/QuestName: Bandits on the Road", screen);
         Assert.Contains("Clear the bandit hideout near Haestenhold", screen);
