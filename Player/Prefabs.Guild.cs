@@ -25,6 +25,80 @@ namespace IronOath.Start
             Set(gm, "RosterDetailsScreenPrefab", Prefab(RosterDetails));
             Set(gm, "RosterEquippmentScreenPrefab", Prefab(RosterGear));
             Set(gm, "LevelupPrefab", Prefab(LevelUp));
+            Set(gm, "RosterAbilityScreenPrefab", BuildRosterAbilities());
+        }
+
+        /// <summary>A member's abilities (the Abilities tab): the card, the class's six abilities (Ability1 … Ability6:
+        /// a click unlocks a new one or opens its upgrade tree), the one under the pointer with its tooltip and augments,
+        /// the passive, the points left, the Details and Gear tabs, the previous and next member, and Close.</summary>
+        static GameObject BuildRosterAbilities()
+        {
+            GuildManagementAbilityScreen s = Screen<GuildManagementAbilityScreen>("RosterAbilities", null);
+            Transform t = s.transform;
+            Set(s, "Header", t.Find("Header").GetComponent<TextMeshProUGUI>());
+            foreach (string f in new[] { "DescriptionHeader", "UpgradePoints", "AugmentsHeader", "AugmentsText" })
+                Set(s, f, Tmp(t, f));
+            Set(s, "RosterCard", RosterCard("Card", t).GetComponent<GuildMemberRosterCard>());
+            Set(s, "SelectedSkillArt", Ability(t, "SelectedAbility"));
+            Set(s, "CurrentSkillUi", AbilityTooltip(t));
+            Set(s, "AbilityUpgradeScreenPrefab", Prefab(AbilityUpgrades));
+            TextMeshProUGUI passive = Tmp(t, "Passive");
+            passive.gameObject.AddComponent<UiElementWithTooltip>();
+            Set(s, "Passive", passive);
+            var icons = new AbilityIcon[6];
+            for (int i = 0; i < icons.Length; i++) icons[i] = Ability(t, "Ability" + (i + 1));
+            Set(s, "Icons", icons);
+            GameObject change = Go("ChangeCharacter", t, true);
+            Button(change.transform, "Previous", s, nameof(GuildManagementAbilityScreen.OnPrevCharacter));
+            Button(change.transform, "Next", s, nameof(GuildManagementAbilityScreen.OnNextCharacter));
+            Set(s, "ChangeCharacterContainer", change);
+            Button(t, "Details", s, nameof(GuildManagementAbilityScreen.OnDetailsTab));
+            Button(t, "Gear", s, nameof(GuildManagementAbilityScreen.OnGearTab));
+            Button(t, "Close", s, nameof(BaseGuildManagementScreen.CloseButtonCallback));
+            return s.gameObject;
+        }
+
+        /// <summary>An ability's icon: its art, the locked and can-be-unlocked marks, the in-use mark and its kind.</summary>
+        static AbilityIcon Ability(Transform parent, string name)
+        {
+            AbilityIcon icon = Go(name, parent, true).AddComponent<AbilityIcon>();
+            icon.Art = Image(icon.transform, "Art");
+            icon.Locked = Image(icon.transform, "Locked");
+            icon.UnLockedable = Image(icon.transform, "Unlockable");
+            icon.IsEquippedObject = Image(icon.transform, "Equipped").gameObject;
+            icon.OffensiveImage = Image(icon.transform, "Offensive").gameObject;
+            icon.SupportImage = Image(icon.transform, "Support").gameObject;
+            return icon;
+        }
+
+        /// <summary>An ability's description: name, rank, text, charges, range, casting time and power, each value and
+        /// icon with its tooltip, its damage type's icon, and the divider.</summary>
+        static AbilityToolTipUi AbilityTooltip(Transform parent)
+        {
+            GameObject g = Go("AbilityTooltip", parent, true);
+            g.AddComponent<VerticalLayoutGroup>();
+            AbilityToolTipUi tip = g.AddComponent<AbilityToolTipUi>();
+            tip.NameText = Tmp(g.transform, "Name");
+            tip.RankText = Tmp(g.transform, "Rank");
+            tip.DescriptionText = Tmp(g.transform, "Description");
+            tip.Icon = Tmp(g.transform, "DamageType");
+            tip.CostValue = Tmp(g.transform, "Charges");
+            tip.RangeValue = Tmp(g.transform, "Range");
+            tip.CastTimeValue = Tmp(g.transform, "CastTime");
+            tip.AttackPowerValue = Tmp(g.transform, "Power");
+            tip.ChargesIcon = Image(g.transform, "ChargesIcon");
+            tip.RangeIcon = Image(g.transform, "RangeIcon");
+            tip.CastTimeIcon = Image(g.transform, "CastTimeIcon");
+            tip.DamageIcon = Image(g.transform, "PowerIcon");
+            foreach (Component c in new Component[] { tip.CostValue, tip.RangeValue, tip.CastTimeValue, tip.AttackPowerValue,
+                tip.ChargesIcon, tip.RangeIcon, tip.CastTimeIcon, tip.DamageIcon })
+                c.gameObject.AddComponent<UiElementWithTooltip>();
+            tip.HexPreviewAnimator = Go("HexPreview", g.transform, true).AddComponent<Animator>();
+            tip.Divider = (RectTransform)Image(g.transform, "Divider").transform;
+            Set(tip, "mRectTransform", (RectTransform)g.transform);
+            tip.MouseOverObject = Go("(none)", g.transform, true);   // no skill-bar slot here: left empty, as the code then reads it
+            tip.MouseOverObject.SetActive(false);
+            return tip;
         }
 
         /// <summary>The company-management window (key G): the tab buttons and the views the tab screens open in.</summary>
