@@ -44,11 +44,11 @@ public class GuildTests
     }
 
     [Fact]
-    public void G2_GearIsEquippedFromTheStashRepairedWithMaterialsAndDiscarded()
+    public void G2_GearIsEquippedFromTheStashBreaksIsUnequippedRepairedWithMaterialsAndDiscarded()
     {
         if (Isolated.Run()) return;
         Game.NewCampaign(true);
-        Game.Do("giveItem tio_brigandine", "giveItem tio_iron 4", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
+        Game.Do("giveItem tio_brigandine", "giveItem tio_iron 6", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
         BaseClass m = Member(Game.Texts("RosterGear(Clone)/Card/Name")[0]);
         Assert.Equal("tio_chainShirt", m.GetEquippedItem(ItemType.Armor).uniqueID);
         float def = m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF);
@@ -58,21 +58,31 @@ public class GuildTests
         Assert.Equal(def + 2, m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF));   // def 8 against 6
         Assert.Contains(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
 
-        // worn by 60 of 120: each of the 4 iron ingots the brigandine takes restores 30, so 2 are spent
-        armor.Durability.DurabilityDmgTracker = 60;
-        Game.Do("/click Repair");
-        Assert.Equal("2/2 Iron Ingot", Game.Texts("RepairItemScreen(Clone)/MatSelector/Text").Single());
+        // broken (0 of 120): the pointer over it shows its wear and the repair hint; the click takes it off
+        Game.Do("breakGear", "/click CurArmorItem");
+        Assert.EndsWith("0/120", Game.Text("ItemDescriptionCondensedHover(Clone)/EquippedValueText"));
+        Assert.Equal("Repair", Game.Text("ItemDescriptionCondensedHover(Clone)/Panel/RepairHint/Text"));
+        Assert.Null(m.GetEquippedItem(ItemType.Armor));
+        Assert.Contains(armor, GM.GuildInventoryItemsNotEquipped);
+
+        // repaired from the stash (4 kinds of item of 25 places; R on it): each iron ingot restores 30, so 4 of the 6 are spent
+        Game.Do("/key Escape", "/click Storage", "/wait 2", "/click Armor");
+        Assert.Equal("Armor (4/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
+        Game.Do(StashItem(armor.uniqueID), "/click Cancel", "/key R");   // a click offers to discard it: not now
+        Assert.Equal("4/4 Iron Ingot", Game.Texts("RepairItemScreen(Clone)/MatSelector/Text").Single());
         Game.Do("/click RepairItemScreen(Clone)/Repair");
         Assert.Equal(120f, armor.Durability.CurrentDurability);
         Assert.Equal(2, GM.GetItemFromGuildInventory("tio_iron").itenCount);
 
-        // the stash: 3 kinds of item of 25 places; the chain shirt discarded
-        Game.Do("/key Escape", "/click Storage", "/wait 2");
-        Assert.Equal("Total (3/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
-        Game.Do("/click Armor", "/click StorageScreen(Clone)/Items/Viewport/Content/Item(Clone)#1", "/click Discard");
+        // the chain shirt discarded
+        Game.Do(StashItem("tio_chainShirt"), "/click Discard");
         Assert.DoesNotContain(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
-        Assert.Equal("Armor (2/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
+        Assert.Equal("Armor (3/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
     }
+
+    // a click on the stash's slot that shows the item `id`
+    static string StashItem(string id) => "/click StorageScreen(Clone)/Items/Viewport/Content/Item(Clone)#" + (Object.FindObjectsOfType<EquipScreenItemGraphic>()
+        .OrderBy(g => g.transform.GetSiblingIndex()).ToList().FindIndex(g => g.item?.uniqueID == id) + 1);
 
     [Fact]
     public void G3_ALevelUpSpendsAttributePointsUpToTwentyAndUnlocksAnAbilityUpgrade()
@@ -103,6 +113,16 @@ public class GuildTests
         Game.Do("/click LevelUpScreen(Clone)/Close", "/click Close menu");   // a point left: the screen asks first
         Assert.Null(Program.FindActive("LevelUpScreen(Clone)"));
         Assert.Equal(1, m.AttributePointsAvailable);
+
+        // the ability point left, spent from the company screen's Abilities tab on the first ability's other tier-0 upgrade
+        Game.Do("/key G");
+        int card = Object.FindObjectsOfType<GuildMemberRosterCard>().OrderBy(c => c.transform.GetSiblingIndex()).ToList().FindIndex(c => c.Character == m);
+        Game.Do("/click RosterCard(Clone)#" + (card + 1), "/click Abilities");
+        Assert.EndsWith("Upgrade Points : 1", Game.Text("RosterAbilities(Clone)/UpgradePoints"));
+        Game.Do("/click RosterAbilities(Clone)/Ability1", "/click Tier0_1", "/click GuildCharacterAbilityUpgradesScreen(Clone)/Apply");
+        Assert.True(skill.UpgradeData.GetUpgrade(0, 1).IsUnlocked);
+        Assert.Equal(0, m.AbilityUpgradePoints);
+        Assert.EndsWith("Upgrade Points : 0", Game.Text("RosterAbilities(Clone)/UpgradePoints"));
     }
 
     [Fact]
