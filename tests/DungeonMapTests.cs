@@ -5,9 +5,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The dungeon map (job C11) and the party's run (job C12), through the Player: a new campaign with the prologue
-// goes to the Dungeon scene, whose floor TioDungeons lays out from StreamingAssets/Data/Dungeons/LevelEditor/
-// Quest.CampaignPrologue.json (four rooms in a row: start, an event, a fight, the boss's event).
+// The dungeon map (job C11) and the party's run (job C12), on one walk through the Player: a new campaign with the
+// prologue goes to the Dungeon scene, whose floor TioDungeons lays out from StreamingAssets/Data/Dungeons/LevelEditor/
+// Quest.CampaignPrologue.json (four rooms in a row: start, an event, a fight, the boss's event); its way out shows
+// the expedition summary, then the world map.
 public class DungeonMapTests
 {
     // a new campaign with the debug console on, to the prologue's dungeon (or the world map), and 200 frames more
@@ -23,7 +24,7 @@ public class DungeonMapTests
     static DungeonMapManager Map => TioDungeons.Instance.MapManager;
 
     [Fact]
-    public void C11_FloorFromLevelDataFogLiftsEventsRunAndTheExitLeadsToTheWorldMap()
+    public void C11_C12_FloorFromLevelDataThePartyRunsItAndTheExpeditionSummaryLeadsToTheWorldMap()
     {
         if (Isolated.Run()) return;
         NewCampaign(false);
@@ -36,6 +37,18 @@ public class DungeonMapTests
         Assert.Equal("SE.PrologueRoadside", tiles[1].TileObject.scriptedEventName);   // the quest's events on the level's numbered rooms
         Assert.Equal("SE.PrologueOutlawChief", tiles[3].TileObject.scriptedEventName);
 
+        // C12: the four heroes hired make the party, each on a cell of its own of the 3x3 formation, running the prologue
+        PartyManager party = PartyManager.Instance;
+        Assert.Equal(4, party.GetCurrentParty().Count);
+        Assert.Equal(GuildManager.Instance.GetRoster().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v),
+            party.GetCurrentParty().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v));
+        var positions = party.GetCurrentParty().Select(m => string.Join(",", party.GetCombatPos(m.UNIQUE_ID))).ToList();
+        Assert.Equal(4, positions.Distinct().Count());
+        Assert.Equal("Quest.CampaignPrologue", party.CurrentlActiveQuestBeingRun);
+        Assert.Equal("Quest.CampaignPrologue", QuestEngine.Instance.CurrentlyActiveQuest.Quest.NodeName);
+        Func<int> potions = () => party.InventoryItems.Where(i => i.uniqueID == "tio_smallHealthPotion").Sum(i => i.itenCount);
+        int carried = potions();
+
         Program.Handle("/click MapTileNormal(Clone)#4");   // a room still in the fog takes no click
         UnityHost.Run(100);
         Assert.Same(tiles[0], Map.CurrentTile);
@@ -46,54 +59,40 @@ public class DungeonMapTests
         Assert.True(ScriptedDialogueSceneManager.Instance.IsEventRunning);
         Assert.Contains(UnityHost.ScreenTexts(), t => t.text == "An Overturned Cart");
         for (int i = 0; i < 6; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
-        Program.Handle("/click TextChoice0");
+        Program.Handle("/click TextChoice0");   // search the cart
         UnityHost.Run(300);
         for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
         Assert.False(ScriptedDialogueSceneManager.Instance.IsEventRunning);
         Assert.True(tiles[1].TileObject.hasPartyVisitedHere && tiles[2].IsVisible && !tiles[3].IsVisible);
+        Assert.Equal(carried + 1, potions());   // the flask found joins the run's inventory
+        var gear = party.InventoryItems.Where(i => !(i is ConsumableEquipment)).Select(i => i.uniqueID).ToList();
+        int equipment = party.InventoryItems.OfType<Equipment>().Count();
 
+        // the expedition summary: the party's four cards; then the objectives, the items found, the flasks refunded
+        // for coin and each piece of gear's wear
         Program.Handle("DungeonComplete");   // the console's shortcut past the fight and the boss: the exit opens
         UnityHost.Run(100);
         Program.Handle("/click ExitDungeon(Clone)/Exit");
         UnityHost.Run(100);
-        Assert.Contains(UnityHost.ScreenTexts(), t => t.path.EndsWith("ExpeditionSummary(Clone)/Header") && t.text == "Expedition Summary");
-        Program.Handle("/click ExpeditionSummary(Clone)/Continue");   // the party, then the objectives
+        Assert.Equal("Expedition Summary", Game.Text("ExpeditionSummary(Clone)/Header"));
+        Assert.Equal(party.GetCurrentParty().Select(m => m.CharacterInfo.FirstLastName).OrderBy(n => n),
+            Game.Texts("PartyListScreen/Tsr/Content/SummaryCard(Clone)/Name").OrderBy(n => n));
+        int gold = GuildManager.Instance.Gold;
+        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
         UnityHost.Run(100);
+        Assert.Empty(Game.Texts("SummaryCard(Clone)/Name"));
+        Assert.Equal(new[] { "Success" }, Game.Texts("ObjectiveList/Content/Objective(Clone)/Details"));
+        Assert.EndsWith("Clear the fort road of outlaws", Game.Text("ObjectiveList/Content/Objective(Clone)/Text"));
+        Assert.NotNull(Program.FindActive("ItemsList/Content/Item(Clone)#9"));   // none found here, in a grid of nine slots
+        Assert.Equal("x" + (carried + 1), Game.Text("RefundList/Content/RefundRow(Clone)/Container/RefundedItemText"));
+        Assert.True(int.Parse(Game.Text("RefundList/Content/RefundRow(Clone)/Container/ExchangedIntoItemText")) > 0);
+        Assert.True(GuildManager.Instance.Gold > gold);
+        Assert.Equal(equipment, Game.Texts("BreakdownList/Content/RefundRow(Clone)/Container/CurDurabilityText").Count);
         Program.Handle("/click ExpeditionSummary(Clone)/Continue");
         UnityHost.Run(600);
+
         Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.Equal(WorldState.WORLD_MAP, GameSceneManager.Instance.CurrentWorldState);
-    }
-
-    [Fact]
-    public void C12_PartyPositionsRunInventoryAndQuestGoIntoTheDungeonAndBack()
-    {
-        if (Isolated.Run()) return;
-        NewCampaign(false);
-        PartyManager party = PartyManager.Instance;
-        Assert.Equal(4, party.GetCurrentParty().Count);
-        Assert.Equal(GuildManager.Instance.GetRoster().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v),
-            party.GetCurrentParty().Select(m => m.UNIQUE_ID.Value).OrderBy(v => v));   // the four heroes hired
-        var positions = party.GetCurrentParty().Select(m => string.Join(",", party.GetCombatPos(m.UNIQUE_ID))).ToList();
-        Assert.Equal(4, positions.Distinct().Count());   // each member on a cell of its own of the 3x3 formation
-        Assert.Equal("Quest.CampaignPrologue", party.CurrentlActiveQuestBeingRun);
-        Assert.Equal("Quest.CampaignPrologue", QuestEngine.Instance.CurrentlyActiveQuest.Quest.NodeName);
-        Func<int> potions = () => party.InventoryItems.Where(i => i.uniqueID == "tio_smallHealthPotion").Sum(i => i.itenCount);
-        int carried = potions();
-
-        Game.WalkToTheCart();
-        Assert.Equal(carried + 1, potions());   // the flask found on the way joins the run's inventory
-        var gear = party.InventoryItems.Where(i => !(i is ConsumableEquipment)).Select(i => i.uniqueID).ToList();
-
-        Program.Handle("DungeonComplete");
-        UnityHost.Run(100);
-        Program.Handle("/click ExitDungeon(Clone)/Exit");
-        UnityHost.Run(100);
-        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
-        UnityHost.Run(100);
-        Program.Handle("/click ExpeditionSummary(Clone)/Continue");
-        UnityHost.Run(600);
-        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.Empty(party.InventoryItems);   // the run's gear goes back to the company's storage
         foreach (string id in gear)
             Assert.Contains(GuildManager.Instance.GuildInventoryItems, i => i.uniqueID == id);
