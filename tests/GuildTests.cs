@@ -48,7 +48,7 @@ public class GuildTests
     {
         if (Isolated.Run()) return;
         Game.NewCampaign(true);
-        Game.Do("giveItem tio_brigandine", "giveItem tio_iron 6", "giveItem tioScrap 10", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
+        Game.Do("giveItem tio_brigandine", "giveItem tio_iron 6", "/key G", "/click RosterCard(Clone)#2", "/click Gear");
         BaseClass m = Member(Game.Texts("RosterGear(Clone)/Card/Name")[0]);
         Assert.Equal("tio_chainShirt", m.GetEquippedItem(ItemType.Armor).uniqueID);
         float def = m.GetCurrentSubStat(CharacterEnums.CharacterSubStats.DEF);
@@ -65,9 +65,9 @@ public class GuildTests
         Assert.Null(m.GetEquippedItem(ItemType.Armor));
         Assert.Contains(armor, GM.GuildInventoryItemsNotEquipped);
 
-        // repaired from the stash (4 kinds of item of 25 places; R on it): each iron ingot restores 30, so 4 of the 6 are spent
+        // repaired from the stash (3 kinds of item of 25 places; R on it): each iron ingot restores 30, so 4 of the 6 are spent
         Game.Do("/key Escape", "/click Storage", "/wait 2", "/click Armor");
-        Assert.Equal("Armor (4/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
+        Assert.Equal("Armor (3/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
         Game.Do(StashItem(armor.uniqueID), "/click Cancel", "/key R");   // a click offers to discard it: not now
         Assert.Equal("4/4 Iron Ingot", Game.Texts("RepairItemScreen(Clone)/MatSelector/Text").Single());
         Game.Do("/click RepairItemScreen(Clone)/Repair");
@@ -77,7 +77,7 @@ public class GuildTests
         // the chain shirt discarded
         Game.Do(StashItem("tio_chainShirt"), "/click Discard");
         Assert.DoesNotContain(GM.GuildInventoryItemsNotEquipped, i => i.uniqueID == "tio_chainShirt");
-        Assert.Equal("Armor (3/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
+        Assert.Equal("Armor (2/25)", Game.Texts("StorageScreen(Clone)/FilterName").Single());
     }
 
     // a click on the stash's slot that shows the item `id`

@@ -161,7 +161,7 @@ public class RepairItemScreen : InputHandlerBase
         if (isMat)
         {
             MatSelector.SetIndex(PlaceholderMatItem.itenCount);
-            OnModifyMatAmount(PlaceholderMatItem.itenCount);
+            OnModifyMatAmount(MatSelector.GetIndex());
         }
 
         if (isScrap)
