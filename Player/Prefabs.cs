@@ -71,6 +71,7 @@ namespace IronOath.Start
             CombatHudPrefabs.Register();
             CombatPrefabs.Register();
             DungeonPrefabs.Register();
+            ShrinePrefabs.Register();
             RegisterMission();
 
             // each character class's and enemy's stage object (BaseClass.ResourceObject: <folder>/<ClassName>/<ClassName>.prefab)
@@ -102,6 +103,11 @@ namespace IronOath.Start
             }
             Go("feetCircle", render).AddComponent<SpriteRenderer>();
             foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
+            if (!enemy)   // a member's body and the circle at its feet (tag "Player") that the floor's triggers meet
+            {
+                g.AddComponent<Rigidbody2D>();
+                Go("FeetCollider", render, false, "Player").AddComponent<CircleCollider2D>().radius = 20f;
+            }
             BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();
             if (unit is BaseEnemyStageObject e) Enum.TryParse(name, out e.EnemyId);   // the enemy an event's NPC of this prefab is
             unit.MovementSpeed = 4 * CellGrid.WIDTH_OF_CELL;   // walks a path at about five cells a second (Unit.MovementAnimation)

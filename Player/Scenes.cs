@@ -210,6 +210,7 @@ namespace IronOath.Start
             Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
             CanvasGroup fader = Group(c, "Fader", 0f);
             fader.gameObject.AddComponent<Image>().color = Color.black;
+            ShrinePrefabs.AddToDungeon(GameObject.FindGameObjectWithTag("DungeonFloor").transform, c);
             canvas.SetActive(true);
 
             GameObject systems = Root("Systems", false, "Systems");

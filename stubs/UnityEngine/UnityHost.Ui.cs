@@ -40,7 +40,8 @@ namespace UnityEngine
             return any;
         }
 
-        /// <summary>Calls the handlers of type T on the first object, from go up, that has an active one.</summary>
+        /// <summary>Calls the handlers of type T on the first object, from go up, that has an active one. As Unity's
+        /// event system does, an exception in one handler is logged and the others (and the next events) still run.</summary>
         static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call)
         {
             for (Transform t = go.transform; t != null; t = t.parent)
@@ -49,7 +50,11 @@ namespace UnityEngine
                 foreach (T h in t.GetComponents<T>())
                     if (!(h is Behaviour b) || b.isActiveAndEnabled) handlers.Add(h);
                 if (handlers.Count == 0) continue;
-                foreach (T h in handlers) call(h, data);
+                foreach (T h in handlers)
+                {
+                    try { call(h, data); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
                 return true;
             }
             return false;
