@@ -54,6 +54,8 @@ namespace IronOath.Start
                 },
                 ["Prefabs/WorldMap/Misc/OverheadText.prefab"] = () =>   // a city's name, house flag and reputation meters
                     Widgets(Go("OverheadText", null, true).AddComponent<OverheadText>()).gameObject,
+                ["Prefabs/WorldMap/Misc/Battle.prefab"] = BuildBattle,
+                ["Prefabs/WorldMap/Misc/BattleOverheadText.prefab"] = BuildBattleOverheadText,
                 [OptionsMenu] = BuildOptionsMenu,
                 [OptionsScreen] = BuildOptionsScreen,
                 [UiHint] = () => Hint(null, "UiHint").gameObject,
@@ -304,6 +306,38 @@ namespace IronOath.Start
             Text(t.Find("ControlsContentList"), "RebindStatus");
             foreach (string name in new[] { "Apply", "Reset", "Close" }) Button(t, name, s, "On" + name);
             s.RebindPanel = Go("RebindPanel", t, true);
+            return g;
+        }
+
+        /// <summary>A realm war's battle on the world map (WarObject.BATTLE_PREFAB): its line renderer, the battlefield's
+        /// mark shown once it is over (a place to travel to), and no battle area until the war sets it (None in the
+        /// saved prefab: a link to a destroyed object reads as None, and the stand-in puts no placeholder there).</summary>
+        static GameObject BuildBattle()
+        {
+            GameObject g = Go("Battle");
+            g.AddComponent<LineRenderer>();
+            BattleObject battle = g.AddComponent<BattleObject>();
+            battle.CanClickToTravelTo = true;
+            GameObject mark = Go("Image", g.transform);
+            mark.AddComponent<SpriteRenderer>();
+            Set(battle, "Image", mark);
+            GameObject none = Go("(none)");
+            battle.BattleArea = none.AddComponent<CityStageObject>();
+            UnityEngine.Object.DestroyImmediate(none);
+            return g;
+        }
+
+        /// <summary>A realm battle's label over its city: its title, and the frame shown once the battle is over (its
+        /// date, the two houses and the outcome), which BattleOverheadText sizes to the outcome's text.</summary>
+        static GameObject BuildBattleOverheadText()
+        {
+            GameObject g = Go("BattleOverheadText", null, true);
+            BattleOverheadText label = g.AddComponent<BattleOverheadText>();
+            Set(label, "Text", Tmp(g.transform, "Text"));
+            Image frame = Image(g.transform, "Frame");
+            frame.gameObject.AddComponent<CanvasGroup>();
+            Set(label, "Frame", frame);
+            foreach (string name in new[] { "Year", "Fighters", "BattleResults" }) Set(label, name, Tmp(frame.transform, name));
             return g;
         }
 

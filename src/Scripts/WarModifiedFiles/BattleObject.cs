@@ -226,7 +226,7 @@ public class BattleObject : TravelDestinationObj
         {
             War.CheckForEndOfWar();
         }
-        if (mOverheadText != null && mOverheadText.TryGetComponent<BattleOverheadText>(out BattleOverheadText battleOverheadText))
+        if (mOverheadText.TryGetComponent<BattleOverheadText>(out BattleOverheadText battleOverheadText))
         {
             battleOverheadText.UpdateBattleResults();
         }

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Linq;
+using IronOath.Start;
+using UnityEngine;
+using Xunit;
+
+// A realm war's battles on the world map (job W4): once a house presses its claim, the battle's label shows over the
+// contested city while it is fought, and its outcome once it is over.
+public class RealmBattleTests
+{
+    [Fact]
+    public void W4_ARealmBattleShowsItsLabelAndThenItsOutcome()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign();
+        RealmSimManager realm = RealmSimManager.Instance;
+        Assert.True(UnityHost.RunUntil(() => realm.WorldFinishedLoading && WorldInfo.Instance.WorldMap.WorldMapIsLoaded, 500));
+
+        // the Northern Hold's king presses a claim on Terham, as a house does once wars are allowed (one to four
+        // years in); after the war's build-up its first battle is fought there
+        CityDetails terham = realm.GetCityDetails("terham");
+        SimRulingHouse attacker = realm.GetCityDetails("haestenhold").Ruler;
+        var claim = new SimClaimToLand { ClaimedArea = terham, PersonWithClaim = attacker.PersonInCharge.UniqueId, ClaimType = ClaimToLandType.DYNASTIC };
+        attacker.PersonInCharge.Claims.Add(claim);
+        attacker.StartAWar(new List<SimClaimToLand> { claim }, terham.Ruler.Faction.Liege);
+        WarObject war = Assert.Single(realm.ActiveWars);
+        for (int i = 0; i < 30 && war.Battles.Count == 0; i++)
+        {
+            realm.SimulateDay();
+            UnityHost.Step();
+        }
+        BattleObject battle = Assert.Single(war.Battles);
+        UnityHost.Run(5);
+        Assert.Equal("Battle For Terham", Game.Text("UiTop/BattleOverheadText(Clone)/Text"));
+        Assert.Empty(Game.Texts("BattleOverheadText(Clone)/Frame/BattleResults"));   // the frame shows once it is over
+
+        for (int i = 0; i < 30 && battle.Result == BattleResult.ACTIVE; i++)
+        {
+            realm.SimulateDay();
+            UnityHost.Step();
+        }
+        Assert.NotEqual(BattleResult.ACTIVE, battle.Result);
+        // the pointer over the battlefield shows the outcome (the click then offers to travel there)
+        Assert.True(UnityHost.Click(Program.FindActive("Battle(Clone)")));
+        Assert.EndsWith("the city of Terham", Game.Text("BattleOverheadText(Clone)/Frame/BattleResults"));
+        Assert.StartsWith("Concluded on ", Game.Text("BattleOverheadText(Clone)/Frame/Year"));
+        string fighters = Game.Text("BattleOverheadText(Clone)/Frame/Fighters");
+        Assert.StartsWith("House Haest", fighters);
+        Assert.EndsWith("House Andil", fighters);
+    }
+}
