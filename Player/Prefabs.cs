@@ -303,7 +303,18 @@ namespace IronOath.Start
                 foreach (string name in list.Value) Set(s, name, Selector(content, name));
                 Button(t, list.Key + "Tab", s, "On" + list.Key + "Tab");
             }
-            Text(t.Find("ControlsContentList"), "RebindStatus");
+            Text status = Text(t.Find("ControlsContentList"), "RebindStatus");
+            // the Controls tab: a row per action of the game's input actions, showing the action; a click rebinds its
+            // first binding (the keyboard's)
+            foreach (UnityEngine.InputSystem.InputAction action in new TioInput().asset)
+            {
+                Button row = Button(t.Find("ControlsContentList"), action.name, null, nameof(KeyRebindButton.OnRebindPressed));
+                KeyRebindButton rebind = row.gameObject.AddComponent<KeyRebindButton>();
+                row.GetComponent<PersistentCall>().Target = rebind;
+                Set(rebind, "ActionLabel", Tmp(row.transform, "Label"));
+                Set(rebind, "ActionName", action.name);
+                Set(rebind, "StatusText", status);
+            }
             foreach (string name in new[] { "Apply", "Reset", "Close" }) Button(t, name, s, "On" + name);
             s.RebindPanel = Go("RebindPanel", t, true);
             return g;
