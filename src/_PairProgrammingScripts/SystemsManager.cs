@@ -228,7 +228,7 @@ public class SystemsManager : MonoBehaviour
     {
         if (WorldInfo.Instance.IsSimRunning == false)
         {
-            if (GameSceneManager.Instance.CurrentWorldState != WorldState.WORLD_MAP || TioDungeons.Instance == null || TioDungeons.Instance.MapManager.IsIdle || CombatEngineTIO.Instance.IsCombatActive || StateManager.Instance.CurrentGameState == GameState.ScriptedEvent)
+            if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP || TioDungeons.Instance.MapManager.IsIdle || CombatEngineTIO.Instance.IsCombatActive || StateManager.Instance.CurrentGameState == GameState.ScriptedEvent)
             {
                 GameObject settingsScreen = Instantiate(OptionsMenuPrefab, Vector3.zero, Quaternion.identity, GameObject.Find("Canvas").transform);
                 RectTransform UiRectTransform = settingsScreen.GetComponent<RectTransform>();
