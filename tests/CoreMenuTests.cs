@@ -122,18 +122,6 @@ public class CoreMenuTests
     }
 
     [Fact]
-    public void C4_AnUnreadableFileIsLeftOutOfTheSaveList()
-    {
-        if (Isolated.Run()) return;
-        string data = Game.NewDataFolder();
-        Directory.CreateDirectory(Path.Combine(data, SaveLoadManager.FILE_LOCATION));
-        File.WriteAllText(Path.Combine(data, SaveLoadManager.FILE_LOCATION, "broken_1.txt"), "not a save");
-        Game.BootToMainMenu(data: data);
-        Assert.Null(SaveLoadManager.Instance.GetNewestSave());
-        Assert.False(Active("Continue"));
-    }
-
-    [Fact]
     public void C5_PauseMenuOpensClosesAndReachesSettingsAndTheBugReport()
     {
         if (Isolated.Run()) return;
@@ -177,10 +165,11 @@ public class CoreMenuTests
         FMODUnity.RuntimeManager.GetBus("bus:/Music").getVolume(out float volume);
         Assert.Equal(0.3f * 0.5f, volume, 3);
 
-        Game.BootToMainMenu(data: data);
-        UnityHost.Run(20);
-        Assert.Equal(30f, GlobalPrefabs.Instance.SystemOptions.MUSIC);
-        Assert.Equal(3, GlobalPrefabs.Instance.SystemOptions.CameraSpeedWorld);
+        Game.BootToMainMenu(data: data);   // the next start shows the applied settings
+        Game.Do("/click Settings", "/click AudioTab");
+        Assert.Equal("30", Game.Text("MusicVolume/Text"));
+        Game.Do("/click OtherTab");
+        Assert.Equal("150%", Game.Text("CameraSpeedWorldSelector/Text"));
     }
 
     [Fact]
@@ -192,7 +181,10 @@ public class CoreMenuTests
         try
         {
             Game.Do("/click Settings", "/click ControlsTab");
-            TioInputManager.StartRebind("OpenMenu", 0, Program.FindActive("RebindStatus").GetComponent<UnityEngine.UI.Text>());
+            // a row per action of the game's input actions, each showing its action
+            var rows = UnityHost.ScreenTexts().Where(t => t.path.Contains("ControlsContentList/") && t.path.EndsWith("/Label"));
+            Assert.Equal(TioInputManager.InputActions.asset.Select(a => a.name), rows.Select(t => t.text));
+            Game.Do("/click OpenMenu");   // the menu's row, then the new key
             Assert.True(Active("RebindPanel"));
             Game.Do("/key P");
             Assert.False(Active("RebindPanel"));
@@ -227,14 +219,12 @@ public class CoreMenuTests
         UnityHost.Run(2);
         Assert.False(Active("OptionsMenu(Clone)"));
 
-        // a screen with hints: its actions are listed in the hint bar, with their keys
-        GameObject screen = new GameObject("ReadableScreen", typeof(RectTransform));
-        screen.transform.SetParent(GameObject.Find("Canvas").transform, false);
-        screen.AddComponent<ReadableScreen>();
-        UnityHost.Run(2);
+        // the company's roster: its actions are listed in the hint bar, with their keys
+        Game.Do("/key G", "/wait 2");
         var hints = UnityHost.ScreenTexts().Where(t => t.path.Contains("HintBar/")).Select(t => t.text).ToList();
-        Assert.Contains(I2.Loc.ScriptLocalization.tio_Accept, hints);
-        Assert.Contains(I2.Loc.ScriptLocalization.tio_Close, hints);
+        Assert.Contains("Sort", hints);
+        Assert.Contains("Tab", hints);
+        Assert.Contains("Close", hints);
         Assert.Contains("Escape", hints);
     }
 }

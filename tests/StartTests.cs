@@ -14,7 +14,7 @@ public class StartTests
         Game.BootToMainMenu();
         var texts = UnityHost.ScreenTexts();
         string notes = File.ReadAllLines(Path.Combine(Application.streamingAssetsPath, "Data", "PatchNotes.txt"))[0];
-        Assert.Contains(texts, t => t.path == "Canvas/Mainmenu/VersionNumber" && t.text == "Early Access " + Loader.Instance.Version);
+        Assert.Contains(texts, t => t.path == "Canvas/Mainmenu/VersionNumber" && t.text == "Early Access 0.5146");
         Assert.Contains(texts, t => t.path.EndsWith("PatchNotesText") && t.text.StartsWith(notes));
     }
 
