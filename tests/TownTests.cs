@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using IronOath.Start;
 using UnityEngine;
 using Xunit;
 
@@ -118,6 +119,17 @@ public class TownTests
         CachedBounty bounty = Assert.Single(GuildManager.Instance.ActiveBounties);
         Assert.Empty(GuildManager.Instance.GetCurrentCity().BountyBoardNotices);
         Assert.Equal("tio_furs", bounty.Bounty.BountyItem);
+
+        // ten days of camp later the board is drawn again: the bounty taken (used up, not yet done) is not on it
+        Do("/click Exit");
+        UnityHost.Run(100);
+        float day = WorldInfo.Instance.TotalDaysPlayed;
+        Do(new[] { "/key R" }.Concat(Enumerable.Repeat("/click DaysToWait/Right", 9)).Append("/click Confirm").ToArray());
+        Assert.True(UnityHost.RunUntil(() => WorldInfo.Instance.TotalDaysPlayed == day + 10 && !WorldInfo.Instance.IsSimRunning, 3000));
+        EnterTown("haestenhold");
+        Do("/click Bounty");
+        Assert.Null(Program.FindActive("BountyNotice(Clone)"));
+        Do("/click CloseButtonX");
 
         int gold = GuildManager.Instance.Gold;
         Do("giveItem tio_furs " + (bounty.ProgressGoal - 1));

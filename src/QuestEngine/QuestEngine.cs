@@ -202,7 +202,7 @@ public class QuestEngine
     {
         int today = WorldInfo.Instance.CurrentDaySinceStartOfTime;
         List<BountyQuest> candidates = mBountiesByNodeName.Values.Where(b =>
-            (b.NumTimesUsed < b.MaxTimesUsed || b.LastDateFinished < 0 || b.LastDateFinished + b.MinDaysBeforeRepeat <= today)
+            b.NumTimesUsed < b.MaxTimesUsed && (b.LastDateFinished < 0 || b.LastDateFinished + b.MinDaysBeforeRepeat <= today)
             && (!RealmSimManager.Instance.CitiesDictionary.ContainsKey((b.AssociatedCity ?? "").ToLowerInvariant()) || (b.AssociatedCity ?? "").ToLowerInvariant() == city.UniqueId)).ToList();
         Utility.Shuffle(candidates);
         return candidates.Take(3).ToList();
