@@ -107,6 +107,48 @@ public class RealmTests
     }
 
     [Fact]
+    public void W4_AHouseARevoltBringsToPowerOutlivesASaveAndTheSpymastersMonthsEnd()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(debugConsole: true);
+        Assert.True(UnityHost.RunUntil(() => Realm.WorldFinishedLoading && World.WorldMap.WorldMapIsLoaded, 500));
+        Game.Do("giveCoin 100000");   // the council stays paid
+        Assert.NotNull(GuildManager.Instance.GuildCouncil.Spymaster);
+        CityDetails terham = Realm.GetCityDetails("terham");
+        SimRulingHouse andil = terham.Ruler;
+        // the citizens turn on House Andil (as the Yarn command does): unrest, then a revolt puts a new house in power
+        TIO.Quests.QuestAndDialogueLoader.Instance.AddCitizenToRulerOpinion("terham", "-100", "999");
+        int reports = GuildManager.Instance.MonthlyReports.Count;
+        for (int i = 0; i < 120 && terham.Ruler == andil; i++)
+        {
+            Realm.SimulateDay();   // a month's end with the spymaster among these days
+            UnityHost.Step();
+        }
+        SimRulingHouse rebels = terham.Ruler;
+        Assert.NotEqual(andil, rebels);
+        Assert.DoesNotContain(rebels.UNIQUE_ID, new[] { "houseHaest", "houseDragan", "houseAndil", "houseMire", "houseTyros" });
+        Assert.True(GuildManager.Instance.MonthlyReports.Count > reports);
+
+        // saved, and continued from the title menu: the new house rules Terham again, with its opinion of every liege
+        UnityHost.Run(30);
+        if (Program.FindActive("Button0") != null) Game.Do("/click Button0");
+        Game.Do("/key Escape", "/click Save", "/click New Save", "/click Quit", "/click 退出至主菜单");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(50);
+        Game.Do("/click Continue");
+        Assert.True(UnityHost.RunUntil(() => !SaveLoadManager.Instance.IsCurrentlyLoadingFile && World != null && World.WorldMap.WorldMapIsLoaded, 3000));
+        terham = Realm.GetCityDetails("terham");
+        Assert.Equal(rebels.HouseNameDisplay, terham.Ruler.HouseNameDisplay);
+        Assert.Equal(rebels.UNIQUE_ID, terham.Ruler.UNIQUE_ID);
+
+        // the next month's end: the spymaster weighs every pair of lieges and the report is made
+        reports = GuildManager.Instance.MonthlyReports.Count;
+        for (int i = 0; i < 30; i++) Realm.SimulateDay();
+        Assert.Equal(reports + 1, GuildManager.Instance.MonthlyReports.Count);
+        Assert.NotEqual("", GuildManager.Instance.MonthlyReports.Last().SpymasterSuggestion);
+    }
+
+    [Fact]
     public void W6_TheScourgeAttacksACityAndEnds()
     {
         if (Isolated.Run()) return;

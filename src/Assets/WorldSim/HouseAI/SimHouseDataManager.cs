@@ -30,7 +30,7 @@ public class SimHouseDataManager
         }
     }
 
-    public Dictionary<string, SimRulingHouse> Houses = new Dictionary<string, SimRulingHouse>();
+    public HouseTable Houses;
     public Dictionary<string, Dictionary<string, SimHouseReputationData>> HouseRep = new Dictionary<string, Dictionary<string, SimHouseReputationData>>();
     public List<SimFaction> Factions = new List<SimFaction>();
 
@@ -43,12 +43,40 @@ public class SimHouseDataManager
     public void InitHouses(List<SimHouseData> houseData)
     {
         sHouseData = houseData;
-        Houses = new Dictionary<string, SimRulingHouse>();
+        Houses = new HouseTable(this);
         HouseRep = new Dictionary<string, Dictionary<string, SimHouseReputationData>>();
         Factions = new List<SimFaction>();
         foreach (SimHouseData data in houseData)
         {
             AddHouse(data);
+        }
+    }
+
+    /// <summary>
+    /// The houses by id. A save names a house before its own data comes (the cities, read first, hold opinions of
+    /// houses made during play): while a save is read, a house so named is made on the spot, with its opinion of
+    /// every other house, and LoadData fills in its data.
+    /// </summary>
+    public class HouseTable : Dictionary<string, SimRulingHouse>
+    {
+        private readonly SimHouseDataManager mManager;
+
+        public HouseTable(SimHouseDataManager manager)
+        {
+            mManager = manager;
+        }
+
+        public new SimRulingHouse this[string id]
+        {
+            get
+            {
+                if (!ContainsKey(id) && SaveLoadManager.ARE_WE_LOADING)
+                {
+                    mManager.AddHouse(new SimHouseData { UniqueId = id });
+                }
+                return base[id];
+            }
+            set { base[id] = value; }
         }
     }
 
@@ -364,6 +392,11 @@ public class SimHouseDataManager
             if (!Houses.TryGetValue(data.UniqueId, out house))
             {
                 house = AddHouse(data);
+            }
+            else if (house.HouseNameDisplay == null)   // named by a city before its data came
+            {
+                house.SetData(data);
+                house.HouseNameDisplay = data.HouseName;
             }
             order.Add(house);
         }
