@@ -127,6 +127,7 @@ public class RealmTests
         SimRulingHouse rebels = terham.Ruler;
         Assert.NotEqual(andil, rebels);
         Assert.DoesNotContain(rebels.UNIQUE_ID, new[] { "houseHaest", "houseDragan", "houseAndil", "houseMire", "houseTyros" });
+        Assert.Equal(terham.MajorReligion.ReligionName, rebels.PersonInCharge.ReligionName);   // raised by the city, of its faith
         Assert.True(GuildManager.Instance.MonthlyReports.Count > reports);
 
         // saved, and continued from the title menu: the new house rules Terham again, with its opinion of every liege

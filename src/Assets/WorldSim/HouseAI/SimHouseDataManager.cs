@@ -267,6 +267,9 @@ public class SimHouseDataManager
             data.HouseName = IronOathNameGenerator.Instance.GetHumanLastName();
             data.DefaultCity = "";
             data.Banner = "";
+            // a house founded in the city holds the city's faith, as the realm's start gives each ruling house its
+            // city's (CityDetails.SetDefaultReligion); its ruler is given the house's faith below
+            data.Religion = city.MajorReligion.UniqueId;
             house = AddHouse(data);
         }
         Debug.Log("House " + house.HouseNameDisplay + " comes to power in " + city.UniqueId + " (" + reason + ")");
