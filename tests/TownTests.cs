@@ -44,6 +44,19 @@ public class TownTests
         Assert.True(CityViewerController.Instance.IsInCity);
         Assert.Equal("haestenhold", CityViewerController.Instance.InsideTownHubScreen.City.UniqueId);
         Assert.Equal("Haestenhold", Game.Text("InTownHubScreen(Clone)/CityNameText"));
+
+        // the raid: the company picks whom to rob; called off, nothing is taken and it stays in town
+        int gold = GuildManager.Instance.Gold;
+        Do("/click Raid");
+        Assert.Equal("A Raid", Game.Text("ScriptedEventUi(Clone)/Content/Header"));
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("TextChoice3") != null, 600));
+        Assert.Equal(new[] { "The market stalls.", "The nobles' houses.", "All of it.", "Call it off." },
+            new[] { 0, 1, 2, 3 }.Select(i => Game.Text("ListContent/TextChoice" + i)));
+        Do("/click TextChoice3");
+        Assert.True(UnityHost.RunUntil(() => !ScriptedDialogueSceneManager.Instance.IsEventRunning, 600));
+        Assert.Equal("none", TIO.Quests.QuestAndDialogueLoader.Instance.GetVariable("$PillagedFrom"));
+        Assert.Equal(gold, GuildManager.Instance.Gold);
+        Assert.True(CityViewerController.Instance.IsInCity);
         Do("/click Merchant");
         Assert.Equal("Merchant", Game.Text("MerchantScreen(Clone)/Header"));
         Do("/click Exit");
