@@ -82,6 +82,11 @@ namespace IronOath.Start
                 UnityHost.RegisterPrefab((enemy ? "Prefabs/Enemies/" : "Prefabs/CharacterClasses/") + name + "/" + name + ".prefab",
                     () => BuildUnit(name, enemy));
             }
+            // each enemy's stage object under the id the game loads it by (NpcEventManager, BaseEnemy.ResourceObject:
+            // Prefabs/Enemies/<EnemyIds>/<EnemyIds>.prefab; SkeletonEnemy is the Skeleton)
+            foreach (EnemyIds id in Enum.GetValues(typeof(EnemyIds)))
+                if (id != EnemyIds.NONE)
+                    UnityHost.RegisterPrefab("Prefabs/Enemies/" + id + "/" + id + ".prefab", () => BuildUnit(id.ToString(), true));
         }
 
         /// <summary>A unit on the stage: its stage object and the Render parts BaseUnitStageObject.SetStageObject finds.</summary>
