@@ -189,7 +189,11 @@ namespace IronOath.Start
             foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
                 Image(bar.transform, name);
             for (int i = 0; i < 14; i++)   // the ability slots: basic attack, abilities, move, undo, item, flee, guard, wait, shortcuts
-                Image(bar.transform, "Ability" + i).gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            {
+                Image slot = Image(bar.transform, "Ability" + i);
+                slot.sprite = new Sprite();   // the slot's icon (SkillbarBase.DisableAbility greys out a slot that shows one)
+                slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            }
             Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
             Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();

@@ -3,5 +3,6 @@ public enum CombatState
     WAITING,
     CHOOSE_ACTION,
     CHOOSE_TARGET,
-    PLAYER_TURN
+    // the skill bar's hotkeys act while a turn's action is chosen (SkillbarUI.Update); the engine says CHOOSE_ACTION
+    PLAYER_TURN = CHOOSE_ACTION
 }
