@@ -67,7 +67,34 @@ namespace IronOath.Start
                 Go("NPC" + i, tile.SpawnLocation).transform.localPosition = new Vector3((7 + i % 3) * CellGrid.WIDTH_OF_CELL, (i / 3 * 2 - 1) * CellGrid.HEIGHT_OF_CELL, 0f);
             tile.SpawnLocationAlt = Go("SpawnLocationAlt", g.transform).transform;
             tile.SpawnLocationAlt.localPosition = new Vector3(-1071f + 17 * CellGrid.WIDTH_OF_CELL, -1717f + 4 * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
+
+            // on the floor mid-field: a stack of crates that blocks sight until a blow breaks it (CellGrid puts the
+            // obstacles of the place on the hex under them), a pool of water and a tar pit, each finding its hex by its
+            // trigger when the grid is laid on the stage
+            GameObject crates = Go("Crates", g.transform);
+            crates.transform.localPosition = OnCell(10, 4);
+            GenericShatterObstacle crate = crates.AddComponent<GenericShatterObstacle>();
+            crate.IsTargettable = true;
+            crate.ObstructionType = ObstructionTypeEnum.FULL;
+            FloorTile(g.transform, "Water", 7, 6);
+            FloorTile(g.transform, "TarPit", 13, 2);
             return g;
+        }
+
+        /// <summary>Where the centre of the grid's cell (col, row) is on the stage.</summary>
+        static Vector3 OnCell(int col, int row) =>
+            new Vector3(-1071f + col * CellGrid.WIDTH_OF_CELL + (row % 2) * CellGrid.WIDTH_OF_CELL * 0.5f, -1717f + row * CellGrid.HEIGHT_OF_CELL * 0.5f, 0f);
+
+        /// <summary>A tile of the floor (WaterTile, TarPitTile): its small trigger box and body on the cell's centre.</summary>
+        static void FloorTile(Transform stage, string kind, int col, int row)
+        {
+            GameObject t = Go(kind, stage);
+            t.transform.localPosition = OnCell(col, row);
+            BoxCollider2D box = t.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(10f, 10f);
+            t.AddComponent<Rigidbody2D>().isKinematic = true;
+            t.AddComponent(typeof(EffectedTile).Assembly.GetType(kind + "Tile", true));
         }
     }
 }
