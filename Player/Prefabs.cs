@@ -105,6 +105,11 @@ namespace IronOath.Start
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.3f });
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAnimComplete), time = 0.6f });
             }
+            foreach (string channel in new[] { "Channel0", "Channel1" })   // a channel's wind-up (BaseSkill.DoAnimation sets its bool):
+            {   // an enemy's lands its cast; then the wind-up ends and hands the turn on (the channel's blow comes when it completes)
+                if (enemy) anim.clipEvents.Add(new AnimatorClipEvent { trigger = channel, functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.3f });
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = channel, functionName = nameof(CharacterAnimationHandler.OnAnimComplete), time = 0.6f });
+            }
             Go("feetCircle", render).AddComponent<SpriteRenderer>();
             foreach (string part in new[] { "Feet", "centerOfCharacter", "head" }) Go(part, render);
             BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();

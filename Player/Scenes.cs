@@ -223,6 +223,7 @@ namespace IronOath.Start
             engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
             Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
             engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();   // the turn order bar
+            Set(engine, "ExtraCombatInfo", Go("ExtraCombatInfo", combatUi.transform, true).AddComponent<ExtraCombatInfoUI>());   // a skill's note, shown a moment
             systems.GetComponent<CombatEngineTIO>().CombatUi = combatUi.transform;
             // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
             TioDungeons dungeon = systems.AddComponent<TioDungeons>();

@@ -107,11 +107,16 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => state = stateName;
         /// <summary>The events of the controller's clips, as the saved controller holds them (said by the start): the
-        /// clip a trigger starts calls a method by name on the object's scripts when it reaches the event's time.</summary>
+        /// clip a trigger (or a bool switched on) starts calls a method by name on the object's scripts when it
+        /// reaches the event's time.</summary>
         public List<AnimatorClipEvent> clipEvents = new List<AnimatorClipEvent>();
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            StartClip(name);
+        }
+        void StartClip(string name)
+        {
             foreach (AnimatorClipEvent e in clipEvents)
                 if (e.trigger == name)
                     foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
@@ -119,7 +124,12 @@ namespace UnityEngine
                             mb.Invoke(e.functionName, e.time);
         }
         public void ResetTrigger(string name) => triggers.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
+        public void SetBool(string name, bool value)
+        {
+            bool was = GetBool(name);
+            parameters[name] = value;
+            if (value && !was) StartClip(name);
+        }
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state };
