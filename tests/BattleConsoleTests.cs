@@ -6,7 +6,8 @@ using Xunit;
 
 // The debug console's startBattle typed on the world map (jobs C8, B1): the preparation screen, a one-tile regional
 // dungeon whose tileset comes from the nearest road node, and its debug event (SE.DEBUG_BATTLE) that puts the named
-// encounter group on the hex grid; the deployment panel starts the fight.
+// encounter group on the hex grid; the deployment panel starts the fight. The undead, whose enemy classes are named
+// apart from their ids (SkeletonEnemy is the Skeleton), come on as the stage objects loaded by their ids.
 public class BattleConsoleTests
 {
     [Fact]
@@ -21,7 +22,7 @@ public class BattleConsoleTests
         Assert.Equal(GameState.PlayerControl, StateManager.Instance.CurrentGameState);
 
         // with it: the party is picked on the preparation screen, then the dungeon and its event lead to the fight
-        Game.Do("startBattle Outlaws", "/wait 30");
+        Game.Do("startBattle Undead", "/wait 30");
         Assert.NotNull(Program.FindActive("PrepareForDungeonScreen(Clone)"));
         Game.Do("/click PartySelectCard(Clone)", "/click PartySelectCard(Clone)", "/click Continue");
         Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
@@ -29,8 +30,9 @@ public class BattleConsoleTests
         Assert.Equal(TileSetType.plains, TioDungeons.Instance.GetCurrentTileSettingsDetails().Type);   // the road node's grassland
 
         var enemies = CombatEngineTIO.Instance.GetEnemies();
-        Assert.True(enemies.Count >= 3);   // every Outlaws encounter has three; the difficulty adjusting may add more
-        Assert.All(enemies, e => Assert.StartsWith("Outlaw", ((BaseEnemyStageObject)e.StageObject).EnemyId.ToString()));
+        Assert.True(enemies.Count >= 2);   // the Undead encounter's skeleton and archer (the game loads no brute for events); the difficulty adjusting may add more
+        Assert.All(enemies, e => Assert.Contains(((BaseEnemyStageObject)e.StageObject).EnemyId, new[] { EnemyIds.Skeleton, EnemyIds.SkeletonArcher }));
+        Assert.All(enemies, e => Assert.Equal(((BaseEnemyStageObject)e.StageObject).EnemyId.ToString(), e.ClassName));
         Assert.All(enemies, e => Assert.True(e.StageObject.Cell != null && e.StageObject.Cell.ValidHexInCombat));
         Assert.Equal(2, PartyManager.Instance.GetCurrentParty().Count);
         Assert.All(PartyManager.Instance.GetCurrentParty(), m => Assert.NotNull(m.StageObject.Cell));

@@ -1,117 +1,129 @@
+using System.Collections.Generic;
 using System.Linq;
 using IronOath.Start;
 using UnityEngine;
 using Xunit;
+using static Fight;
 
-// Jobs B7 to B11 through the Player: the prologue's fight (the third room of its dungeon, reached by clicking the
-// rooms as DungeonMapTests does) is started with the deployment's Start button; then injuries, knockdown and death
-// (B7), a fire and a breakable obstacle on the grid (B8), fleeing by the Flee slot (B9), the end of the fight with
-// its XP and loot (B10) and the HUD's stat boxes (B11). Hits, kills and cell events go through the game's own calls.
+// Jobs B7 to B11 through the Player, in the prologue's fight (see CombatTests): injuries, knockdown and death by the
+// game's debug console (B7), the stage's water and crates (B8), fleeing by the Flee slot (B9), a fight played to
+// its end for XP and loot (B10) with the HUD's stat boxes kept up to date (B11).
 public class CombatEndTests
 {
-    static CombatEngineTIO Engine => CombatEngineTIO.Instance;
-
-    static void StartThePrologueFight()
-    {
-        Game.StartPrologueFight(debugConsole: true);
-        Program.Handle("/click StartCombat");   // ends the deployment
-        UnityHost.Run(300);
-        Assert.Equal(GameState.Combat, StateManager.Instance.CurrentGameState);
-    }
-
-    static void Hit(BaseClass target, float amount) =>
-        target.TakeDamage(null, null, ResistType.SLASHING, amount, Engine.GetEnemies()[0], false, ignoresDefense: true);
-
     [Fact]
-    public void B7_B8_B10_B11_AFightWithAKnockdownADeathFireAndAnObstacleIsWonForXpAndLoot()
+    public void B7_TheConsoleInjuresKnocksDownAndBleedsOutAMemberWhoDiesAtHisTurn()
     {
         if (Isolated.Run()) return;
-        StartThePrologueFight();
-        var party = PartyManager.Instance.GetCurrentAliveParty().ToList();
-        int enemies = Engine.GetEnemies().Count;
+        Start(debugConsole: true);
+        Assert.True(WaitForPartyTurn());
 
-        // B11: a stat box per member (name, HP) and per enemy
-        Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Game.Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
-        Assert.Contains(party[0].GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP).ToString(), Game.Texts("TioPlayerStats(Clone)/HpText"));
-        Assert.Equal(enemies, Game.Texts("EnemyStats(Clone)/CharacterName").Count);
+        // an injury to the first of the party
+        BaseClass first = PartyManager.Instance.GetCurrentAliveParty(true, true)[0];
+        Program.Handle("applyInjury");
+        Assert.Contains(ConsoleLog.Instance.Lines, l => l.Contains("Injury applied"));
+        Assert.Single(first.GetInjuries());
 
-        // B8: fire on a member's cell burns him at the start of his turn; it goes out when the fight ends
-        var waiting = party.Where(c => c != Engine.GetCurrentCharactersTurn()).ToList();   // not the one whose turn it is
-        BaseClass burnt = waiting.First(c => !(c is Pyrolancer));   // a fire mage does not burn
-        var others = waiting.Where(c => c != burnt).ToList();
-        burnt.StageObject.Cell.ApplyFireToCell(HexDirection.LEFT, 3);
-        Assert.Single(Engine.EffectedTiles);
-        EventManager.Instance.TriggerOnStartCombatTurnEvent(burnt);
-        Assert.True(burnt.HasDebuff(ResistType.BURN));
-
-        // B8: a breakable obstacle holds a free cell until its health is gone
-        MyHexagon free = Engine.CellGrid.Cells.OfType<MyHexagon>().First(c => c.ValidHexInCombat && !c.IsTaken);
-        CombatGridObstacle crate = new GameObject("Crate").AddComponent<CombatGridObstacle>();
-        crate.IsTargettable = true;
-        crate.Health = 2;
-        crate.SetHex(free);
-        Assert.True(free.IsTaken && free.Obstacle == crate);
-        crate.TakeDamage(1);
-        Assert.Same(crate, free.Obstacle);
-        crate.TakeDamage(1);
-        Assert.Null(free.Obstacle);
-        Assert.False(free.IsTaken);
-
-        // B7: a hit to 0 HP knocks down, costs a bleed-out pip and injures; the HUD shows the pips
-        BaseClass downed = others[0];
-        Hit(downed, downed.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
-        UnityHost.Run(20);
+        // a member brought to 0 HP is down, not dead; his box shows the HP and his bleed-out pips
+        IList<BaseClass> party = PartyManager.Instance.GetCurrentParty();
+        int index = Enumerable.Range(0, party.Count).First(i => party[i] != Engine.GetCurrentCharactersTurn());
+        BaseClass downed = party[index];
+        Program.Handle("setPartyHp " + index + " 0");
         Assert.True(downed.IsKnockedDown && downed.IsAlive);
-        Assert.Equal(downed.TotalBleedOutPips - 1, downed.CurrentBleedOutPips);
-        Assert.NotEmpty(downed.GetInjuries());
         PlayerStatsUI box = Engine.GetPlayerStatsUI(downed);
+        Assert.Equal("0", box.transform.Find("HpText").GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.True(box.transform.Find("Status/BleedOut").gameObject.activeSelf);
         Assert.Equal(downed.CurrentBleedOutPips, Enumerable.Range(0, 6).Count(i => box.transform.Find("Status/BleedOut/Pip" + i + "/Filled").gameObject.activeSelf));
+        Program.Handle("setBleedOutPips two");   // a bad argument: the console reports the failure, nothing changes
+        Assert.Contains(ConsoleLog.Instance.Lines, l => l.StartsWith("Command setBleedOutPips failed"));
+        Assert.Equal(downed.TotalBleedOutPips, downed.CurrentBleedOutPips);
+        Program.Handle("setBleedOutPips 1");
+        Assert.Equal(1, downed.CurrentBleedOutPips);
 
-        // B7: with its last pip lost a member dies and leaves the turn order and the roster
-        BaseClass dead = others[1];
-        Hit(dead, dead.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP) + 1);
-        dead.CurrentBleedOutPips = 1;
-        Hit(dead, 10);
-        UnityHost.Run(100);
-        Assert.False(dead.IsAlive);
-        Assert.DoesNotContain(Engine.GetTurnOrder(), t => t.character == dead);
-        Assert.DoesNotContain(dead, GuildManager.Instance.GetRoster());
-
-        // B10: the enemies fall (as the debug key Z does) and the turn ends (F10): victory, XP and loot
-        int gold = GuildManager.Instance.Gold;
-        int worth = Engine.GetEnemies().Sum(e => e.GetXpWorth());
-        float xp = burnt.GetXpToLevelPercent();
-        foreach (BaseEnemy e in Engine.GetEnemies().ToList())
+        // his turn comes while he is down: the last pip runs out and he dies, leaving the turn order and the roster
+        for (int turn = 0; turn < 12 && downed.IsAlive; turn++)
         {
-            e.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue = -99999;
-            e.DEBUG_ON_DEATH();
+            UnityHost.RunUntil(() => !downed.IsAlive || GridState == "CellGridStateUnitSelected" && Engine.GetCurrentCharactersTurn().IsGoodGuy, 3000);
+            if (downed.IsAlive) { UnityHost.Run(2); PassTurn(Engine.GetCurrentCharactersTurn()); }
         }
-        Program.Handle("/key F10");
-        UnityHost.RunUntil(() => Program.FindActive("PostCombatScreen(Clone)") != null, 1500);
-        UnityHost.Run(300);
-        Assert.False(Engine.IsCombatActive);
-        Assert.Equal(EndOfCombatReason.VICTORY, GuildManager.Instance.LastCombatEncounterResult);
-        Assert.Empty(Engine.EffectedTiles);
-        Assert.Equal(new[] { "Victory" }, Game.Texts("PostCombatScreen(Clone)/VictoryText"));
-        Assert.Equal(3, Game.Texts("EndOfCombatPartyXPGet(Clone)/Name").Count);   // the three still standing
-        Assert.Equal(new[] { "Each survivor gains " + worth * 4 / 3 + " XP." }, Game.Texts("PostCombatScreen(Clone)/DescriptionText"));   // shared as by four
-        Assert.True(burnt.GetXpToLevelPercent() > xp);
-        Assert.True(GuildManager.Instance.Gold > gold);   // the encounter's gold
-
-        Program.Handle("/click Continue");
-        UnityHost.Run(20);
-        if (Program.FindByText("Yes") != null) Program.Handle("/click Yes");   // leave the rest of the loot
         UnityHost.Run(100);
-        Assert.Null(Program.FindActive("PostCombatScreen(Clone)"));
-        Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
+        Assert.False(downed.IsAlive);
+        Assert.DoesNotContain(Engine.GetTurnOrder(), t => t.character == downed);
+        Assert.DoesNotContain(downed, GuildManager.Instance.GetRoster());
+    }
+
+    [Fact]
+    public void B7_InjuriesWorsenByTheirTiersAndTheWorstKills()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(true, false);   // the debug console on, the prologue not skipped
+        UnityHost.Run(200);
+        BaseClass cut = PartyManager.Instance.GetCurrentAliveParty()[0], hit = PartyManager.Instance.GetCurrentAliveParty()[1];
+
+        // the console's applyInjury picks the body part at random: the tiers of one part are applied as a hit would
+        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);
+        Assert.Equal("Left Arm Laceration", cut.GetInjuries().Single().InjuryLabel);
+        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);   // an untreated cut festers
+        Assert.Contains(cut.GetInjuries(), j => j.TypeEnum == BodyPartLocationEnum.LeftArmComplication && j.Description == "The cut has festered.");
+
+        for (int i = 0; i < 3 && hit.IsAlive; i++)   // each blow to the skull is at least a tier worse; the last kills
+            hit.ApplyInjuryToBodyPart(BodyPartLocationEnum.Skull, false);
+        UnityHost.Run(50);
+        Assert.False(hit.IsAlive);
+        Assert.DoesNotContain(hit, GuildManager.Instance.GetRoster());
+        Assert.Contains(UnityHost.ScreenTexts(), t => t.text.StartsWith(hit.CharacterInfo.FirstLastName + " has succumbed"));
+    }
+
+    // Issue 22, item 4: the stage holds a pool of water and a stack of crates mid-field (Player/CombatPrefabs.cs)
+    [Fact]
+    public void B8_TheStagesWaterWetsWhoEntersAndItsCratesBlockTheWayUntilABlowBreaksThem()
+    {
+        if (Isolated.Run()) return;
+        Start();
+        Cell water = Engine.EffectedTiles.Single(t => t.TooltipName == "Water").OurCell;
+        CombatGridObstacle crates = Engine.CombatObstacles.Single();
+        MyHexagon cratesHex = crates.Hex;
+        bool wet = false, broken = false;
+        for (int turn = 0; turn < 16 && WaitForPartyTurn() && !(wet && broken); turn++)
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            List<Cell> paths = StateField<List<Cell>>("_pathsInRange");
+            if (!broken)
+            {
+                // nobody walks onto the crates' cell; a blow (a click on it within the basic attack's reach) breaks them
+                Assert.True(cratesHex.IsTaken);
+                Assert.DoesNotContain(cratesHex, StateField<List<Cell>>("_allPathsInRange"));
+                if (StateField<List<Cell>>("AttackableCells").Contains(cratesHex))
+                {
+                    ClickCell(cratesHex);
+                    Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                    Assert.Null(cratesHex.Obstacle);
+                    Assert.False(cratesHex.IsTaken);
+                    broken = true;
+                    continue;
+                }
+            }
+            if (!wet)
+            {
+                // toward the water, and into it: whoever enters it is Wet
+                Cell to = paths.Contains(water) ? water : paths.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(water)).First();
+                Assert.False(member.HasDebuff(ResistType.WET));
+                ClickCell(to);
+                UnityHost.Run(5);
+                Assert.True(UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected", 600));
+                wet = member.StageObject.Cell == water;
+                Assert.Equal(wet, member.HasDebuff(ResistType.WET));
+            }
+            PassTurn(member);
+        }
+        Assert.True(wet, "into the water");
+        Assert.True(broken, "the crates broken");
     }
 
     [Fact]
     public void B9_FleeingCostsSpiritAndEndsTheFightAsRun()
     {
         if (Isolated.Run()) return;
-        StartThePrologueFight();
+        Start();
         var party = PartyManager.Instance.GetCurrentAliveParty().ToList();
         float[] spirit = party.Select(c => (float)c.GetCurrentSubStat(CharacterEnums.CharacterSubStats.SPIRIT)).ToArray();
 
@@ -127,28 +139,69 @@ public class CombatEndTests
     }
 
     [Fact]
-    public void B7_InjuriesWorsenByTheirTiersAndTheWorstKills()
+    public void B10_B11_AFightPlayedToTheEndIsWonForXpAndLootWithTheHudKeptUpToDate()
     {
         if (Isolated.Run()) return;
-        Game.NewCampaign(true, false);   // the debug console on, the prologue not skipped
-        UnityHost.Run(200);
-        BaseClass cut = PartyManager.Instance.GetCurrentAliveParty()[0], hit = PartyManager.Instance.GetCurrentAliveParty()[1];
+        Start();
+        var party = PartyManager.Instance.GetCurrentAliveParty().ToList();
+        List<BaseEnemy> enemies = Engine.GetEnemies();
+        int worth = enemies.Sum(e => e.GetXpWorth());
+        int gold = GuildManager.Instance.Gold;
+        float xp = party[0].GetXpToLevelPercent();
 
-        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);
-        Assert.Equal("Left Arm Laceration", cut.GetInjuries().Single().InjuryLabel);
-        cut.ApplyInjuryToBodyPart(BodyPartLocationEnum.LeftArmLaceration, false);   // an untreated cut festers
-        Assert.Contains(cut.GetInjuries(), j => j.TypeEnum == BodyPartLocationEnum.LeftArmComplication && j.Description == "The cut has festered.");
+        // B11: a stat box per member (name, HP) and per enemy
+        Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Game.Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
+        Assert.True(UnityHost.RunUntil(() => Game.Texts("EnemyStats(Clone)/CharacterName").Count == enemies.Count, 300));
 
-        Program.Handle("setBleedOutPips two");   // a bad argument: the console reports the failure, nothing changes
-        Assert.Equal(cut.TotalBleedOutPips, cut.CurrentBleedOutPips);
-        Program.Handle("setBleedOutPips 2");
-        Assert.Equal(2, cut.CurrentBleedOutPips);
+        // each member attacks an enemy in reach, or walks toward the nearest and attacks if he then can
+        for (int turn = 0; turn < 60 && WaitForPartyTurn(); turn++)
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            if (!Attack(member))
+            {
+                BaseEnemy nearest = enemies.Where(e => e.IsAlive).OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First();
+                Cell to = StateField<List<Cell>>("_pathsInRange").Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(nearest.StageObject.Cell)).FirstOrDefault();
+                if (to != null)
+                {
+                    ClickCell(to);
+                    UnityHost.Run(5);
+                    UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600);
+                }
+                if (Engine.GetCurrentCharactersTurn() == member && !Attack(member))
+                    PassTurn(member);
+            }
+        }
 
-        for (int i = 0; i < 3 && hit.IsAlive; i++)   // each blow to the skull is at least a tier worse; the last kills
-            hit.ApplyInjuryToBodyPart(BodyPartLocationEnum.Skull, false);
-        UnityHost.Run(50);
-        Assert.False(hit.IsAlive);
-        Assert.DoesNotContain(hit, GuildManager.Instance.GetRoster());
-        Assert.Contains(UnityHost.ScreenTexts(), t => t.text.StartsWith(hit.CharacterInfo.FirstLastName + " has succumbed"));
+        // B11: the boxes of the survivors show their HP as the fight left it
+        var survivors = PartyManager.Instance.GetCurrentAliveParty(false, false).ToList();
+        foreach (BaseClass c in survivors)
+            Assert.Equal(c.GetCurrentSubStat(CharacterEnums.CharacterSubStats.HP).ToString(), Engine.GetPlayerStatsUI(c).transform.Find("HpText").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+        // B10: victory; the enemies' XP shared as by four among the survivors; the encounter's gold
+        UnityHost.RunUntil(() => Program.FindActive("PostCombatScreen(Clone)") != null, 1500);
+        UnityHost.Run(300);
+        Assert.False(Engine.IsCombatActive);
+        Assert.Equal(EndOfCombatReason.VICTORY, GuildManager.Instance.LastCombatEncounterResult);
+        Assert.Equal(new[] { "Victory" }, Game.Texts("PostCombatScreen(Clone)/VictoryText"));
+        Assert.Equal(survivors.Count, Game.Texts("EndOfCombatPartyXPGet(Clone)/Name").Count);
+        Assert.Equal(new[] { "Each survivor gains " + worth * 4 / survivors.Count + " XP." }, Game.Texts("PostCombatScreen(Clone)/DescriptionText"));
+        Assert.True(!party[0].IsAlive || party[0].GetXpToLevelPercent() > xp);
+        Assert.True(GuildManager.Instance.Gold > gold);
+
+        Program.Handle("/click Continue");
+        UnityHost.Run(20);
+        if (Program.FindByText("Yes") != null) Program.Handle("/click Yes");   // leave the rest of the loot
+        UnityHost.Run(100);
+        Assert.Null(Program.FindActive("PostCombatScreen(Clone)"));
+        Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
+    }
+
+    // a click on an enemy within the basic attack's reach; true if the turn passed
+    static bool Attack(BaseClass member)
+    {
+        Cell target = StateField<List<Cell>>("AttackableCells").FirstOrDefault(c => c.Unit != null);
+        if (target == null) return false;
+        ClickCell(target);
+        return UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);
     }
 }

@@ -1,48 +1,21 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using IronOath.Start;
 using UnityEngine;
 using Xunit;
+using static Fight;
 
 // Combat (jobs B1 to B6) through the Player: a new campaign that plays the prologue reaches its dungeon; the party
 // enters the level's combat tile (the Outlaws encounter the level puts there); the deployment panel's StartCombat
 // button begins the fight; then the turns as a player plays them: clicks on the grid's cells (Hexagon#n) to move and
-// attack, the skill bar's slots (Ability<n>) for Guard and Undo Movement, while the enemies' AI plays theirs.
+// attack, the skill bar's slots (Ability<n>) and their hotkeys (1 to 0), while the enemies' AI plays theirs.
 public class CombatTests
 {
-    static CombatEngineTIO Engine => CombatEngineTIO.Instance;
-    static string GridState => Engine.CellGrid.GetNameOfCellGridState();
-    static float Hp(BaseClass c) => c.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue;
-
-    // the grid's cells as the Player names them: Hexagon#n, n from 1 in tree order
-    static string CellName(Cell cell) =>
-        "Hexagon#" + (UnityHost.AllGameObjects().Where(g => g.activeInHierarchy && g.name == "Hexagon").ToList().IndexOf(cell.gameObject) + 1);
-
-    static T StateField<T>(string name) =>
-        (T)Engine.CellGrid.CellGridState.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Engine.CellGrid.CellGridState);
-
-    static void ClickCell(Cell cell)
-    {
-        Program.Handle("/click " + CellName(cell));
-        if (cell.transform.position != Engine.GetCurrentCharactersTurn().StageObject.transform.position && GridState == "CellGridStateUnitSelected")
-            Program.Handle("/click " + CellName(cell));   // the cells take clicks again a frame after the turn began
-    }
-
-    // a party member's turn with the grid waiting for the player
-    static bool WaitForPartyTurn() =>
-        UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" && Engine.GetCurrentCharactersTurn().IsGoodGuy || !Engine.IsCombatActive, 3000)
-        && Engine.IsCombatActive;
-
-    static bool Guard(BaseClass member)
-    {
-        int slot = ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s is GuardSkill);
-        Program.Handle("/click Ability" + slot);
-        bool raised = member.HasBuff("DefenseUp");   // put on as the skill is used
-        Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 600));
-        return raised;
-    }
-
     [Fact]
     public void B1_B2_B5_TheCombatTileStartsTheFightTurnsGoBySpeedAndBuffsRunOut()
     {
@@ -71,54 +44,71 @@ public class CombatTests
         Assert.Same(round[0].character, Engine.GetCurrentCharactersTurn());
         Assert.Equal(0, Engine.NumRounds);
 
-        // each party member guards, the enemies play theirs: the round ends and the next begins
+        // each party member guards (raising a one-round Defense Up), the enemies play theirs: the round ends
         while (Engine.NumRounds == 0 && WaitForPartyTurn())
-            Guard(Engine.GetCurrentCharactersTurn());
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            PassTurn(member);
+            Assert.True(member.HasBuff("DefenseUp"));
+        }
         Assert.Equal(1, Engine.NumRounds);
 
-        // B5: the one-round Defense Up from round 0 runs out as its owner's next turn ends (guarding again keeps the
-        // older of two equal buffs)
+        // B5: the Defense Up from round 0 runs out as its owner's next turn ends (guarding again keeps the older of
+        // two equal buffs)
         Assert.True(WaitForPartyTurn());
         BaseClass next = Engine.GetCurrentCharactersTurn();
         Assert.True(next.HasBuff("DefenseUp"));
-        Guard(next);
+        PassTurn(next);
         Assert.False(next.HasBuff("DefenseUp"));
     }
 
     [Fact]
-    public void B3_B4_B5_B6_MoveUndoAttackGuardAndTheEnemiesTurns()
+    public void B3_B4_B6_MoveUndoAttackAndTheEnemiesTurns()
     {
         if (Isolated.Run()) return;
-        Game.StartPrologueFight();
-        Program.Handle("/click StartCombat");
+        Start();
         List<BaseEnemy> enemies = Engine.GetEnemies();
-        float enemyHpBefore = enemies.Sum(Hp);
-        bool moved = false, undone = false, attacked = false, guarded = false;
+        bool moved = false, undone = false, attacked = false;
         int enemyTurns = 0;
         EventManager.Instance.OnStartCombatTurnEvent += c => { if (c != null && !c.IsGoodGuy) enemyTurns++; };
 
-        for (int turn = 0; turn < 12 && WaitForPartyTurn() && !(attacked && guarded && enemyTurns > 0); turn++)
+        for (int turn = 0; turn < 16 && WaitForPartyTurn() && !(attacked && moved && enemyTurns > 0); turn++)
         {
             BaseClass member = Engine.GetCurrentCharactersTurn();
-            List<Cell> attackable = StateField<List<Cell>>("AttackableCells");
+            List<Cell> attackable = StateField<List<Cell>>("AttackableCells").Where(c => c.Unit != null).ToList();
             if (attackable.Count > 0 && !attacked)
             {
-                // B4: a click on an enemy in reach uses the basic attack: it lands (or misses) and the turn passes
+                // B4: a click on an enemy in reach uses the basic attack; the turn passes, and the enemy's HP fell by
+                // the damage the combat log reports (the log rounds it; HP stops at 0), or a miss was rolled
                 BaseClass target = attackable[0].Unit.CharacterClass;
                 float before = Hp(target);
-                ClickCell(attackable[0]);
-                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                string log = Logged(() =>
+                {
+                    ClickCell(attackable[0]);
+                    Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                });
+                Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
+                if (hit.Success)
+                {
+                    float dealt = Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
+                    Assert.True(fell > 0 && Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
+                }
+                else
+                {
+                    Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
+                    Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
+                    Assert.Equal(before, Hp(target));
+                }
                 attacked = true;
-                Assert.True(Hp(target) <= before);
                 continue;
             }
             if (!moved)
             {
-                // B3: a click on a cell in reach walks there; Undo Movement puts the member back
+                // B3: a click on a cell out of reach moves nobody; one in reach walks there; Undo Movement puts the
+                // member back
                 Cell start = member.StageObject.Cell;
                 int reach = member.MovementPoints;
                 Cell enemyCell = enemies.First(e => e.IsAlive).StageObject.Cell;
-                // a click on a cell out of reach moves nobody
                 List<Cell> reachable = StateField<List<Cell>>("_allPathsInRange");
                 Cell far = Engine.CellGrid.Cells.Where(c => !c.IsTaken && c.ValidHexInCombat && !reachable.Contains(c)).OrderBy(c => c.GetDistance(start)).First();
                 ClickCell(far);
@@ -136,17 +126,162 @@ public class CombatTests
                 Program.Handle("/click Ability" + undo);
                 UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected", 600);
                 undone = member.StageObject.Cell == start;
-                continue;
             }
-            // B5: Guard raises the member's defense (a one-round buff) and ends its turn
-            Assert.True(Guard(member));
-            guarded = true;
+            PassTurn(member);
         }
         Assert.True(moved && undone, "move and undo");
         Assert.True(attacked, "attack");
-        Assert.True(enemies.Sum(Hp) < enemyHpBefore || !enemies.All(e => e.IsAlive));
-        Assert.True(guarded, "guard");
         // B6: the enemies took turns of their own between the party's
         Assert.True(enemyTurns > 0);
+    }
+
+    // Issue 22, item 1 (B4): each class skill comes from its own config, so each slot queues its own skill, with its
+    // range and its uses (six, the config's default). The prologue's Stormcaller has Arc Lightning and Conduit, its
+    // Guardian Dawn and Safeguard (slots 1 and 2, hotkeys 2 and 3).
+    [Fact]
+    public void B4_EachSlotQueuesItsOwnSkillWithItsRangeAndItsUses()
+    {
+        if (Isolated.Run()) return;
+        Start();
+        bool stormcaller = false, usedUp = false;
+        for (int turn = 0; turn < 40 && WaitForPartyTurn() && !(stormcaller && usedUp); turn++)
+        {
+            PlayerBaseClass member = (PlayerBaseClass)Engine.GetCurrentCharactersTurn();
+            if (member is Stormcaller && !stormcaller)
+            {
+                // Arc Lightning reaches 5 cells: an enemy farther off is refused; Conduit has a slot of its own
+                Program.Handle("/key 2");
+                BaseSkill arc = Queued();
+                Assert.Equal(("ArcLightning", "Arc Lightning", 5), (arc.IdName, arc.Name, arc.Range));
+                Assert.NotEmpty(Targets());
+                Assert.All(Targets(), c => Assert.True(c.GetDistance(member.StageObject.Cell) <= 5));
+                BaseEnemy far = Engine.GetEnemies().First(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell) > 5);
+                float hp = Hp(far);
+                ClickCell(far.StageObject.Cell);
+                UnityHost.Run(50);
+                Assert.Same(arc, Queued());
+                Assert.Same(member, Engine.GetCurrentCharactersTurn());
+                Assert.Equal(hp, Hp(far));
+                Program.Handle("/key 3");
+                Assert.Equal(("Conduit", "Conduit"), (Queued().IdName, Queued().Name));
+                stormcaller = true;
+            }
+            else if (member is Guardian)
+            {
+                // Dawn heals the Guardian or an ally next to him (range 1); each use spends one of its six; used up,
+                // its slot queues nothing
+                PlayerSkill dawn = (PlayerSkill)member.GetCombatActiveSkills()[1];
+                int uses = dawn.UsesRemaining;
+                Program.Handle("/key 2");
+                if (uses == 0)
+                {
+                    Assert.Null(Queued());
+                    Assert.Equal("No uses remaining", dawn.ExtraToolTipInfo);
+                    usedUp = true;
+                    PassTurn(member);
+                    continue;
+                }
+                Assert.Same(dawn, Queued());
+                Assert.Equal(("Dawn", "Dawn", 1), (dawn.IdName, dawn.Name, dawn.Range));
+                Assert.Contains(member.StageObject.Cell, Targets());
+                Assert.All(Targets(), c => Assert.True(c.GetDistance(member.StageObject.Cell) <= 1));
+                if (uses == 6)
+                {
+                    Program.Handle("/key 3");
+                    Assert.Equal(("Safeguard", "Safeguard"), (Queued().IdName, Queued().Name));
+                    Program.Handle("/key 2");
+                }
+                ClickCell(member.StageObject.Cell);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 600));
+                Assert.Equal(uses - 1, dawn.UsesRemaining);
+                continue;
+            }
+            PassTurn(member);
+        }
+        Assert.True(stormcaller, "the Stormcaller's slots");
+        Assert.True(usedUp, "Dawn used up");
+    }
+
+    // Issue 22, item 3: the skill bar's hotkeys act while a member chooses an action; on an enemy's turn they do nothing
+    [Fact]
+    public void B4_HotkeysActOnAMembersTurnAndNotOnAnEnemys()
+    {
+        if (Isolated.Run()) return;
+        Start();
+        Assert.True(WaitForPartyTurn());
+        BaseClass member = Engine.GetCurrentCharactersTurn();
+        Program.Handle("/key 0");   // Guard: the member braces and the turn passes
+        Assert.True(member.HasBuff("DefenseUp"));
+        Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 600));
+
+        // every enemy has a Guard, Move, Flee... of its own: none of the keys reaches them
+        Assert.True(UnityHost.RunUntil(() => !Engine.GetCurrentCharactersTurn().IsGoodGuy, 1500));
+        BaseClass enemy = Engine.GetCurrentCharactersTurn();
+        foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0" })
+        {
+            Program.Handle("/key " + key);
+            Assert.Null(Queued());
+            Assert.NotEqual("CellGridStateUnitSelected", GridState);
+            Assert.Same(enemy, Engine.GetCurrentCharactersTurn());
+        }
+        Assert.False(enemy.HasBuff("DefenseUp"));
+        Assert.True(Engine.IsCombatActive);
+    }
+}
+
+// What the combat tests share: the prologue's fight begun, the grid's state and cells as the Player names them,
+// turns waited for and passed.
+static class Fight
+{
+    public static CombatEngineTIO Engine => CombatEngineTIO.Instance;
+    public static string GridState => Engine.CellGrid.GetNameOfCellGridState();
+    public static float Hp(BaseClass c) => c.GetSubStat(CharacterEnums.CharacterSubStats.HP).BaseValue;
+
+    // the prologue's fight, its deployment ended by the panel's Start button
+    public static void Start(bool debugConsole = false)
+    {
+        Game.StartPrologueFight(debugConsole);
+        Program.Handle("/click StartCombat");
+        Assert.Equal(GameState.Combat, StateManager.Instance.CurrentGameState);
+    }
+
+    public static T StateField<T>(string name) =>
+        (T)Engine.CellGrid.CellGridState.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Engine.CellGrid.CellGridState);
+
+    // the skill a slot queued (the grid waits for its target), or null
+    public static BaseSkill Queued() => Engine.CellGrid.CellGridState is CellGridStateAbilitySelected ? StateField<BaseSkill>("_skill") : null;
+    public static List<Cell> Targets() => StateField<List<Cell>>("_targetableCells");
+
+    // the grid's cells as the Player names them: Hexagon#n, n from 1 in tree order
+    public static string CellName(Cell cell) =>
+        "Hexagon#" + (UnityHost.AllGameObjects().Where(g => g.activeInHierarchy && g.name == "Hexagon").ToList().IndexOf(cell.gameObject) + 1);
+
+    public static void ClickCell(Cell cell) => Program.Handle("/click " + CellName(cell));
+
+    // a party member's turn with the grid waiting for the player (its cells take clicks a frame after it begins)
+    public static bool WaitForPartyTurn()
+    {
+        bool turn = UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" && Engine.GetCurrentCharactersTurn().IsGoodGuy || !Engine.IsCombatActive, 3000);
+        UnityHost.Run(2);
+        return turn && Engine.IsCombatActive;
+    }
+
+    // the Guard slot: the member guards and the turn passes
+    public static void PassTurn(BaseClass member)
+    {
+        Program.Handle("/click Ability" + ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s is GuardSkill));
+        Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600));
+    }
+
+    // what the game logs while `act` runs
+    public static string Logged(Action act)
+    {
+        TextWriter was = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { act(); }
+        finally { Console.SetOut(was); }
+        was.Write(log.ToString());
+        return log.ToString();
     }
 }

@@ -16,14 +16,15 @@ public static class Game
         Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ironoath-tests", Guid.NewGuid().ToString("N"))).FullName;
 
     // Starts the game as a fresh launch on the data folder `data` (a new one if null) and waits for the title menu.
-    // With debugConsole, Options.json turns the debug console on first, as a user edits it.
+    // With debugConsole, Options.json turns the debug console on first, as a user edits it (keeping the combat speed
+    // the game writes there, 100%: a file without it plays fights at 1%).
     public static void BootToMainMenu(bool debugConsole = false, string data = null)
     {
         UnityHost.Reset();
         Boot.ALLOW_DEBUG = false;   // as at a fresh launch: the options read by the boot set it
         Application.persistentDataPath = data ?? NewDataFolder();
         if (debugConsole)
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\" }");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Options.json"), "{ DebugEnabled: \"True\", CombatSpeed: \"100\" }");
         Program.Start();
         Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
         UnityHost.Run(150);
