@@ -82,12 +82,16 @@ namespace IronOath.Start
                 UnityHost.RegisterPrefab((enemy ? "Prefabs/Enemies/" : "Prefabs/CharacterClasses/") + name + "/" + name + ".prefab",
                     () => BuildUnit(name, enemy));
             }
+            UnityHost.RegisterPrefab(ScoutBird, () => Go("Bird"));
+            UnityHost.RegisterPrefab(ScoutTrap, () => { GameObject trap = Go("Trap"); trap.AddComponent(typeof(EffectedTile).Assembly.GetType("TrapTile", true)); return trap; });
             // each enemy's stage object under the id the game loads it by (NpcEventManager, BaseEnemy.ResourceObject:
             // Prefabs/Enemies/<EnemyIds>/<EnemyIds>.prefab; SkeletonEnemy is the Skeleton)
             foreach (EnemyIds id in Enum.GetValues(typeof(EnemyIds)))
                 if (id != EnemyIds.NONE)
                     UnityHost.RegisterPrefab("Prefabs/Enemies/" + id + "/" + id + ".prefab", () => BuildUnit(id.ToString(), true));
         }
+
+        const string ScoutBird = "Prefabs/Enemies/OutlawScout/Bird.prefab", ScoutTrap = "Prefabs/Enemies/OutlawScout/Trap.prefab";
 
         /// <summary>A unit on the stage: its stage object and the Render parts BaseUnitStageObject.SetStageObject finds.</summary>
         static GameObject BuildUnit(string name, bool enemy)
@@ -115,6 +119,11 @@ namespace IronOath.Start
             BaseUnitStageObject unit = enemy ? g.AddComponent<BaseEnemyStageObject>() : g.AddComponent<BaseUnitStageObject>();
             if (unit is BaseEnemyStageObject e) Enum.TryParse(name, out e.EnemyId);   // the enemy an event's NPC of this prefab is
             unit.MovementSpeed = 4 * CellGrid.WIDTH_OF_CELL;   // walks a path at about five cells a second (Unit.MovementAnimation)
+            if (name == nameof(EnemyIds.OutlawScout))   // the scout's hand, the bird it sends pecking and the trap it sets (OutlawScout)
+            {
+                Go("hand", character.transform);
+                unit.EffectPrefabs = new[] { Prefab(ScoutBird), Prefab(ScoutTrap) };
+            }
             return g;
         }
 
