@@ -189,7 +189,11 @@ namespace IronOath.Start
             foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
                 Image(bar.transform, name);
             for (int i = 0; i < 14; i++)   // the ability slots: basic attack, abilities, move, undo, item, flee, guard, wait, shortcuts
-                Image(bar.transform, "Ability" + i).gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            {
+                Image slot = Image(bar.transform, "Ability" + i);
+                slot.sprite = new Sprite();   // the slot's icon (SkillbarBase.DisableAbility greys out a slot that shows one)
+                slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            }
             Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
             Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
@@ -220,6 +224,7 @@ namespace IronOath.Start
             engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
             Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
             engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();   // the turn order bar
+            Set(engine, "ExtraCombatInfo", Go("ExtraCombatInfo", combatUi.transform, true).AddComponent<ExtraCombatInfoUI>());   // a skill's note, shown a moment
             systems.GetComponent<CombatEngineTIO>().CombatUi = combatUi.transform;
             // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
             TioDungeons dungeon = systems.AddComponent<TioDungeons>();
