@@ -82,9 +82,16 @@ public class CoreMenuTests
     {
         if (Isolated.Run()) return;
         string data = Game.NewDataFolder();
-        Game.BootToMainMenu(data: data);
+        Game.BootToMainMenu(debugConsole: true, data: data);
         NewCampaign();
         Assert.True(UnityHost.RunUntil(() => SaveFiles(data).Length == 1, 1000));   // the autosave on reaching the world map
+
+        // a bounty on the company, naming members of the roster: the traveller thrown out of the inn
+        Game.Do("runEvent SE.Inn.Rumours");
+        Assert.True(UnityHost.RunUntil(() => Active("TextChoice2"), 1500));
+        Game.Do("/click TextChoice2");
+        Assert.True(UnityHost.RunUntil(() => !ScriptedDialogueSceneManager.Instance.IsEventRunning, 1500));
+        Assert.Single(RealmSimManager.Instance.BountiesManager.Bounties);
 
         GuildManager.Instance.ModifyGold(250, GuildManager.GoldOriginType.SoldItems);
         int gold = GuildManager.Instance.Gold;
@@ -113,6 +120,14 @@ public class CoreMenuTests
         Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
         Assert.Equal(4, GuildManager.Instance.GetRoster().Count);
         Assert.NotNull(GuildManager.Instance.GetActiveOrFinishedQuestByNodeName("Quest.CampaignPrologue"));
+        // the bounty names the members read back; the world map finishes loading (its autosave writes the bounty)
+        // and camping opens
+        BountyAgainstPlayer bounty = Assert.Single(RealmSimManager.Instance.BountiesManager.Bounties);
+        Assert.All(bounty.Characters, named => Assert.Contains(named.Character, GuildManager.Instance.GetRoster()));
+        Assert.True(UnityHost.RunUntil(() => WorldInfo.Instance.WorldMap.WorldMapIsLoaded, 1500));
+        Game.Do("/key R");
+        Assert.NotNull(Program.FindByText("Camp"));
+        Game.Do("/click Cancel");
 
         // the load screen: the campaign, then its files; delete one of them
         Game.Do("/key Escape", "/click Load", "/click Iron Wolves");

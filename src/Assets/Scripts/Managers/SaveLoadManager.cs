@@ -266,14 +266,19 @@ public class SaveLoadManager : MonoBehaviour
         Debug.Log("Saved " + GetPath(fileName));
     }
 
+    // The parts in the order their LoadData look each other up: the people of the realm before the houses
+    // (SimRulingHouse.LoadData finds its rulers), the roster before the cities (a city's infirmary finds its patients
+    // by id) and before the bounties on the company (each names members of the roster), the roster before the
+    // party. The houses a quest or the council names before the realm's own data are made while the file is read
+    // (SimHouseDataManager.HouseTable); the cities and kingdoms stand from the world map's start.
     private void WriteParts(ES2Writer writer)
     {
         SystemsManager.Instance.SaveData(writer);
         WorldInfo.Instance.SaveData(writer);
         PopulationManager.Instance.SaveData(writer);
+        GuildManager.Instance.SaveData(writer);
         RealmSimManager.Instance.SaveData(writer);
         RealmSimManager.Instance.BountiesManager.SaveData(writer);
-        GuildManager.Instance.SaveData(writer);
         PartyManager.Instance.SaveData(writer);
         QuestAndDialogueLoader.Instance.SaveData(writer);
         ScriptedDialogueSceneManager.Instance.SaveData(writer);
@@ -286,9 +291,9 @@ public class SaveLoadManager : MonoBehaviour
         SystemsManager.Instance.LoadData(reader);
         WorldInfo.Instance.LoadData(reader);
         PopulationManager.Instance.LoadData(reader);
+        GuildManager.Instance.LoadData(reader);
         RealmSimManager.Instance.LoadData(reader);
         RealmSimManager.Instance.BountiesManager.LoadData(reader);
-        GuildManager.Instance.LoadData(reader);
         PartyManager.Instance.LoadData(reader);
         QuestAndDialogueLoader.Instance.LoadData(reader);
         ScriptedDialogueSceneManager.Instance.LoadData(reader);

@@ -53,8 +53,8 @@ public class SimHouseDataManager
     }
 
     /// <summary>
-    /// The houses by id. A save names a house before its own data comes (the cities, read first, hold opinions of
-    /// houses made during play): while a save is read, a house so named is made on the spot, with its opinion of
+    /// The houses by id. A save names a house before its own data comes (the company's quests and council and the
+    /// cities, read first, name houses made during play): while a save is read, a house so named is made on the spot, with its opinion of
     /// every other house, and LoadData fills in its data.
     /// </summary>
     public class HouseTable : Dictionary<string, SimRulingHouse>
