@@ -165,6 +165,21 @@ public class SimHouseDataManager
         Factions.Remove(faction);
     }
 
+    // The houses still naming a faction that is gone (its former liege, left without a city) stand outside every
+    // faction and leave play, as a save read back finds them (LoadData keeps only the houses of a faction active).
+    private void DissolveFaction(SimFaction faction)
+    {
+        foreach (SimRulingHouse house in Houses.Values)
+        {
+            if (house.Faction == faction)
+            {
+                house.Faction = null;
+                house.OnHouseBecomesInactive();
+            }
+        }
+        RemoveFaction(faction);
+    }
+
     /// <summary>
     /// A house that left its faction joins the faction whose liege it likes best (at least friendly), or stands alone.
     /// </summary>
@@ -313,6 +328,12 @@ public class SimHouseDataManager
         foreach (SimFaction faction in new List<SimFaction>(Factions))
         {
             faction.UpdateLogic();
+            // a liege that lost its last city (BattleObject) with no vassal left to take its place is cleared by
+            // the faction's own check: a faction with no liege holds no house, and is gone from the realm
+            if (faction.Liege == null)
+            {
+                DissolveFaction(faction);
+            }
         }
         foreach (SimRulingHouse house in GetActiveHouses())
         {
