@@ -33,8 +33,38 @@ namespace IronOath.Start
                 Set(panel, "XpMeter", Go("XpMeter", g.transform, true).AddComponent<TioMeter>());
                 return g;
             });
+            // GlobalPrefabs.BloodSpurtSmall/BloodSpurt/BloodSpurtBig: a spurt of blood over the one hit, its sprite (put on
+            // the hit one's sorting layer) played once, then gone
+            foreach (string size in new[] { "Small", "", "Big" })
+                UnityHost.RegisterPrefab("Prefabs/Combat/BloodSpurt" + size + ".prefab", () =>
+                {
+                    GameObject g = Go("BloodSpurt" + size);
+                    Go("Sprite", g.transform).AddComponent<SpriteRenderer>();
+                    g.AddComponent<UiDestroyThis>().DestroyTime = 0.5f;
+                    return g;
+                });
+            // StatusText.SMEAR_BG_PREFAB: the smear behind a damage number, its first child the smear itself (a status
+            // text of its own: its start offset, its fade-out animator); gone with the number
+            UnityHost.RegisterPrefab("Prefabs/UI/Combat/SmearBG.prefab", () =>
+            {
+                GameObject g = Go("SmearBG", null, true);
+                GameObject smear = Go("Smear", g.transform, true);
+                smear.AddComponent<Image>();
+                smear.AddComponent<Animator>();
+                smear.AddComponent<StatusText>();
+                g.AddComponent<UiDestroyThis>().DestroyTime = 1.5f;
+                return g;
+            });
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/TioPlayerStats.prefab", () => StatBox<PlayerStatsUI>("TioPlayerStats"));
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/EnemyStats.prefab", () => StatBox<EnemyStatsUI>("EnemyStats"));
+        }
+
+        /// <summary>The blood spurts GlobalPrefabs holds (in the first scene), small, medium and large.</summary>
+        public static void Blood(GlobalPrefabs prefabs)
+        {
+            prefabs.BloodSpurtSmall = new[] { Prefab("Prefabs/Combat/BloodSpurtSmall.prefab") };
+            prefabs.BloodSpurt = new[] { Prefab("Prefabs/Combat/BloodSpurt.prefab") };
+            prefabs.BloodSpurtBig = new[] { Prefab("Prefabs/Combat/BloodSpurtBig.prefab") };
         }
 
         /// <summary>The end-of-combat screen (CombatEngineTIO.PostCombatScreenPrefab): the loot list, its Continue

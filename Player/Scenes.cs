@@ -47,6 +47,7 @@ namespace IronOath.Start
             prefabs.LoadingScreenAlpha = loading;
             prefabs.Global = Prefab(Prefabs.Global);
             prefabs.UiBlocker = Prefab(CombatHudPrefabs.UiBlocker);
+            CombatHudPrefabs.Blood(prefabs);
 
             Go("FModSounds", root.transform).AddComponent<FModSounds>();
 
@@ -195,7 +196,7 @@ namespace IronOath.Start
                 slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
             }
             Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
-            Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>();
+            Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>().gameObject.AddComponent<CanvasGroup>();   // faded in at a fight's start
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
             GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
             foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })

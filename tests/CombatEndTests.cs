@@ -153,24 +153,29 @@ public class CombatEndTests
         Assert.Equal(party.Select(c => c.CharacterInfo.FirstLastName).OrderBy(n => n), Game.Texts("TioPlayerStats(Clone)/CharacterName").OrderBy(n => n));
         Assert.True(UnityHost.RunUntil(() => Game.Texts("EnemyStats(Clone)/CharacterName").Count == enemies.Count, 300));
 
-        // each member attacks an enemy in reach, or walks toward the nearest and attacks if he then can
-        for (int turn = 0; turn < 60 && WaitForPartyTurn(); turn++)
+        // each member attacks an enemy in reach, or walks toward the nearest and attacks if he then can; blood spurts
+        // and damage numbers with their smears come and go without an exception
+        string log = Logged(() =>
         {
-            BaseClass member = Engine.GetCurrentCharactersTurn();
-            if (!Attack(member))
+            for (int turn = 0; turn < 60 && WaitForPartyTurn(); turn++)
             {
-                BaseEnemy nearest = enemies.Where(e => e.IsAlive).OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First();
-                Cell to = StateField<List<Cell>>("_pathsInRange").Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(nearest.StageObject.Cell)).FirstOrDefault();
-                if (to != null)
+                BaseClass member = Engine.GetCurrentCharactersTurn();
+                if (!Attack(member))
                 {
-                    ClickCell(to);
-                    UnityHost.Run(5);
-                    UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600);
+                    BaseEnemy nearest = enemies.Where(e => e.IsAlive).OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First();
+                    Cell to = StateField<List<Cell>>("_pathsInRange").Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(nearest.StageObject.Cell)).FirstOrDefault();
+                    if (to != null)
+                    {
+                        ClickCell(to);
+                        UnityHost.Run(5);
+                        UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600);
+                    }
+                    if (Engine.GetCurrentCharactersTurn() == member && !Attack(member))
+                        PassTurn(member);
                 }
-                if (Engine.GetCurrentCharactersTurn() == member && !Attack(member))
-                    PassTurn(member);
             }
-        }
+        });
+        Assert.DoesNotContain("Exception", log);
 
         // B11: the boxes of the survivors show their HP as the fight left it
         var survivors = PartyManager.Instance.GetCurrentAliveParty(false, false).ToList();

@@ -20,7 +20,15 @@ public class CombatTests
     public void B1_B2_B5_TheCombatTileStartsTheFightTurnsGoBySpeedAndBuffsRunOut()
     {
         if (Isolated.Run()) return;
-        Game.StartPrologueFight();
+        Game.NewCampaign(skipPrologue: false);
+        UnityHost.Run(200);
+        Game.WalkToTheCart();
+        string log = Logged(() =>
+        {
+            Program.Handle("/click MapTileNormal(Clone)#3");
+            Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
+        });
+        Assert.DoesNotContain("Exception", log);   // the HUD's panels fade in as their prefabs let them
 
         // B1: the encounter's enemies on the grid, the party on its other side, no ambush (so a deployment)
         Assert.True(Engine.IsCombatActive);
