@@ -24,6 +24,14 @@ namespace IronOath.Start
                 Button(g.transform, "StartCombat", g.AddComponent<DeploymentPhaseUI>(), nameof(DeploymentPhaseUI.OnStartButton));
                 return g;
             });
+            // the Pyrolancer's Infernal Pillar: a burst of flame on each cell of its line, its art (first child) handed the skill
+            UnityHost.RegisterPrefab("Prefabs/Combat/CharacterAbilities/Pyrolancer/FloorExplosion/floorExplosion.prefab", () =>
+            {
+                GameObject g = Go("floorExplosion");
+                Go("Explosion", g.transform).AddComponent<AbilityArtPrefabBase>();
+                g.AddComponent<UiDestroyThis>().DestroyTime = 1f;
+                return g;
+            });
             // a unit's health bar over its head, put under the canvas's HealthBarOverlays
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/HealthOverlay.prefab", () =>
             {

@@ -73,50 +73,92 @@ public class CombatEndTests
         Assert.Contains(UnityHost.ScreenTexts(), t => t.text.StartsWith(hit.CharacterInfo.FirstLastName + " has succumbed"));
     }
 
-    // Issue 22, item 4: the stage holds a pool of water and a stack of crates mid-field (Player/CombatPrefabs.cs)
+    // Issue 22, item 4: the stage's crates, water and tar pit (Player/CombatPrefabs.cs). Nobody walks through the
+    // crates. The Stormcaller steps next to them with an enemy on the straight line beyond: they block the line (of
+    // the 16 lines between the two cells' corners at least 15 cross the crates' hex), so his Arc Lightning can't reach
+    // it; then his blow breaks them. The Pugilist steps into the tar pit and the Pyrolancer's Infernal Pillar, cast
+    // over it, sets it ablaze: the Pugilist burns. The Guardian steps into the water and is Wet.
     [Fact]
-    public void B8_TheStagesWaterWetsWhoEntersAndItsCratesBlockTheWayUntilABlowBreaksThem()
+    public void B8_CratesBlockTheWayAndTheLineUntilBrokenFireSetsTheTarAblazeWaterWets()
     {
         if (Isolated.Run()) return;
         Start();
-        Cell water = Engine.EffectedTiles.Single(t => t.TooltipName == "Water").OurCell;
-        CombatGridObstacle crates = Engine.CombatObstacles.Single();
-        MyHexagon cratesHex = crates.Hex;
-        bool wet = false, broken = false;
-        for (int turn = 0; turn < 16 && WaitForPartyTurn() && !(wet && broken); turn++)
+        Cell water = Tile("Water"), pit = Tile("Tar Pit");
+        MyHexagon crates = Engine.CombatObstacles.Single().Hex;
+        IList<BaseClass> party = PartyManager.Instance.GetCurrentAliveParty();
+        BaseClass storm = party.Single(c => c is Stormcaller), guardian = party.Single(c => c is Guardian);
+        BaseClass pugilist = party.Single(c => c is Pugilist), pyro = party.Single(c => c is Pyrolancer);
+        bool blocked = false, burnt = false, wet = false;
+        for (int turn = 0; turn < 40 && WaitForPartyTurn() && !(blocked && burnt && wet); turn++)
         {
             BaseClass member = Engine.GetCurrentCharactersTurn();
             List<Cell> paths = StateField<List<Cell>>("_pathsInRange");
-            if (!broken)
+            Assert.True(blocked || crates.IsTaken && !StateField<List<Cell>>("_allPathsInRange").Contains(crates));
+            // a free cell next to the crates within the Stormcaller's reach, with an enemy on the line beyond them
+            var line = member != storm || blocked ? default : (from d in Enumerable.Range(0, 6)
+                let at = crates.GetCelInDirection((d + 3) % 6)
+                where at != null && (at == member.StageObject.Cell || !at.IsTaken && paths.Contains(at))
+                from k in Enumerable.Range(1, 4)
+                let beyond = Enumerable.Range(0, k).Aggregate((Cell)crates, (c, _) => c?.GetCelInDirection(d))
+                where beyond?.Unit != null && !beyond.Unit.CharacterClass.IsGoodGuy
+                select (at, beyond)).FirstOrDefault();
+            if (line.at != null)
             {
-                // nobody walks onto the crates' cell; a blow (a click on it within the basic attack's reach) breaks them
-                Assert.True(cratesHex.IsTaken);
-                Assert.DoesNotContain(cratesHex, StateField<List<Cell>>("_allPathsInRange"));
-                if (StateField<List<Cell>>("AttackableCells").Contains(cratesHex))
+                if (line.at != member.StageObject.Cell) Toward(member, line.at);
+                Program.Handle("/click Ability" + Slot(member, "ArcLightning"));
+                Assert.True(line.beyond.GetDistance(line.at) <= Queued().Range);
+                Assert.DoesNotContain(line.beyond, Targets());
+                Assert.NotEmpty(Engine.LineOfSightObjects);   // the "no line of sight" mark over the enemy
+                Program.Handle("/click Ability0");   // the basic attack: a blow breaks the crates
+                ClickCell(crates);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                Assert.Null(crates.Obstacle);
+                Assert.False(crates.IsTaken);
+                blocked = true;
+                continue;
+            }
+            if (member == pyro && pugilist.StageObject.Cell == pit && member.StageObject.Cell.GetDistance(pit) == 1 && !burnt)
+            {
+                Assert.False(pugilist.HasDebuff(ResistType.BURN));
+                Program.Handle("/click Ability" + Slot(member, "InfernalPillar"));
+                ClickCell(pit);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                Assert.Contains(Engine.EffectedTiles, t => t.TooltipName == "Fire" && t.OurCell == pit);
+                Assert.True(pugilist.HasDebuff(ResistType.BURN));
+                burnt = true;
+                continue;
+            }
+            Cell goal = member == storm ? (blocked ? null : crates) : member == pugilist ? pit : member == guardian ? water
+                : member.StageObject.Cell.GetDistance(pit) > 1 ? pit.GetValidCellNeighboursNotOccupied().OrderBy(c => c.GetDistance(member.StageObject.Cell)).FirstOrDefault() : null;
+            if (goal != null && member.StageObject.Cell != goal)
+            {
+                Toward(member, goal);
+                if (member == guardian)
                 {
-                    ClickCell(cratesHex);
-                    Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
-                    Assert.Null(cratesHex.Obstacle);
-                    Assert.False(cratesHex.IsTaken);
-                    broken = true;
-                    continue;
+                    wet = member.StageObject.Cell == water;
+                    Assert.Equal(wet, member.HasDebuff(ResistType.WET));
                 }
             }
-            if (!wet)
-            {
-                // toward the water, and into it: whoever enters it is Wet
-                Cell to = paths.Contains(water) ? water : paths.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(water)).First();
-                Assert.False(member.HasDebuff(ResistType.WET));
-                ClickCell(to);
-                UnityHost.Run(5);
-                Assert.True(UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected", 600));
-                wet = member.StageObject.Cell == water;
-                Assert.Equal(wet, member.HasDebuff(ResistType.WET));
-            }
-            PassTurn(member);
+            if (Engine.GetCurrentCharactersTurn() == member) PassTurn(member);
         }
+        Assert.True(blocked, "the crates across the line, broken");
+        Assert.True(burnt, "the tar pit ablaze");
         Assert.True(wet, "into the water");
-        Assert.True(broken, "the crates broken");
+    }
+
+    static Cell Tile(string name) => Engine.EffectedTiles.Single(t => t.TooltipName == name).OurCell;
+
+    static int Slot(BaseClass member, string skill) => ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s.IdName == skill);
+
+    // a walk to `goal`, or to the cell in reach nearest it
+    static void Toward(BaseClass member, Cell goal)
+    {
+        List<Cell> paths = StateField<List<Cell>>("_pathsInRange");
+        Cell to = paths.Contains(goal) && !goal.IsTaken ? goal : paths.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(goal)).FirstOrDefault();
+        if (to == null || to.GetDistance(goal) >= member.StageObject.Cell.GetDistance(goal)) return;
+        ClickCell(to);
+        UnityHost.Run(5);
+        Assert.True(UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600));
     }
 
     [Fact]
