@@ -84,12 +84,13 @@ namespace IronOath.Start
             return g;
         }
 
-        /// <summary>A stat box: its name text, the face, the portrait that links back to the box, and the bleed-out pips
+        /// <summary>A stat box: its animator, its name text, the face, the portrait that links back to the box, and the bleed-out pips
         /// (six slots, as many as a character has, each with the filled pip as its first child).</summary>
         static GameObject StatBox<T>(string name) where T : PlayerStatsUI
         {
             GameObject g = Go(name, null, true);
             g.AddComponent<CanvasGroup>();
+            g.AddComponent<Animator>();   // plays "Show" as a box comes in (PlayerTeamStatsUI.ShowNewStatBar)
             T box = g.AddComponent<T>();
             Tmp(g.transform, "CharacterName");
             Set(box, "PlayerIcon", Go("PlayerIcon", g.transform, true).AddComponent<TioPortraits>());

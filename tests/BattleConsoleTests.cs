@@ -7,7 +7,8 @@ using Xunit;
 // The debug console's startBattle typed on the world map (jobs C8, B1): the preparation screen, a one-tile regional
 // dungeon whose tileset comes from the nearest road node, and its debug event (SE.DEBUG_BATTLE) that puts the named
 // encounter group on the hex grid; the deployment panel starts the fight. The undead, whose enemy classes are named
-// apart from their ids (SkeletonEnemy is the Skeleton), come on as the stage objects loaded by their ids.
+// apart from their ids (SkeletonEnemy is the Skeleton), come on as the stage objects loaded by their ids; the
+// console's addEnemy brings in more in a fight.
 public class BattleConsoleTests
 {
     [Fact]
@@ -30,7 +31,7 @@ public class BattleConsoleTests
         Assert.Equal(TileSetType.plains, TioDungeons.Instance.GetCurrentTileSettingsDetails().Type);   // the road node's grassland
 
         var enemies = CombatEngineTIO.Instance.GetEnemies();
-        Assert.True(enemies.Count >= 2);   // the Undead encounter's skeleton and archer (the game loads no brute for events); the difficulty adjusting may add more
+        Assert.True(enemies.Count >= 3);   // the Undead encounter's two skeletons and archer; the difficulty adjusting may add more
         Assert.All(enemies, e => Assert.Contains(((BaseEnemyStageObject)e.StageObject).EnemyId, new[] { EnemyIds.Skeleton, EnemyIds.SkeletonArcher }));
         Assert.All(enemies, e => Assert.Equal(((BaseEnemyStageObject)e.StageObject).EnemyId.ToString(), e.ClassName));
         Assert.All(enemies, e => Assert.True(e.StageObject.Cell != null && e.StageObject.Cell.ValidHexInCombat));
@@ -41,5 +42,20 @@ public class BattleConsoleTests
         Assert.True(UnityHost.RunUntil(() => Program.FindActive("StartCombat") != null, 500));
         Game.Do("/click StartCombat");
         Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Combat, 500));
+
+        // the group's boss encounter is for a quest's boss event (startBattle takes a regular one): its Death Lord and
+        // Soul Conjurer come in by the console's addEnemy, at the next round, with their stat boxes, and take turns
+        Game.Do("addEnemy DeathLord", "addEnemy SoulConjurer");
+        var acted = new System.Collections.Generic.HashSet<string>();
+        EventManager.Instance.OnStartCombatTurnEvent += c => { if (c != null && !c.IsGoodGuy) acted.Add(c.ClassName); };
+        string log = Fight.Logged(() =>
+        {
+            for (int turn = 0; turn < 12 && !(acted.Contains("DeathLord") && acted.Contains("SoulConjurer")) && Fight.WaitForPartyTurn(); turn++)
+                Fight.PassTurn(CombatEngineTIO.Instance.GetCurrentCharactersTurn());
+        });
+        Assert.DoesNotContain("Exception", log);
+        Assert.Contains("DeathLord", acted);
+        Assert.Contains("SoulConjurer", acted);
+        Assert.Contains("DeathLord", Game.Texts("EnemyStats(Clone)/CharacterName"));
     }
 }
