@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using IronOath.Start;
 using UnityEngine;
 using Xunit;
@@ -197,12 +199,13 @@ public class CombatEndTests
 
         // each member attacks an enemy in reach, or walks toward the nearest and attacks if he then can; blood spurts
         // and damage numbers with their smears come and go without an exception
+        bool blow = false;   // the first blow's damage is checked (B4)
         string log = Logged(() =>
         {
             for (int turn = 0; turn < 60 && WaitForPartyTurn(); turn++)
             {
                 BaseClass member = Engine.GetCurrentCharactersTurn();
-                if (!Attack(member))
+                if (!Attack(member, ref blow))
                 {
                     BaseEnemy nearest = enemies.Where(e => e.IsAlive).OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First();
                     Cell to = StateField<List<Cell>>("_pathsInRange").Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(nearest.StageObject.Cell)).FirstOrDefault();
@@ -212,7 +215,7 @@ public class CombatEndTests
                         UnityHost.Run(5);
                         UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600);
                     }
-                    if (Engine.GetCurrentCharactersTurn() == member && !Attack(member))
+                    if (Engine.GetCurrentCharactersTurn() == member && !Attack(member, ref blow))
                         PassTurn(member);
                 }
             }
@@ -226,7 +229,7 @@ public class CombatEndTests
 
         // B10: victory; the enemies' XP shared as by four among the survivors; the encounter's gold
         UnityHost.RunUntil(() => Program.FindActive("PostCombatScreen(Clone)") != null, 1500);
-        UnityHost.Run(300);
+        UnityHost.RunUntil(() => Object.FindObjectsOfType<EndOfCombatPartyXPGet>() is var panels && panels.Length == survivors.Count && panels.All(x => !x.IsAnimating), 300);   // the XP meters filled
         Assert.False(Engine.IsCombatActive);
         Assert.Equal(EndOfCombatReason.VICTORY, GuildManager.Instance.LastCombatEncounterResult);
         Assert.Equal(new[] { "Victory" }, Game.Texts("PostCombatScreen(Clone)/VictoryText"));
@@ -238,17 +241,39 @@ public class CombatEndTests
         Program.Handle("/click Continue");
         UnityHost.Run(20);
         if (Program.FindByText("Yes") != null) Program.Handle("/click Yes");   // leave the rest of the loot
-        UnityHost.Run(100);
+        UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.DungeonTileView && Program.FindActive("PostCombatScreen(Clone)") == null, 600);
         Assert.Null(Program.FindActive("PostCombatScreen(Clone)"));
         Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
     }
 
-    // a click on an enemy within the basic attack's reach; true if the turn passed
-    static bool Attack(BaseClass member)
+    // a click on an enemy within the basic attack's reach; true if the turn passed. B4: the first blow's target's HP
+    // falls by the damage the combat log reports (the log rounds it; HP stops at 0), or a miss was rolled.
+    static bool Attack(BaseClass member, ref bool checkedBlow)
     {
-        Cell target = StateField<List<Cell>>("AttackableCells").FirstOrDefault(c => c.Unit != null);
-        if (target == null) return false;
-        ClickCell(target);
-        return UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);
+        Cell cell = StateField<List<Cell>>("AttackableCells").FirstOrDefault(c => c.Unit != null);
+        if (cell == null) return false;
+        BaseClass target = cell.Unit.CharacterClass;
+        float before = Hp(target);
+        bool passed = false;
+        string log = Logged(() =>
+        {
+            ClickCell(cell);
+            passed = UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);
+        });
+        if (checkedBlow) return passed;
+        checkedBlow = true;
+        Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
+        if (hit.Success)
+        {
+            float dealt = System.Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
+            Assert.True(fell > 0 && System.Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
+        }
+        else
+        {
+            Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
+            Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
+            Assert.Equal(before, Hp(target));
+        }
+        return passed;
     }
 }

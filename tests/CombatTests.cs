@@ -13,7 +13,8 @@ using static Fight;
 // Combat (jobs B1 to B6) through the Player: a new campaign that plays the prologue reaches its dungeon; the party
 // enters the level's combat tile (the Outlaws encounter the level puts there); the deployment panel's StartCombat
 // button begins the fight; then the turns as a player plays them: clicks on the grid's cells (Hexagon#n) to move and
-// attack, the skill bar's slots (Ability<n>) and their hotkeys (1 to 0), while the enemies' AI plays theirs.
+// attack (the blow's damage is checked in CombatEndTests' B10), the skill bar's slots (Ability<n>) and their hotkeys
+// (1 to 0), while the enemies' AI plays theirs.
 public class CombatTests
 {
     [Fact]
@@ -71,45 +72,18 @@ public class CombatTests
     }
 
     [Fact]
-    public void B3_B4_B6_MoveUndoAttackAndTheEnemiesTurns()
+    public void B3_B6_MoveUndoAndTheEnemiesTurns()
     {
         if (Isolated.Run()) return;
         Start();
         List<BaseEnemy> enemies = Engine.GetEnemies();
-        bool moved = false, undone = false, attacked = false;
+        bool moved = false, undone = false;
         int enemyTurns = 0;
         EventManager.Instance.OnStartCombatTurnEvent += c => { if (c != null && !c.IsGoodGuy) enemyTurns++; };
 
-        for (int turn = 0; turn < 16 && WaitForPartyTurn() && !(attacked && moved && enemyTurns > 0); turn++)
+        for (int turn = 0; turn < 8 && WaitForPartyTurn() && !(moved && enemyTurns > 0); turn++)
         {
             BaseClass member = Engine.GetCurrentCharactersTurn();
-            List<Cell> attackable = StateField<List<Cell>>("AttackableCells").Where(c => c.Unit != null).ToList();
-            if (attackable.Count > 0 && !attacked)
-            {
-                // B4: a click on an enemy in reach uses the basic attack; the turn passes, and the enemy's HP fell by
-                // the damage the combat log reports (the log rounds it; HP stops at 0), or a miss was rolled
-                BaseClass target = attackable[0].Unit.CharacterClass;
-                float before = Hp(target);
-                string log = Logged(() =>
-                {
-                    ClickCell(attackable[0]);
-                    Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
-                });
-                Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
-                if (hit.Success)
-                {
-                    float dealt = Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
-                    Assert.True(fell > 0 && Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
-                }
-                else
-                {
-                    Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
-                    Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
-                    Assert.Equal(before, Hp(target));
-                }
-                attacked = true;
-                continue;
-            }
             if (!moved)
             {
                 // B3: a click on a cell out of reach moves nobody; one in reach walks there; Undo Movement puts the
@@ -138,7 +112,6 @@ public class CombatTests
             PassTurn(member);
         }
         Assert.True(moved && undone, "move and undo");
-        Assert.True(attacked, "attack");
         // B6: the enemies took turns of their own between the party's
         Assert.True(enemyTurns > 0);
     }
