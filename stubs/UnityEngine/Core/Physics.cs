@@ -1,7 +1,8 @@
 // Stand-ins for Unity's 2D/3D physics: rigidbodies are property holders (nothing moves by itself); the 2D colliders
 // have real shapes (box, circle, convex polygon): Physics2D.Raycast/LinecastAll test a segment against them, and each
 // frame the overlaps of trigger colliders (one of the pair a trigger, one with a Rigidbody2D on it or a parent) send
-// OnTriggerEnter2D/OnTriggerExit2D to both objects, as Unity's physics step does.
+// OnTriggerEnter2D/OnTriggerExit2D to both objects, as Unity's physics step does. An object Destroy()ed this frame is
+// out of the physics world already.
 using System;
 using System.Collections.Generic;
 
@@ -211,7 +212,7 @@ namespace UnityEngine
         {
             var live = new List<(Collider2D c, Vector2[] poly, Vector2 centre, float radius, bool body)>();
             foreach (Collider2D c in Engine.colliders2D)
-                if (!c.destroyed && c.enabled && c.gameObject.activeInHierarchy)
+                if (!c.destroyed && c.enabled && c.gameObject.activeInHierarchy && !Engine.pendingDestroy.Contains(c.gameObject))
                 {
                     Vector2[] poly = c.WorldPoly(out Vector2 centre, out float radius);
                     live.Add((c, poly, centre, radius, c.GetComponentInParent<Rigidbody2D>() != null));
