@@ -158,7 +158,69 @@ namespace IronOath.Start
             Tmp(town.transform, "ResourcesTxt");
             Set(Go("WorldCanvasUi", c).AddComponent<WorldCanvasUi>(), "GuildManagementPrefab", Prefab(Prefabs.GuildManagement));
             Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
+            GameObject systems = CombatStage(c);
             canvas.SetActive(true);
+            systems.SetActive(true);
+        }
+
+        /// <summary>The world map's combat stage, for a fight in a town (the raid): the grid, the floor the stage goes
+        /// on, the combat HUD and the engine on "Systems", as in the Dungeon scene. The town's TioDungeons and its time
+        /// meter, which build the town's stage, come and go with the town hub (TownPrefabs.TownStage).</summary>
+        static GameObject CombatStage(Transform c)
+        {
+            c.Find("WorldInfo").gameObject.AddComponent<CanvasGroup>();   // hidden in fights
+            Go("ReflectionCamera").AddComponent<Camera>();
+            Go("MapGrid");
+            Go("CombatEncounters");
+            Go("_DeadUnits");
+            Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
+            Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
+            Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
+            GameObject grid = Go("CellGrid");
+            grid.AddComponent<CellGrid>();
+            CombatPrefabs.Hexes(grid.transform);
+
+            Go("HealthBarOverlays", c, true, "HealthBarOverlays");
+            GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
+            combatUi.AddComponent<CanvasGroup>();
+            GameObject bar = Go("Skillbar", combatUi.transform);
+            bar.AddComponent<CanvasGroup>();
+            foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
+                Image(bar.transform, name);
+            for (int i = 0; i < 14; i++)
+            {
+                Image slot = Image(bar.transform, "Ability" + i);
+                slot.sprite = new Sprite();
+                slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
+            }
+            Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
+            Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>().gameObject.AddComponent<CanvasGroup>();   // faded in as a fight starts
+            Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
+            GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
+            foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
+                Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
+            target.AddComponent<TargetStatsUI>();
+            // the quest's title in the corner: None in the saved scene, made from its prefab when a fight starts
+            ObjectiveTrackerUi tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            GameObject none = Go("(none)");
+            none.SetActive(false);
+            tracker.QuestTitleUi = none.AddComponent<ObjectiveTitleUI>();
+            UnityEngine.Object.DestroyImmediate(none);
+            Go("HoverTooltips", Go("UiTooltip", c, true, "UiTooltip").transform, true);
+            Go("PlayerInventory", c, true).AddComponent<PlayerInventory>();
+            CanvasGroup fader = Group(c, "Fader", 0f);   // the world canvas's fader (WorldCanvasUi.Fader)
+            fader.gameObject.AddComponent<Image>().color = Color.black;
+            Set(c.Find("WorldCanvasUi").GetComponent<WorldCanvasUi>(), "Fader", fader);
+
+            GameObject systems = Root("Systems", false, "Systems");
+            systems.AddComponent<PlayerControl>();
+            CombatEngineTIO engine = systems.AddComponent<CombatEngineTIO>();
+            engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
+            Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
+            engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();
+            Set(engine, "ExtraCombatInfo", Go("ExtraCombatInfo", combatUi.transform, true).AddComponent<ExtraCombatInfoUI>());
+            engine.CombatUi = combatUi.transform;
+            return systems;
         }
 
         /// <summary>The dungeon: TioDungeons and the combat engine on "Systems", and the objects they find.</summary>

@@ -276,7 +276,35 @@ namespace IronOath.Start
             Set(s, "InnScreenPrefab", Prefab(Inn).GetComponent<TownInnScreen>());
             Set(s, "InfirmaryScreenPrefab", Prefab(Infirmary).GetComponent<InfirmaryScreen>());
             Set(s, "BountyViewPrefab", Prefab(Bounty).GetComponent<BountyView>());
+            TownStage(g.transform);
             return g;
+        }
+
+        /// <summary>The town's stage for a fight in town (the raid): TioDungeons, which builds the town's floor on the
+        /// world map's combat stage when the hub opens (Awake: GenerateFloor's town tileset), shows it for the fight and
+        /// goes when the hub closes. Switched off: the dungeon map's keys (Cancel, Begin Camping...) are not the town's.</summary>
+        static void TownStage(Transform hub)
+        {
+            GameObject stage = Go("TownStage", hub);
+            DungeonTime time = stage.AddComponent<DungeonTime>();   // the time meter, hidden outside a dungeon
+            CanvasGroup meter = Group(stage.transform, "TimeMeter");
+            Set(time, "CanvasGroup", meter);
+            Set(time, "RotationsText", Tmp(meter.transform, "RotationsText"));
+            Set(time, "PipsText", Tmp(meter.transform, "PipsText"));
+            TioDungeons dungeon = stage.AddComponent<TioDungeons>();
+            dungeon.enabled = false;
+            dungeon.PartyFigures = Path(dungeon.transform, "PartyFigures/Image/PartyImage").transform.parent.parent;
+            dungeon.PartyFigures.gameObject.AddComponent<Animator>();
+            dungeon.CharacterPointerAllyPrefab = dungeon.CharacterPointerEnemyPrefab = Prefab(CombatPrefabs.Pointer);
+            // None in the saved prefab, set at run time: the time-mod popup shown, the tile under the pointer, the
+            // town's info bar and the last tile walked through
+            GameObject none = Go("(none)");
+            none.SetActive(false);
+            time.TimeModPopup = none.AddComponent<NewTimeModPop>();
+            dungeon.CurHighlightedTile = none.AddComponent<TioDungeonTile>();
+            dungeon.WorldInfoUi = none.AddComponent<WorldInfoUi>();
+            dungeon.LastNonEndCapTile = none.AddComponent<DungeonTile>();
+            UnityEngine.Object.DestroyImmediate(none);
         }
     }
 }

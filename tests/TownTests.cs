@@ -45,6 +45,15 @@ public class TownTests
         Assert.Equal("haestenhold", CityViewerController.Instance.InsideTownHubScreen.City.UniqueId);
         Assert.Equal("Haestenhold", Game.Text("InTownHubScreen(Clone)/CityNameText"));
 
+        // the pause menu in town has no Save
+        Do("/key Escape");
+        Assert.NotNull(Program.FindActive("OptionsMenu(Clone)"));
+        Assert.Null(Program.FindActive("OptionsMenu(Clone)/Save"));
+        Do("/key Escape");
+        Do("/click Merchant");
+        Assert.Equal("Merchant", Game.Text("MerchantScreen(Clone)/Header"));
+        Do("/click MerchantScreen(Clone)/Close");
+
         // the raid: the company picks whom to rob; called off, nothing is taken and it stays in town
         int gold = GuildManager.Instance.Gold;
         Do("/click Raid");
@@ -57,9 +66,45 @@ public class TownTests
         Assert.Equal("none", TIO.Quests.QuestAndDialogueLoader.Instance.GetVariable("$PillagedFrom"));
         Assert.Equal(gold, GuildManager.Instance.Gold);
         Assert.True(CityViewerController.Instance.IsInCity);
-        Do("/click Merchant");
-        Assert.Equal("Merchant", Game.Text("MerchantScreen(Clone)/Header"));
-        Do("/click Exit");
+
+        // robbing it all, the company is seen (unseen, it takes its loot and leaves: it comes back and tries again);
+        // the party is picked and stands, the town's hired blades take the grid under the hidden hub
+        string log = Fight.Logged(() =>
+        {
+            for (int i = 0; i < 10 && Program.FindActive("PrepareForDungeonScreen(Clone)") == null; i++)
+            {
+                if (!CityViewerController.Instance.IsInCity) EnterTown("haestenhold");
+                Do("/click Raid", "/waitfor TextChoice3", "/click TextChoice2");
+                UnityHost.RunUntil(() => Program.FindActive("PrepareForDungeonScreen(Clone)") != null || !CityViewerController.Instance.IsInCity, 1500);
+            }
+            Do("/click PartySelectCard(Clone)", "/click PartySelectCard(Clone)", "/click Continue", "/click EnterDungeon",
+                "/wait 200", "/click TextChoice0");   // the town's stage up, the company stands and fights
+            Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
+            Assert.NotEmpty(Fight.Engine.GetEnemies());
+            Assert.All(Fight.Engine.GetEnemies(), e => Assert.NotNull(e.StageObject.Cell));
+            Assert.All(Game.Texts("EnemyStats(Clone)/CharacterName"), n => Assert.StartsWith("Outlaw", n));
+            Assert.Null(Game.Text("InTownHubScreen(Clone)/CityNameText"));
+
+            // the fight, fled at the party's first turn; then the hub pays for what was taken and posts a bounty
+            Do("/click StartCombat");
+            Assert.True(Fight.WaitForPartyTurn());
+            Do("/key 9");
+            Assert.True(UnityHost.RunUntil(() => Program.FindByText("Summary") != null, 600));   // who got hurt running away
+            Do("/click Ok", "/waitfor PostCombatScreen(Clone)", "/wait 300");   // the survivors' XP counted up
+            gold = GuildManager.Instance.Gold;
+            Do("/click Continue", "/wait 20");
+            if (Program.FindByText("Yes") != null) Do("/click Yes");
+            Assert.True(UnityHost.RunUntil(() => Game.Text("Panel/Header") == "Success", 600));
+        });
+        Assert.DoesNotContain("Exception", log);
+        Assert.DoesNotContain(" failed", log);
+        int taken = int.Parse(new string(Game.Text("Popup(Clone)/Panel/Text").Where(char.IsDigit).ToArray()));
+        Assert.InRange(taken, 1500, 1999);   // "all" was robbed
+        Assert.InRange(GuildManager.Instance.Gold - gold, taken * 9 / 10, taken);   // less the owners' share of income
+        BountyAgainstPlayer bounty = RealmSimManager.Instance.BountiesManager.Bounties.Single();
+        Assert.Contains("Iron Wolves", bounty.BountyDescription);
+        Assert.Contains("Haestenhold", bounty.BountyDescription);
+        Do("/click Ok");
         UnityHost.Run(100);
         Assert.False(CityViewerController.Instance.IsInCity);
 

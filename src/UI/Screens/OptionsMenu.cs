@@ -28,7 +28,7 @@ public class OptionsMenu : InputHandlerBase
         base.OnEnable();
         AddCloseOnCancel();
         Inputs.Add(TioInputManager.Instance.RegisterInput("Cancel", HandleInput, this));
-        if ((GameSceneManager.Instance.CurrentWorldState != WorldState.WORLD_MAP && (CityViewerController.Instance.IsInCity || CombatEngineTIO.Instance.IsCombatActive))
+        if ((GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && (CityViewerController.Instance.IsInCity || CombatEngineTIO.Instance.IsCombatActive))
         || TIO.Quests.QuestAndDialogueLoader.Instance.GetCurrentScriptedSceneUiPanel() != null)
         {
             SaveButton.SetActive(false);

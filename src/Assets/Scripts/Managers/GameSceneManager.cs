@@ -136,8 +136,13 @@ public class GameSceneManager : MonoBehaviour
         {
             yield return null;
         }
+        GuildManager.Instance.DestinationNode = city.stageObject;   // the town's terrain picks its stage's tileset
         CityViewerController.Instance.InitCity(city);
         CityViewerController.Instance.FinishedLoading();
+        // the hub's TioDungeons built the town's stage as a dungeon floor (the state DUNGEON, the world view hidden by
+        // SystemsManager.OnEnterDungeon); the town is on the world map
+        CurrentWorldState = WorldState.WORLD_MAP;
+        SystemsManager.Instance.WorldViewGameObject.SetActive(true);
         IsChangingScenes = false;
         Loader.Instance.FadeIn(null, 0.5f, 0f);
     }

@@ -308,10 +308,12 @@ public class CellGrid : MonoBehaviour
     }
     #endregion
 
-    // Party members put on the stage outside a fight are given the cell they stand on.
+    // Party members put on the stage outside a fight are given the cell they stand on; not while an event is on the
+    // stage: its people take their places from the stage's spawn spots (BasicEvent.AddNPC), which the party's
+    // placing (TioDungeons.FindValidPositionsOnTile) removes once every member has a cell.
     private void Update()
     {
-        if (!IsCellGridSetup || PartyManager.Instance == null)
+        if (!IsCellGridSetup || PartyManager.Instance == null || NpcEventManager.Instance.CurrentEvent != null)
         {
             return;
         }
