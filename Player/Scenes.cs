@@ -136,7 +136,8 @@ namespace IronOath.Start
         }
 
         /// <summary>The world map's UI; the map itself (WorldView) is part of the Global object, which
-        /// WorldMapCanvasUi brings up through SystemsManager.Instance.</summary>
+        /// WorldMapCanvasUi brings up through SystemsManager.Instance. It also holds the combat stage a fight in a
+        /// town is played on (CombatStage).</summary>
         static void BuildWorldMap()
         {
             GameObject camera = MainCamera().gameObject;   // with its effects (the bloom turned off once the realm is loaded)
@@ -194,14 +195,16 @@ namespace IronOath.Start
                 slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
             }
             Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
-            Path(c, "CombatUIOther/PlayerTeamStats", true).AddComponent<PlayerTeamStatsUI>().gameObject.AddComponent<CanvasGroup>();   // faded in as a fight starts
+            GameObject partyStats = Path(c, "CombatUIOther/PlayerTeamStats", true);
+            partyStats.AddComponent<PlayerTeamStatsUI>();
+            partyStats.AddComponent<CanvasGroup>();   // faded in as a fight starts
             Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
             GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
             foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
                 Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
             target.AddComponent<TargetStatsUI>();
             // the quest's title in the corner: None in the saved scene, made from its prefab when a fight starts
-            ObjectiveTrackerUi tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            var tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
             GameObject none = Go("(none)");
             none.SetActive(false);
             tracker.QuestTitleUi = none.AddComponent<ObjectiveTitleUI>();
@@ -264,7 +267,7 @@ namespace IronOath.Start
                 Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
             target.AddComponent<TargetStatsUI>();
             // the quest's title and objectives in the corner, and the way out shown when the dungeon is done
-            ObjectiveTrackerUi tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            var tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
             tracker.QuestTitleUi = Go("QuestTitleUi", tracker.transform, true).AddComponent<ObjectiveTitleUI>();
             foreach (string name in new[] { "QuestTitleText", "QuestObjectiveText", "Difficulty" })
                 Set(tracker.QuestTitleUi, name, Tmp(tracker.QuestTitleUi.transform, name));

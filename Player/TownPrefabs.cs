@@ -1,7 +1,8 @@
 // What the town screens hold, as their saved prefabs would: each screen's component and its buttons wired to the
 // screen's handlers; the other serialized fields (texts, meters, lists) are filled by the Unity stand-in's blank
 // placeholders. Towns open over the world map: TownHubScreen (WorldMapCanvasUi.TownHubScreenPrefab) and, inside,
-// InTownHubScreen (CityViewerController.InsideTownHubScreenPrefab) with the tavern, infirmary, merchant and bounty board.
+// InTownHubScreen (CityViewerController.InsideTownHubScreenPrefab) with the tavern, infirmary, merchant and bounty board,
+// and the town's stage for a raid's fight (TownStage).
 using System;
 using System.Reflection;
 using TMPro;
@@ -281,8 +282,9 @@ namespace IronOath.Start
         }
 
         /// <summary>The town's stage for a fight in town (the raid): TioDungeons, which builds the town's floor on the
-        /// world map's combat stage when the hub opens (Awake: GenerateFloor's town tileset), shows it for the fight and
-        /// goes when the hub closes. Switched off: the dungeon map's keys (Cancel, Begin Camping...) are not the town's.</summary>
+        /// world map's combat stage when the hub opens (Awake: GenerateFloor's town tileset), shows it for the fight
+        /// and goes when the hub closes. Switched off: the dungeon map's keys (Cancel, Begin Camping...) are not the
+        /// town's.</summary>
         static void TownStage(Transform hub)
         {
             GameObject stage = Go("TownStage", hub);
