@@ -171,39 +171,9 @@ namespace IronOath.Start
         static GameObject CombatStage(Transform c)
         {
             c.Find("WorldInfo").gameObject.AddComponent<CanvasGroup>();   // hidden in fights
-            Go("ReflectionCamera").AddComponent<Camera>();
-            Go("MapGrid");
-            Go("CombatEncounters");
-            Go("_DeadUnits");
-            Go("COMBAT_AREA").AddComponent<BoxCollider2D>();
-            Go("PlayerTurnLight", Go("Lighting").transform).AddComponent<SpriteRenderer>();
-            Go("Units", Go("DungeonFloor", null, false, "DungeonFloor").transform, false, "Units");
-            GameObject grid = Go("CellGrid");
-            grid.AddComponent<CellGrid>();
-            CombatPrefabs.Hexes(grid.transform);
+            Stage();
 
-            Go("HealthBarOverlays", c, true, "HealthBarOverlays");
-            GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
-            combatUi.AddComponent<CanvasGroup>();
-            GameObject bar = Go("Skillbar", combatUi.transform);
-            bar.AddComponent<CanvasGroup>();
-            foreach (string name in new[] { "AbilityHighlight", "AbilitySelect", "AbilityHighlightSmall" })
-                Image(bar.transform, name);
-            for (int i = 0; i < 14; i++)
-            {
-                Image slot = Image(bar.transform, "Ability" + i);
-                slot.sprite = new Sprite();
-                slot.gameObject.AddComponent<SkillUI>().AbilityIndex = i;
-            }
-            Set(bar.AddComponent<SkillbarUI>(), "Skills", bar.GetComponentsInChildren<SkillUI>(true));
-            GameObject partyStats = Path(c, "CombatUIOther/PlayerTeamStats", true);
-            partyStats.AddComponent<PlayerTeamStatsUI>();
-            partyStats.AddComponent<CanvasGroup>();   // faded in as a fight starts
-            Path(c, "CombatUIOther/EnemyTeamStats", true).AddComponent<EnemyTeamStatsUI>();
-            GameObject target = Go("TargetStatsUI", c, true, "TargetStatsUI");
-            foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
-                Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
-            target.AddComponent<TargetStatsUI>();
+            GameObject combatUi = CombatHud(c);
             // the quest's title in the corner: None in the saved scene, made from its prefab when a fight starts
             var tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
             GameObject none = Go("(none)");
@@ -218,12 +188,7 @@ namespace IronOath.Start
 
             GameObject systems = Root("Systems", false, "Systems");
             systems.AddComponent<PlayerControl>();
-            CombatEngineTIO engine = systems.AddComponent<CombatEngineTIO>();
-            engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
-            Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
-            engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();
-            Set(engine, "ExtraCombatInfo", Go("ExtraCombatInfo", combatUi.transform, true).AddComponent<ExtraCombatInfoUI>());
-            engine.CombatUi = combatUi.transform;
+            Engine(systems, combatUi);
             return systems;
         }
 
@@ -232,6 +197,55 @@ namespace IronOath.Start
         {
             GameObject camera = MainCamera().gameObject;   // its effects zoom in on a fall and out for the next turn
             camera.AddComponent<CameraAnimManager>().Effects = camera.AddComponent<CameraEffects>();
+            Stage();
+
+            GameObject canvas = Canvas("Canvas", "Canvas");
+            Transform c = canvas.transform;
+            Tmp(Path(c, "WorldInfo", true).transform, "Info").transform.parent.gameObject.AddComponent<CanvasGroup>();   // hidden in fights
+            Tmp(Path(c, "Resources", true).transform, "Info");
+            GameObject combatUi = CombatHud(c);
+            // the quest's title and objectives in the corner, and the way out shown when the dungeon is done
+            var tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
+            tracker.QuestTitleUi = Go("QuestTitleUi", tracker.transform, true).AddComponent<ObjectiveTitleUI>();
+            foreach (string name in new[] { "QuestTitleText", "QuestObjectiveText", "Difficulty" })
+                Set(tracker.QuestTitleUi, name, Tmp(tracker.QuestTitleUi.transform, name));
+            ExitDungeonUi exit = Go("ExitDungeonUi", c, true).AddComponent<ExitDungeonUi>();
+            Set(exit, "Group", exit.gameObject.AddComponent<CanvasGroup>());
+            exit.ExitAnimPrefab = Prefab(DungeonPrefabs.ExitAnim);
+            Go("HoverTooltips", Go("UiTooltip", c, true, "UiTooltip").transform, true);   // the layer tooltips go on
+            Go("PlayerInventory", c, true).AddComponent<PlayerInventory>();   // the use-item window, closed at each turn's end
+            Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
+            CanvasGroup fader = Group(c, "Fader", 0f);
+            fader.gameObject.AddComponent<Image>().color = Color.black;
+            ShrinePrefabs.AddToDungeon(GameObject.FindGameObjectWithTag("DungeonFloor").transform, c);
+            canvas.SetActive(true);
+
+            GameObject systems = Root("Systems", false, "Systems");
+            DungeonTime time = systems.AddComponent<DungeonTime>();
+            systems.AddComponent<PlayerControl>();
+            Engine(systems, combatUi);
+            // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
+            TioDungeons dungeon = systems.AddComponent<TioDungeons>();
+            dungeon.PartyFigures = Path(systems.transform, "PartyFigures/Image/PartyImage").transform.parent.parent;
+            dungeon.ExitDungeonUi = exit;
+            dungeon.CharacterPointerAllyPrefab = dungeon.CharacterPointerEnemyPrefab = Prefab(CombatPrefabs.Pointer);
+            dungeon.PartyFigures.gameObject.AddComponent<Animator>();   // hides the figure ("Visible") while a tile's stage shows
+            // set only at run time (None in the saved scene): the time-mod popup shown, the tile under the pointer and
+            // the town's info bar; links to destroyed objects read as None, and the stand-in puts no placeholder there
+            GameObject none = Go("(none)");
+            none.SetActive(false);
+            time.TimeModPopup = none.AddComponent<NewTimeModPop>();
+            dungeon.CurHighlightedTile = none.AddComponent<TioDungeonTile>();
+            dungeon.WorldInfoUi = none.AddComponent<WorldInfoUi>();
+            UnityEngine.Object.DestroyImmediate(none);
+            systems.SetActive(true);
+            UnityEngine.Object.Destroy(dungeon.LastNonEndCapTile.gameObject);   // and the last tile walked through
+            dungeon.LastNonEndCapTile = null;
+        }
+
+        /// <summary>The combat stage the Dungeon and WorldMap scenes hold: the grid and the floor the stage goes on.</summary>
+        static void Stage()
+        {
             Go("ReflectionCamera").AddComponent<Camera>();
             Go("MapGrid");
             Go("CombatEncounters");
@@ -242,11 +256,12 @@ namespace IronOath.Start
             GameObject grid = Go("CellGrid");
             grid.AddComponent<CellGrid>();
             CombatPrefabs.Hexes(grid.transform);
+        }
 
-            GameObject canvas = Canvas("Canvas", "Canvas");
-            Transform c = canvas.transform;
-            Tmp(Path(c, "WorldInfo", true).transform, "Info").transform.parent.gameObject.AddComponent<CanvasGroup>();   // hidden in fights
-            Tmp(Path(c, "Resources", true).transform, "Info");
+        /// <summary>The combat HUD on the canvas c: the skill bar, the teams' stat panels, the target's stats. Returns
+        /// CombatUI.</summary>
+        static GameObject CombatHud(Transform c)
+        {
             Go("HealthBarOverlays", c, true, "HealthBarOverlays");
             GameObject combatUi = Go("CombatUI", c, true, "CombatUI");
             combatUi.AddComponent<CanvasGroup>();
@@ -267,48 +282,18 @@ namespace IronOath.Start
             foreach (string name in new[] { "HealthText", "CharacterName", "Info/Defense", "Info/ChanceToHit" })
                 Path(target.transform, name, true).AddComponent<TMPro.TextMeshProUGUI>();
             target.AddComponent<TargetStatsUI>();
-            // the quest's title and objectives in the corner, and the way out shown when the dungeon is done
-            var tracker = Go("ObjectiveTracker", c, true, "ObjectiveTracker").AddComponent<ObjectiveTrackerUi>();
-            tracker.QuestTitleUi = Go("QuestTitleUi", tracker.transform, true).AddComponent<ObjectiveTitleUI>();
-            foreach (string name in new[] { "QuestTitleText", "QuestObjectiveText", "Difficulty" })
-                Set(tracker.QuestTitleUi, name, Tmp(tracker.QuestTitleUi.transform, name));
-            ExitDungeonUi exit = Go("ExitDungeonUi", c, true).AddComponent<ExitDungeonUi>();
-            Set(exit, "Group", exit.gameObject.AddComponent<CanvasGroup>());
-            exit.ExitAnimPrefab = Prefab(DungeonPrefabs.ExitAnim);
-            Go("HoverTooltips", Go("UiTooltip", c, true, "UiTooltip").transform, true);   // the layer tooltips go on
-            Go("PlayerInventory", c, true).AddComponent<PlayerInventory>();   // the use-item window, closed at each turn's end
-            Set(Go("HintBar", c).AddComponent<HintBar>(), "HintPrefab", Prefab(Prefabs.UiHint));
-            CanvasGroup fader = Group(c, "Fader", 0f);
-            fader.gameObject.AddComponent<Image>().color = Color.black;
-            ShrinePrefabs.AddToDungeon(GameObject.FindGameObjectWithTag("DungeonFloor").transform, c);
-            canvas.SetActive(true);
+            return combatUi;
+        }
 
-            GameObject systems = Root("Systems", false, "Systems");
-            DungeonTime time = systems.AddComponent<DungeonTime>();
-            systems.AddComponent<PlayerControl>();
+        /// <summary>The combat engine on "Systems", with its prefabs and the parts of CombatUI it fills.</summary>
+        static void Engine(GameObject systems, GameObject combatUi)
+        {
             CombatEngineTIO engine = systems.AddComponent<CombatEngineTIO>();
             engine.PostCombatScreenPrefab = Prefab(CombatHudPrefabs.PostCombat);
             Set(engine, "DeathBloodSpray", Prefab(CombatHudPrefabs.DeathBloodSpray));
             engine.TurnOrderUI = Go("TurnOrder", combatUi.transform, true, "TurnOrder").AddComponent<TurnOrderUI>();   // the turn order bar
             Set(engine, "ExtraCombatInfo", Go("ExtraCombatInfo", combatUi.transform, true).AddComponent<ExtraCombatInfoUI>());   // a skill's note, shown a moment
-            systems.GetComponent<CombatEngineTIO>().CombatUi = combatUi.transform;
-            // the party's figure on the dungeon map, bobbing as it walks (Image/PartyImage)
-            TioDungeons dungeon = systems.AddComponent<TioDungeons>();
-            dungeon.PartyFigures = Path(systems.transform, "PartyFigures/Image/PartyImage").transform.parent.parent;
-            dungeon.ExitDungeonUi = exit;
-            dungeon.CharacterPointerAllyPrefab = dungeon.CharacterPointerEnemyPrefab = Prefab(CombatPrefabs.Pointer);
-            dungeon.PartyFigures.gameObject.AddComponent<Animator>();   // hides the figure ("Visible") while a tile's stage shows
-            // set only at run time (None in the saved scene): the time-mod popup shown, the tile under the pointer and
-            // the town's info bar; links to destroyed objects read as None, and the stand-in puts no placeholder there
-            GameObject none = Go("(none)");
-            none.SetActive(false);
-            time.TimeModPopup = none.AddComponent<NewTimeModPop>();
-            dungeon.CurHighlightedTile = none.AddComponent<TioDungeonTile>();
-            dungeon.WorldInfoUi = none.AddComponent<WorldInfoUi>();
-            UnityEngine.Object.DestroyImmediate(none);
-            systems.SetActive(true);
-            UnityEngine.Object.Destroy(dungeon.LastNonEndCapTile.gameObject);   // and the last tile walked through
-            dungeon.LastNonEndCapTile = null;
+            engine.CombatUi = combatUi.transform;
         }
     }
 }
