@@ -48,7 +48,7 @@ public class BattleConsoleTests
         Game.Do("addEnemy DeathLord", "addEnemy SoulConjurer");
         var acted = new System.Collections.Generic.HashSet<string>();
         EventManager.Instance.OnStartCombatTurnEvent += c => { if (c != null && !c.IsGoodGuy) acted.Add(c.ClassName); };
-        string log = Fight.Logged(() =>
+        string log = Game.Logged(() =>
         {
             for (int turn = 0; turn < 12 && !(acted.Contains("DeathLord") && acted.Contains("SoulConjurer")) && Fight.WaitForPartyTurn(); turn++)
                 Fight.PassTurn(CombatEngineTIO.Instance.GetCurrentCharactersTurn());

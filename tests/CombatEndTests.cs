@@ -200,7 +200,7 @@ public class CombatEndTests
         // each member attacks an enemy in reach, or walks toward the nearest and attacks if he then can; blood spurts
         // and damage numbers with their smears come and go without an exception
         bool blow = false;   // the first blow's damage is checked (B4)
-        string log = Logged(() =>
+        string log = Game.Logged(() =>
         {
             for (int turn = 0; turn < 60 && WaitForPartyTurn(); turn++)
             {
@@ -255,7 +255,7 @@ public class CombatEndTests
         BaseClass target = cell.Unit.CharacterClass;
         float before = Hp(target);
         bool passed = false;
-        string log = Logged(() =>
+        string log = Game.Logged(() =>
         {
             ClickCell(cell);
             passed = UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);

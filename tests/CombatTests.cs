@@ -24,7 +24,7 @@ public class CombatTests
         Game.NewCampaign(skipPrologue: false);
         UnityHost.Run(200);
         Game.WalkToTheCart();
-        string log = Logged(() =>
+        string log = Game.Logged(() =>
         {
             Program.Handle("/click MapTileNormal(Clone)#3");
             Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
@@ -254,15 +254,4 @@ static class Fight
         Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600));
     }
 
-    // what the game logs while `act` runs
-    public static string Logged(Action act)
-    {
-        TextWriter was = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { act(); }
-        finally { Console.SetOut(was); }
-        was.Write(log.ToString());
-        return log.ToString();
-    }
 }

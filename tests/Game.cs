@@ -80,6 +80,18 @@ public static class Game
         Assert.True(UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500));
     }
 
+    // What the game logs while `act` runs.
+    public static string Logged(Action act)
+    {
+        TextWriter was = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { act(); }
+        finally { Console.SetOut(was); }
+        was.Write(log.ToString());
+        return log.ToString();
+    }
+
     // Typed lines, as the Player reads them.
     public static void Do(params string[] lines)
     {

@@ -22,7 +22,9 @@ public class StartTests
     public void C3_NewCampaignReachesTheWorldMapWithFourHeroes()
     {
         if (Isolated.Run()) return;
-        Game.NewCampaign();
+        string log = Game.Logged(() => Game.NewCampaign());
+        Assert.DoesNotContain("Exception", log);
+        Assert.Single(log.Split('\n'), l => l.StartsWith("QuestEngine:"));   // the realm and the scripts load once
         Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
         Assert.Equal(4, GuildManager.Instance.GetRoster().Count);

@@ -69,7 +69,7 @@ public class TownTests
 
         // robbing it all, the company is seen (unseen, it takes its loot and leaves: it comes back and tries again);
         // the party is picked and stands, the town's hired blades take the grid under the hidden hub
-        string log = Fight.Logged(() =>
+        string log = Game.Logged(() =>
         {
             for (int i = 0; i < 10 && Program.FindActive("PrepareForDungeonScreen(Clone)") == null; i++)
             {
