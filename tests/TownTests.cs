@@ -252,4 +252,16 @@ public class TownTests
         Click<PerkScreenItem>(p => p.Perk.Type == PerkUpgradeType.Tents);
         Assert.Equal((2, 12), (upgrades.RenownLevel, GuildManager.Instance.MaxRosterSize));
     }
+
+    [Fact]
+    public void G8_DraftHorseRaisesTheStashsRoomAndWarehouseTheMerchantsLevel()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(true);
+        Do("giveRenown 100", "/click Button1", "/click Draft Horse", "/click Apply", "/key Escape", "/key G", "/click Storage");
+        Assert.Equal("Total (0/45)", Game.Text("StorageScreen(Clone)/FilterName"));
+
+        Do("/key Escape", "/key Escape", "giveRenown 125", "/click Button1", "/click Warehouse", "/click Apply");
+        Assert.Equal((0, 45), (GuildManager.Instance.Upgrades.GetMerchantUnlockLevel(), GuildManager.Instance.GetStashSize()));
+    }
 }
