@@ -167,6 +167,21 @@ public class CoreMenuTests
     }
 
     [Fact]
+    public void C5_QuittingToTheTitleLogsNoException()
+    {
+        if (Isolated.Run()) return;
+        Game.BootToMainMenu();
+        NewCampaign();
+        string log = Game.Logged(() =>
+        {
+            Game.Do("/key Escape", "/click OptionsMenu(Clone)/Quit", "/click 退出至主菜单");
+            Assert.True(UnityHost.RunUntil(() => Active("Mainmenu"), 1500));
+            UnityHost.Run(50);
+        });
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
     public void C6_SettingsAreAppliedSavedAndReadOnTheNextStart()
     {
         if (Isolated.Run()) return;

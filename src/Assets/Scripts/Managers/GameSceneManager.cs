@@ -169,9 +169,9 @@ public class GameSceneManager : MonoBehaviour
 
         Debug.Log("Load Scene " + sceneName);
         SceneManager.LoadScene(sceneName);
+        CurrentWorldState = newState;   // the new scene's first frame (its FixedUpdate) already runs in the new state
         yield return null;
 
-        CurrentWorldState = newState;
         if (toMainMenu)
         {
             StateManager.Instance.InitializeState();
