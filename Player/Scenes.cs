@@ -47,6 +47,7 @@ namespace IronOath.Start
             prefabs.LoadingScreenAlpha = loading;
             prefabs.Global = Prefab(Prefabs.Global);
             prefabs.UiBlocker = Prefab(CombatHudPrefabs.UiBlocker);
+            prefabs.Feedback = FeedbackForm(canvas.transform);
             CombatHudPrefabs.Blood(prefabs);
 
             Go("FModSounds", root.transform).AddComponent<FModSounds>();
@@ -74,6 +75,32 @@ namespace IronOath.Start
             b.LoadingScreen = Group(boot.transform, "LoadingScreen");
             MainCamera();
             boot.SetActive(true);
+        }
+
+        /// <summary>GlobalPrefabs.Feedback: the EasyFeedback form the pause menu's Report Bug shows, hidden till then: a
+        /// summary and a details field, Submit (sends the two to FeedbackForm.Submit) and Cancel (Hide).</summary>
+        static EasyFeedback.FeedbackForm FeedbackForm(Transform canvas)
+        {
+            GameObject g = Go("FeedbackForm", canvas);
+            g.SetActive(false);
+            var form = g.AddComponent<EasyFeedback.FeedbackForm>();
+            Tmp(g.transform, "Title", "Report a Bug");
+            InputField summary = Field(g.transform, "Summary"), details = Field(g.transform, "Details");
+            GameObject submit = Go("Submit", g.transform);
+            submit.AddComponent<Image>();
+            submit.AddComponent<Button>().onClick.AddListener(() => form.Submit(summary.text, details.text));
+            Tmp(submit.transform, "Label", "Submit");
+            Tmp(Button(g.transform, "Cancel", form, nameof(form.Hide)).transform, "Label", "Cancel");
+            return form;
+        }
+
+        static InputField Field(Transform parent, string name)
+        {
+            GameObject g = Go(name, parent);
+            g.AddComponent<Image>();
+            InputField field = g.AddComponent<InputField>();
+            field.textComponent = Text(g.transform, "Text");
+            return field;
         }
 
         /// <summary>The title menu ("Mainmenu" under the Canvas), its buttons wired to MainMenu's handlers.</summary>

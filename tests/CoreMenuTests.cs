@@ -153,17 +153,17 @@ public class CoreMenuTests
         Assert.True(Active("OptionsScreen(Clone)"));
         Game.Do("/click OptionsScreen(Clone)/Close");
 
-        Game.Do("/click ReportBug");
-        try
-        {
-            Assert.True(FeedbackForm.IS_VISIBLE);
-            UnityHost.Run(2);
-            Assert.False(Active("OptionsMenu(Clone)"));
-        }
-        finally { GlobalPrefabs.Instance.Feedback.Hide(); }
-
-        Game.Do("/key Escape", "/click OptionsMenu(Clone)/Quit", "/click 退出至主菜单");
-        Assert.True(UnityHost.RunUntil(() => Active("Mainmenu"), 1500));
+        // the bug report: while it shows, the game takes no key; submitted (logged) or cancelled, input comes back
+        Game.Do("/click ReportBug", "/wait 2", "/key Escape");
+        Assert.True(Active("FeedbackForm"));
+        Assert.False(Active("OptionsMenu(Clone)"));
+        string log = Game.Logged(() => Game.Do("/type Summary Stash full", "/type Details After a raid", "/click Submit"));
+        Assert.Contains("Feedback report (not sent): Stash full\nAfter a raid", log);
+        Game.Do("/key Escape");
+        Assert.True(Active("OptionsMenu(Clone)"));
+        Game.Do("/click ReportBug", "/click FeedbackForm/Cancel", "/wait 2", "/key Escape");
+        Assert.False(FeedbackForm.IS_VISIBLE);
+        Assert.True(Active("OptionsMenu(Clone)"));
     }
 
     [Fact]
