@@ -61,6 +61,7 @@ namespace IronOath.Start
             foreach (string f in new[] { "Name", "ExtraInfo", "Availability" })
                 Set(c, f, Tmp(g.transform, f));
             g.transform.Find("ExtraInfo").gameObject.AddComponent<UiElementWithTooltip>();   // the class's name on hover
+            g.transform.Find("Availability").gameObject.AddComponent<LinkText>();   // the injuries' icons, hovered
             Set(c, "XpMeter", Meter(g.transform, "Xp"));
             Set(c, "Portrait", Portrait(g.transform));
             Set(c, "DetailsButton", Go("Details", g.transform, true).AddComponent<UiElementWithTooltip>());

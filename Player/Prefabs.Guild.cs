@@ -457,6 +457,8 @@ namespace IronOath.Start
             foreach (string f in new[] { "Name", "ExtraInfo", "Available", "Injuries", "CostAndLoyalty", "ClassIcon" })
                 Set(card, f, Tmp(g.transform, f));
             card.transform.Find("CostAndLoyalty").gameObject.AddComponent<UiElementWithTooltip>();
+            card.transform.Find("Available").gameObject.AddComponent<LinkText>();   // the injuries' icons, hovered
+            Set(card, "InjuriesLinkText", card.transform.Find("Injuries").gameObject.AddComponent<LinkText>());
             Set(card, "XpMeter", Meter(g.transform, "XpMeter"));
             Set(card, "Portrait", Portrait(g.transform));
             Set(card, "LevelUpIcon", Image(g.transform, "LevelUpIcon").gameObject.AddComponent<PlayerStatsUiLevelUpIcon>());

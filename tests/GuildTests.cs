@@ -44,6 +44,28 @@ public class GuildTests
     }
 
     [Fact]
+    public void G1_AnInjuredMembersCardShowsItsInjuryOnTheRosterAndThePartyScreen()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(true);
+        Game.Do("applyInjury");
+        BaseClass hurt = GM.GetRoster().Single(c => c.GetInjuries().Count > 0);
+        string label = hurt.GetInjuries()[0].InjuryLabel;
+        string log = Game.Logged(() => Game.Do("/key G"));
+        Assert.Equal(4, Game.Texts("RosterCard(Clone)/Name").Count);
+        var card = Object.FindObjectsOfType<GuildMemberRosterCard>().Single(c => c.Character == hurt).transform.Find("Available");
+        Assert.Contains("Injury\">", card.GetComponent<TMPro.TextMeshProUGUI>().text);   // its icon, hovered: the injury
+        Assert.Contains(label, card.GetComponent<LinkText>().OverrideLinkedText.Single());
+
+        log += Game.Logged(() => Game.Do("/key Escape", "startBattle Undead", "/wait 20"));
+        Assert.Equal(4, Game.Texts("PartySelectCard(Clone)/Name").Count);
+        var item = Object.FindObjectsOfType<PartySelectCompactListItem>().Single(c => c.Character == hurt).transform.Find("Availability");
+        Assert.Contains("Injury\">", item.GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Contains(label, item.GetComponent<LinkText>().OverrideLinkedText.Single());
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
     public void G2_GearIsEquippedFromTheStashBreaksIsUnequippedRepairedWithMaterialsAndDiscarded()
     {
         if (Isolated.Run()) return;
