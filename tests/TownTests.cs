@@ -218,7 +218,11 @@ public class TownTests
         Do("/click RosterHistory");
         Assert.Equal(4, UnityHost.ScreenTexts().Count(t => t.path.EndsWith("MemberHistoryScreen(Clone)/Members/Viewport/Content/Member(Clone)/Name")));
 
-        Do("/click Reputation", "/click Cities");
+        // its hints, the locate-on-map key's among them, with no exception
+        Assert.DoesNotContain("Exception", Game.Logged(() => Do("/click Reputation")));
+        Assert.Equal(new[] { "Navigate", "Locate On Map", "Sort", "Close" }, Game.Texts("HintBar/UiHint(Clone)/Text"));
+        Assert.Equal("H", Game.Texts("HintBar/UiHint(Clone)/Key")[1]);
+        Do("/click Cities");
         var names = UnityHost.ScreenTexts().Where(t => t.path.EndsWith("Reputation(Clone)/Name")).Select(t => t.text).ToList();
         Assert.Equal(RealmSimManager.Instance.GetCities().Count(), names.Count);
         Assert.Equal("Andilon", names[0]);   // the citizens of Andilon think best of the company

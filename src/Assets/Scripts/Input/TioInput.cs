@@ -105,7 +105,7 @@ public partial class @TioInput
                 {""name"": """", ""path"": ""<Mouse>/scroll"", ""groups"": ""Keyboard"", ""action"": ""ScrollWheel"", ""isComposite"": false, ""isPartOfComposite"": false},
                 {""name"": """", ""path"": ""<Mouse>/scroll/y"", ""groups"": ""Keyboard"", ""action"": ""ScrollListVert"", ""isComposite"": false, ""isPartOfComposite"": false},
                 {""name"": """", ""path"": ""<Keyboard>/shift"", ""groups"": ""Keyboard"", ""action"": ""AugmentButton"", ""isComposite"": false, ""isPartOfComposite"": false},
-                {""name"": """", ""path"": ""<Keyboard>/alt"", ""groups"": ""Keyboard"", ""action"": ""Details Button"", ""isComposite"": false, ""isPartOfComposite"": false},
+                {""name"": """", ""path"": ""<Keyboard>/h"", ""groups"": ""Keyboard"", ""action"": ""Details Button"", ""isComposite"": false, ""isPartOfComposite"": false},
                 {""name"": """", ""path"": ""<Keyboard>/ctrl"", ""groups"": ""Keyboard"", ""action"": ""Draw Movement Path"", ""isComposite"": false, ""isPartOfComposite"": false},
                 {""name"": """", ""path"": ""<Keyboard>/q"", ""groups"": ""Keyboard"", ""action"": ""HotbarLeft"", ""isComposite"": false, ""isPartOfComposite"": false},
                 {""name"": """", ""path"": ""<Keyboard>/e"", ""groups"": ""Keyboard"", ""action"": ""HotbarRight"", ""isComposite"": false, ""isPartOfComposite"": false},
