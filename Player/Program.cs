@@ -7,6 +7,7 @@
 //                                  a path is matched at its end, e.g. /click CreditsContainer/Close; name#n is
 //                                  the n-th active one in tree order, e.g. /click MapTileNormal(Clone)#2; with no
 //                                  object so named, the one showing that text, e.g. /click New Save (a popup button)
+//   /hover <name or path>          move the pointer onto that object (found as for /click) and leave it there
 //   /key <Key>                     press a key for one frame (Space, Return, Escape, BackQuote, A, 1, ...)
 //   /type <name or path> <text>    put text in the input field on (or under) that object
 //   /wait [frames]                 run that many frames (default 50, one second of game time)
@@ -107,6 +108,11 @@ namespace IronOath.Start
                     if (go == null) Console.WriteLine("no active object " + rest);
                     else if (!UnityHost.Click(go)) Console.WriteLine(rest + " takes no click");
                     break;
+                case "hover":
+                    GameObject over = FindActive(rest) ?? FindByText(rest);
+                    if (over == null) Console.WriteLine("no active object " + rest);
+                    else UnityHost.Hover(over);
+                    break;
                 case "key":
                     UnityHost.PressKey(rest);
                     break;
@@ -126,7 +132,7 @@ namespace IronOath.Start
                     Application.Quit();
                     break;
                 default:
-                    Console.WriteLine("unknown host command /" + cmd + " (/click /key /type /wait /waitfor /screen /quit)");
+                    Console.WriteLine("unknown host command /" + cmd + " (/click /hover /key /type /wait /waitfor /screen /quit)");
                     return;
             }
             UnityHost.Step();

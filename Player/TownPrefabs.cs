@@ -241,6 +241,8 @@ namespace IronOath.Start
         static GameObject BuildBountyView()
         {
             GameObject g = TownScreen<BountyView>("BountyView", "CloseButtonX");
+            foreach (string f in new[] { "Difficulty", "Details", "Description", "ObjectivesLabel", "Objectives", "Rewards" })
+                Set(g.GetComponent<BountyView>(), f, Tmp(g.transform, f));   // the notice under the pointer
             GameObject notice = Go("BountyNotice", null, true);
             Component n = notice.AddComponent(typeof(GuildManager).Assembly.GetType("BountyNotice", true));
             GameObject poster = Go("Poster", notice.transform, true);

@@ -173,7 +173,11 @@ public class TownTests
         if (Isolated.Run()) return;
         Game.NewCampaign(true);
         EnterTown("haestenhold");
-        Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");
+        Do("/click Bounty", "/hover BountyNotice(Clone)");   // the notice under the pointer: its item and count, its reward
+        BountyQuest notice = GuildManager.Instance.GetCurrentCity().BountyBoardNotices.Single();
+        Assert.Equal($"Bring {notice.GoalAmount} furs to the tanner", Game.Text("BountyView(Clone)/Objectives"));
+        Assert.Equal("80  20", Game.Text("BountyView(Clone)/Rewards"));
+        Do("/click BountyNotice(Clone)", "/click CloseButtonX");
         CachedBounty bounty = Assert.Single(GuildManager.Instance.ActiveBounties);
         Assert.Empty(GuildManager.Instance.GetCurrentCity().BountyBoardNotices);
         Assert.Equal("tio_furs", bounty.Bounty.BountyItem);

@@ -17,7 +17,12 @@ namespace UnityEngine
         /// down, up and click go to the first object from `go` up its parents that handles each (Button runs onClick,
         /// Toggle flips isOn, EventTrigger and the game's own handlers run). Nothing happens to an inactive object or
         /// one under a CanvasGroup that blocks no raycasts. Returns whether any handler was called.</summary>
-        public static bool Click(GameObject go)
+        public static bool Click(GameObject go) => Click(go, true);
+
+        /// <summary>The pointer moves onto `go` and stays there, as before a click, with no button pressed.</summary>
+        public static bool Hover(GameObject go) => Click(go, false);
+
+        static bool Click(GameObject go, bool press)
         {
             if (go == null || !go.activeInHierarchy || !ReachesPointer(go)) return false;
             var data = new PointerEventData(EventSystem.current)
@@ -33,6 +38,7 @@ namespace UnityEngine
                 hovered = go;
                 any |= Send<IPointerEnterHandler>(go, data, (h, d) => h.OnPointerEnter(d));
             }
+            if (!press) return any;
             any |= Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
             any |= Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d));
             any |= Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d));
