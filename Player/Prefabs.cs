@@ -328,7 +328,8 @@ namespace IronOath.Start
                 foreach (string name in list.Value) Set(s, name, Selector(content, name));
                 Button(t, list.Key + "Tab", s, "On" + list.Key + "Tab");
             }
-            Text status = Text(t.Find("ControlsContentList"), "RebindStatus");
+            s.RebindPanel = Go("RebindPanel", t, true);
+            Text status = Text(s.RebindPanel.transform, "RebindStatus");   // the prompt, shown while a key is awaited
             // the Controls tab: a row per action of the game's input actions, showing the action; a click rebinds its
             // first binding (the keyboard's)
             foreach (UnityEngine.InputSystem.InputAction action in new TioInput().asset)
@@ -341,7 +342,6 @@ namespace IronOath.Start
                 Set(rebind, "StatusText", status);
             }
             foreach (string name in new[] { "Apply", "Reset", "Close" }) Button(t, name, s, "On" + name);
-            s.RebindPanel = Go("RebindPanel", t, true);
             return g;
         }
 

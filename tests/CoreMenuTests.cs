@@ -200,7 +200,7 @@ public class CoreMenuTests
             var rows = UnityHost.ScreenTexts().Where(t => t.path.Contains("ControlsContentList/") && t.path.EndsWith("/Label"));
             Assert.Equal(TioInputManager.InputActions.asset.Select(a => a.name), rows.Select(t => t.text));
             Game.Do("/click OpenMenu");   // the menu's row, then the new key
-            Assert.True(Active("RebindPanel"));
+            Assert.Equal("Press a Button", Game.Text("RebindPanel/RebindStatus"));
             Game.Do("/key P");
             Assert.False(Active("RebindPanel"));
             Assert.Equal("<Keyboard>/p", TioInputManager.InputActions.asset.FindAction("OpenMenu").bindings[0].effectivePath);
