@@ -4,6 +4,7 @@
 // InTownHubScreen (CityViewerController.InsideTownHubScreenPrefab) with the tavern, infirmary, merchant and bounty board,
 // and the town's stage for a raid's fight (TownStage).
 using System;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -25,7 +26,7 @@ namespace IronOath.Start
             UnityHost.RegisterPrefab(InTownHub, BuildInTownHub);
             UnityHost.RegisterPrefab(Merchant, () =>
             {
-                GameObject g = TownScreen<MerchantScreen>("MerchantScreen", "OnClose", "OnRepairAll");
+                GameObject g = TownScreen<MerchantScreen>("MerchantScreen", "OnClose", "OnRepairAll:Repair All");
                 Set(g.GetComponent<MerchantScreen>(), "MerchantCompareListItemPrefab", Row<RosterMarketCompareListItem>("Member"));
                 // a ware or stash item, and the description shown while the pointer is over it
                 GameObject item = Row<InvItemGraphic>("Item");
@@ -36,7 +37,13 @@ namespace IronOath.Start
                 Set(g.GetComponent<MerchantScreen>(), "ListItemPrefab", item);
                 return g;
             });
-            UnityHost.RegisterPrefab(Inn, () => Prefabs.Recruits(TownScreen<TownInnScreen>("TownInnScreen", "OnClose", "OnRest", "OnBuyRound", "OnRecruitNewMember")));
+            UnityHost.RegisterPrefab(Inn, () =>   // the inn: its Awake fills its buttons' labels
+            {
+                GameObject g = TownScreen<TownInnScreen>("TownInnScreen", "OnClose", "OnRest", "OnBuyRound", "OnRecruitNewMember");
+                foreach ((string f, string b) in new[] { ("RestText", "Rest"), ("BuyRoundText", "BuyRound"), ("RecruitText", "RecruitNewMember") })
+                    Set(g.GetComponent<TownInnScreen>(), f, g.transform.Find(b + "/Text").GetComponent<TextMeshProUGUI>());
+                return Prefabs.Recruits(g);
+            });
             UnityHost.RegisterPrefab(Infirmary, BuildInfirmary);
             UnityHost.RegisterPrefab(Bounty, BuildBountyView);
             UnityHost.RegisterPrefab("Prefabs/UI/TextInteraction/AdvisorMessage.prefab", BuildAdvisorMessage);
@@ -48,7 +55,8 @@ namespace IronOath.Start
             });
         }
 
-        /// <summary>A screen: its component on a UI object and a button per handler, named after it without "On".</summary>
+        /// <summary>A screen: its component on a UI object and a button per handler, named after it without "On" and
+        /// labelled so, or with the words after a colon ("OnRepairAll:Repair All").</summary>
         static GameObject TownScreen<T>(string name, params string[] handlers) where T : MonoBehaviour
         {
             GameObject g = Go(name, null, true);
@@ -57,7 +65,8 @@ namespace IronOath.Start
                 if (f.FieldType == typeof(TioScrollRect)) f.SetValue(s, List(g.transform, f.Name));
                 // the merchant's, innkeeper's and physician's line sits in a speech bubble the screen shows and hides
                 else if (f.Name == "DialogueText") f.SetValue(s, Tmp(Go("DialogueBubble", g.transform, true).transform, f.Name));
-            foreach (string h in handlers) Labelled(g.transform, h.StartsWith("On") ? h.Substring(2) : h, s, h);
+            foreach (string[] h in handlers.Select(h => h.Split(':')))
+                Labelled(g.transform, h[0].StartsWith("On") ? h[0].Substring(2) : h[0], s, h[0], h.Length > 1 ? h[1] : null);
             return g;
         }
 
@@ -109,10 +118,10 @@ namespace IronOath.Start
         }
 
         // a button with its label text, as the code reads it with GetComponentInChildren<TextMeshProUGUI>()
-        static Button Labelled(Transform parent, string name, UnityEngine.Object target, string method)
+        static Button Labelled(Transform parent, string name, UnityEngine.Object target, string method, string label = null)
         {
             Button b = Button(parent, name, target, method);
-            Tmp(b.transform, "Text", name);
+            Tmp(b.transform, "Text", label ?? name);
             return b;
         }
 
@@ -120,7 +129,7 @@ namespace IronOath.Start
         {
             GameObject g = Go("TownHubScreen", null, true);
             TownHubScreen s = Widgets(g.AddComponent<TownHubScreen>());
-            s.EnterCityButton = Labelled(g.transform, "EnterCity", s, nameof(TownHubScreen.OnEnterCityButtonClicked));
+            s.EnterCityButton = Labelled(g.transform, "EnterCity", s, nameof(TownHubScreen.OnEnterCityButtonClicked), "Enter City");
             s.CloseButton = Labelled(g.transform, "Close", s, nameof(TownHubScreen.OnClosePressed));
             s.PortButton = Labelled(g.transform, "Port", s, nameof(TownHubScreen.OnPortButtonClicked));
             s.DetailsButton = Labelled(g.transform, "Details", s, nameof(TownHubScreen.OnHistoryButton));
@@ -225,7 +234,7 @@ namespace IronOath.Start
         /// <summary>The infirmary: the injured members (a click admits one, for a fee), the beds, the patient's card.</summary>
         static GameObject BuildInfirmary()
         {
-            GameObject g = TownScreen<InfirmaryScreen>("InfirmaryScreen", "OnClose", "ClosePatientPop");
+            GameObject g = TownScreen<InfirmaryScreen>("InfirmaryScreen", "OnClose", "ClosePatientPop:Cancel");
             GameObject patient = Go("Patient", null, true);
             InfirmaryPatientListItem item = patient.AddComponent<InfirmaryPatientListItem>();
             Go("BG", patient.transform, true);
@@ -240,7 +249,7 @@ namespace IronOath.Start
         /// <summary>The bounty board and its notice: a poster (with its hover highlight) taken by a click.</summary>
         static GameObject BuildBountyView()
         {
-            GameObject g = TownScreen<BountyView>("BountyView", "CloseButtonX");
+            GameObject g = TownScreen<BountyView>("BountyView", "CloseButtonX:Close");
             foreach (string f in new[] { "Difficulty", "Details", "Description", "ObjectivesLabel", "Objectives", "Rewards" })
                 Set(g.GetComponent<BountyView>(), f, Tmp(g.transform, f));   // the notice under the pointer
             GameObject notice = Go("BountyNotice", null, true);

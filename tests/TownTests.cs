@@ -159,6 +159,8 @@ public class TownTests
 
         // a night at the inn for the tired company: the days pass and the fee is paid
         Do("/click Close", "giveFatigue", "/click Tavern", "/click TextChoice1", "/click Rest");
+        Assert.Equal(new[] { "Buy A Round", "Recruit" },   // the inn's buttons, as its Awake labels them
+            new[] { "BuyRound", "RecruitNewMember" }.Select(b => Game.Text(b + "/Text")));
         float day = WorldInfo.Instance.TotalDaysPlayed;
         gold = GuildManager.Instance.Gold;
         ClickPopupButton("Confirm");
