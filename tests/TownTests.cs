@@ -159,6 +159,8 @@ public class TownTests
 
         // a night at the inn for the tired company: the days pass and the fee is paid
         Do("/click Close", "giveFatigue", "/click Tavern", "/click TextChoice1", "/click Rest");
+        Assert.Equal(new[] { "Buy A Round", "Recruit" },   // the inn's buttons, as its Awake labels them
+            new[] { "BuyRound", "RecruitNewMember" }.Select(b => Game.Text(b + "/Text")));
         float day = WorldInfo.Instance.TotalDaysPlayed;
         gold = GuildManager.Instance.Gold;
         ClickPopupButton("Confirm");
@@ -173,7 +175,11 @@ public class TownTests
         if (Isolated.Run()) return;
         Game.NewCampaign(true);
         EnterTown("haestenhold");
-        Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");
+        Do("/click Bounty", "/hover BountyNotice(Clone)");   // the notice under the pointer: its item and count, its reward
+        BountyQuest notice = GuildManager.Instance.GetCurrentCity().BountyBoardNotices.Single();
+        Assert.Equal($"Bring {notice.GoalAmount} furs to the tanner", Game.Text("BountyView(Clone)/Objectives"));
+        Assert.Equal("80  20", Game.Text("BountyView(Clone)/Rewards"));
+        Do("/click BountyNotice(Clone)", "/click CloseButtonX");
         CachedBounty bounty = Assert.Single(GuildManager.Instance.ActiveBounties);
         Assert.Empty(GuildManager.Instance.GetCurrentCity().BountyBoardNotices);
         Assert.Equal("tio_furs", bounty.Bounty.BountyItem);
@@ -218,7 +224,11 @@ public class TownTests
         Do("/click RosterHistory");
         Assert.Equal(4, UnityHost.ScreenTexts().Count(t => t.path.EndsWith("MemberHistoryScreen(Clone)/Members/Viewport/Content/Member(Clone)/Name")));
 
-        Do("/click Reputation", "/click Cities");
+        // its hints, the locate-on-map key's among them, with no exception
+        Assert.DoesNotContain("Exception", Game.Logged(() => Do("/click Reputation")));
+        Assert.Equal(new[] { "Navigate", "Locate On Map", "Sort", "Close" }, Game.Texts("HintBar/UiHint(Clone)/Text"));
+        Assert.Equal("H", Game.Texts("HintBar/UiHint(Clone)/Key")[1]);
+        Do("/click Cities");
         var names = UnityHost.ScreenTexts().Where(t => t.path.EndsWith("Reputation(Clone)/Name")).Select(t => t.text).ToList();
         Assert.Equal(RealmSimManager.Instance.GetCities().Count(), names.Count);
         Assert.Equal("Andilon", names[0]);   // the citizens of Andilon think best of the company
