@@ -150,6 +150,34 @@ public class RealmTests
     }
 
     [Fact]
+    public void W4_G5_AHouseFoundedAtTheYearsEndLeavesEveryHouseItsMonthAndYear()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign();
+        while (World.CurrentMonth != WorldInfo.MONTHS_IN_YEAR || World.CurrentDay != WorldInfo.DAYS_IN_MONTH) { Realm.SimulateDay(); UnityHost.Step(); }
+        var houses = SimHouseDataManager.Instance.Houses.Values.ToList();
+        foreach (SimRulingHouse h in houses) h.GuildReputation.SetReputation(-10);   // a month's end takes each back a point
+        CityDetails terham = Realm.GetCityDetails("terham");
+        SimRulingHouse andil = terham.Ruler;
+        string log = Game.Logged(() =>
+        {
+            Realm.SimulateDay();   // the new year: its and the month's ends go over the houses a frame each
+            UnityHost.Step();
+            // Terham rises with its troops away: the revolt wins the next day, and founds a house in those frames
+            terham.ChangeCityStatus(CityStatus.REVOLTING, 99999);
+            terham.GetMilitaryUnits(1f);
+            Realm.SimulateDay();
+            UnityHost.Run(30);
+        });
+        Assert.NotEqual(andil, terham.Ruler);
+        Assert.DoesNotContain("Collection was modified", log);
+        Assert.All(houses, h => Assert.Equal(-9, h.GuildReputation.Reputation));
+        // the year's end posts a bounty for every ruling house that thinks nothing of the company, the new one too
+        Assert.All(SimHouseDataManager.Instance.Houses.Values.Where(h => h.Seat != null),
+            h => Assert.Contains(Realm.BountiesManager.Bounties, b => b.BountyCreator == h.HouseNameDisplay));
+    }
+
+    [Fact]
     public void W6_TheScourgeAttacksACityAndEnds()
     {
         if (Isolated.Run()) return;

@@ -56,10 +56,24 @@ public class SimHouseDataManager
     /// The houses by id. A save names a house before its own data comes (the company's quests and council and the
     /// cities, read first, name houses made during play): while a save is read, a house so named is made on the spot, with its opinion of
     /// every other house, and LoadData fills in its data.
+    /// Values go over the houses in the order they came, one by one: the month's and the year's end go over them a
+    /// frame each, and a house founded in those frames (a revolt's) is gone over in its turn.
     /// </summary>
     public class HouseTable : Dictionary<string, SimRulingHouse>
     {
         private readonly SimHouseDataManager mManager;
+        private readonly List<string> mIdsInOrder = new List<string>();
+
+        public new IEnumerable<SimRulingHouse> Values
+        {
+            get
+            {
+                for (int i = 0; i < mIdsInOrder.Count; i++)
+                {
+                    yield return base[mIdsInOrder[i]];
+                }
+            }
+        }
 
         public HouseTable(SimHouseDataManager manager)
         {
@@ -76,7 +90,14 @@ public class SimHouseDataManager
                 }
                 return base[id];
             }
-            set { base[id] = value; }
+            set
+            {
+                if (!ContainsKey(id))
+                {
+                    mIdsInOrder.Add(id);
+                }
+                base[id] = value;
+            }
         }
     }
 
