@@ -8,27 +8,35 @@ using Xunit;
 // contested city while it is fought, and its outcome once it is over.
 public class RealmBattleTests
 {
-    [Fact]
-    public void W4_ARealmBattleShowsItsLabelAndThenItsOutcome()
-    {
-        if (Isolated.Run()) return;
-        Game.NewCampaign();
-        RealmSimManager realm = RealmSimManager.Instance;
-        Assert.True(UnityHost.RunUntil(() => realm.WorldFinishedLoading && WorldInfo.Instance.WorldMap.WorldMapIsLoaded, 500));
+    static RealmSimManager realm => RealmSimManager.Instance;
 
-        // the Northern Hold's king presses a claim on Terham, as a house does once wars are allowed (one to four
-        // years in); after the war's build-up its first battle is fought there
+    // On a new campaign's world map the Northern Hold's king presses a claim on Terham, as a house does once wars
+    // are allowed (one to four years in); the war's build-up runs to the eve of its first battle, fought there.
+    static WarObject WarOnTerham()
+    {
+        Game.NewCampaign();
+        Assert.True(UnityHost.RunUntil(() => realm.WorldFinishedLoading && WorldInfo.Instance.WorldMap.WorldMapIsLoaded, 500));
         CityDetails terham = realm.GetCityDetails("terham");
         SimRulingHouse attacker = realm.GetCityDetails("haestenhold").Ruler;
         var claim = new SimClaimToLand { ClaimedArea = terham, PersonWithClaim = attacker.PersonInCharge.UniqueId, ClaimType = ClaimToLandType.DYNASTIC };
         attacker.PersonInCharge.Claims.Add(claim);
         attacker.StartAWar(new List<SimClaimToLand> { claim }, terham.Ruler.Faction.Liege);
         WarObject war = Assert.Single(realm.ActiveWars);
-        for (int i = 0; i < 30 && war.Battles.Count == 0; i++)
+        while (WorldInfo.Instance.CurrentDaySinceStartOfTime + 1 < war.NextBattleDay)
         {
             realm.SimulateDay();
             UnityHost.Step();
         }
+        return war;
+    }
+
+    [Fact]
+    public void W4_ARealmBattleShowsItsLabelAndThenItsOutcome()
+    {
+        if (Isolated.Run()) return;
+        WarObject war = WarOnTerham();
+        realm.SimulateDay();
+        UnityHost.Step();
         BattleObject battle = Assert.Single(war.Battles);
         UnityHost.Run(5);
         Assert.Equal("Battle For Terham", Game.Text("UiTop/BattleOverheadText(Clone)/Text"));
@@ -47,5 +55,21 @@ public class RealmBattleTests
         string fighters = Game.Text("BattleOverheadText(Clone)/Frame/Fighters");
         Assert.StartsWith("House Haest", fighters);
         Assert.EndsWith("House Andil", fighters);
+    }
+
+    [Fact]
+    public void W4_ABattleOverTheDayAfterItStartsShowsItsOutcome()
+    {
+        if (Isolated.Run()) return;
+        WarObject war = WarOnTerham();
+        // the attacker's troops are away (its cities' garrisons gone) when its first battle starts: the next day,
+        // come before the battle's next frame as on the road a day a frame, it is over
+        foreach (CityDetails city in war.Attacker.Faction.GetCitiesInFaction()) city.GetMilitaryUnits(1f);
+        string log = Game.Logged(() => { realm.SimulateDay(); realm.SimulateDay(); UnityHost.Run(5); });
+        BattleObject battle = Assert.Single(war.Battles);
+        Assert.Equal(BattleResult.HOME_TEAM_WIN, battle.Result);
+        Assert.DoesNotContain("Exception", log);
+        Assert.True(UnityHost.Click(Program.FindActive("Battle(Clone)")));
+        Assert.Equal("House Andil won the battle and retained their claim over the city of Terham", Game.Text("BattleOverheadText(Clone)/Frame/BattleResults"));
     }
 }

@@ -186,6 +186,9 @@ public class WarObject
         battle.AwayTroops = Attacker.GetTroopsForWar();
         battle.LengthOfBattle = RealmSimManager.Instance.Variables.GetLengthOfBattles();
         Battles.Add(battle);
+        // its label over the city now, not at its next frame: a battle can end the next day (a side with no troops),
+        // which may come first (a day a frame on the road), and its end writes the outcome on the label
+        battle.RefreshOverheadTextAndGraphics();
 
         WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.AtWar, area);
         area.ReputationWithRulers.AddOpinionMod(OpinionModifierEnum.CityAtWar, true, true);
