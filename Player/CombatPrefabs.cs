@@ -57,12 +57,13 @@ namespace IronOath.Start
                 }
         }
 
-        /// <summary>The stage: its layout (DungeonTile) the size of the grid, and the spots the party and an event's
+        /// <summary>The stage: its layout's scene (DungeonTile, two below the stage's root, by which TioDungeons.HidePartyView
+        /// destroys the stage when the map comes back) the size of the grid, and the spots the party and an event's
         /// people stand on, left and right of the grid (CombatEngineTIO.PositionCellGrid puts the grid at -1071,-1717).</summary>
         static GameObject BuildStage()
         {
             GameObject g = Go("Stage");
-            DungeonTile tile = g.AddComponent<DungeonTile>();
+            DungeonTile tile = Go("Scene", Go("Layout", g.transform).transform).AddComponent<DungeonTile>();
             g.AddComponent<TioDungeonSceneTheme>().Layout.Scene = tile;
             GameObject tutorial = Go("Tutorial", g.transform);   // switched off: only the tutorial's stage runs one
             tutorial.SetActive(false);

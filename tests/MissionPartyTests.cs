@@ -127,4 +127,54 @@ public class MissionPartyTests
         Assert.Equal(GameState.PlayerControl, StateManager.Instance.CurrentGameState);
         Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
     }
+
+    // W10: ten bounties on the company in Haestenhold's kingdom (the inn's rumour event, its third choice; one chance in
+    // ten each that hunters wait in a dungeon there), then two members into the contract's dungeon, where the shrine is
+    // prayed at; the bounty hunters' event is on the room beside the entrance. The party walks in and gets the choices.
+    static BountyTile MeetTheBountyHunters()
+    {
+        NewCampaign();
+        for (int i = 0; i < 10; i++) Type("runEvent SE.Inn.Rumours", "/wait 300", "/click TextChoice2", "/wait 300");
+        TakeContractAndGoToItsSite();
+        Type("/click PartySelectCard(Clone)", "/click PartySelectCard(Clone)", "/click Continue", "/wait 10", "/click EnterDungeon");
+        Assert.True(UnityHost.RunUntil(() => SceneManager.GetActiveScene().name == "Dungeon", 500));
+        Type("/wait 300", "/click TextChoice0", "/wait 100");
+        BountyTile hunters = TioDungeons.Instance.MapManager.BountyEvent;
+        Assert.Equal("SE.BountyDungeon.Hunters", hunters.Event.EventName);
+        Assert.Same(hunters.Tile, Program.FindActive("MapTileNormal(Clone)#4").GetComponent<TioDungeonTile>().TileObject);
+        Type("/click MapTileNormal(Clone)#4");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("TextChoice1") != null, 1500));
+        Assert.Contains("ScriptedEventUi(Clone)/Content/Header: Bounty Hunters", Screen());
+        Assert.Equal("Pay them " + hunters.Event.Bounty.GetBribeAmount() + " to look the other way.", Game.Text("TextChoice0"));
+        Assert.Equal("Stand and fight.", Game.Text("TextChoice1"));
+        return hunters;
+    }
+
+    [Fact]
+    public void W10_BountyHuntersInADungeonTakeTheirBribeAndTheMapIsBack()
+    {
+        if (Isolated.Run()) return;
+        BountyTile hunters = MeetTheBountyHunters();
+        int gold = Gold, bribe = hunters.Event.Bounty.GetBribeAmount();
+        string log = Game.Logged(() => Type("/click TextChoice0", "/wait 300"));
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal(gold - bribe, Gold);
+        Assert.Null(Program.FindActive("ScriptedEventUi(Clone)"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<TioDungeonSceneTheme>());   // the room's stage is gone, the map back
+        Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
+    }
+
+    [Fact]
+    public void W10_BountyHuntersInADungeonFightTheParty()
+    {
+        if (Isolated.Run()) return;
+        MeetTheBountyHunters();
+        int gold = Gold;
+        string log = Game.Logged(() => Type("/click TextChoice1", "/wait 300"));
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal(GameState.Deployment, StateManager.Instance.CurrentGameState);
+        Assert.NotEmpty(CombatEngineTIO.Instance.GetEnemies());
+        Assert.All(Game.Texts("EnemyStats(Clone)/CharacterName"), n => Assert.StartsWith("Outlaw", n));
+        Assert.Equal(gold, Gold);
+    }
 }
