@@ -11,10 +11,11 @@ public class RealmBattleTests
     static RealmSimManager realm => RealmSimManager.Instance;
 
     // On a new campaign's world map the Northern Hold's king presses a claim on Terham, as a house does once wars
-    // are allowed (one to four years in); the war's build-up runs to the eve of its first battle, fought there.
+    // are allowed (one to four years in); the war's build-up runs to the eve of its first battle, fought there. F5
+    // passes a day (the debug console's day skip), a frame each.
     static WarObject WarOnTerham()
     {
-        Game.NewCampaign();
+        Game.NewCampaign(debugConsole: true);
         Assert.True(UnityHost.RunUntil(() => realm.WorldFinishedLoading && WorldInfo.Instance.WorldMap.WorldMapIsLoaded, 500));
         CityDetails terham = realm.GetCityDetails("terham");
         SimRulingHouse attacker = realm.GetCityDetails("haestenhold").Ruler;
@@ -22,11 +23,7 @@ public class RealmBattleTests
         attacker.PersonInCharge.Claims.Add(claim);
         attacker.StartAWar(new List<SimClaimToLand> { claim }, terham.Ruler.Faction.Liege);
         WarObject war = Assert.Single(realm.ActiveWars);
-        while (WorldInfo.Instance.CurrentDaySinceStartOfTime + 1 < war.NextBattleDay)
-        {
-            realm.SimulateDay();
-            UnityHost.Step();
-        }
+        while (WorldInfo.Instance.CurrentDaySinceStartOfTime + 1 < war.NextBattleDay) Game.Do("/key F5");
         return war;
     }
 
@@ -35,8 +32,7 @@ public class RealmBattleTests
     {
         if (Isolated.Run()) return;
         WarObject war = WarOnTerham();
-        realm.SimulateDay();
-        UnityHost.Step();
+        Game.Do("/key F5");
         BattleObject battle = Assert.Single(war.Battles);
         UnityHost.Run(5);
         Assert.Equal("Battle For Terham", Game.Text("UiTop/BattleOverheadText(Clone)/Text"));
@@ -62,10 +58,10 @@ public class RealmBattleTests
     {
         if (Isolated.Run()) return;
         WarObject war = WarOnTerham();
-        // the attacker's troops are away (its cities' garrisons gone) when its first battle starts: the next day,
-        // come before the battle's next frame as on the road a day a frame, it is over
+        // the attacker's troops are away (its cities' garrisons gone) when its first battle starts: it is over the next
+        // day, the next frame
         foreach (CityDetails city in war.Attacker.Faction.GetCitiesInFaction()) city.GetMilitaryUnits(1f);
-        string log = Game.Logged(() => { realm.SimulateDay(); realm.SimulateDay(); UnityHost.Run(5); });
+        string log = Game.Logged(() => Game.Do("/key F5", "/key F5", "/wait 5"));
         BattleObject battle = Assert.Single(war.Battles);
         Assert.Equal(BattleResult.HOME_TEAM_WIN, battle.Result);
         Assert.DoesNotContain("Exception", log);

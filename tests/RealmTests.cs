@@ -153,21 +153,20 @@ public class RealmTests
     public void W4_G5_AHouseFoundedAtTheYearsEndLeavesEveryHouseItsMonthAndYear()
     {
         if (Isolated.Run()) return;
-        NewCampaign();
-        while (World.CurrentMonth != WorldInfo.MONTHS_IN_YEAR || World.CurrentDay != WorldInfo.DAYS_IN_MONTH) { Realm.SimulateDay(); UnityHost.Step(); }
+        Game.NewCampaign(debugConsole: true);   // F5 passes a day (the debug console's day skip), a frame each
+        Assert.True(UnityHost.RunUntil(() => Realm.WorldFinishedLoading && World.WorldMap.WorldMapIsLoaded, 500));
+        while (World.CurrentMonth != WorldInfo.MONTHS_IN_YEAR || World.CurrentDay != WorldInfo.DAYS_IN_MONTH) Game.Do("/key F5");
         var houses = SimHouseDataManager.Instance.Houses.Values.ToList();
         foreach (SimRulingHouse h in houses) h.GuildReputation.SetReputation(-10);   // a month's end takes each back a point
         CityDetails terham = Realm.GetCityDetails("terham");
         SimRulingHouse andil = terham.Ruler;
         string log = Game.Logged(() =>
         {
-            Realm.SimulateDay();   // the new year: its and the month's ends go over the houses a frame each
-            UnityHost.Step();
+            Game.Do("/key F5");   // the new year: its and the month's ends go over the houses a frame each
             // Terham rises with its troops away: the revolt wins the next day, and founds a house in those frames
             terham.ChangeCityStatus(CityStatus.REVOLTING, 99999);
             terham.GetMilitaryUnits(1f);
-            Realm.SimulateDay();
-            UnityHost.Run(30);
+            Game.Do("/key F5", "/wait 30");
         });
         Assert.NotEqual(andil, terham.Ruler);
         Assert.DoesNotContain("Collection was modified", log);
