@@ -68,6 +68,7 @@ namespace IronOath.Start
         {
             GameObject g = Go("ShrineTextChoice", null, true);
             ShrineTextChoice c = g.AddComponent<ShrineTextChoice>();
+            c.IsSelectable = false;   // picked by its click (OnClicked), not highlighted in a scripted scene's panel
             Set(c, "mIndexText", Tmp(g.transform, "Index"));
             TMPro.TextMeshProUGUI text = g.AddComponent<TMPro.TextMeshProUGUI>();   // its text, clicked through LinkText
             Set(c, "mText", text);

@@ -48,7 +48,7 @@ public class ShrineTests
         Assert.Empty(PartyManager.Instance.ActiveShrineEffects);
 
         // the first option joins the party's shrine effects; the shrine is done and the map is back in control
-        Game.Do("/click TextChoice0", "/wait 100");
+        Assert.DoesNotContain("Exception", Game.Logged(() => Game.Do("/click TextChoice0", "/wait 100")));
         PartyManager.ShrineEffect effect = PartyManager.Instance.ActiveShrineEffects.Single();
         Assert.Equal(ShrineEffectEnum.PreventCampingAmbush, effect.effect);
         Assert.Equal("1", effect.value);
