@@ -58,4 +58,23 @@ public class BattleConsoleTests
         Assert.Contains("SoulConjurer", acted);
         Assert.Contains("DeathLord", Game.Texts("EnemyStats(Clone)/CharacterName"));
     }
+
+    // a boss event on a dungeon's floor (the prologue's outlaw chief, run by the console where the party stands): its
+    // boss encounter comes on the room's stage, where the party is brought up by the event, and the deployment follows
+    [Fact]
+    public void TheProloguesOutlawChiefBringsHisBossEncounterToTheDeployment()
+    {
+        if (Isolated.Run()) return;
+        Game.NewCampaign(debugConsole: true, skipPrologue: false);
+        Game.Do("/wait 200", "runEvent SE.PrologueOutlawChief");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("TextChoice0") != null, 1500));
+        string log = Game.Logged(() =>
+        {
+            Game.Do("/click TextChoice0");
+            UnityHost.RunUntil(() => StateManager.Instance.CurrentGameState == GameState.Deployment, 1500);
+        });
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal(GameState.Deployment, StateManager.Instance.CurrentGameState);
+        Assert.NotEmpty(CombatEngineTIO.Instance.GetEnemies());
+    }
 }
