@@ -25,7 +25,7 @@ namespace UnityEngine
         static readonly Assembly stubAsm = typeof(Engine).Assembly;
         const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal sealed class InvokeEntry { internal MonoBehaviour owner; internal string method; internal double due; }
+        internal sealed class InvokeEntry { internal Component owner; internal string method; internal double due; internal object clip; internal Action action; }
 
         // ---------------- lifecycle methods, cached per type ----------------
         internal sealed class Life
@@ -331,8 +331,12 @@ namespace UnityEngine
         }
 
         // ---------------- Invoke ----------------
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.timeD + time });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time, object clip = null) =>
+            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.timeD + time, clip = clip });
+
+        // a timed call of the stand-in's own (an Animator's looping clip starting over)
+        internal static void AddInvoke(Component owner, Action action, float time, object clip) =>
+            invokes.Add(new InvokeEntry { owner = owner, action = action, due = Time.timeD + time, clip = clip });
 
         internal static void RunInvokes()
         {
@@ -342,7 +346,8 @@ namespace UnityEngine
                 if (e.owner.destroyed) { invokes.Remove(e); continue; }
                 if (Time.timeD < e.due) continue;
                 invokes.Remove(e);
-                if (!CallByName(e.owner, e.method, null))
+                if (e.action != null) e.action();
+                else if (!CallByName(e.owner, e.method, null))
                     Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
             }
         }

@@ -1,6 +1,7 @@
 // Stand-ins for Unity's renderers, lights, particles, animators and audio sources: plain property holders
 // (nothing is drawn, animated or played). An Animator keeps its parameters and the state last played,
-// and a trigger runs the events of the clip it starts (methods called by name, as Unity's animation events are).
+// and a trigger runs the events of the clip it starts (methods called by name, as Unity's animation events are);
+// the entry state's clip plays when it is enabled, and a bool's clip can loop while the bool is on.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -100,28 +101,36 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        readonly HashSet<string> triggers = new HashSet<string>();
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();   // a copy starts with its own
+        [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         string state;
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => state = stateName;
         /// <summary>The events of the controller's clips, as the saved controller holds them (said by the start): the
         /// clip a trigger (or a bool switched on) starts calls a method by name on the object's scripts when it
-        /// reaches the event's time.</summary>
+        /// reaches the event's time. Events with no trigger are the entry state's clip, played when the Animator is
+        /// enabled.</summary>
         public List<AnimatorClipEvent> clipEvents = new List<AnimatorClipEvent>();
+        /// <summary>The clips that loop while the bool playing them stays on, by that bool, and their lengths: their
+        /// events come again each loop; the bool switched off leaves the clip, and its events not yet reached don't fire.</summary>
+        public Dictionary<string, float> loops = new Dictionary<string, float>();
         public void SetTrigger(string name)
         {
             triggers.Add(name);
             StartClip(name);
         }
+        void OnEnable() => StartClip(null);
         void StartClip(string name)
         {
+            object loop = name != null && loops.ContainsKey(name) ? (this, name) : null;
             foreach (AnimatorClipEvent e in clipEvents)
                 if (e.trigger == name)
                     foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
                         if (mb.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
-                            mb.Invoke(e.functionName, e.time);
+                            Engine.AddInvoke(mb, e.functionName, e.time, loop);
+            if (loop != null)
+                Engine.AddInvoke(this, () => { if (GetBool(name)) StartClip(name); }, loops[name], loop);
         }
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value)
@@ -129,6 +138,7 @@ namespace UnityEngine
             bool was = GetBool(name);
             parameters[name] = value;
             if (value && !was) StartClip(name);
+            if (!value && was && loops.ContainsKey(name)) Engine.invokes.RemoveAll(i => Equals(i.clip, (this, name)));
         }
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
