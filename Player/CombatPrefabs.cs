@@ -1,5 +1,6 @@
 // The combat stage prefabs (jobs B1 to B6): the stage a dungeon tile's fight is played on, as its saved Unity prefab
-// holds it. Its art is left out; the combat grid (the Dungeon scene's CellGrid) is moved onto it for each fight.
+// holds it. Its art is left out; the combat grid (the Dungeon scene's CellGrid) is moved onto it for each fight. And
+// the art the skills load, with the parts and the clip events their code reads.
 using UnityEngine;
 using static IronOath.Start.Build;
 
@@ -24,12 +25,40 @@ namespace IronOath.Start
                 Button(g.transform, "StartCombat", g.AddComponent<DeploymentPhaseUI>(), nameof(DeploymentPhaseUI.OnStartButton));
                 return g;
             });
-            // the Pyrolancer's Infernal Pillar: a burst of flame on each cell of its line, its art (first child) handed the skill
-            UnityHost.RegisterPrefab("Prefabs/Combat/CharacterAbilities/Pyrolancer/FloorExplosion/floorExplosion.prefab", () =>
+            // the art the class skills and the enemies' skills show (Loader.LoadAsset), each gone after its clip (a time
+            // in seconds) or kept (0) until the skill removes it; the skill hands the first child's AbilityArtPrefabBase
+            // itself, and the clip of an art that deals its own hit (a time > 0) calls its AdditionalDamageCallback
+            Art("Stormcaller/Arclightning/arcLightning", 1f);   // over each cell Arc Lightning strikes
+            Art("Stormcaller/Arclightning/arcLightningLine", 1f, 0f, "Diagonal", "Side");   // the arc between two: one of its lines shown
+            Art("Stormcaller/Cyclone/cycloneAnim", 2f);   // the whirlwind the Stormcaller rides
+            Art("Stormcaller/Conduit/conduit", 1f);
+            Art("Stormcaller/Rainfall/rainfall", 1f);
+            Art("Stormcaller/Tempest/tempest", 1f);
+            Art("Guardian/BlindingStrike/BlindingStrike", 1f, 0.1f);
+            Art("Guardian/CleansingLight/CleansingLight", 1f, 0.1f);
+            Art("Guardian/HolyBarrage/HolyBarrage", 1f, 0.1f);   // Rush of Light: a blow of light on each cell of its line
+            Art("Guardian/Safeguard/SafeguardGlyph", 0f);   // under the Guardian while he channels
+            Art("Pyrolancer/FloorExplosion/floorExplosion", 1f, 0.2f);   // Infernal Pillar: a burst of flame on each cell of its line
+            Art("Pyrolancer/Heatwave/Heatwave", 1f, 0f, "side", "down", "up");   // Crossfire: the wave toward one cell
+            Art("Pyrolancer/ReturnToCinder/ReturnToCinder", 0f);   // the trap's pentagram (its clip "Exit" when sprung)
+            Art("Pyrolancer/Pyromania/pyromaniaAnim", 1f);
+            Art("Pyrolancer/Pyromania/pyromaniaProcAnim", 1f);
+            Art("Valkyrie/Aegis/AegisShield", 1f);
+            Art("Valkyrie/ChampionsOrder/ChampionsOrder", 1f);
+            Art("Valkyrie/GuardianAngelWings/GuardianAngelShout", 1f);
+            Art("Valkyrie/GuardianAngelWings/GuardianAngelWings", 1f, 0.2f);
+            Art("Pugilist/LeapDust", 1f);
+            Art("Pugilist/DashTrace", 1f);
+            Art("Enemies/DeathLord/Attack1/WitherHitEffect", 1f);
+            UnityHost.RegisterPrefab("Prefabs/Combat/Objects/ArrowProjectile.prefab", () => Go("ArrowProjectile"));   // flown and removed by the shot
+            UnityHost.RegisterPrefab("Prefabs/Combat/Objects/NetProjectile.prefab", () => Go("NetProjectile"));   // Restraining Order's net, on the one caught
+            UnityHost.RegisterPrefab("Prefabs/Combat/GeneralEffects/IcePillar/IcePillarEffect.prefab", () => Go("IcePillarEffect"));   // Frostcall's shatter
+            // the frozen ground a Hoarwulf leaves (DireHoarwulf.AddSlowEffectToCell): it fades in, slows who steps on it
+            UnityHost.RegisterPrefab("Prefabs/Combat/GeneralEffects/FrozenTerrain.prefab", () =>
             {
-                GameObject g = Go("floorExplosion");
-                Go("Explosion", g.transform).AddComponent<AbilityArtPrefabBase>();
-                g.AddComponent<UiDestroyThis>().DestroyTime = 1f;
+                GameObject g = Go("FrozenTerrain");
+                g.AddComponent<SpriteRenderer>();
+                g.AddComponent(typeof(AvoidCell).Assembly.GetType("IceTerrainCell", true));
                 return g;
             });
             // a unit's health bar over its head, put under the canvas's HealthBarOverlays
@@ -40,6 +69,24 @@ namespace IronOath.Start
                 return g;
             });
         }
+
+        /// <summary>The path of an ability's art prefab.</summary>
+        public static string Effect(string name) => "Prefabs/Combat/CharacterAbilities/" + name + ".prefab";
+
+        /// <summary>An ability's art (Effect(name)): its first child holds the AbilityArtPrefabBase, the animator and the
+        /// parts named; gone after `life` seconds (0: kept); at `hit` seconds (0: none) its clip calls its
+        /// AdditionalDamageCallback.</summary>
+        static void Art(string name, float life, float hit = 0f, params string[] parts) => UnityHost.RegisterPrefab(Effect(name), () =>
+        {
+            GameObject g = Go(name.Substring(name.LastIndexOf('/') + 1));
+            GameObject art = Go("Art", g.transform);
+            art.AddComponent<AbilityArtPrefabBase>();
+            Animator clip = art.AddComponent<Animator>();
+            if (hit > 0f) clip.clipEvents.Add(new AnimatorClipEvent { functionName = nameof(AbilityArtPrefabBase.AdditionalDamageCallback), time = hit });
+            foreach (string part in parts) Go(part, art.transform);
+            if (life > 0f) g.AddComponent<UiDestroyThis>().DestroyTime = life;
+            return g;
+        });
 
         /// <summary>The fight's grid in the Dungeon scene: 9 rows of 20 hexes, every other row shifted half a hex, each
         /// with its outline (the collider clicks and the pointer reach) and its MyHexagon. CellGrid collects them.</summary>

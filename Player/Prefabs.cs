@@ -107,13 +107,14 @@ namespace IronOath.Start
             character.AddComponent<CharacterAnimationHandler>();
             foreach (string death in new[] { "IsDead", "ViolentDeath" })   // the death clips end by handing the fight on
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = death, functionName = nameof(CharacterAnimationHandler.OnDeathAnimComplete), time = 1f });
-            for (int i = 0; i <= 5; i++)   // an attack clip (BaseSkill.DoAnimation): the blow lands, then the clip ends
+            for (int i = 0; i <= 6; i++)   // an attack clip (BaseSkill.DoAnimation): the blow lands, then the clip ends
             {
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.3f });
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack" + i, functionName = nameof(CharacterAnimationHandler.OnAnimComplete), time = 0.6f });
             }
             foreach (string channel in new[] { "Channel0", "Channel1" })   // a channel's wind-up (BaseSkill.DoAnimation sets its bool):
             {   // an enemy's lands its cast; then the wind-up ends and hands the turn on (the channel's blow comes when it completes)
+                if (name == nameof(Pugilist) && channel == "Channel1") continue;   // his is Fists of Fury's flurry (below)
                 if (enemy) anim.clipEvents.Add(new AnimatorClipEvent { trigger = channel, functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.3f });
                 anim.clipEvents.Add(new AnimatorClipEvent { trigger = channel, functionName = nameof(CharacterAnimationHandler.OnAnimComplete), time = 0.6f });
             }
@@ -131,6 +132,23 @@ namespace IronOath.Start
             {
                 Go("hand", character.transform);
                 unit.EffectPrefabs = new[] { Prefab(ScoutBird), Prefab(ScoutTrap) };
+            }
+            if (name == nameof(Pugilist))
+            {
+                // the glow of Battle Instinct (shown while it is on); the dust of Crippling Force's leap and the trace of
+                // Fists of Fury's dash (EffectPrefabs 0 and 1)
+                Go("Instinct", character.transform).SetActive(false);
+                unit.EffectPrefabs = new[] { Prefab(CombatPrefabs.Effect("Pugilist/LeapDust")), Prefab(CombatPrefabs.Effect("Pugilist/DashTrace")) };
+                // Fists of Fury's flurry, looping while it lasts (AbilityFistsOfFury.MiscCallback): the dash to the
+                // first cell, a blow; then, once a blow has landed, the palm strike (Attack3) that ends it
+                anim.loops["Channel1"] = 0.6f;
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Channel1", functionName = nameof(CharacterAnimationHandler.OnMiscCallbackForAbility), time = 0.1f });
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Channel1", functionName = nameof(CharacterAnimationHandler.OnAttackLanded), time = 0.4f });
+            }
+            if (name == nameof(EnemyIds.OutlawMarksman) || name == nameof(EnemyIds.SkeletonArcher))   // the bow's shot looses the arrow (AbilityArrowShot)
+            {
+                character.AddComponent(typeof(BaseClass).Assembly.GetType("ShootArrowAnimHelper", true));
+                anim.clipEvents.Add(new AnimatorClipEvent { trigger = "Attack0", functionName = "TriggerShootArrowAtTargetAnim", time = 0.2f });
             }
             return g;
         }

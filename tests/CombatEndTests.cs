@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using IronOath.Start;
 using UnityEngine;
 using Xunit;
@@ -152,17 +150,6 @@ public class CombatEndTests
 
     static int Slot(BaseClass member, string skill) => ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s.IdName == skill);
 
-    // a walk to `goal`, or to the cell in reach nearest it
-    static void Toward(BaseClass member, Cell goal)
-    {
-        List<Cell> paths = StateField<List<Cell>>("_pathsInRange");
-        Cell to = paths.Contains(goal) && !goal.IsTaken ? goal : paths.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(goal)).FirstOrDefault();
-        if (to == null || to.GetDistance(goal) >= member.StageObject.Cell.GetDistance(goal)) return;
-        ClickCell(to);
-        UnityHost.Run(5);
-        Assert.True(UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600));
-    }
-
     [Fact]
     public void B9_FleeingCostsSpiritAndEndsTheFightAsRun()
     {
@@ -247,7 +234,7 @@ public class CombatEndTests
     }
 
     // a click on an enemy within the basic attack's reach; true if the turn passed. B4: the first blow's target's HP
-    // falls by the damage the combat log reports (the log rounds it; HP stops at 0), or a miss was rolled.
+    // falls by the damage the combat log reports, or a miss was rolled.
     static bool Attack(BaseClass member, ref bool checkedBlow)
     {
         Cell cell = StateField<List<Cell>>("AttackableCells").FirstOrDefault(c => c.Unit != null);
@@ -260,20 +247,8 @@ public class CombatEndTests
             ClickCell(cell);
             passed = UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);
         });
-        if (checkedBlow) return passed;
+        if (!checkedBlow) CombatTests.HpFellAsLogged(log, member, target, before);
         checkedBlow = true;
-        Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
-        if (hit.Success)
-        {
-            float dealt = System.Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
-            Assert.True(fell > 0 && System.Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
-        }
-        else
-        {
-            Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
-            Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
-            Assert.Equal(before, Hp(target));
-        }
         return passed;
     }
 }

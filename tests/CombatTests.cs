@@ -208,6 +208,160 @@ public class CombatTests
         Assert.False(enemy.HasBuff("DefenseUp"));
         Assert.True(Engine.IsCombatActive);
     }
+
+    // Issue 29, item 1: every skill of the four classes a new campaign hires (Pyrolancer, Guardian, Stormcaller,
+    // Pugilist: six each) is cast in the prologue's fight, and casting them logs no exception; Arc Lightning's strike
+    // takes the HP the combat log reports. Each member has all six unlocked, four on the skill bar (as the Abilities
+    // tab's unlock and toggle set them), those not yet cast first; a member with none in reach walks toward the
+    // nearest enemy. The console's addEnemy keeps the fight going with Death Lords (who summon skeletons).
+    [Fact]
+    public void B4_EveryClassSkillOfTheStartingClassesIsCastWithoutAnException()
+    {
+        if (Isolated.Run()) return;
+        Game.StartPrologueFight(debugConsole: true);
+        var cast = new HashSet<string>();
+        void Loadout(PlayerBaseClass m)
+        {
+            var skills = m.GetPlayerSkills().OrderBy(s => cast.Contains(s.IdName)).ToList();
+            for (int i = 0; i < skills.Count; i++) (skills[i].IsUnlocked, skills[i].IsBeingUsedForCombat) = (true, i < 4);
+        }
+        var party = PartyManager.Instance.GetCurrentAliveParty().Cast<PlayerBaseClass>().ToList();
+        party.ForEach(Loadout);
+        Program.Handle("/click StartCombat");
+        int round = 0, added = 0;
+        string log = Game.Logged(() =>
+        {
+            for (int turn = 0; turn < 150 && cast.Count < 24 && WaitForPartyTurn(); turn++)
+            {
+                if (Engine.NumRounds != round) (round, added) = (Engine.NumRounds, 0);
+                if (Engine.GetEnemies().Count + added < 6 && added++ < 2) Program.Handle("addEnemy DeathLord");   // two a round at most
+                var member = (PlayerBaseClass)Engine.GetCurrentCharactersTurn();
+                string skill = CastNew(member, cast);
+                if (skill == null && Engine.GetCurrentCharactersTurn() == member)
+                {
+                    Toward(member, Engine.GetEnemies().OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First().StageObject.Cell);
+                    if (Engine.GetCurrentCharactersTurn() == member) skill = CastNew(member, cast);
+                }
+                if (skill != null) { cast.Add(skill); Loadout(member); }
+                else if (Engine.GetCurrentCharactersTurn() == member) Program.Handle("/key 0");   // Guard
+                UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);   // (a channel's end may give him the next turn)
+            }
+        });
+        Assert.Equal(party.SelectMany(m => m.GetPlayerSkills()).Select(s => s.IdName).OrderBy(n => n), cast.OrderBy(n => n));
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    // the first class skill on the member's bar not yet cast that has a target (an enemy, or an ally for an ally's
+    // skill, or an empty cell for one that takes it; the second cell of a two-cell skill is its first marked one),
+    // cast: its name. Arc Lightning's target loses the HP the log reports (or dodged).
+    static string CastNew(PlayerBaseClass member, HashSet<string> cast)
+    {
+        List<BaseSkill> bar = member.GetCombatActiveSkills();
+        for (int i = 1; i <= 4; i++)
+        {
+            if (!(bar[i] is PlayerSkill s) || cast.Contains(s.IdName)) continue;
+            Program.Handle("/click Ability" + i);
+            Cell target = Queued() == null ? null : s.ForUseOnAlly ? Targets().FirstOrDefault(c => c.Unit != null)
+                : s.CanOnlyTargetEmptyCell ? Targets().FirstOrDefault(c => !c.IsTaken) : Targets().FirstOrDefault(c => c.Unit != null && !c.Unit.CharacterClass.IsGoodGuy);
+            if (target == null)
+            {
+                if (Queued() != null) Program.Handle("/click Ability" + bar.FindIndex(x => x is MoveSkill));   // back to moving
+                UnityHost.Run(2);   // (the cells take clicks a frame later)
+                continue;
+            }
+            BaseClass enemy = target.Unit?.CharacterClass;
+            float hp = enemy == null ? 0 : Hp(enemy);
+            string log = Game.Logged(() =>
+            {
+                ClickCell(target);
+                UnityHost.Run(5);
+                if (Queued() != null) ClickCell(Targets()[0]);
+                UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);
+                UnityHost.Run(20);
+            });
+            if (s.IdName == "ArcLightning") HpFellAsLogged(log, member, enemy, hp);
+            return s.IdName;
+        }
+        return null;
+    }
+
+    // `target`'s HP fell from `before` by the damage the log reports `member` dealt it (the log rounds it; HP stops at
+    // 0), or a miss was rolled
+    public static void HpFellAsLogged(string log, BaseClass member, BaseClass target, float before)
+    {
+        Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
+        if (hit.Success)
+        {
+            float dealt = Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
+            Assert.True(fell > 0 && Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
+        }
+        else
+        {
+            Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
+            Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
+            Assert.Equal(before, Hp(target));
+        }
+    }
+
+    // Issue 29, item 2: Fists of Fury takes two cells. The Pugilist's /key 2 (once he has walked up to where an empty
+    // cell beside him has an enemy next to it): the first click, on that cell, spends nothing and marks the enemies
+    // next to it; a click on an unmarked cell is refused; the click on a marked enemy dashes him to the first cell and
+    // strikes it.
+    [Fact]
+    public void B4_FistsOfFuryTakesACellThenAnEnemyBesideIt()
+    {
+        if (Isolated.Run()) return;
+        Start();
+        for (int turn = 0; turn < 30 && WaitForPartyTurn(); turn++)
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            if (member is Pugilist)
+            {
+                Program.Handle("/key 2");
+                if (Queued() == null)
+                {
+                    Toward(member, Engine.GetEnemies().OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First().StageObject.Cell);
+                    if (Engine.GetCurrentCharactersTurn() == member) Program.Handle("/key 2");
+                }
+            }
+            if (!(Queued() is PlayerSkill fury))
+            {
+                if (Engine.GetCurrentCharactersTurn() == member) PassTurn(member);
+                continue;
+            }
+            Assert.Equal("FistsOfFury", fury.IdName);
+            int uses = fury.UsesRemaining;
+            Cell start = member.StageObject.Cell, first = Targets()[0];
+            ClickCell(first);
+            UnityHost.Run(50);
+            Assert.Same(fury, Queued());
+            Assert.Same(first, fury.FirstCell);
+            Assert.Equal((uses, start), (fury.UsesRemaining, member.StageObject.Cell));
+            Assert.NotEmpty(Targets());
+            Assert.All(Targets(), c => Assert.True(c.GetDistance(first) == 1 && !c.Unit.CharacterClass.IsGoodGuy));
+
+            Cell unmarked = Engine.CellGrid.Cells.First(c => c.ValidHexInCombat && !c.IsTaken && c != first);
+            ClickCell(unmarked);
+            UnityHost.Run(50);
+            Assert.Same(fury, Queued());
+            Assert.Equal((uses, start), (fury.UsesRemaining, member.StageObject.Cell));
+
+            BaseClass enemy = Targets()[0].Unit.CharacterClass;
+            float hp = Hp(enemy);
+            string log = Game.Logged(() =>
+            {
+                ClickCell(enemy.StageObject.Cell);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000));
+            });
+            Assert.Same(first, member.StageObject.Cell);
+            Assert.Equal(uses - 1, fury.UsesRemaining);
+            Assert.Contains("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + enemy.CharacterInfo.FirstLastName + " for ", log);
+            Assert.True(Hp(enemy) < hp);
+            Assert.DoesNotContain("Exception", log);
+            return;
+        }
+        Assert.Fail("the Pugilist's Fists of Fury");
+    }
 }
 
 // What the combat tests share: the prologue's fight begun, the grid's state and cells as the Player names them,
@@ -245,6 +399,17 @@ static class Fight
         bool turn = UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" && Engine.GetCurrentCharactersTurn().IsGoodGuy || !Engine.IsCombatActive, 3000);
         UnityHost.Run(2);
         return turn && Engine.IsCombatActive;
+    }
+
+    // a walk to `goal`, or to the cell in reach nearest it
+    public static void Toward(BaseClass member, Cell goal)
+    {
+        List<Cell> paths = StateField<List<Cell>>("_pathsInRange");
+        Cell to = paths.Contains(goal) && !goal.IsTaken ? goal : paths.Where(c => !c.IsTaken).OrderBy(c => c.GetDistance(goal)).FirstOrDefault();
+        if (to == null || to.GetDistance(goal) >= member.StageObject.Cell.GetDistance(goal)) return;
+        ClickCell(to);
+        UnityHost.Run(5);
+        Assert.True(UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" || Engine.GetCurrentCharactersTurn() != member, 600));
     }
 
     // the Guard slot: the member guards and the turn passes

@@ -508,15 +508,16 @@ public class CellGrid : MonoBehaviour
         return cell != null && cell.CanWeStandHere;
     }
 
-    // A cell a skill can be aimed at: holding a unit or a targettable obstacle (or any usable cell with allowEmpty).
-    public static bool IsAttackableCell(Cell cell, bool allowEmpty = false)
+    // A cell a skill can be aimed at: a usable cell of the fight, empty (a line skill such as Cyclone goes to an empty
+    // one) or holding a unit or a targettable obstacle (or any obstacle with allowObstacle).
+    public static bool IsAttackableCell(Cell cell, bool allowObstacle = false)
     {
         if (cell == null || !cell.ValidHexInCombat || !cell.gameObject.activeInHierarchy)
         {
             return false;
         }
         MyHexagon hex = cell as MyHexagon;
-        return allowEmpty || cell.Unit != null || (hex != null && hex.Obstacle != null && hex.Obstacle.IsTargettable);
+        return allowObstacle || hex == null || hex.Obstacle == null || hex.Obstacle.IsTargettable;
     }
 
     // The cell between the caster and the target and the one beside it.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The grid while the player aims a selected ability: the cells it can target are marked, hovering previews it,
-/// clicking a target uses it.
+/// clicking a target uses it (a skill that takes two cells is used on the second click).
 /// </summary>
 public class CellGridStateAbilitySelected : CellGridState
 {
@@ -97,6 +97,14 @@ public class CellGridStateAbilitySelected : CellGridState
     {
         if (!cell.Selectable || !_targetableCells.Contains(cell) || (_skill.CanOnlyTargetEmptyCell && cell.IsTaken))
         {
+            return;
+        }
+        // a skill that takes two cells: the first click picks the first cell, whose targets are marked for the second
+        PlayerSkill playerSkill = _skill as PlayerSkill;
+        if (playerSkill != null && playerSkill.Requires2Cells && playerSkill.FirstCell == null)
+        {
+            playerSkill.FirstCell = cell as MyHexagon;
+            MarkTargets();
             return;
         }
         _cellGrid.CellGridState = new CellGridStateWaitingForInput(_cellGrid, _unit);
