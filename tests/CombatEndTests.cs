@@ -247,7 +247,7 @@ public class CombatEndTests
             ClickCell(cell);
             passed = UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 1000);
         });
-        if (!checkedBlow) CombatTests.HpFellAsLogged(log, member, target, before);
+        if (!checkedBlow) HpFellAsLogged(log, member, target, before);
         checkedBlow = true;
         return passed;
     }

@@ -285,24 +285,6 @@ public class CombatTests
         return null;
     }
 
-    // `target`'s HP fell from `before` by the damage the log reports `member` dealt it (the log rounds it; HP stops at
-    // 0), or a miss was rolled
-    public static void HpFellAsLogged(string log, BaseClass member, BaseClass target, float before)
-    {
-        Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
-        if (hit.Success)
-        {
-            float dealt = Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
-            Assert.True(fell > 0 && Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
-        }
-        else
-        {
-            Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
-            Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
-            Assert.Equal(before, Hp(target));
-        }
-    }
-
     // Issue 29, item 2: Fists of Fury takes two cells. The Pugilist's /key 2 (once he has walked up to where an empty
     // cell beside him has an enemy next to it): the first click, on that cell, spends nothing and marks the enemies
     // next to it; a click on an unmarked cell is refused; the click on a marked enemy dashes him to the first cell and
@@ -399,6 +381,24 @@ static class Fight
         bool turn = UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected" && Engine.GetCurrentCharactersTurn().IsGoodGuy || !Engine.IsCombatActive, 3000);
         UnityHost.Run(2);
         return turn && Engine.IsCombatActive;
+    }
+
+    // `target`'s HP fell from `before` by the damage the log reports `member` dealt it (the log rounds it; HP stops at
+    // 0), or a miss was rolled
+    public static void HpFellAsLogged(string log, BaseClass member, BaseClass target, float before)
+    {
+        Match hit = Regex.Match(log, Regex.Escape("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + target.CharacterInfo.FirstLastName + " for ") + @"(\d+) ");
+        if (hit.Success)
+        {
+            float dealt = Math.Min(before, int.Parse(hit.Groups[1].Value)), fell = before - Hp(target);
+            Assert.True(fell > 0 && Math.Abs(fell - dealt) <= 1, "fell " + fell + ", logged " + dealt);
+        }
+        else
+        {
+            Match roll = Regex.Match(log, @"Chance To Block/Dodge : we rolled : ([\d.]+), needed to roll above ([\d.]+)");
+            Assert.True(roll.Success && float.Parse(roll.Groups[1].Value, CultureInfo.InvariantCulture) > float.Parse(roll.Groups[2].Value, CultureInfo.InvariantCulture), log);
+            Assert.Equal(before, Hp(target));
+        }
     }
 
     // a walk to `goal`, or to the cell in reach nearest it
