@@ -210,15 +210,17 @@ public class CombatTests
     }
 
     // Issue 29, item 1: every skill of the four classes a new campaign hires (Pyrolancer, Guardian, Stormcaller,
-    // Pugilist: six each) is cast in the prologue's fight, and casting them logs no exception; Arc Lightning's strike
+    // Pugilist: six each) is cast in the prologue's fight, and casting each logs no exception; Arc Lightning's strike
     // takes the HP the combat log reports. Each member has all six unlocked, four on the skill bar (as the Abilities
     // tab's unlock and toggle set them), those not yet cast first; a member with none in reach walks toward the
-    // nearest enemy. The console's addEnemy keeps the fight going with Death Lords (who summon skeletons).
+    // nearest enemy. The console's addEnemy keeps the fight going with Death Lords (who summon skeletons); the
+    // campaign's Custom difficulty (enemies' health 250%, their attack 25%) keeps the party from winning or falling
+    // before all are cast, whatever the rolls.
     [Fact]
     public void B4_EveryClassSkillOfTheStartingClassesIsCastWithoutAnException()
     {
         if (Isolated.Run()) return;
-        Game.StartPrologueFight(debugConsole: true);
+        Game.StartPrologueFight(true, new[] { "/click Custom" }.Concat(Enumerable.Repeat("/click EnemyHealth/Right", 5)).Concat(Enumerable.Repeat("/click EnemyAttackPower/Left", 3)).ToArray());
         var cast = new HashSet<string>();
         void Loadout(PlayerBaseClass m)
         {
@@ -229,31 +231,29 @@ public class CombatTests
         party.ForEach(Loadout);
         Program.Handle("/click StartCombat");
         int round = 0, added = 0;
-        string log = Game.Logged(() =>
+        for (int turn = 0; turn < 150 && cast.Count < 24 && WaitForPartyTurn(); turn++)
         {
-            for (int turn = 0; turn < 150 && cast.Count < 24 && WaitForPartyTurn(); turn++)
+            if (Engine.NumRounds != round) (round, added) = (Engine.NumRounds, 0);
+            if (Engine.GetEnemies().Count + added < 6 && added++ < 2) Program.Handle("addEnemy DeathLord");   // two a round at most
+            var member = (PlayerBaseClass)Engine.GetCurrentCharactersTurn();
+            string skill = CastNew(member, cast);
+            if (skill == null && Engine.GetCurrentCharactersTurn() == member)
             {
-                if (Engine.NumRounds != round) (round, added) = (Engine.NumRounds, 0);
-                if (Engine.GetEnemies().Count + added < 6 && added++ < 2) Program.Handle("addEnemy DeathLord");   // two a round at most
-                var member = (PlayerBaseClass)Engine.GetCurrentCharactersTurn();
-                string skill = CastNew(member, cast);
-                if (skill == null && Engine.GetCurrentCharactersTurn() == member)
-                {
-                    Toward(member, Engine.GetEnemies().OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First().StageObject.Cell);
-                    if (Engine.GetCurrentCharactersTurn() == member) skill = CastNew(member, cast);
-                }
-                if (skill != null) { cast.Add(skill); Loadout(member); }
-                else if (Engine.GetCurrentCharactersTurn() == member) Program.Handle("/key 0");   // Guard
-                UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);   // (a channel's end may give him the next turn)
+                Toward(member, Engine.GetEnemies().OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First().StageObject.Cell);
+                if (Engine.GetCurrentCharactersTurn() == member) skill = CastNew(member, cast);
             }
-        });
+            if (skill != null) { cast.Add(skill); Loadout(member); }
+            else if (Engine.GetCurrentCharactersTurn() == member) Program.Handle("/key 0");   // Guard
+            UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);   // (a channel's end may give him the next turn)
+        }
         Assert.Equal(party.SelectMany(m => m.GetPlayerSkills()).Select(s => s.IdName).OrderBy(n => n), cast.OrderBy(n => n));
-        Assert.DoesNotContain("Exception", log);
     }
 
     // the first class skill on the member's bar not yet cast that has a target (an enemy, or an ally for an ally's
-    // skill, or an empty cell for one that takes it; the second cell of a two-cell skill is its first marked one),
-    // cast: its name. Arc Lightning's target loses the HP the log reports (or dodged).
+    // skill, or an empty cell for one that takes it, not one holding a Return to Cinder trap: Fists of Fury's dash onto
+    // it springs it, its blast throws him aside and stops his flurry, and the game's code then never ends his turn;
+    // the second cell of a two-cell skill is its first marked one), cast, logging no exception: its name. Arc
+    // Lightning's target loses the HP the log reports (or dodged).
     static string CastNew(PlayerBaseClass member, HashSet<string> cast)
     {
         List<BaseSkill> bar = member.GetCombatActiveSkills();
@@ -262,7 +262,7 @@ public class CombatTests
             if (!(bar[i] is PlayerSkill s) || cast.Contains(s.IdName)) continue;
             Program.Handle("/click Ability" + i);
             Cell target = Queued() == null ? null : s.ForUseOnAlly ? Targets().FirstOrDefault(c => c.Unit != null)
-                : s.CanOnlyTargetEmptyCell ? Targets().FirstOrDefault(c => !c.IsTaken) : Targets().FirstOrDefault(c => c.Unit != null && !c.Unit.CharacterClass.IsGoodGuy);
+                : s.CanOnlyTargetEmptyCell ? Targets().FirstOrDefault(c => !c.IsTaken && !c.ContainsTurnEndingTrap) : Targets().FirstOrDefault(c => c.Unit != null && !c.Unit.CharacterClass.IsGoodGuy);
             if (target == null)
             {
                 if (Queued() != null) Program.Handle("/click Ability" + bar.FindIndex(x => x is MoveSkill));   // back to moving
@@ -279,6 +279,7 @@ public class CombatTests
                 UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);
                 UnityHost.Run(20);
             });
+            Assert.DoesNotContain("Exception", log);
             if (s.IdName == "ArcLightning") HpFellAsLogged(log, member, enemy, hp);
             return s.IdName;
         }

@@ -53,10 +53,10 @@ public static class Game
     }
 
     // A new campaign on a new data folder (see BootToMainMenu and StartCampaign).
-    public static void NewCampaign(bool debugConsole = false, bool skipPrologue = true)
+    public static void NewCampaign(bool debugConsole = false, bool skipPrologue = true, string[] difficulty = null)
     {
         BootToMainMenu(debugConsole);
-        StartCampaign(skipPrologue);
+        StartCampaign(skipPrologue, null, difficulty);
     }
 
     // In the prologue's dungeon: walks to the second room (clicking its tile), where the overturned cart's event
@@ -70,10 +70,11 @@ public static class Game
         for (int i = 0; i < 4; i++) { UnityHost.PressKey("Space"); UnityHost.Run(60); }
     }
 
-    // A new campaign that plays the prologue, walked to the third room of its dungeon: the fight's deployment.
-    public static void StartPrologueFight(bool debugConsole = false)
+    // A new campaign that plays the prologue (with the `difficulty` page choices), walked to the third room of its
+    // dungeon: the fight's deployment.
+    public static void StartPrologueFight(bool debugConsole = false, string[] difficulty = null)
     {
-        NewCampaign(debugConsole, skipPrologue: false);
+        NewCampaign(debugConsole, skipPrologue: false, difficulty);
         UnityHost.Run(200);
         WalkToTheCart();
         Program.Handle("/click MapTileNormal(Clone)#3");
