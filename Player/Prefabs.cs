@@ -469,13 +469,9 @@ namespace IronOath.Start
             GameObject g = Go(name, parent, true);
             TextInput input = g.AddComponent<TextInput>();
             Set(input, "Label", Tmp(g.transform, "Label"));
-            GameObject fieldGo = Go("InputField", g.transform);
-            fieldGo.AddComponent<Image>();
-            InputField field = fieldGo.AddComponent<InputField>();
-            Text text = Text(fieldGo.transform, "Text");
-            field.textComponent = text;
-            Set(input, "Text", text);
-            Set(input, "PlaceholderText", Text(fieldGo.transform, "Placeholder"));
+            InputField field = Field(g.transform, "InputField");
+            Set(input, "Text", field.textComponent);
+            Set(input, "PlaceholderText", Text(field.transform, "Placeholder"));
             Set(input, "InputField", field);
             return input;
         }

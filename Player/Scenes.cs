@@ -94,15 +94,6 @@ namespace IronOath.Start
             return form;
         }
 
-        static InputField Field(Transform parent, string name)
-        {
-            GameObject g = Go(name, parent);
-            g.AddComponent<Image>();
-            InputField field = g.AddComponent<InputField>();
-            field.textComponent = Text(g.transform, "Text");
-            return field;
-        }
-
         /// <summary>The title menu ("Mainmenu" under the Canvas), its buttons wired to MainMenu's handlers.</summary>
         static void BuildMainMenu()
         {
