@@ -330,7 +330,7 @@ public class CombatTests
             Assert.Equal((uses, start), (fury.UsesRemaining, member.StageObject.Cell));
 
             BaseClass enemy = Targets()[0].Unit.CharacterClass;
-            float hp = Hp(enemy);
+            float hp = Hp(enemy), own = Hp(member);
             string log = Game.Logged(() =>
             {
                 ClickCell(enemy.StageObject.Cell);
@@ -341,6 +341,8 @@ public class CombatTests
             Assert.Contains("[Combat] " + member.CharacterInfo.FirstLastName + " attacks " + enemy.CharacterInfo.FirstLastName + " for ", log);
             Assert.True(Hp(enemy) < hp);
             Assert.DoesNotContain("Exception", log);
+            Assert.Equal(own, Hp(member));
+            Assert.False(member.HasDebuff(ResistType.STAGGERED));
             return;
         }
         Assert.Fail("the Pugilist's Fists of Fury");

@@ -133,12 +133,25 @@ namespace UnityEngine
                 Engine.AddInvoke(this, () => { if (GetBool(name)) StartClip(name); }, loops[name], loop);
         }
         public void ResetTrigger(string name) => triggers.Remove(name);
+        /// <summary>The bools switched off, with the frame and the looping clip's events then left: Unity settles an
+        /// Animator's parameters once a frame, so a bool switched off and on again in one frame neither leaves nor
+        /// restarts its clip.</summary>
+        [NonSerialized] readonly Dictionary<string, (int frame, List<Engine.InvokeEntry> left)> switchedOff = new Dictionary<string, (int, List<Engine.InvokeEntry>)>();
         public void SetBool(string name, bool value)
         {
             bool was = GetBool(name);
             parameters[name] = value;
-            if (value && !was) StartClip(name);
-            if (!value && was && loops.ContainsKey(name)) Engine.invokes.RemoveAll(i => Equals(i.clip, (this, name)));
+            if (value && !was)
+            {
+                if (switchedOff.TryGetValue(name, out var off) && off.frame == Time.frameCount) Engine.invokes.AddRange(off.left);
+                else StartClip(name);
+            }
+            if (!value && was)
+            {
+                List<Engine.InvokeEntry> left = Engine.invokes.FindAll(i => Equals(i.clip, (this, name)));
+                Engine.invokes.RemoveAll(left.Contains);
+                switchedOff[name] = (Time.frameCount, left);
+            }
         }
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
