@@ -78,6 +78,7 @@ namespace IronOath.Start
             TioScrollRect list = loot.AddComponent<TioScrollRect>();
             list.content = (RectTransform)Go("Content", loot.transform, true).transform;
             Set(ui, "ScrollRect", list);
+            Set(ui, "ListItemPrefab", Prefabs.ItemSlot<InvItemGraphic>("Item", null).gameObject);   // a loot item's slot, its tooltip on hover
             Set(ui, "Layout", Go("Layout", g.transform, true).AddComponent<HorizontalLayoutGroup>());
             Set(ui, "EndOfCombatPartyXPGetPrefab", Prefab(PartyXp).GetComponent<EndOfCombatPartyXPGet>());
             Button(g.transform, "Continue", ui, nameof(PostCombatUI.CloseScreen));

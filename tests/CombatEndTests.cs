@@ -225,6 +225,15 @@ public class CombatEndTests
         Assert.True(!party[0].IsAlive || party[0].GetXpToLevelPercent() > xp);
         Assert.True(GuildManager.Instance.Gold > gold);
 
+        // B10: a loot item shows its tooltip under the pointer; a click takes it into the stash
+        Item item = Object.FindObjectsOfType<InvItemGraphic>().First(i => i.transform.parent.name == "Content" && i.item != null).item;
+        int held = PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount);
+        Assert.DoesNotContain("Exception", Game.Logged(() => { Program.Handle("/hover Loot/Content/Item(Clone)#1"); UnityHost.Run(10); }));
+        Assert.Contains(item.DisplayName, Game.Texts("ItemDescriptionCondensedHover(Clone)/EquippedItemName"));
+        Program.Handle("/click Loot/Content/Item(Clone)#1");
+        UnityHost.Run(10);
+        Assert.Equal(held + item.itenCount, PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount));
+
         Program.Handle("/click Continue");
         UnityHost.Run(20);
         if (Program.FindByText("Yes") != null) Program.Handle("/click Yes");   // leave the rest of the loot
