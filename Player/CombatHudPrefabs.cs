@@ -1,4 +1,4 @@
-// The combat HUD prefabs (jobs B7, B10, B11): a party member's and an enemy's stat box and the end-of-combat
+// The combat HUD prefabs (jobs B2, B7, B10, B11): a party member's and an enemy's stat box, the round banner and the end-of-combat
 // screen, as their saved Unity prefabs hold them. Only what the code finds by name, counts as children, links back
 // to or runs before showing it is said here; the texts, bars and icons they fill are the Unity stand-in's placeholders.
 using UnityEngine;
@@ -43,6 +43,15 @@ namespace IronOath.Start
                     g.AddComponent<UiDestroyThis>().DestroyTime = 0.5f;
                     return g;
                 });
+            // CombatEngineTIO.ShowCurrentRound: the "ROUND n" banner put on the canvas at each round's start, its text a
+            // child; gone after its time
+            UnityHost.RegisterPrefab("Prefabs/Combat/GeneralEffects/NewRoundText/RoundText.prefab", () =>
+            {
+                GameObject g = Go("RoundText", null, true);
+                Tmp(g.transform, "Text");
+                g.AddComponent<UiDestroyThis>().DestroyTime = 2f;
+                return g;
+            });
             // StatusText.SMEAR_BG_PREFAB: the smear behind a damage number, its first child the smear itself (a status
             // text of its own: its start offset, its fade-out animator); gone with the number
             UnityHost.RegisterPrefab("Prefabs/UI/Combat/SmearBG.prefab", () =>

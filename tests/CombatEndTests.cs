@@ -225,6 +225,9 @@ public class CombatEndTests
         Assert.True(!party[0].IsAlive || party[0].GetXpToLevelPercent() > xp);
         Assert.True(GuildManager.Instance.Gold > gold);
 
+        // B2: each round's "ROUND n" banner goes after its time; the last round's shows at most
+        Assert.True(UnityHost.ScreenTexts().Count(t => t.text.StartsWith("ROUND ")) <= 1);
+
         // B10: a loot item shows its tooltip under the pointer; a click takes it into the stash
         Item item = Object.FindObjectsOfType<InvItemGraphic>().First(i => i.transform.parent.name == "Content" && i.item != null).item;
         int held = PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount);
