@@ -230,12 +230,13 @@ public class CombatEndTests
 
         // B10: a loot item shows its tooltip under the pointer; a click takes it into the stash
         Item item = Object.FindObjectsOfType<InvItemGraphic>().First(i => i.transform.parent.name == "Content" && i.item != null).item;
-        int held = PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount);
+        int Held() => PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount);
+        int held = Held();
         Assert.DoesNotContain("Exception", Game.Logged(() => { Program.Handle("/hover Loot/Content/Item(Clone)#1"); UnityHost.Run(10); }));
         Assert.Contains(item.DisplayName, Game.Texts("ItemDescriptionCondensedHover(Clone)/EquippedItemName"));
         Program.Handle("/click Loot/Content/Item(Clone)#1");
         UnityHost.Run(10);
-        Assert.Equal(held + item.itenCount, PartyManager.Instance.InventoryItems.Where(i => i.uniqueID == item.uniqueID).Sum(i => i.itenCount));
+        Assert.Equal(held + item.itenCount, Held());
 
         Program.Handle("/click Continue");
         UnityHost.Run(20);
