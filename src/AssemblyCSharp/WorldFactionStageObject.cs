@@ -21,6 +21,8 @@ public class WorldFactionStageObject : TravelDestinationObj
 
 	private List<Transform> oldParent = new List<Transform>();
 
+	private TravelDestinationObj[] movedDestinations = new TravelDestinationObj[0];
+
 	public Sprite GetFactionFlagImage()
 	{
 		return DynamicDataManager.Instance.HouseFlag[Data.FlagName].Art;
@@ -123,6 +125,7 @@ public class WorldFactionStageObject : TravelDestinationObj
 			}
 			Vector3 position = base.transform.position;
 			TravelDestinationObj[] array = Object.FindObjectsOfType<TravelDestinationObj>();
+			movedDestinations = array;
 			oldParent = new List<Transform>();
 			Transform transform = GameObject.Find("DisabledNodes").transform;
 			for (int i = 0; i < array.Length; i++)
@@ -164,7 +167,7 @@ public class WorldFactionStageObject : TravelDestinationObj
 
 	private void TravelBySeaGo()
 	{
-		TravelDestinationObj[] array = Object.FindObjectsOfType<TravelDestinationObj>();
+		TravelDestinationObj[] array = movedDestinations;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if (array[i] != this)
@@ -179,7 +182,7 @@ public class WorldFactionStageObject : TravelDestinationObj
 
 	private void ShowPop()
 	{
-		TravelDestinationObj[] array = Object.FindObjectsOfType<TravelDestinationObj>();
+		TravelDestinationObj[] array = movedDestinations;
 		for (int i = 0; i < array.Length; i++)
 		{
 			if (array[i] != this)
