@@ -957,7 +957,7 @@ public class CombatEngineTIO : InputHandlerBase
                     SpawnInEnemiesList[i].SpawnInWarningObject.GetComponentInChildren<CombatGridObstacle>().SetHex(null);
                     Destroy(SpawnInEnemiesList[i].SpawnInWarningObject);
                     SpawnInEnemiesList[i].CellToSpawnIn.gameObject.SetActive(true);
-                    AddEnemyToCurrentEncounter(SpawnInEnemiesList[i].id, SpawnInEnemiesList[i].CellToSpawnIn, true).StageObject.SetFacing(party[0].StageObject.transform.position.x > SpawnInEnemiesList[i].CellToSpawnIn.transform.position.x);
+                    AddEnemyToCurrentEncounter(SpawnInEnemiesList[i].id, SpawnInEnemiesList[i].CellToSpawnIn, true)?.StageObject.SetFacing(party[0].StageObject.transform.position.x > SpawnInEnemiesList[i].CellToSpawnIn.transform.position.x);
                     SpawnInEnemiesList.RemoveAt(i--);
                 }
             }
@@ -1252,7 +1252,7 @@ public class CombatEngineTIO : InputHandlerBase
                         {
                             startTurnCancelled = true;
                         }
-                        mCombatActionsOnStartOfTurn.RemoveAt(i);
+                        mCombatActionsOnStartOfTurn.RemoveAt(i--);
                     }
                 }
             }
