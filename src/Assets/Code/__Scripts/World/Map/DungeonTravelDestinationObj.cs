@@ -33,6 +33,7 @@ public class DungeonTravelDestinationObj : TravelDestinationObj
 
     protected GameObject OffScreenPointer;
     List<Transform> oldParent = new List<Transform>();
+    TravelDestinationObj[] disabledNodes = new TravelDestinationObj[0];
 
     public string Location { get { return name; } }
     public string QuestNodeName { get { return mQuestNodeName; } set { mQuestNodeName = value; } }
@@ -188,7 +189,7 @@ public class DungeonTravelDestinationObj : TravelDestinationObj
         EventManager.Instance.OnPathfindingComplete += FinishedSearchingPath;
 
         //Disable all other travelpath nodes.
-        TravelDestinationObj[] nodes = FindObjectsOfType<TravelDestinationObj>();
+        TravelDestinationObj[] nodes = disabledNodes = FindObjectsOfType<TravelDestinationObj>();
         oldParent = new List<Transform>();
         Transform disabledNodesTransform = GameObject.Find("DisabledNodes").transform;
         for (int i = 0; i < nodes.Length; i++)
@@ -311,7 +312,7 @@ public class DungeonTravelDestinationObj : TravelDestinationObj
 
         EventManager.Instance.OnPathfindingComplete -= FinishedSearchingPath;
         //Re-enabled all other travelpath nodes.
-        TravelDestinationObj[] nodes = FindObjectsOfType<TravelDestinationObj>();
+        TravelDestinationObj[] nodes = disabledNodes;
         for (int i = 0; i < nodes.Length; i++)
         {
             if (nodes[i] != this)
