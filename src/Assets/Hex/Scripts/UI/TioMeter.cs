@@ -32,12 +32,14 @@ public class TioMeter : MonoBehaviour
         oldPercent = Mathf.Max(0, Mathf.Min(1, oldPercent));
 		Text.SetText(text);
 
-        Fill.sizeDelta = new Vector2(Mathf.Round((Rect.sizeDelta.x - 8) * oldPercent), 18);
+        float width = Rect.sizeDelta.x == 0 ? Rect.parent.GetComponent<RectTransform>().sizeDelta.x : Rect.sizeDelta.x;
+
+        Fill.sizeDelta = new Vector2(Mathf.Round((width - 8) * oldPercent), 18);
 
 		FillAnim.anchoredPosition = new Vector2(Fill.anchoredPosition.x + Fill.sizeDelta.x, Fill.anchoredPosition.y);
         FillAnim.sizeDelta = new Vector2(0, FillAnim.sizeDelta.y);
 
-        StartCoroutine(_animate(Mathf.Round((Rect.sizeDelta.x - 8) * (percent - oldPercent)),delay));
+        StartCoroutine(_animate(Mathf.Round((width - 8) * (percent - oldPercent)),delay));
 	}
 
     IEnumerator _animate(float animAmountX, float delay)
