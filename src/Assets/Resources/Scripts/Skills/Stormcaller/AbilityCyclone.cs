@@ -122,7 +122,7 @@ public class AbilityCyclone : PlayerSkill
 
         if(UpgradeData.GetUpgrade(3, 0).IsUnlocked)
         {
-            mLastTarget.CharacterClass.AddBuff(new BuffOvershield(mLastTarget.CharacterClass, mLastUser, 3, GetHealAmount(mLastUser, 0.35f)));
+            mLastUser.AddBuff(new BuffOvershield(mLastUser, mLastUser, 3, GetHealAmount(mLastUser, 0.35f)));
         } 
         
         yield return new WaitForSeconds(0.5f);
