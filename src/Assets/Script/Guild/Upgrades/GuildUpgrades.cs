@@ -311,9 +311,9 @@ public class GuildUpgrades
                     upgrade.Type = Utility.GetEnumFromString<PerkUpgradeType>(data.type);
                     upgrade.PrerequisiteId = data.prerequisiteId;
                     upgrade.RequiredRenownLevel = data.requiredRenownLevel == "" ? 0 : int.Parse(data.requiredRenownLevel);
-                    upgrade.ModifierValueA = data.valueA == "" ? 0 : float.Parse(data.valueA);
-                    upgrade.ModifierValueB = data.valueB == "" ? 0 : float.Parse(data.valueB);
-                    upgrade.ModifierValueC = data.valueC == "" ? 0 : float.Parse(data.valueC);
+                    upgrade.ModifierValueA = data.valueA == "" ? 0 : float.Parse(data.valueA, System.Globalization.CultureInfo.InvariantCulture);
+                    upgrade.ModifierValueB = data.valueB == "" ? 0 : float.Parse(data.valueB, System.Globalization.CultureInfo.InvariantCulture);
+                    upgrade.ModifierValueC = data.valueC == "" ? 0 : float.Parse(data.valueC, System.Globalization.CultureInfo.InvariantCulture);
                     upgrade.Label = data.label;
                     upgrade.Description = data.description;
                     upgrade.Active = data.active;
@@ -718,7 +718,11 @@ public class GuildUpgrades
         {
             string uid = reader.Read<string>();
             bool isUnlocked = reader.Read<bool>();
-            PerksById[uid].IsUnlocked = isUnlocked;
+            GuildPerkUpgrade savedUpgrade;
+            if (PerksById.TryGetValue(uid, out savedUpgrade))
+            {
+                savedUpgrade.IsUnlocked = isUnlocked;
+            }
         }
         //auto unlock the first set of upgrades in alcohemy tab
         foreach(var perk in PerksByCategory[PerkCategory.Alchemy])
