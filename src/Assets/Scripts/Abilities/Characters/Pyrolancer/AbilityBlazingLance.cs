@@ -79,9 +79,9 @@ public class AbilityBlazingLance : PlayerSkill
             {
 				if (CheckForUpgrade(3, 0))
                 {
-					if (unitOfCell.CharacterClass.HasBuff(ResistType.OVERSHIELD))
+					if (mLastUser.HasBuff(ResistType.OVERSHIELD))
                     {
-						foreach (BuffBase buff in unitOfCell.CharacterClass.CurrentBuffs)
+						foreach (BuffBase buff in mLastUser.CurrentBuffs)
                         {
 							if (buff.Type == ResistType.OVERSHIELD)
                             {
