@@ -1292,7 +1292,7 @@ public class BaseClass
 		string[] array = value.Img.Split('_');
 		if (array.Length > 1)
 		{
-			XmlPortraitContent value2 = portraitDataObject.Images[PortraitLayerEnum.Hair].First((KeyValuePair<string, XmlPortraitContent> d) => d.Value.Img.Contains(array[0]) && d.Value.OldAge).Value;
+			XmlPortraitContent value2 = portraitDataObject.Images[PortraitLayerEnum.Hair].FirstOrDefault((KeyValuePair<string, XmlPortraitContent> d) => d.Value.Img.Contains(array[0]) && d.Value.OldAge).Value;
 			if (value2 != null)
 			{
 				PortraitCustomizations[PortraitLayerEnum.Hair] = value2.Id;
@@ -1303,7 +1303,7 @@ public class BaseClass
 			array = value.Img.Split('_');
 			if (array.Length > 1)
 			{
-				XmlPortraitContent value3 = portraitDataObject.Images[PortraitLayerEnum.FacialHair].First((KeyValuePair<string, XmlPortraitContent> d) => d.Value.Img.Contains(array[0]) && d.Value.OldAge).Value;
+				XmlPortraitContent value3 = portraitDataObject.Images[PortraitLayerEnum.FacialHair].FirstOrDefault((KeyValuePair<string, XmlPortraitContent> d) => d.Value.Img.Contains(array[0]) && d.Value.OldAge).Value;
 				if (value3 != null)
 				{
 					PortraitCustomizations[PortraitLayerEnum.FacialHair] = value3.Id;
@@ -1318,7 +1318,7 @@ public class BaseClass
 		List<XmlPortraitContent> list = new List<XmlPortraitContent>();
 		if (defaultId.Length != 0)
 		{
-			foreach (XmlPortraitContent value in portraitDataObject.Images[PortraitLayerEnum.Apparel].Values)
+			foreach (XmlPortraitContent value in portraitDataObject.Images[layer].Values)
 			{
 				if (defaultId.Contains(value.Id))
 				{
@@ -1565,6 +1565,7 @@ public class BaseClass
 			{
 				DebuffBase debuffBase = mDebuffs[i];
 				mDebuffs.Remove(debuffBase);
+				i--;
 				debuffBase.Shutdown();
 			}
 		}
