@@ -401,7 +401,7 @@ public class DungeonTime: MonoBehaviour
                         && occupiedTile.isExit == false && occupiedTile.secret == null && occupiedTile.trap == null)
                         tileObjectList2.Add(occupiedTile);
                 }
-                if (tileObjectList2.Count > 0)
+                if (tileObjectList2.Count > 0 && QuestEngine.Instance.CurrentlyActiveQuest != null)
                 {
                     TileObject tileObject = tileObjectList2[UnityEngine.Random.Range(0, tileObjectList2.Count)];
                     BattleEncounter battleEncounter = new BattleEncounter();
@@ -467,6 +467,7 @@ public class DungeonTime: MonoBehaviour
     public void LoadData(ES2Reader reader)
     {
         this.NextModIndex = reader.Read<int>();
+        this.NumRotations = this.NextModIndex;
         this.NumPipsPerMod = reader.Read<int>();
         int num = reader.Read<int>();
         for (int index = 0; index < num; ++index)
