@@ -848,10 +848,11 @@ public class GuildManager : MonoBehaviour
 				if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
 				{
 					//lets see if we have any characters with the midas touch trait
+					int lootedGold = numGold;
 					foreach (BaseClass b in PartyManager.Instance.GetCurrentAliveParty(false, true))
 					{
-						if (numGold > 0 && b.HasTrait(CharacterTrait.MidasTouch))
-							numGold += (int)(numGold * 1.1f);
+						if (lootedGold > 0 && b.HasTrait(CharacterTrait.MidasTouch))
+							numGold += (int)(lootedGold * 0.1f);
 					}
 
 				}
@@ -2542,7 +2543,7 @@ public class GuildManager : MonoBehaviour
 				}
 				if (req.Contains("HighRepThemIsCloseby"))
 				{
-					if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
+					if (them != null && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
 					{
 						foreach (BaseClass bc in roster)
 						{
@@ -2567,7 +2568,7 @@ public class GuildManager : MonoBehaviour
 				}
 				if (req.Contains("LowRepThemIsCloseby"))
 				{
-					if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
+					if (them != null && GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON && CombatEngineTIO.Instance.IsCombatActive)
 					{
 						foreach (BaseClass bc in roster)
 						{
