@@ -241,6 +241,8 @@ public class MerchantScreen : InputHandlerBase
             }
             foreach (CachedQuest item in GuildManager.Instance.GetAllActiveQuests())
             {
+                if (!flag)
+                    break;
                 foreach (string itemRequirement in item.MustNotSellitems)
                 {
                     if (gridListItem.item.generatedUniqueId.Value == itemRequirement)
