@@ -459,18 +459,20 @@ public class ScriptedSceneUiPanel : InputHandlerBase
 			}
 			flag = !flag;
 		}
+		int num4 = 0;
 		while (true)
 		{
-			int num3 = text.IndexOf("*color:");
+			int num3 = text.IndexOf("*color:", num4);
 			if (num3 == -1)
 			{
 				break;
 			}
-			if (ColorUtility.TryParseHtmlString("#" + text.Substring(num3 + 7, 6), out var color))
+			if (num3 + 14 <= text.Length && ColorUtility.TryParseHtmlString("#" + text.Substring(num3 + 7, 6), out var color))
 			{
 				text = text.Remove(num3, 14);
 				text = text.Insert(num3, "<color=#" + ColorUtility.ToHtmlStringRGB(color) + ">");
 			}
+			num4 = num3 + 1;
 			text = text.Replace("*color*", "</color>");
 		}
 		return text;
