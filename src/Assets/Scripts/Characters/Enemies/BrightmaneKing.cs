@@ -27,6 +27,7 @@ public class BrightmaneKing : BaseEnemy
         {
             blocker = CombatEngineTIO.Instance.AddEndOfRoundBlock("DoingHolyRebuke");
             SystemsManager.Instance.StartChildCoroutine(DoRebukeOnDelay());
+            defBuff = null;
             return;
         }
         else
