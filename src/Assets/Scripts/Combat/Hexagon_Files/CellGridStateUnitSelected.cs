@@ -367,7 +367,7 @@ internal class CellGridStateUnitSelected : CellGridState
                 {
                     bool isValid = PlannedPath.Count == 0 ? true : false;
 
-                    for (int i = 0; i < PlannedPath.Count; i++)
+                    for (int i = 0; i < Math.Min(1, PlannedPath.Count); i++)
                     {
                         if (PlannedPath[i].GetNeighbours().Contains(cell))
                         {
