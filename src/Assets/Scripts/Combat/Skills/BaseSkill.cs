@@ -296,11 +296,11 @@ public class BaseSkill
         if (DynamicDataManager.Instance.CharacterAbilityConfig.ContainsKey(IdName)) {
             CharacterAbilityConfig config = DynamicDataManager.Instance.CharacterAbilityConfig[IdName];
 
-            if (config.AbilityName.Substring(0, 4).ToLowerInvariant() == "tio_") {
+            if (config.AbilityName.ToLowerInvariant().StartsWith("tio_")) {
                 Name = I2.Loc.LocalizationManager.GetTranslation(config.AbilityName);
             }
 
-            if (config.Description.Substring(0, 4).ToLowerInvariant() == "tio_") {
+            if (config.Description.ToLowerInvariant().StartsWith("tio_")) {
                 Description = I2.Loc.LocalizationManager.GetTranslation(config.Description);
             }
 
@@ -597,11 +597,12 @@ public class BaseSkill
                 if (unit != null) {
                     if (!CheckForBlockOrDodge(unit.CharacterClass)) {
                         bool didWeCrit = false;
+                        float unitDmgAmount = dmgAmount;
                         if (_CheckForCrit(mLastUser, unit.CharacterClass)) {
                             didWeCrit = true;
-                            dmgAmount = GetCritDamageAmount(dmgAmount);
+                            unitDmgAmount = GetCritDamageAmount(dmgAmount);
                         }
-                        SystemsManager.Instance.StartChildCoroutine(_doAttackWithDelay(unit, dmgAmount, didWeCrit, delay * i));
+                        SystemsManager.Instance.StartChildCoroutine(_doAttackWithDelay(unit, unitDmgAmount, didWeCrit, delay * i));
                         characters.Add(unit.CharacterClass);
                     }
                 }
@@ -1218,7 +1219,7 @@ public class BaseSkill
             Cell cachedCell = unit.Cell;
             for (int j = 0; j < rangeFromStart; j++) {
                 cachedCell = cachedCell.GetCelInDirection(i);
-                if ((onlyTargetEmptyCells && CellGrid.IsValidEmptyCell(cachedCell)) || (CellGrid.IsAttackableCell(cachedCell))) {
+                if (onlyTargetEmptyCells ? CellGrid.IsValidEmptyCell(cachedCell) : CellGrid.IsAttackableCell(cachedCell)) {
                     if (!requireLoS || !cachedCell.CheckIfBlocksLineOfSight()) {
                         cells.Add(cachedCell);
                         continue;
