@@ -111,6 +111,7 @@ public class TargetStatsUI : MonoBehaviour
         {
 			EventManager.Instance.TriggerCharacterTargetted(mCharacter, false);
 			TurnOrderUi.SetSelected(mCharacter, false);
+			mCharacter = null;
 		}
         TargetInfo.SetActive(false);
         gameObject.SetActive(false);
