@@ -32,17 +32,21 @@ public class TurnOrderUI : MonoBehaviour
     public void SetChannelPreview(int turns)
     {
         DestroyChannelPreview();
+        if (TurnOrderObjectList.Count == 0)
+            return;
         ChannelPreviewObject = Instantiate<GameObject>(TioDungeons.Instance.ChannelingPreviewPrefab, GameObject.FindGameObjectWithTag("Canvas").transform);
         ChannelPreviewObject.transform.SetParent(transform);
         
         int num = 0;
-        for(int i = 0; i < TurnOrderObjectList.Count && num <= turns; i++)
+        int i = 0;
+        for(; i < TurnOrderObjectList.Count && num <= turns; i++)
         {
             if (TurnOrderObjectList[i].IsEndOfRoundDiv)
                 continue;
             num++;
         }
 
+        num = i;
         if (num >= TurnOrderObjectList.Count)
             num = TurnOrderObjectList.Count  - 1;
 
@@ -148,6 +152,11 @@ public class TurnOrderUI : MonoBehaviour
 
             if (i >= TurnOrderObjectList.Count || ForceNextUpdateToRefresh)
             {
+                if (i < TurnOrderObjectList.Count)
+                {
+                    Destroy(TurnOrderObjectList[i].gameObject);
+                    TurnOrderObjectList.RemoveAt(i);
+                }
                 if(turnOrder[i].character != null)
                 {
                     var go = Instantiate(SlotPrefab, transform);
@@ -211,6 +220,12 @@ public class TurnOrderUI : MonoBehaviour
                 position += turnOrder[i].character == null ? DIV_SIZE : SIZE;
             else 
                 position += SIZE;
+        }
+
+        while (TurnOrderObjectList.Count > turnOrder.Count)
+        {
+            Destroy(TurnOrderObjectList[turnOrder.Count].gameObject);
+            TurnOrderObjectList.RemoveAt(turnOrder.Count);
         }
 
         UpdatePositions();
