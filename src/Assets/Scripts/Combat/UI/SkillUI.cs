@@ -244,7 +244,7 @@ public class SkillUI : ShowHideOnMouseOver, IPointerClickHandler, IPointerDownHa
             {
                 if (CombatEngineTIO.Instance.GetCurrentCharactersTurn().IsGoodGuy)
                 {
-                    if (!mSkill.IsPlayerSkill || ((PlayerSkill)mSkill).IsUnlocked)
+                    if (mSkill != null && (!mSkill.IsPlayerSkill || ((PlayerSkill)mSkill).IsUnlocked))
                     {
                         OnMouseOverEvent();
                     }
