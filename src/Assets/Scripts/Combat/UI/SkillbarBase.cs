@@ -71,6 +71,7 @@ public class SkillbarBase : InputHandlerBase
                     }
 
                     // Give the SkillUI a default sprite, if the abilities does not have a ResourceSkillIcon, the default Skill Icon will be used
+                    abilityimg.overrideSprite = null;
                     if (skills[i].ResourceSkillIcon != "")
                     {
                         DynamicArt skillArt = null;
@@ -185,7 +186,7 @@ public class SkillbarBase : InputHandlerBase
         for (int i = 0; i < TOTAL_SKILLS; i++)
         {
             SkillUI skillUI = Skills[i];
-            if (skillUI.Skill.IdName == "Wait")
+            if (skillUI.Skill != null && skillUI.Skill.IdName == "Wait")
             {
                 DisableAbility(skillUI);
             }
@@ -198,9 +199,9 @@ public class SkillbarBase : InputHandlerBase
         if (abilityImg.overrideSprite != null && abilityImg.color == Color.white)
         {
             abilityImg.color = new Color(1.0f, 1.0f, 1.0f, 0.3f); ;
-            ability.SetUsable(false);
-            ability.SetActive(false);
         }
+        ability.SetUsable(false);
+        ability.SetActive(false);
 
 
     }
