@@ -138,7 +138,7 @@ public class PostCombatUI : InputHandlerBase
                     }
 
                     itemsAllLooted = false;
-                    break;
+                    if (keyLeftBehind) break;
                 }
             }
 
@@ -314,7 +314,7 @@ public class PostCombatUI : InputHandlerBase
                     bool should_drop = true;
                     if (split.Length > 1)
                     {
-                        should_drop = UnityEngine.Random.Range(0, 100) <= Utility.RoundToInt(float.Parse(split[1]) * 100);
+                        should_drop = UnityEngine.Random.Range(0, 100) <= Utility.RoundToInt(float.Parse(split[1], System.Globalization.CultureInfo.InvariantCulture) * 100);
                     }
 
                     if (should_drop)
@@ -373,7 +373,7 @@ public class PostCombatUI : InputHandlerBase
 
                 if (notstacked == true)
                 {
-                    float rand = i < m ? 0 : UnityEngine.Random.Range(0f, 100f);
+                    float rand = i >= Encounter.Rewards.Count - m ? 0 : UnityEngine.Random.Range(0f, 100f);
                     Debug.Log("Rolling for loot " + rand + ". Needs to be lower than " +
                                      item.ChanceToLootFromSpecialEnemy * 100);
                     if (rand <= item.ChanceToLootFromSpecialEnemy * 100)
