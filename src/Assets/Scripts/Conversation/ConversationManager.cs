@@ -17,6 +17,7 @@ public class ConversationManager : MonoBehaviour
     public DynamicDialogueUiPanel currentDialoguePanel;
     private float mExtraFudgeChance = 0;
     private BaseUnitStageObject characterTalking;
+    private DynamicDialogueObjectPrepared mShownDialogueObject;
 
     public static bool isActive
     {
@@ -153,6 +154,7 @@ public class ConversationManager : MonoBehaviour
     #region StartingDialogue
     public void StartDialogueByID()
     {
+        StopAllCoroutines();
         StartCoroutine(ContinueDialogue());
     }
 
@@ -173,6 +175,7 @@ public class ConversationManager : MonoBehaviour
         GameObject obj = Instantiate(Loader.Instance.LoadAsset("Prefabs/UI/Dialogue/DynamicDialogue/DialogueUi.prefab"), Vector3.zero, Quaternion.identity) as GameObject;
         obj.GetComponent<RectTransform>().SetParent(dialoguePlacement.transform, false);
         dialogueContainer = obj;
+        mShownDialogueObject = CurrentDialogueObject;
 
         currentDialoguePanel = dialogueContainer.GetComponent<DynamicDialogueUiPanel>();
 
@@ -217,7 +220,7 @@ public class ConversationManager : MonoBehaviour
             dialogueContainer = null;
             currentDialoguePanel = null;
 
-            EventManager.Instance.TriggerDialogueFinished(CurrentDialogueObject);
+            EventManager.Instance.TriggerDialogueFinished(mShownDialogueObject);
 
         }
 
