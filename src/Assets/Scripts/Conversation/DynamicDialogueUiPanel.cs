@@ -263,7 +263,7 @@ public class DynamicDialogueUiPanel : MonoBehaviour
             mPanelRect.gameObject.SetActive(true);
 
         //check if the character is null here too, which means we need to close it out 
-        if (LocationOverrideTransform != null || (mCharacterTalking != null && mCharacterTalking.CharacterClass.IsAlive && mCharacterTalking.GetStageObject() != null))
+        if (LocationOverrideTransform != null || (mCharacterTalking != null && (mCharacterTalking.CharacterClass == null || mCharacterTalking.CharacterClass.IsAlive) && mCharacterTalking.GetStageObject() != null))
         {
 
             PutDialogueBubbleInPosition();
@@ -279,7 +279,7 @@ public class DynamicDialogueUiPanel : MonoBehaviour
             }
         }
 
-        if ((mAdvanceAutomatically && mTimeCounter > mAutoAdvanceTime) || (mCharacterTalking != null && !mCharacterTalking.CharacterClass.IsAlive))
+        if ((mAdvanceAutomatically && mTimeCounter > mAutoAdvanceTime) || (mCharacterTalking != null && mCharacterTalking.CharacterClass != null && !mCharacterTalking.CharacterClass.IsAlive))
         {
             if (shuttingDown == false)
             {
