@@ -55,6 +55,7 @@ public class ExpeditionSummary : InputHandlerBase
         Quest = QuestEngine.Instance.CurrentlyActiveQuest;
         Inputs.Add(TioInputManager.Instance.RegisterInput("MoveVert", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("Move", HandleInput, this));
+        Inputs.Add(TioInputManager.Instance.RegisterInput("Confirm", HandleInput, this));
         HasSoloFocus = true;
         TioInputManager.Instance.SetReticleVisible(false);
         Roster = GuildManager.Instance.GetRoster();
@@ -276,8 +277,8 @@ public class ExpeditionSummary : InputHandlerBase
     {
         switch (action)
         {
-            case "MoveHoriz":
-                if (inputValue.AsBool)
+            case "Move":
+                if (inputValue.AsVector2.x != 0)
                 {
                     Tsr.ChangeGridFocus(new Vector2(inputValue.AsVector2.x > 0 ? 1 : -1, 0f));
                     return true;
