@@ -86,7 +86,7 @@ public class DaysPassAnim : InputHandlerBase
 		yield return new WaitForSeconds(0.25f);
 
 		// Spin and update text
-		StartCoroutine(updateText(days));
+		Coroutine simRoutine = StartCoroutine(updateText(days));
 		float change = 120 * days;
 		float OrigEuler = AnimContainer.eulerAngles.z;
 		tween = new FloatTween();
@@ -102,6 +102,7 @@ public class DaysPassAnim : InputHandlerBase
                 break;
             }
 		}
+        yield return simRoutine;
         yield return new WaitForSeconds(0.3f);
 
         if(FadeOutToLoadingScreen)
