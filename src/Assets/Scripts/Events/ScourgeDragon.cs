@@ -157,6 +157,7 @@ public class ScourgeDragonManager
         if (ScourgeAttackDays.Count == 0)
         {            
             ScourgeActive = false;
+            LastScourgeDate = WorldInfo.Instance.CurrentDaySinceStartOfTime;
             WorldInfo.Instance.WorldMap.EndScourge();
         }
     }
