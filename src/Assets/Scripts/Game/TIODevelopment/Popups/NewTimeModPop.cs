@@ -3,6 +3,7 @@ using System.Linq;
 using TinyTween;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using TMPro;
 using ES2Types;
 
@@ -30,7 +31,7 @@ public class NewTimeModPop : InputHandlerBase
     {
         if (action == "Confirm" && TioInputManager.UsingController && inputValue.AsBool)
         {
-            ConfirmButton.OnPointerClick(null);
+            ConfirmButton.OnPointerClick(new PointerEventData(EventSystem.current));
             return true;
         }
 
