@@ -125,7 +125,7 @@ public class NecromancerBoss : SoulFragmentUser
                 if (cellGridUnitOfCell != null)
                 {
                     hitCount++;
-                    cellGridUnitOfCell.CharacterClass.TakeDamage(s, ResistType.NECROTIC, s.GetDamageAmount(cellGridUnitOfCell.CharacterClass, 1.5f), this);
+                    cellGridUnitOfCell.CharacterClass.TakeDamage(s, ResistType.NECROTIC, s.GetDamageAmount(caster, 1.5f), this);
                 }
             }
         }
