@@ -59,7 +59,7 @@ public class GuildManagementAbilityScreen : BaseGuildManagementScreen, AbilityIc
                 Hints.Add(new HintObject("Customize", "Customize"));
             }
 
-            if (Roster.Count > 0)
+            if (Roster != null && Roster.Count > 0)
             {
                 Hints.Add(new HintObject("PrevCharacter", "Previous"));
                 Hints.Add(new HintObject("NextCharacter", "Next"));
@@ -462,6 +462,10 @@ public class GuildManagementAbilityScreen : BaseGuildManagementScreen, AbilityIc
     public override void RefreshPage()
     {
         OnCloseButton();
+        if (CurrentCharacter.GetPlayerSkillsCurrentlyActivated().Count != CurrentCharacter.NumActiveAbilitiesRequired)
+        {
+            return;
+        }
         GuildManager.Instance.GoToAbilityScreen(transform.parent, CurrentCharacter, Roster, IsRestrictiveMode, MinimalMode);
     }
 
