@@ -656,7 +656,7 @@ public class TioInputManager : MonoBehaviour
         Inputs.HotbarDown.Enable();
         Inputs.HotbarLeft.Enable();
         Inputs.HotbarRight.Enable();
-        Inputs.HotbarDown.Enable();
+        Inputs.HotbarUp.Enable();
         Inputs.NextCharacter.Enable();
         Inputs.NextGuildCategory.Enable();
         Inputs.NextTab.Enable();
@@ -707,6 +707,7 @@ public class TioInputManager : MonoBehaviour
         Inputs.Click.Enable();
         Inputs.RepairItem.Enable();
         Inputs.RepairWithCoin.Enable();
+        Inputs.DrawMovementPath.Enable();
 
         GamePadIconStrings["<Gamepad>/buttonSouth"] = GamePadIconCode.buttonSouth;
         GamePadIconStrings["<Gamepad>/buttonNorth"] = GamePadIconCode.buttonNorth;
