@@ -118,6 +118,8 @@ public class TioScrollRect : ScrollRect
     }
     public void FocusOnPosition(Vector2 pos)
     {
+        if (Grid == null)
+            return;
         if(pos.y + content.anchoredPosition.y > 0)
         {
             ForceScrollRect(-1);
