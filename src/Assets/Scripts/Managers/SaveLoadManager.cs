@@ -438,6 +438,21 @@ public class SaveLoadManager : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError("Failed to load " + header.fileName + ": " + e);
+            reader.Dispose();
+            CurSaveFileHeader = new SaveHeaderObject();
+            mSaveId = ShortGuid.Empty;
+            GameSceneManager.Instance.IsChangingScenes = false;
+            ARE_WE_LOADING = false;
+            IsCurrentlyLoadingFile = false;
+            Loader.Instance.FadeIn(null);
+            GenPop failed = PopupManager.Instance.SpawnSimpleGenPop("Load Failed", "The save file could not be loaded.");
+            failed.AddButton("Return to main menu", delegate
+            {
+                failed.Shutdown();
+                GameSceneManager.Instance.LoadMainMenu();
+            });
+            failed.Show();
+            yield break;
         }
 
         if (CurSaveFileHeader.inDungeon)
