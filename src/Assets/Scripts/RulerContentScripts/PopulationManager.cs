@@ -447,6 +447,9 @@ public class PopulationManager : MonoBehaviour
     {
         int count = reader.Read<int>();
         AllPeople = new Dictionary<string, PersonData>();
+        AlivePeople = new Dictionary<string, PersonData>();
+        DeadPeople = new Dictionary<string, PersonData>();
+        RoyalPeople = new Dictionary<string, List<string>>();
         for (int i = 0; i < count; i++)
         {
             string id = reader.Read<string>();
