@@ -216,6 +216,13 @@ public class TownInnScreen : InputHandlerBase
         popup.AddButton("Drink up!", () =>
         {
             popup.Shutdown();
+            if (GuildManager.Instance.Gold < costOfRound)
+            {
+                GenPop pop = PopupManager.Instance.SpawnSimpleGenPop("Insufficient Funds", "You lack the required coin to buy a round.");
+                pop.AddOkButton();
+                pop.Show();
+                return;
+            }
             FModSounds.Instance.PlayOneShot(FModEvents.DrinkCelebration);
 
             string result = "Your troops appreciate your kindness.\n\n";
