@@ -459,7 +459,7 @@ namespace TIO.Quests
         [YarnCommand("RemoveAllOfItem")]
         public void RemoveAllOfItem(string uniqueName, string isSelling, string sellPercent)
         {
-            GuildManager.Instance.RemoveAllOfItemFromGuildInventory(uniqueName, (isSelling == "true"), float.Parse(sellPercent));
+            GuildManager.Instance.RemoveAllOfItemFromGuildInventory(uniqueName, (isSelling == "true"), float.Parse(sellPercent, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         //Removes a random item from the current inventory (this is so we can lose stuff like in the empyrion event)
@@ -929,7 +929,7 @@ namespace TIO.Quests
                     }
                 }
 
-                skipToDungeon = stuff[idx] == "skipToDungeon" ? true : false;
+                skipToDungeon = stuff[idx] == "skipToDungeon" ? true : skipToDungeon;
 
                 if (stuff[idx].Contains("Tileset:"))
                 {
@@ -3244,7 +3244,7 @@ namespace TIO.Quests
 
                     for (int idx = 0; idx < cachedEventsForCommand.Count; idx++)
                     {
-                        int half = Utility.RoundToInt(travelPathNodes.Count / middleDiv);
+                        int half = Mathf.Min(Utility.RoundToInt(travelPathNodes.Count / middleDiv), travelPathNodes.Count - 1);
                         if (half == 0)
                         {
                             UnityEngine.Debug.LogError("Trying to populate the world with events but we dont have anywhere to put this one!");
@@ -3256,7 +3256,7 @@ namespace TIO.Quests
                             else
                             {
                                 newObject = WorldInfo.Instance.WorldMap.CreateDestination(travelPathNodes[0].transform.position + new Vector3(150, 150, 0), cachedEventsForCommand[idx], idForCommand + idx, didntFinddontDestroy, metaDataForCommand);
-                                travelPathNodes.RemoveRange(2, half);
+                                travelPathNodes.RemoveRange(0, half);
                             }
                         }
                         else
@@ -3919,8 +3919,8 @@ namespace TIO.Quests
                     if (line.text.StartsWith("["))
                     {
                         int pos = line.text.IndexOf("]");
-                        string val = line.text.Substring(1, pos);
-                        line.text = line.text.Remove(0, pos);
+                        string val = line.text.Substring(1, pos - 1);
+                        line.text = line.text.Remove(0, pos + 1);
                         if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
                         {
                             if (!PartyManager.Instance.ParseTraitsAndFindCharacter(val))
