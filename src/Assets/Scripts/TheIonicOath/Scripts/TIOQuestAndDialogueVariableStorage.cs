@@ -55,7 +55,7 @@ public class TIOQuestAndDialogueVariableStorage : VariableStorageBehaviour
                     mVariables[name] = new Value(new Value(text).AsNumber);
                     break;
                 case Value.Type.Bool:
-                    mVariables[name] = new Value(text == "true");
+                    mVariables[name] = new Value(string.Equals(text, "true", System.StringComparison.OrdinalIgnoreCase));
                     break;
                 case Value.Type.String:
                     mVariables[name] = new Value(text);
