@@ -327,7 +327,7 @@ public class CombatEncounter : MonoBehaviour {
 			int[,] setArray = new int[3, 3] {{-1,-1,-1}, {-1,-1,-1}, {-1,-1,-1}};
 
 			for (int i = 0; i < mEnemies.Count; i++) {
-                CombatPositionRow row = (CombatPositionRow)UnityEngine.Random.Range(0, 2);
+                CombatPositionRow row = (CombatPositionRow)UnityEngine.Random.Range(0, 3);
                 CombatPositionCol col = mEnemies[i].PreferredCol;
 				float crazyJ = 0;
 				int jCount = 0;
@@ -348,7 +348,7 @@ public class CombatEncounter : MonoBehaviour {
                             break;
                         }
 
-                        row = (CombatPositionRow)((((int)row + 1) >= 3) ? 0 : 2);
+                        row = (CombatPositionRow)((((int)row + 1) >= 3) ? 0 : (int)row + 1);
                         crazyJ += 0.5f;
 
                         if (crazyJ == 1f) {
