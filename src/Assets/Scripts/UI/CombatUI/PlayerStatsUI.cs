@@ -155,7 +155,7 @@ public class PlayerStatsUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         if (visible)
         {
             float mod = healAmount / (float)mCharacter.GetMaxSubStat(CharacterEnums.CharacterSubStats.HP);
-            float size = Mathf.Min(BAR_WIDTH - BAR_WIDTH * mod, BloodFill.rectTransform.sizeDelta.y);
+            float size = Mathf.Min(1f, (IconSize - BloodFill.rectTransform.sizeDelta.y) / IconSize + mod);
             HealFill.rectTransform.sizeDelta = new Vector2(IconSize, Mathf.Min(IconSize, IconSize - size * IconSize));
         }
     }
