@@ -59,8 +59,8 @@ public class AbilityHouseCommanderHoldTheLine : BaseSkill
         {
             if(enemy != mLastUser && cellsInRange.Contains(enemy.StageObject.Cell))
             {
-                enemy.AddBuff(new BuffAttack(mLastTarget.CharacterClass, null, 2, 1.25f));
-                enemy.AddBuff(new BuffDefense(mLastTarget.CharacterClass, null, 2, 1.25f));
+                enemy.AddBuff(new BuffAttack(enemy, null, 2, 1.25f));
+                enemy.AddBuff(new BuffDefense(enemy, null, 2, 1.25f));
             }
         }
     }
