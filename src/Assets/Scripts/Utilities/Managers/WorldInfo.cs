@@ -106,9 +106,9 @@ public class WorldInfo : MonoBehaviour
         int monthDiff = CurrentMonth - month;
         int dayDiff = CurrentDay - day;
 
-        if (monthDiff > 0 || (monthDiff == 0 && dayDiff >= 0))
+        if (monthDiff < 0 || (monthDiff == 0 && dayDiff < 0))
         {
-            age++;
+            age--;
         }
 
         return age;
