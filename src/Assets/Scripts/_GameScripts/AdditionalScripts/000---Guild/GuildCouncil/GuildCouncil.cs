@@ -382,22 +382,25 @@ public class GuildCouncil
 
     public void LoadData(ES2Reader reader)
     {
-        Battlemaster = new GuildCouncilBattlemaster();
-        Emissary = new GuildCouncilEmissary();
-        Spymaster = new GuildCouncilSpymaster();
+        Battlemaster = null;
+        Emissary = null;
+        Spymaster = null;
 
         if (reader.Read<bool>())
         {
+            Battlemaster = new GuildCouncilBattlemaster();
             Battlemaster.LoadData(reader);
         }
 
         if (reader.Read<bool>())
         {
+            Emissary = new GuildCouncilEmissary();
             Emissary.LoadData(reader);
         }
 
         if (reader.Read<bool>())
         {
+            Spymaster = new GuildCouncilSpymaster();
             Spymaster.LoadData(reader);
         }
 
