@@ -35,7 +35,9 @@ public class GuildCouncilSpymaster : GuildCouncilMemberBase
 
     public void AddHousesToWorkAgainst(SimRulingHouse houseA, SimRulingHouse houseB)
     {
-        int days = Mathf.Max(GetDaysToWorkAgainstHouse(houseA), GetDaysToWorkAgainstHouse(houseB));
+        int daysA = houseA == null ? -1 : GetDaysToWorkAgainstHouse(houseA);
+        int daysB = houseB == null ? -1 : GetDaysToWorkAgainstHouse(houseB);
+        int days = (daysA == -1 || daysB == -1) ? -1 : Mathf.Max(daysA, daysB);
         if (houseA != null && houseB != null && houseA != houseB && days != -1)
         {
             HouseInfiltratedA = houseA;
