@@ -67,6 +67,11 @@ public class QuestCategoryDropDown : MonoBehaviour , IPointerClickHandler
                 mQuestTitles = mQuestTitles.OrderBy(q => Vector3.Distance(q.transform.position, GuildManager.Instance.GuildWorldMapLocation)).ToList();
                 break;
         }
+
+        for (int i = 0; i < mQuestTitles.Count; ++i)
+        {
+            mQuestTitles[i].transform.SetSiblingIndex(i);
+        }
     }
 
     //-----------------------------------------------------
