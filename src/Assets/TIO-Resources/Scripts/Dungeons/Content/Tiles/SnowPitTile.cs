@@ -71,9 +71,12 @@ internal class SnowPitTile : EffectedTile
 
     private void _enterCell(BaseClass character)
     {
-        if (StateManager.Instance.CurrentGameState == GameState.Combat && !BasicEvent.IsEventSettingUpCombat && !Obstacle.activeInHierarchy && character != null)
+        if (StateManager.Instance.CurrentGameState == GameState.Combat && !BasicEvent.IsEventSettingUpCombat && !Obstacle.activeInHierarchy)
         {
-            character.CanUndoMovement = false;
+            if (character != null)
+            {
+                character.CanUndoMovement = false;
+            }
 
             if (IsCracked)
             {
