@@ -44,6 +44,7 @@ public class SpectralBladeTileTrap : EffectedTile
 		if (CombatEngineTIO.Instance.IsCombatActive)
 		{
 			SpectralBladesAttacking = true;
+			_weSetAttacking = true;
 			FModSounds.Instance.PlayOneShot(FModEvents.LargeRocksFallingQuick);
 
 			Anim.SetTrigger("Exit");
@@ -69,6 +70,7 @@ public class SpectralBladeTileTrap : EffectedTile
 		}
 
 		SpectralBladesAttacking = false;
+		_weSetAttacking = false;
 		FallingRocksTrapTile.BigRocksFalling = false;
 		Destroy(this.gameObject);
 	}
@@ -79,6 +81,12 @@ public class SpectralBladeTileTrap : EffectedTile
 
 		EventManager.Instance.RemoveEndOfTurnCombatListener(_endOfTurn);
 
+		if (_weSetAttacking)
+		{
+			SpectralBladesAttacking = false;
+			_weSetAttacking = false;
+		}
+
 		if (StateManager.Instance.CurrentGameState != GameState.ShuttingDown)
 		{
 			CombatEngineTIO.Instance.RemoveEndOfRoundBlock(sg);
@@ -86,5 +94,6 @@ public class SpectralBladeTileTrap : EffectedTile
 	}
 
 	ShortGuid sg = ShortGuid.Empty;
+	private bool _weSetAttacking = false;
 
 }
