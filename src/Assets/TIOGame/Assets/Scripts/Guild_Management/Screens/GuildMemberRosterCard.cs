@@ -152,7 +152,7 @@ public class GuildMemberRosterCard : GridListItem
             }
 
             int categoryCount = Character.GetInjuryCategories().Count;
-            Injuries.SetText("");
+            Injuries?.SetText("");
             Available.rectTransform.anchoredPosition = new Vector2(116, -100);
 
             if (categoryCount > 0)
