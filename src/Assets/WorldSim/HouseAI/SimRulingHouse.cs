@@ -654,7 +654,7 @@ public class SimRulingHouse {
             military = ourMilitaryCheck >= (theirMilitaryCheck * militaryMod);
         }
 
-        if (!military || HasMarriageTies(house) || CheckForeignRepAsTargetOfWar(house) || CheckDomesticRepAsTargetOfWar(house)) {
+        if (!military || HasMarriageTies(house) || (!CheckForeignRepAsTargetOfWar(house) && !CheckDomesticRepAsTargetOfWar(house))) {
             return false;
         }
 
@@ -741,7 +741,7 @@ public class SimRulingHouse {
 				}
 
 				if (PersonInCharge.PreviousRuler != ShortGuid.Empty && prevRuler.ChildrenIds.Count > 1) {
-					var siblingIds = prevRuler.ChildrenIds;
+					var siblingIds = prevRuler.ChildrenIds.ToList();
 					siblingIds.Remove(PersonInCharge.UniqueId);
 					for (var i = 0; i < siblingIds.Count; i++) {
 						var p = PopulationManager.Instance.GetPerson(siblingIds[UnityEngine.Random.Range(0, siblingIds.Count)].Value) as RulerPerson;
@@ -751,12 +751,14 @@ public class SimRulingHouse {
 						}
 					}
 
-					PersonInCharge.NextRuler = firstEligibleChild.UniqueId;
-					firstEligibleChild.PreviousRuler = PersonInCharge.UniqueId;
-					firstEligibleChild.RelationToPreviousRuler = firstEligibleChild.Sex == SexEnum.MALE ? PersonRelation.BROTHER : PersonRelation.SISTER;
-					SetPersonInCharge(firstEligibleChild);
-					EventManager.Instance.TriggerWorldEventSent(WorldEvent.NewRulerForHouse, this, firstEligibleChild);
-					return;
+					if (firstEligibleChild != null) {
+						PersonInCharge.NextRuler = firstEligibleChild.UniqueId;
+						firstEligibleChild.PreviousRuler = PersonInCharge.UniqueId;
+						firstEligibleChild.RelationToPreviousRuler = firstEligibleChild.Sex == SexEnum.MALE ? PersonRelation.BROTHER : PersonRelation.SISTER;
+						SetPersonInCharge(firstEligibleChild);
+						EventManager.Instance.TriggerWorldEventSent(WorldEvent.NewRulerForHouse, this, firstEligibleChild);
+						return;
+					}
 				}
 
 				if (PersonInCharge.PreviousRuler != ShortGuid.Empty && prevRuler != null && prevRuler.ChildrenIds.Count > 1) {
@@ -1094,8 +1096,9 @@ public class SimRulingHouse {
 	}
 
     public bool ReduceMilitary(float amountLost) {
-		for (var i = 0; i < Holdings.Count; i++) {
-			Holdings[i].CityResources.GetResource(ResourceId.Military).RemoveResource(amountLost / (float)Holdings.Count);
+		var cities = GetCities();
+		for (var i = 0; i < cities.Count; i++) {
+			cities[i].CityResources.GetResource(ResourceId.Military).RemoveResource(amountLost / (float)cities.Count);
 		}
 
         return GetMilitaryStrength() < PercentToStopSendingTroopsToBattle();
