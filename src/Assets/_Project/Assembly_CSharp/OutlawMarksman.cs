@@ -173,7 +173,7 @@ public class OutlawMarksman : BaseEnemy
 		{
 			tween.Update(Time.deltaTime);
 			mArrow.transform.position = tween.CurrentValue;
-			if (tween.CurrentTime >= (float)(curTarget + 1) * (tween.Duration / (float)targets.Count))
+			while (curTarget < targets.Count && (tween.State != TinyTween.TweenState.Running || tween.CurrentTime >= (float)(curTarget + 1) * (tween.Duration / (float)targets.Count)))
 			{
 				if (targets[curTarget] != null)
 				{
