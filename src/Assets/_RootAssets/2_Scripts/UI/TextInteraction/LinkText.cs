@@ -37,7 +37,7 @@ public class LinkText : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
 
         if (GameSceneManager.Instance.CurrentWorldState != WorldState.BOOTFLOW)
         {
-            TMP_TextUtilities.ScreenPointToWorldPointInRectangle(Text.rectTransform, mouse, cam, out mouse);
+            TMP_TextUtilities.ScreenPointToWorldPointInRectangle(Text.rectTransform, mouse, cam, out Vector3 worldMouse);
         }
 
         int intersectingLink = TMP_TextUtilities.FindIntersectingLink(Text, mouse, cam);
