@@ -483,7 +483,7 @@ public class GuildManagementRosterGear : BaseGuildManagementScreen, IEquipmentIt
                         CurOtherItem.SetHighlight(true);
                         consumeInput = true;
                     }
-                    else if (CurOffhandItem.IsHighlighted && dir.y < 0.0f)
+                    else if (CurArmorItem.IsHighlighted && dir.y < 0.0f)
                     {
                         CurArmorItem.SetHighlight(false);
                         CurOffhandItem.SetHighlight(true);
