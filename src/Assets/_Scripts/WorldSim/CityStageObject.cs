@@ -346,6 +346,7 @@ public class CityStageObject : TravelDestinationObj
 
 
     List<Transform> oldParent = new List<Transform>();
+    TravelDestinationObj[] oldParentDestinations = new TravelDestinationObj[0];
 
     protected override bool DestinationAllowedTravelTo()
     {
@@ -472,6 +473,7 @@ public class CityStageObject : TravelDestinationObj
 
             var originalLoc = this.transform.position;
             TravelDestinationObj[] travDestinations = FindObjectsOfType<TravelDestinationObj>();
+            oldParentDestinations = travDestinations;
             oldParent = new List<Transform>();
             Transform disabledNodes = GameObject.Find("DisabledNodes").transform;
             for (int i = 0; i < travDestinations.Length; ++i)
@@ -502,7 +504,7 @@ public class CityStageObject : TravelDestinationObj
 
     private void TravelBySeaGo()
     {
-        TravelDestinationObj[] travDestinations = FindObjectsOfType<TravelDestinationObj>();
+        TravelDestinationObj[] travDestinations = oldParentDestinations;
         for (int i = 0; i < travDestinations.Length; ++i)
         {
             if (travDestinations[i] != this)
@@ -518,7 +520,7 @@ public class CityStageObject : TravelDestinationObj
 
     private void ShowPop()
     {
-        TravelDestinationObj[] travDestinations = FindObjectsOfType<TravelDestinationObj>();
+        TravelDestinationObj[] travDestinations = oldParentDestinations;
         for (int i = 0; i < travDestinations.Length; ++i)
         {
             if (travDestinations[i] != this)
