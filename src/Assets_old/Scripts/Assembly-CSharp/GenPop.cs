@@ -70,7 +70,7 @@ public class GenPop : InputHandlerBase
 				return false;
 			case "Move":
 			case "MoveAlt":
-				if (TioInputManager.UsingController)
+				if (TioInputManager.UsingController && mChoices.Count > 0)
 				{
 					if (inputValue.AsVector2.y < 0f)
 					{
