@@ -353,6 +353,11 @@ public class CharacterCustomizerScreen : InputHandlerBase
                         faceList.Add(content.Label);
                         break;
                     case PortraitLayerEnum.Eyebrows:
+                        if (character.PortraitCustomizations[PortraitLayerEnum.Eyebrows] == content.Id)
+                        {
+                            eyebrowIndex = Eyebrows.Count;
+                        }
+
                         Eyebrows.Add(content);
                         eyebrowList.Add(content.Label);
                         break;
