@@ -1,3 +1,4 @@
+using System.Linq;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -34,6 +35,8 @@ public class CharacterInfoPop :MonoBehaviour
     }
     public void OnRemoveTraitButton()
     {
+        if (!CurrentCharacter.GetPersonalityTraits().Contains(CurrentTrait))
+            return;
         EventManager.Instance.TriggerCharacterInfoConfirmation(CurrentCharacter, (int)CurrentTrait);
         Destroy(gameObject);
     }
