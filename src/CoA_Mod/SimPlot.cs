@@ -408,7 +408,9 @@ public class SimHouseReputationData
         {
             if (OpinionMods[i].UpdateLogic())
             {
-                switch (OpinionMods[i].Data.Type)
+                OpinionModifierEnum expiredType = OpinionMods[i].Data.Type;
+                OpinionMods.RemoveAt(i--);
+                switch (expiredType)
                 {
                     case OpinionModifierEnum.DiplomacyOpinion:
                         OpinionModifierData op = DynamicDataManager.Instance.OpinionModifiers[OpinionModifierEnum.DiplomacyOpinion];
@@ -421,7 +423,6 @@ public class SimHouseReputationData
                         mod2.CurrentValue = Them.PersonInCharge.Stats.Governance / mod2.CurrentValue;
                         break;
                 }
-                OpinionMods.RemoveAt(i--);
             }
         }
     }
