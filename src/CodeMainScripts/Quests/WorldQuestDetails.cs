@@ -344,7 +344,8 @@ public class CachedQuest
 			}
 		}
 
-		DaysUntilExpiring += 240;
+		if (DaysUntilExpiring != -1)
+			DaysUntilExpiring += 240;
 		Vars[VAR_OBJECTIVE_COMPLETE] = "1";
 		EventManager.Instance.TriggerUpdateQuest(this);
 	}
@@ -581,6 +582,7 @@ public class CachedQuest
 		DungeonLocation = reader.Read<string>();
 		if (reader.Read<bool>())
 		{
+			ShrineData = new ShrineDataObject();
 			ShrineData.LoadData(reader);
 		}
 

@@ -39,6 +39,8 @@ public class ShrineDataObject
 
     //------------------------------------------------------------
 
+    public ShrineDataObject() { }
+
     public ShrineDataObject(ShrineDataJson data)
     {
         this.ShrineName = data.Name;
