@@ -141,11 +141,11 @@ public class DireHoarwulf : BaseEnemy
             if (NumTillSummon-- <= 0 && UnityEngine.Random.Range(0, 100) <= 35)
             {
                 ((mSkills.Find(f => f.GetType() == typeof(AbilitySimpleSummon)) as AbilitySimpleSummon)
-                    ).EnemyId = UnityEngine.Random.Range(0, 100) >= 50 ? EnemyIds.NullbeastPrime : EnemyIds.NullbeastDisrupter;
+                    ).EnemyId = EnemyIds.YoungHoarwulf;
                 list.Add(new AiCombatDesire(AiCombatDesireType.SummonUnit, SkillsByName.GetValue("Summon")));
             }
         }
-        if(UnityEngine.Random.Range(0,100) < 40 && HoarwulfType == 1)
+        if(UnityEngine.Random.Range(0,100) < 40 && HoarwulfType == 0)
         {
             list.Add(new AiCombatDesire(AiCombatDesireType.BuffSelf, SkillsByName.GetValue("Crystalize")));
         }
