@@ -105,6 +105,7 @@ public class InvItemGraphic : GridListItem, IPointerEnterHandler, IPointerExitHa
 
         Icon.gameObject.SetActive(true);
         Icon.overrideSprite = it.itemIcon.Art;
+        BrokenIcon.SetActive(false);
 
         if (it is Equipment)
         {
