@@ -85,6 +85,7 @@ public class CombatEndTests
         Start();
         Cell water = Tile("Water"), pit = Tile("Tar Pit");
         MyHexagon crates = Engine.CombatObstacles.Single().Hex;
+        Cell west = crates.GetCelInDirection(0).GetCelInDirection(0);   // two cells west of the crates: the enemies follow the party round them
         IList<BaseClass> party = PartyManager.Instance.GetCurrentAliveParty();
         BaseClass storm = party.Single(c => c is Stormcaller), guardian = party.Single(c => c is Guardian);
         BaseClass pugilist = party.Single(c => c is Pugilist), pyro = party.Single(c => c is Pyrolancer);
@@ -128,8 +129,8 @@ public class CombatEndTests
                 burnt = true;
                 continue;
             }
-            Cell goal = member == storm ? (blocked ? null : crates) : member == pugilist ? pit : member == guardian ? water
-                : member.StageObject.Cell.GetDistance(pit) > 1 ? pit.GetValidCellNeighboursNotOccupied().OrderBy(c => c.GetDistance(member.StageObject.Cell)).FirstOrDefault() : null;
+            Cell goal = member == storm ? (blocked ? null : crates) : member == pugilist ? (burnt ? west : pit) : member == guardian ? water
+                : burnt ? west.GetCelInDirection(0) : member.StageObject.Cell.GetDistance(pit) > 1 ? pit.GetValidCellNeighboursNotOccupied().OrderBy(c => c.GetDistance(member.StageObject.Cell)).FirstOrDefault() : null;
             if (goal != null && member.StageObject.Cell != goal)
             {
                 Toward(member, goal);

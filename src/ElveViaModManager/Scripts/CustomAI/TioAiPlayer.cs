@@ -495,7 +495,7 @@ public class TioAiPlayer : Player
                         }
 
                         bool dontMoveForce = cellToConsider.AbilityToConsider != null && cellToConsider.AbilityToConsider.CombatDesire.Skill.PreventMovement;
-                        bool go = dontMoveForce || movPoints == 0;
+                        bool go = dontMoveForce || movPoints == 0 || cell == enemy.StageObject.Cell;
                         if (!go && cell != null && path.Count > 0)
                         {
                             if (movPoints >= path.Count || cellToConsiderIterator == allCellsConsideredForEveryAbility.Count - 1) //last check is sanity check, this should never be an issue, but in case of enemies feeling stunted it might be...
