@@ -602,7 +602,8 @@ public static class Utility
 
                                 if (charNum >= characters.Count)
                                 {
-                                    continue;
+                                    done = true;
+                                    break;
                                 }
                                 BaseClass basechar = characters[charNum];
                                 text = text.Remove(index, tags2[i].Length);
@@ -899,7 +900,8 @@ public static class Utility
                                 IList<BaseClass> characters = PartyManager.Instance.GetCurrentParty();
                                 if (charNum >= characters.Count)
                                 {
-                                    continue;
+                                    done = true;
+                                    break;
                                 }
                                 BaseClass basechar = characters[charNum];
                                 text = text.Remove(index, tags2[i].Length);
@@ -1437,7 +1439,7 @@ public static class Utility
                 List<TileObject> shortestPath = paths[0];
                 for (int i = 1; i < paths.Count; ++i)
                 {
-                    if (paths[i].Count < shortestPath.Count)
+                    if (paths[i].Count > 0 && (shortestPath.Count == 0 || paths[i].Count < shortestPath.Count))
                     {
                         shortestPath = paths[i];
                     }
@@ -1595,7 +1597,7 @@ public static class Utility
             {
                 foreach (var type in assembly.GetTypes())
                 {
-                    if (string.Equals(type.FullName, typeName, compare))
+                    if (string.Equals(type.Name, typeName, compare))
                         return type;
                 }
             }
