@@ -149,7 +149,7 @@ public class GuildManagementRosterDetails : BaseGuildManagementScreen
             {
                 Hints.Add(new HintObject("Customize", "Customize"));
             }
-            if (Roster.Count > 0)
+            if (Roster != null && Roster.Count > 0)
             {
                 Hints.Add(new HintObject("PrevCharacter", "Previous Character"));
                 Hints.Add(new HintObject("NextCharacter", "Next Character"));
@@ -527,7 +527,7 @@ public class GuildManagementRosterDetails : BaseGuildManagementScreen
 
 	public void OnPrevCharacter()
 	{
-		if (Roster.Count > 1)
+		if (Roster != null && Roster.Count > 1)
 		{
 			int newInd = Roster.IndexOf(CurrentCharacter) - 1;
 			SetCharacter(Roster, newInd < 0 ? Roster[Roster.Count - 1] : Roster[newInd]);
@@ -536,7 +536,7 @@ public class GuildManagementRosterDetails : BaseGuildManagementScreen
 
 	public void OnNextCharacter()
 	{
-		if (Roster.Count > 1)
+		if (Roster != null && Roster.Count > 1)
 		{
 			int newInd = Roster.IndexOf(CurrentCharacter) + 1;
             SetCharacter(Roster, newInd >= Roster.Count ? Roster[0] : Roster[newInd]);
