@@ -126,6 +126,7 @@ public class FactionSelectorScreen : InputHandlerBase
         base.OnEnable();
 
         Inputs.Add(TioInputManager.Instance.RegisterInput("MoveAlt", HandleInput, this));
+        Inputs.Add(TioInputManager.Instance.RegisterInput("Confirm", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("Sort", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("Cancel", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("NextTab", HandleInput, this));
@@ -168,6 +169,7 @@ public class FactionSelectorScreen : InputHandlerBase
         {
             CurSelection = null;
             changed = false;
+            return;
         }
 
         PrevSelection = CurSelection;
