@@ -178,7 +178,8 @@ public class GuildManagementCouncil : BaseGuildManagementScreen
 			this.Spymaster.TaskButton2.gameObject.SetActive(false);
 			break;
 		}
-		UnityEngine.Object.Destroy(this.FactionSelectionScreen.gameObject);
+		this.ForceCloseFactionScreen();
+		this.ForceCloseBountyScreen();
 		base.GuildManagementUiScreen.GetComponent<CanvasGroup>().alpha = 1f;
 		this.Battlemaster.UpdateInfo(GuildManager.Instance.GuildCouncil.Battlemaster);
 		this.Emissary.UpdateInfo(GuildManager.Instance.GuildCouncil.Emissary);
