@@ -546,7 +546,7 @@ public class Quest
         }
         cachedQuest.Objectives[0].ShortDescription = cachedQuest.Objectives[0].ShortDescription.Replace("[curTown]", cachedQuestEndLocation.CityNameDisplay);
         cachedQuest.Objectives[0].ShortDescription = cachedQuest.Objectives[0].ShortDescription.Replace("[creature]", answerOne);
-        cachedQuest.Objectives[0].ShortDescription = cachedQuest.Objectives[0].ShortDescription.Replace("[DungeonLocationName]", this.DungeonLocationNameDescriptor);
+        cachedQuest.Objectives[0].ShortDescription = cachedQuest.Objectives[0].ShortDescription.Replace("[DungeonLocationName]", cachedQuest.DungeonLocationName);
 
         //quest name
         cachedQuest.Name = cachedQuest.Name.Replace("[DungeonLocationName]", cachedQuest.DungeonLocationName);
