@@ -53,10 +53,8 @@ public class AbilityRainfall : PlayerSkill {
 	}
 
 	private void RemoveListeners() {
-		if ( CurTimesUsed != 0 ) {
-			EventManager.Instance.RemoveEndOfTurnCombatListener( EndOfTurn );
-			EventManager.Instance.OnCombatEnd -= OnCombatEnd;
-		}
+		EventManager.Instance.RemoveEndOfTurnCombatListener( EndOfTurn );
+		EventManager.Instance.OnCombatEnd -= OnCombatEnd;
 	}
 
 	private void EndOfTurn( BaseClass bc ) {
@@ -134,10 +132,8 @@ public class AbilityRainfall : PlayerSkill {
 			TotalUses = 1;
 		}
 
-		if ( CurTimesUsed != 0 ) {
-			EventManager.Instance.RemoveEndOfTurnCombatListener( EndOfTurn );
-			CurTimesUsed = 0;
-		}
+		RemoveListeners();
+		CurTimesUsed = 0;
 
 		SystemsManager.Instance.DelaySkillCall( this, "DoAnimation", 0.1f );
 	}
