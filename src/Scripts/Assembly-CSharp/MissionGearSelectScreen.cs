@@ -78,24 +78,28 @@ public class MissionGearSelectScreen : MonoBehaviour {
         if (currentParty.Count > 0) {
             PlayerIcon3.GetComponent<CharacterUiDraggable>().Character = currentParty[0];
             PlayerIcon3.sprite = currentParty[0].PortraitImage;
+            PlayerIcon3.gameObject.SetActive(true);
         } else {
             PlayerIcon3.gameObject.SetActive(false);
         }
         if (currentParty.Count > 1) {
             PlayerIcon2.GetComponent<CharacterUiDraggable>().Character = currentParty[1];
             PlayerIcon2.sprite = currentParty[1].PortraitImage;
+            PlayerIcon2.gameObject.SetActive(true);
         } else {
             PlayerIcon2.gameObject.SetActive(false);
         }
         if (currentParty.Count > 2) {
             PlayerIcon1.GetComponent<CharacterUiDraggable>().Character = currentParty[2];
             PlayerIcon1.sprite = currentParty[2].PortraitImage;
+            PlayerIcon1.gameObject.SetActive(true);
         } else {
             PlayerIcon1.gameObject.SetActive(false);
         }
         if (currentParty.Count > 3) {
             PlayerIcon0.GetComponent<CharacterUiDraggable>().Character = currentParty[3];
             PlayerIcon0.sprite = currentParty[3].PortraitImage;
+            PlayerIcon0.gameObject.SetActive(true);
             return;
         }
         PlayerIcon0.gameObject.SetActive(false);
