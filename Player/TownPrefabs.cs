@@ -267,6 +267,7 @@ namespace IronOath.Start
             GameObject g = Go("InTownHubScreen", null, true);
             InTownHubScreen s = g.AddComponent<InTownHubScreen>();
             s.PortView = None<PortView>(g.transform);   // the port is shown only where ships are for hire
+            s.PortView.BG = Go("BG", s.PortView.transform, true).AddComponent<Image>();
             Widgets(s);
             s.CanvasGroup = g.AddComponent<CanvasGroup>();
             foreach (string h in new[] { "Tavern", "Infirmary", "Merchant", "Bounty", "Raid" })

@@ -35,6 +35,7 @@ public class TownScreenBase : InputHandlerBase {
     }
 
     private void _doneLoading(Sprite sprite, string[] meta, GameObject[] objects) {
+        BG.sprite = sprite;
         TownHub = transform.parent.parent.GetComponent<InTownHubScreen>();
         Init();
     }
