@@ -169,7 +169,8 @@ public class AbilityVolley : PlayerSkill
 
         if(CurIndexOfVolley < targetsOfVolley.Count)
         {
-            Unit unit = targetsOfVolley[CurIndexOfVolley++].Unit;
+            Cell volleyCell = targetsOfVolley[CurIndexOfVolley++];
+            Unit unit = volleyCell.Unit;
 
             if (unit != null && !unit.CharacterClass.IsGoodGuy && !CheckForBlockOrDodge(unit.CharacterClass))
             {
@@ -188,9 +189,9 @@ public class AbilityVolley : PlayerSkill
             }
             else
             {
-                if ((mLastCellTargetted as MyHexagon).Obstacle != null)
+                if ((volleyCell as MyHexagon).Obstacle != null)
                 {
-                    (mLastCellTargetted as MyHexagon).Obstacle.TakeDamage(100f);
+                    (volleyCell as MyHexagon).Obstacle.TakeDamage(100f);
                 }
                 else
                 {
