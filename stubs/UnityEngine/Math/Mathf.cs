@@ -15,6 +15,7 @@ namespace UnityEngine
         public static int Min(int a, int b) => a < b ? a : b;
 
         public static float Abs(float f) => Math.Abs(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static int Abs(int i) => Math.Abs(i);
         public static float Round(float f) => (float)Math.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);

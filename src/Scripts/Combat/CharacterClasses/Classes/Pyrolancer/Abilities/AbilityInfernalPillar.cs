@@ -5,6 +5,7 @@ using UnityEngine;
 public class AbilityInfernalPillar : PlayerSkill
 {
     int mCurrentDamageTarget = 0;
+    int mUnitsDamagedThisCast = 0;
     float mAttackStrengthOfCurrentAttack = 1.0f;
     public AbilityInfernalPillar(BaseClass c) : base(c)
     {
@@ -97,9 +98,9 @@ public class AbilityInfernalPillar : PlayerSkill
             if (!CheckForBlockOrDodge(unitToDealDamageTo))
             {
                 float damageAmount = GetDamageAmount(mLastUser, mDamageStrength * mAttackStrengthOfCurrentAttack);
-                if (mCurrentDamageTarget != 0 && !CheckForUpgrade(0, 0))
+                if (!CheckForUpgrade(0, 0))
                 {
-                    damageAmount *= 0.70f;
+                    damageAmount *= Mathf.Pow(0.70f, mUnitsDamagedThisCast);
                 }
                 bool crit = false;
                 if (_CheckForCrit(mLastUser, unitToDealDamageTo, 0.0f))
@@ -128,6 +129,7 @@ public class AbilityInfernalPillar : PlayerSkill
                     }
                 }
             }
+            ++mUnitsDamagedThisCast;
         }
         else
         {
@@ -138,6 +140,7 @@ public class AbilityInfernalPillar : PlayerSkill
         if (mCurrentDamageTarget >= cellsTargetted.Count)
         {
             mCurrentDamageTarget = 0;
+            mUnitsDamagedThisCast = 0;
         }
     }
 
