@@ -334,6 +334,7 @@ public class GuildCharacterAbilityUpgradesScreen : InputHandlerBase, AbilityIcon
         Inputs.Add(TioInputManager.Instance.RegisterInput("Cancel", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("PrevCharacter", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("NextCharacter", HandleInput, this));
+        Inputs.Add(TioInputManager.Instance.RegisterInput("ScoutDungeon", HandleInput, this));
         HasSoloFocus = true;
     }
 
