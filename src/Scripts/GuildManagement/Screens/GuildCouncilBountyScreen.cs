@@ -18,6 +18,7 @@ public class GuildCouncilBountRowItem : GridListItem
         if (WorldInfo.Instance.CurrentDaySinceStartOfTime - bounty.CreationDate < 30)
         {
             AmountText.SetText("Emissary is looking into details");
+            CanPayOff = false;
         }
         else if (bounty.Severity <= GuildManager.Instance.Upgrades.GetBountyPayoffLevel())
         {
@@ -54,6 +55,7 @@ public class GuildCouncilBountyScreen : InputHandlerBase
     {
         base.OnEnable();
         Inputs.Add(TioInputManager.Instance.RegisterInput("MoveAlt", HandleInput, this));
+        Inputs.Add(TioInputManager.Instance.RegisterInput("Confirm", HandleInput, this));
         Inputs.Add(TioInputManager.Instance.RegisterInput("Cancel", HandleInput, this));
 
         HasSoloFocus = true;
@@ -71,6 +73,10 @@ public class GuildCouncilBountyScreen : InputHandlerBase
     public void SelectCallback(GridListItem item)
     {
         var row = item as GuildCouncilBountRowItem;
+        if (!row.CanPayOff)
+        {
+            return;
+        }
 
         GenPop pop = PopupManager.Instance.SpawnSimpleGenPop("PLACEHOLDER", "PLACEHOLDER : " +row.Bounty.BountyDescription + "\n\nDo you want to bribe " + row.Bounty.BountyCreator + " to remove the bounty for " + row.Bounty.GetPayoffAmount(), true);
         pop.AddButton(ScriptLocalization.tio_Confirm, () =>
