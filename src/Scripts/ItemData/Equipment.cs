@@ -296,7 +296,7 @@ public class Equipment : Item
 
         // our durabilityDmgTracker captures our recorded dmg
         public float CurrentDurability => !CanBreak ? 1 : Mathf.Round(Mathf.Max(0, Durability - DurabilityDmgTracker));
-        public float DurabilityPercent => CurrentDurability / Durability;
+        public float DurabilityPercent => !CanBreak ? 1 : CurrentDurability / Durability;
         public void SetBaseDurability(float num)
         {
             BaseDurability = num;
