@@ -184,7 +184,9 @@ public class SpectralReaper : BaseEnemy
 			if (bladeCells.Count >= 3 || cells.Count <= 0) {
 				break;
 			}
-			bladeCells.Add(cells[Random.Range(0, cells.Count)]);
+			var randomCell = cells[Random.Range(0, cells.Count)];
+			bladeCells.Add(randomCell);
+			cells.Remove(randomCell);
 		}
 		bladeCells.Shuffle();
 
