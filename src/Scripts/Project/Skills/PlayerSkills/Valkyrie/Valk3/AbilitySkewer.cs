@@ -68,12 +68,13 @@ public class AbilitySkewer : PlayerSkill
 					{
 						flag = true;
 						bool isCrit = false;
+						float hitDamage = num;
 						if (_CheckForCrit(mLastUser, unitOfCell.CharacterClass))
 						{
 							isCrit = true;
-							num = GetCritDamageAmount(num);
+							hitDamage = GetCritDamageAmount(num);
 						}
-						unitOfCell.CharacterClass.TakeDamage(this, mDamageType, num, mLastUser, isCrit);
+						unitOfCell.CharacterClass.TakeDamage(this, mDamageType, hitDamage, mLastUser, isCrit);
 						if (CheckForUpgrade(1, 3))
 						{
 							unitOfCell.CharacterClass.AddDebuff(new DebuffBleed(unitOfCell.CharacterClass, mLastUser, 3));
