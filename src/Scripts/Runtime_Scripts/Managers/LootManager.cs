@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -57,6 +58,10 @@ public class LootManager
                 armorPool.Add(armor);
             }
         }
+        if (armorPool.Count == 0)
+        {
+            armorPool = Armor.Values.SelectMany(d => d).Where(d => (int)d.rarity == (int)tier && d.lootable).ToList();
+        }
         return armorPool[UnityEngine.Random.Range(0, armorPool.Count)];
     }
 
@@ -94,6 +99,10 @@ public class LootManager
             {
                 weaponPool.Add(weapon);
             }
+        }
+        if (weaponPool.Count == 0)
+        {
+            weaponPool = Weapons.Values.SelectMany(d => d).Where(d => (int)d.rarity == (int)tier && d.lootable).ToList();
         }
         if (weaponPool.Count == 0)
         {
@@ -390,7 +399,7 @@ public class LootManager
                         extraStacks = 3;
                     }
 
-                    newItem.PriceMultiplier = sellForMorePriceAdjust;
+                    newItem.PriceMultiplier = priceAdjusts.ContainsKey(resType) ? priceAdjusts[resType] : 1f;
                     newItem.itenCount = minCount + extraStacks;
                     resourcesReturned.Add(newItem);
                 }
@@ -407,7 +416,7 @@ public class LootManager
                     }
                     else
                     {
-                        newItem.PriceMultiplier = sellForMorePriceAdjust;
+                        newItem.PriceMultiplier = priceAdjusts.ContainsKey(resType) ? priceAdjusts[resType] : 1f;
                         resourcesReturned.Add(newItem);
                     }
                 }
@@ -870,15 +879,15 @@ public class LootManager
                         new List<ItemAttribute>(), lootObjectJson.uniqueId, (RarityTier)lootObjectJson.rarity, lootObjectJson.tags, lootObjectJson.chanceToLootFromSpecialEnemy, lootObjectJson.isStealable);
                     // Special Json Sets
                     weapon.WeaponType = Utility.GetEnumFromString<WeaponTypeEnum>(lootObjectJson.type);
-                    weapon.AtkPower = float.Parse(lootObjectJson.atk);
-                    weapon.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability));
-                    weapon.EvasionMod = float.Parse(lootObjectJson.eva);
-                    weapon.Speed = float.Parse(lootObjectJson.speed);
-                    weapon.MoveMod = float.Parse(lootObjectJson.move);
-                    weapon.FittingCost = float.Parse(lootObjectJson.fittingCost);
-                    weapon.Acc = float.Parse(lootObjectJson.acc);
-                    weapon.Crit = float.Parse(lootObjectJson.crit);
-                    weapon.CritDamage = float.Parse(lootObjectJson.critDmg);
+                    weapon.AtkPower = float.Parse(lootObjectJson.atk, CultureInfo.InvariantCulture);
+                    weapon.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability, CultureInfo.InvariantCulture));
+                    weapon.EvasionMod = float.Parse(lootObjectJson.eva, CultureInfo.InvariantCulture);
+                    weapon.Speed = float.Parse(lootObjectJson.speed, CultureInfo.InvariantCulture);
+                    weapon.MoveMod = float.Parse(lootObjectJson.move, CultureInfo.InvariantCulture);
+                    weapon.FittingCost = float.Parse(lootObjectJson.fittingCost, CultureInfo.InvariantCulture);
+                    weapon.Acc = float.Parse(lootObjectJson.acc, CultureInfo.InvariantCulture);
+                    weapon.Crit = float.Parse(lootObjectJson.crit, CultureInfo.InvariantCulture);
+                    weapon.CritDamage = float.Parse(lootObjectJson.critDmg, CultureInfo.InvariantCulture);
                     weapon.RepairCoin = Int32.Parse(lootObjectJson.repairCoin);
 
                    
@@ -972,12 +981,12 @@ public class LootManager
                         new List<ItemAttribute>(), lootObjectJson.uniqueId, (RarityTier)lootObjectJson.rarity, lootObjectJson.tags, lootObjectJson.chanceToLootFromSpecialEnemy, lootObjectJson.isStealable);
                     // Special Json Sets
                     armor.ArmorType = Utility.GetEnumFromString<ArmorTypeEnum>(lootObjectJson.type);
-                    armor.Def = float.Parse(lootObjectJson.def);
-                    armor.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability));
-                    armor.EvasionMod = float.Parse(lootObjectJson.eva);
-                    armor.MoveMod = float.Parse(lootObjectJson.move);
-                    armor.Speed = float.Parse(lootObjectJson.speed);
-                    armor.FittingCost = float.Parse(lootObjectJson.fittingCost);
+                    armor.Def = float.Parse(lootObjectJson.def, CultureInfo.InvariantCulture);
+                    armor.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability, CultureInfo.InvariantCulture));
+                    armor.EvasionMod = float.Parse(lootObjectJson.eva, CultureInfo.InvariantCulture);
+                    armor.MoveMod = float.Parse(lootObjectJson.move, CultureInfo.InvariantCulture);
+                    armor.Speed = float.Parse(lootObjectJson.speed, CultureInfo.InvariantCulture);
+                    armor.FittingCost = float.Parse(lootObjectJson.fittingCost, CultureInfo.InvariantCulture);
                     armor.ClassRequirement = new List<string>(lootObjectJson.classReq);
                     armor.TurnIntoThisWhenBroken = lootObjectJson.turnIntoThisWhenBroken;
                     
@@ -1050,12 +1059,12 @@ public class LootManager
                         new List<ItemAttribute>(), lootObjectJson.uniqueId, (RarityTier)lootObjectJson.rarity, lootObjectJson.tags, lootObjectJson.chanceToLootFromSpecialEnemy, lootObjectJson.isStealable);
                     // Special Json Sets
                     offhand.OffhandType = Utility.GetEnumFromString<OffhandTypeEnum>(lootObjectJson.type);
-                    offhand.Def = float.Parse(lootObjectJson.def);
-                    offhand.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability));
-                    offhand.EvasionMod = float.Parse(lootObjectJson.eva);
-                    offhand.MoveMod = float.Parse(lootObjectJson.move);
-                    offhand.Speed = float.Parse(lootObjectJson.speed);
-                    offhand.FittingCost = float.Parse(lootObjectJson.fittingCost);
+                    offhand.Def = float.Parse(lootObjectJson.def, CultureInfo.InvariantCulture);
+                    offhand.Durability.SetBaseDurability(float.Parse(lootObjectJson.durability, CultureInfo.InvariantCulture));
+                    offhand.EvasionMod = float.Parse(lootObjectJson.eva, CultureInfo.InvariantCulture);
+                    offhand.MoveMod = float.Parse(lootObjectJson.move, CultureInfo.InvariantCulture);
+                    offhand.Speed = float.Parse(lootObjectJson.speed, CultureInfo.InvariantCulture);
+                    offhand.FittingCost = float.Parse(lootObjectJson.fittingCost, CultureInfo.InvariantCulture);
                     offhand.ClassRequirement = new List<string>(lootObjectJson.classReq);
                     offhand.TurnIntoThisWhenBroken = lootObjectJson.turnIntoThisWhenBroken;
                     
