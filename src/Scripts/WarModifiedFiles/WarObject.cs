@@ -254,7 +254,8 @@ public class WarObject
             }
         }
 
-        foreach (CityDetails city in ClaimsUsedForWar.Select(c => c.ClaimedArea).Where(c => c != null).Distinct())
+        foreach (CityDetails city in ClaimsUsedForWar.Select(c => c.ClaimedArea).Where(c => c != null)
+            .Concat(DefenderSideCities.Where(c => c != null && c.stageObject != null && Battles.Any(b => b.BattleArea == c.stageObject))).Distinct())
         {
             WorldInfo.Instance.RemoveRegionalEvent(RegionalWorldEventEnum.AtWar, city);
             WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.PostWar, city);
