@@ -47,6 +47,7 @@ public class StoreInventory : Inventory
                     break;
                 }
             }
+            if (seekToAddTo == -1) return;
         }
 
         if (SlotContainer.transform.GetChild(seekToAddTo).childCount == 0)
