@@ -202,9 +202,10 @@ public class UseItemUi : InputHandlerBase, IEquipmentItemSelectable
            StartCoroutine(WaitToClose(endTurn));
        }
 
-       if (!CombatEngineTIO.Instance.IsCombatActive)
+       if (!CombatEngineTIO.Instance.IsCombatActive && Prev != GameState.ScriptedEvent)
        {
            StateManager.Instance.ChangeGameState(Prev);
+           Prev = GameState.ScriptedEvent;
        }
 
        BG.SetActive(false);
@@ -390,7 +391,7 @@ public class UseItemUi : InputHandlerBase, IEquipmentItemSelectable
 	    closeUi(false);
     }
 
-    private GameState Prev;
+    private GameState Prev = GameState.ScriptedEvent;
 
     private RectTransform CursorAttachedItem;
     private RectTransform CursorAttachedSkill;
