@@ -233,7 +233,7 @@ public class FModSounds : MonoBehaviour
         while (!SoundsLoaded)
             yield return null;
 
-        if (!SoundEvents.ContainsKey(ambientEvent))
+        if (!SoundEvents.ContainsKey(ambientEvent) || SoundEvents[ambientEvent] == null)
         {
             Debug.LogWarning("Couldn't find music for event " + ambientEvent);
             yield break;
@@ -255,7 +255,7 @@ public class FModSounds : MonoBehaviour
         while (!SoundsLoaded)
             yield return null;
 
-        if (!SoundEvents.ContainsKey(musicEvent))
+        if (!SoundEvents.ContainsKey(musicEvent) || SoundEvents[musicEvent] == null)
         {
             Debug.LogWarning("Couldn't find music for event " + musicEvent);
             yield break;
@@ -486,7 +486,7 @@ public class FModSounds : MonoBehaviour
         //in dungeon
         else
         {
-            if(GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP)
+            if(!TioDungeons.Instance.NotInADungeon)
             {
                 switch(TioDungeons.Instance.GetCurrentTileSettingsDetails().Type)
                 {
@@ -550,7 +550,7 @@ public class FModSounds : MonoBehaviour
         {
             if (RecentSounds.Find((f) => { return f.sound == fmodEvent; }) == null)
             {
-                if (!SoundEvents.ContainsKey(fmodEvent))
+                if (!SoundEvents.ContainsKey(fmodEvent) || SoundEvents[fmodEvent] == null)
                 {
                     Debug.LogWarning("Couldn't find sound for event " + fmodEvent);
                     return;
