@@ -133,7 +133,7 @@ public class SimFaction
                     SimRulingHouse v = Vassals[i];
                     bool areWeTreacherous = v.PersonInCharge.Stats.Traits.ContainsKey(RulerTraitsEnum.Treacherous);
                     if (v.AreWeInAWar() || v.AreWeInvolvedInPlot() || v.IsAnyAiLogicFrozen())
-                        return;
+                        continue;
 
                     if (CheckIfCanRebelAgainstLiege(v, areWeTreacherous))
                         potentialRebels.Add(v);
@@ -497,7 +497,7 @@ public class SimFaction
             {
                 List<SimRulingHouse> potentialOverlords = new List<SimRulingHouse>();
                 for (int i = 0; i < vassal.Seat.kingdom.counties.Count; i++)
-                    if (!potentialOverlords.Contains(vassal.Seat.kingdom.counties[i].Ruler) && !vassal.Faction.CheckForHouse(vassal.Seat.kingdom.counties[i].Ruler))
+                    if (!potentialOverlords.Contains(vassal.Seat.kingdom.counties[i].Ruler) && Vassals.Contains(vassal.Seat.kingdom.counties[i].Ruler))
                         potentialOverlords.Add(vassal.Seat.kingdom.counties[i].Ruler);
 
                 for (int i = 0; i < potentialOverlords.Count; i++)
