@@ -107,6 +107,7 @@ public class RepairItemScreen : InputHandlerBase
             if (GuildManager.Instance.Gold >= cost)
             {
                 RepairCost.SetText("Repair Cost: " +Utility.CoinAbbrev + +  cost);
+                RepairButton.interactable = true;
             }
             else 
             {
