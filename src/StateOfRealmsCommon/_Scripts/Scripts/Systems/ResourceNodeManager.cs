@@ -59,7 +59,7 @@ public class ResourceNodeManager
                     float diminishingPercentChance = 0;
                     if (WorldInfo.Instance.CurrentDaySinceStartOfTime < city.LastDayOfBanditActivity + (banditActivityLength * 2))
                     {
-                        diminishingPercentChance = (WorldInfo.Instance.CurrentDaySinceStartOfTime - (city.LastDayOfBanditActivity + banditActivityLength)) * .5f;
+                        diminishingPercentChance = ((city.LastDayOfBanditActivity + (banditActivityLength * 2)) - WorldInfo.Instance.CurrentDaySinceStartOfTime) * .5f;
                     }
                     if (diminishingPercentChance > -100)
                     {
@@ -168,7 +168,7 @@ public class ResourceNodeManager
                     {
                         if (events.Find(d => d.EventData.EventId == RegionalWorldEventEnum.BlightedActivity || d.EventData.EventId == RegionalWorldEventEnum.ThrivingTrade ||
                         d.EventData.EventId == RegionalWorldEventEnum.NobleBanquet || d.EventData.EventId == RegionalWorldEventEnum.Tournament ||
-                        d.EventData.EventId == RegionalWorldEventEnum.VoidBreach || d.EventData.EventId == RegionalWorldEventEnum.VoidspawnActivity) != null)
+                        d.EventData.EventId == RegionalWorldEventEnum.VoidBreach || d.EventData.EventId == RegionalWorldEventEnum.VoidspawnActivity) == null)
                         {
                             WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.UndeadActivity, city);
                             ChanceAtUndead -= 15;
@@ -196,7 +196,7 @@ public class ResourceNodeManager
                         if (events.Find(d => d.EventData.EventId == RegionalWorldEventEnum.DragonAttack || d.EventData.EventId == RegionalWorldEventEnum.AtWar ||
                         d.EventData.EventId == RegionalWorldEventEnum.BlightedActivity || d.EventData.EventId == RegionalWorldEventEnum.VoidBreach ||
                         d.EventData.EventId == RegionalWorldEventEnum.VoidspawnActivity || d.EventData.EventId == RegionalWorldEventEnum.Scourge ||
-                        d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) != null)
+                        d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) == null)
                         {
                             WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.NobleBanquet, city);
                             ChanceAtNobleBanquet = 0;
@@ -206,8 +206,8 @@ public class ResourceNodeManager
                                 var opinion = city.ReputationWithRulers.AddOpinionMod(OpinionModifierEnum.GeneralCivilianOpinion);
                                 opinion.CurrentValue = -20f;
                                 opinion.LastDay = WorldInfo.Instance.CurrentDaySinceStartOfTime + 300;
-                                break;
                             }
+                            break;
                         }
                     }
                 }
@@ -226,7 +226,7 @@ public class ResourceNodeManager
                             if (events.Find(d => d.EventData.EventId == RegionalWorldEventEnum.Plague || d.EventData.EventId == RegionalWorldEventEnum.DragonAttack || d.EventData.EventId == RegionalWorldEventEnum.AtWar ||
                             d.EventData.EventId == RegionalWorldEventEnum.BlightedActivity || d.EventData.EventId == RegionalWorldEventEnum.VoidBreach ||
                             d.EventData.EventId == RegionalWorldEventEnum.VoidspawnActivity || d.EventData.EventId == RegionalWorldEventEnum.Scourge ||
-                            d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) != null)
+                            d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) == null)
                             {
                                 WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.Tournament, city);
                                 ChanceAtTournament = 0;
@@ -238,6 +238,7 @@ public class ResourceNodeManager
             }
 
             ChanceAtFair += 1;
+            if (UnityEngine.Random.Range(0, 100) <= ChanceAtFair)
             foreach (var city in RealmSimManager.Instance.GetCitiesInRandomOrder())
             {
                 if (!RealmSimManager.Instance.GetIsInActiveWar(city.Ruler) && city.CityResources.DoWeHaveADecentEconomy())
@@ -248,7 +249,7 @@ public class ResourceNodeManager
                         if (events.Find(d => d.EventData.EventId == RegionalWorldEventEnum.Plague || d.EventData.EventId == RegionalWorldEventEnum.DragonAttack || d.EventData.EventId == RegionalWorldEventEnum.AtWar ||
                         d.EventData.EventId == RegionalWorldEventEnum.BlightedActivity || d.EventData.EventId == RegionalWorldEventEnum.VoidBreach ||
                         d.EventData.EventId == RegionalWorldEventEnum.VoidspawnActivity || d.EventData.EventId == RegionalWorldEventEnum.Scourge ||
-                        d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) != null)
+                        d.EventData.EventId == RegionalWorldEventEnum.UndeadActivity) == null)
                         {
                             WorldInfo.Instance.AddRegionalEvent(RegionalWorldEventEnum.Fair, city);
                             ChanceAtFair = 0;
