@@ -187,6 +187,9 @@ public class ScriptedEventObject
         GroupName = dialogueObj.GroupName;
         EventClassification = dialogueObj.EventClassification;
         RequiredMinDifficulty = dialogueObj.RequiredMinDifficulty;
+        OnlyNeed1RegionalEvent = dialogueObj.OnlyNeed1RegionalEvent;
+        ReactionsEnabled = dialogueObj.ReactionsEnabled;
+        TerrainType = dialogueObj.TerrainType;
     }
 
     public List<string> PreviousNodes = new List<string>();
