@@ -78,6 +78,10 @@ public class FireOnTile : EffectedTile
                 obj.CanUndoMovement = false;
                 obj.ApplyBurnToTarget(BurnLength, BurnStacksToAdd);
             }
+            else if (!obj.IsGoodGuy)
+            {
+                obj.ApplyBurnToTarget(BurnLength, BurnStacksToAdd);
+            }
             else
             {
                 doEndOfTurnCheck = true;
