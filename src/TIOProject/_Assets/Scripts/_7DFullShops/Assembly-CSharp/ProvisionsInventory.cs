@@ -39,6 +39,8 @@ public class ProvisionsInventory : Inventory
             }
         }
 
+        if (seekToAddTo == -1) return;
+
         if (SlotContainer.transform.GetChild(seekToAddTo).childCount == 0)
         {
             var theItemGameObject = Instantiate(prefabProvisionsItem);
