@@ -16,7 +16,7 @@ public class FadeOutParticleOnCollision : MonoBehaviour
         
    void OnParticleTrigger()
    { 
-      int numEnter = ps.GetTriggerParticles(ParticleSystemTriggerEventType.Outside, enter);
+      int numEnter = ps.GetTriggerParticles(ParticleSystemTriggerEventType.Enter, enter);
 	  
       for (int i = 0; i < numEnter; i++)
       {
@@ -30,6 +30,6 @@ public class FadeOutParticleOnCollision : MonoBehaviour
 		enter[i] = p;
       }
 	  
-	  ps.SetTriggerParticles(ParticleSystemTriggerEventType.Outside, enter);
+	  ps.SetTriggerParticles(ParticleSystemTriggerEventType.Enter, enter);
    }
 }
