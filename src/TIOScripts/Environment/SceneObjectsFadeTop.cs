@@ -51,7 +51,7 @@ public class SceneObjectsFadeTop : MonoBehaviour {
         {
             foreach (CombatGridObstacle d in Obstacles)
             {
-                if (Vector2.Distance(cell.transform.position,d.Hex.transform.position) < 200)
+                if (d != null && d.Hex != null && Vector2.Distance(cell.transform.position,d.Hex.transform.position) < 200)
                 {
                     Top.color = new Color(1, 1, 1, 0.4f);
                     return;
@@ -104,7 +104,7 @@ public class SceneObjectsFadeTop : MonoBehaviour {
             {
                 foreach (CombatGridObstacle d in Obstacles)
                 {
-                    if (d != null)
+                    if (d != null && d.Hex != null)
                     {
                         Cell test = d.Hex.GetCelInDirection(HexDirection.UP_LEFT);
                         if (test != null)
@@ -133,7 +133,7 @@ public class SceneObjectsFadeTop : MonoBehaviour {
                 {
                     foreach (CombatGridObstacle d in Obstacles)
                     {
-                        if (d != null)
+                        if (d != null && d.Hex != null)
                         {
                             Cell test = d.Hex.GetCelInDirection(HexDirection.UP_LEFT);
                             if (test != null)
@@ -181,7 +181,7 @@ public class SceneObjectsFadeTop : MonoBehaviour {
         {
             foreach (CombatGridObstacle d in Obstacles)
             {
-                if (d != null)
+                if (d != null && d.Hex != null)
                 {
                     Cell test = d.Hex.GetCelInDirection(HexDirection.UP_LEFT);
                     if (test != null)
