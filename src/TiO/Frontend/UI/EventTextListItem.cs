@@ -197,6 +197,12 @@ public class EventTextListItem : ScriptedEventTextBase, UnityEngine.EventSystems
             IsAnimating = false;
             mSkipAnimatingText = false;
         }
+        else
+        {
+            Text.maxVisibleCharacters = totalVisibleCharacters;
+            IsAnimating = false;
+            mSkipAnimatingText = false;
+        }
     }
 
     private float Speed = 1f;
