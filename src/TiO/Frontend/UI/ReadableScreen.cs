@@ -48,18 +48,18 @@ public class ReadableScreen : InputHandlerBase
 
     public void OnNextPage()
     {
-        if (CurPage + 2 < Readable.LongFormText.Length)
+        if (CurPage + 1 < Readable.LongFormText.Length)
         {
-            CurPage += 2;
+            CurPage += 1;
             SetupPages();
         }
     }
 
     public void OnPrevPage()
     {
-        if (CurPage - 2 >= 0)
+        if (CurPage - 1 >= 0)
         {
-            CurPage -= 2;
+            CurPage -= 1;
             SetupPages();
         }
     }
