@@ -95,7 +95,7 @@ public class TextSelector : MonoBehaviour
         if (TextList.Count == 0)
         {
             Text.SetText("---");
-            TextTooltip.SetTooltip("");
+            if (TextTooltip != null) TextTooltip.SetTooltip("");
 
             SetEnabled(false);
         }
