@@ -567,10 +567,13 @@ public class TioDungeons : InputHandlerBase
             int index = UnityEngine.Random.Range(0, occupiedAndPotentialBattleTiles.Count);
             TileObject tile = occupiedAndPotentialBattleTiles[index];
             
-            BattleEncounter battle = new BattleEncounter();
-            tile.battleEncounter.Add(battle);
+            if (quest != null)
+            {
+                BattleEncounter battle = new BattleEncounter();
+                tile.battleEncounter.Add(battle);
 
-            battle.SetEnemies(CombatEncounterManager.Instance.GetEncounter(QuestEngine.Instance.CurrentlyActiveQuest.EnemyCategoryGroup, false).enemies, new List<EnemyVariantType>());
+                battle.SetEnemies(CombatEncounterManager.Instance.GetEncounter(QuestEngine.Instance.CurrentlyActiveQuest.EnemyCategoryGroup, false).enemies, new List<EnemyVariantType>());
+            }
 
             occupiedAndPotentialBattleTiles.RemoveAt(index);
         }
