@@ -1076,6 +1076,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 								canRun = true;
 								break;
 							case ScriptedEventRequirementType.EnemyOfLocalCivilians:
+								canRun = true;
 								if (GuildManager.Instance.GetCurrentCity().CitizenReputationOfGuild.Status > RelationshipStatus.ENEMIES)
 								{
 									//has to be an enemy of the locals to qualify
@@ -1083,6 +1084,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 								}
 								break;
 							case ScriptedEventRequirementType.EnemyOfLocalHouse:
+								canRun = true;
 								if (GuildManager.Instance.GetCurrentCity().Ruler.GuildReputation.Status > RelationshipStatus.ENEMIES)
 								{
 									//has to be an enemy of the locals to qualify
@@ -1192,7 +1194,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 			}
 			if (trigger == "IsDead" || trigger == "TakeDamage")
             {
-                if (!CombatEngineTIO.Instance.IsCombatActive && so.CharacterClass.CanBleed)
+                if (!CombatEngineTIO.Instance.IsCombatActive && so.CharacterClass != null && so.CharacterClass.CanBleed)
                 {
                     GlobalPrefabs.Instance.CreateRandomBlood(BLOOD_EFFECT.MEDIUM_AMOUNT, so.GetCenterOfCharacter().position + Utility.RandomPointInBox(new Vector2(5, 5))).transform.SetParent(transform);
                 }
