@@ -14,6 +14,7 @@ public class CityNpcBase : NpcBase
 
         if (PatrolRoutes.Length != 0)
         {
+            RunningPatrol = true;
             StartCoroutine(_runPatrol());
         }
         else
