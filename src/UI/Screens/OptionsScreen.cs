@@ -174,7 +174,7 @@ public class OptionsScreen : InputHandlerBase
         GlobalPrefabs.Instance.SystemOptions.Bloom = BloomSelector.GetIndex();
         GlobalPrefabs.Instance.SystemOptions.PixelArt = PixelRatioSelector.GetIndex();
         GlobalPrefabs.Instance.SystemOptions.VSync = VsynkSelector.GetIndex() == 0 ? 1 : 0;
-        GlobalPrefabs.Instance.SystemOptions.RequireWindowFocus = RunInBackgroundSelector.GetIndex();
+        GlobalPrefabs.Instance.SystemOptions.RequireWindowFocus = RunInBackgroundSelector.GetIndex() == 1 ? 0 : 1;
         GlobalPrefabs.Instance.SystemOptions.VFX = VfxSelector.GetIndex();
         GlobalPrefabs.Instance.SystemOptions.ScreenShake = ScreenshakeSelector.GetIndex() == 1;
         if (!int.TryParse(FpsSelector.TextList[FpsSelector.GetIndex()],
@@ -447,7 +447,7 @@ public class OptionsScreen : InputHandlerBase
         };
         RunInBackgroundSelector.SetLabel(LocalizationManager.GetTranslation("tio_RunInbackgroundLabel"));
         RunInBackgroundSelector.SetTextList(valueOptions);
-        RunInBackgroundSelector.SetIndex(GlobalPrefabs.Instance.SystemOptions.RequireWindowFocus);
+        RunInBackgroundSelector.SetIndex(GlobalPrefabs.Instance.SystemOptions.RequireWindowFocus == 0 ? 1 : 0);
         //--Run in background
 
         PixelRatioSelector.gameObject.SetActive(false);
@@ -486,7 +486,7 @@ public class OptionsScreen : InputHandlerBase
                 PanToOnTurnSelector.SetIndex(0);
                 CameraSpeedWorldSelector.SetIndex(2);
                 CameraSpeedBattleSelector.SetIndex(2);
-                RunInBackgroundSelector.SetIndex(1);
+                RunInBackgroundSelector.SetIndex(0);
             }
             else if (ControlsContentList.gameObject.activeInHierarchy)
             {
