@@ -50,7 +50,8 @@ public class EnemyStatsUI : PlayerStatsUI
         
         while (Group.alpha < 1f)
         {
-            Group.alpha += .1f * Time.deltaTime;
+            Group.alpha += 3f * Time.deltaTime;
+            yield return null;
         }
     }
 
