@@ -822,14 +822,14 @@ public class CityDetails
     }
     public bool CanTradeWithCity(CityDetails city)
     {
-        if (city == null || !city.DistanceBetweenCitiesDictionary.ContainsKey(city.UniqueId))
+        if (city == null || !DistanceBetweenCitiesDictionary.ContainsKey(city.UniqueId) || !city.DistanceBetweenCitiesDictionary.ContainsKey(UniqueId))
         {
             return false;
         }
         float dist = DistanceBetweenCitiesDictionary[city.UniqueId].Distance;
         float maxTradeDist = MaxTradeDistance;
-        float otherDist = city.DistanceBetweenCitiesDictionary[city.UniqueId].Distance;
-        return (otherDist <= city.MaxTradeDistance);
+        float otherDist = city.DistanceBetweenCitiesDictionary[UniqueId].Distance;
+        return (dist <= maxTradeDist && otherDist <= city.MaxTradeDistance);
     }
     public void InitCityDistances()
     {
