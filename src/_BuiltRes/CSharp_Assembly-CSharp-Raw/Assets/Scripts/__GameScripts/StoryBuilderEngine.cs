@@ -381,7 +381,8 @@ public class StoryBuilderEngine
                     character.RemoveTrait(character.GetTraits()[0]);
                     traitsToAssign = 1;
                 }
-                while (character.GetTraits().Count < traitsToAssign)
+                int targetTraitCount = character.GetTraits().Count + traitsToAssign;
+                while (character.GetTraits().Count < targetTraitCount)
                 {
                     if (powerIter >= powerTemplate.Count || weakIter >= weaknessTemplate.Count)
                         break;
