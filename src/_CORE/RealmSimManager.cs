@@ -534,7 +534,7 @@ public class RealmSimManager : MonoBehaviour
                     {
                         string[] info = ids[i].Split(':');
                         CityDetails cityInfo = CitiesDictionary[info[0]];
-                        Instance.SetCityDistanceObject(city, cityInfo, float.Parse(info[1]));
+                        Instance.SetCityDistanceObject(city, cityInfo, float.Parse(info[1], System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 listCalculated.Add(city);
@@ -556,7 +556,7 @@ public class RealmSimManager : MonoBehaviour
             dataToSave += Cities[i1].UniqueId + "|";
             foreach (CityDistanceObject c in Cities[i1].DistanceBetweenCities)
             {
-                dataToSave += c.City.UniqueId + ":" + c.Distance + ",";
+                dataToSave += c.City.UniqueId + ":" + c.Distance.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
             }
             dataToSave += "\n";
         }
@@ -583,7 +583,7 @@ public class RealmSimManager : MonoBehaviour
             tempSearchCityA = A;
             tempSearchCityB = B;
             EventManager.Instance.OnPathfindingComplete += FinishedSearchingPathBetweenNodes;
-            var allDestinationNodes = FindObjectsOfType<TravelDestinationObj>();
+            var allDestinationNodes = movedDestinations = FindObjectsOfType<TravelDestinationObj>();
             oldParent = new List<Transform>();
             for (int i = 0; i < allDestinationNodes.Length; i++)
             {
@@ -609,7 +609,7 @@ public class RealmSimManager : MonoBehaviour
             d2 += Vector3.Distance(nodes[i], nodes[i + 1]);
         }
 
-        var allDestinationNodes = FindObjectsOfType<TravelDestinationObj>();
+        var allDestinationNodes = movedDestinations;
         for (int i = 0; i < allDestinationNodes.Length; i++)
         {
             if (allDestinationNodes[i] != this)
@@ -807,11 +807,11 @@ public class RealmSimManager : MonoBehaviour
         }
         if (ActiveWars.Count > 0)
         {
-            return ActiveWars[0];
+            return null;
         }
         if (PreviousWars.Count > 0)
         {
-            return PreviousWars[0];
+            return null;
         }
         return null;
     }
@@ -836,11 +836,11 @@ public class RealmSimManager : MonoBehaviour
         }
         if (ActiveWars.Count > 0)
         {
-            return ActiveWars[0];
+            return null;
         }
         if (PreviousWars.Count > 0)
         {
-            return PreviousWars[0];
+            return null;
         }
         return null;
     }
@@ -854,7 +854,7 @@ public class RealmSimManager : MonoBehaviour
     {
         WarObject warA = ActiveWars.Find(h => h.AttackerSide.Contains(houseA) || h.DefenderSide.Contains(houseA));
         WarObject warB = ActiveWars.Find(h => h.AttackerSide.Contains(houseB) || h.DefenderSide.Contains(houseB));
-        return warA == warB;
+        return warA != null && warA == warB;
     }
 
     public void SimulateDay()
@@ -1052,4 +1052,5 @@ public class RealmSimManager : MonoBehaviour
     }
 
     private List<Transform> oldParent = new List<Transform>();
+    private TravelDestinationObj[] movedDestinations = new TravelDestinationObj[0];
 }
