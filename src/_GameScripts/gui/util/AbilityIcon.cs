@@ -187,7 +187,7 @@ public class AbilityIcon : GridListItem, IPointerEnterHandler
             Screen.MouseOver(Skill);
         }
 
-        if (Skill.PreviewLocation != "")
+        if (Skill != null && Skill.PreviewLocation != "")
         {
             if (Preview == null)
             {
@@ -213,7 +213,7 @@ public class AbilityIcon : GridListItem, IPointerEnterHandler
     {
         base.OnPointerExit(eventData);
 
-        if (Skill.PreviewLocation != "")
+        if (Skill != null && Skill.PreviewLocation != "")
         {
             if(Preview != null)
             {
