@@ -346,7 +346,7 @@ public class SystemsManager : MonoBehaviour
 
     public void ExitCurrentDungeon()
     {
-        if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP)
+        if (GameSceneManager.Instance.CurrentWorldState == WorldState.DUNGEON)
         {
             if (TioDungeons.Instance.MapManager.IsIdle && PartyManager.Instance.CurrentCachedQuest?.Quest.NodeName.ToLowerInvariant() != "prologue" && PartyManager.Instance.CurrentCachedQuest?.Quest.NodeName.ToLowerInvariant() != "campaign")
             {
@@ -414,10 +414,10 @@ public class SystemsManager : MonoBehaviour
         }
         mCurrentlyInUseSkill = skill;
         numCallsToDelay++;
-        StartCoroutine(DelaySkillWait());
+        StartCoroutine(DelaySkillWait(func, delay));
     }
 
-    IEnumerator DelaySkillWait()
+    IEnumerator DelaySkillWait(string func, float delay)
     {
         CameraEffects ef = CameraAnimManager.Instance.Effects;
         while (ef.IsZooming)
@@ -428,7 +428,7 @@ public class SystemsManager : MonoBehaviour
         {
             yield return null;
         }
-        DoAnimation();
+        Invoke(func, delay);
     }
 
     void SkillCallback1()
