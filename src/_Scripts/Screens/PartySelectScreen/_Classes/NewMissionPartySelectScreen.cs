@@ -204,6 +204,7 @@ public class NewMissionPartySelectScreen : InputHandlerBase
 				continue;
 			
 			PartyManager.Instance.AddTempCharacter(member.CharacterClass);
+			allies[i2].gameObject.SetActive(true);
 			allies[i2].overrideSprite = member.CharacterClass.PortraitImage;
 			if(allies[i2].overrideSprite != null)
 				allies[i2].overrideSprite.texture.filterMode = FilterMode.Point;
@@ -228,6 +229,7 @@ public class NewMissionPartySelectScreen : InputHandlerBase
 		Image[] ghg = new Image[] { ScoutingReportImage0, ScoutingReportImage1, ScoutingReportImage2, ScoutingReportImage3, ScoutingReportImage4, ScoutingReportImage5, ScoutingReportImage6, ScoutingReportImage7, ScoutingReportImage8 };
 		List<GroupingScoutingReport> ffff = CombatEncounterManager.Instance.GetScoutingReport(ccc.EnemyCategoryGroup);
 		int fdf = 0;
+		ScoutingReport.SetActive(true);
 		for(int ib = 0;ib < ffff.Count;ib++)
 		{
 			try
@@ -243,6 +245,7 @@ public class NewMissionPartySelectScreen : InputHandlerBase
 					{
 						texxxe.filterMode = FilterMode.Point;
 						Sprite spp = Sprite.Create(texxxe, new Rect(0f, 0f, (float)texxxe.width, (float)texxxe.height), Vector2.zero);
+						ghg[fdf].gameObject.SetActive(true);
 						ghg[fdf].GetComponent<UiElementWithTooltip>().SetTooltip(ffff[ib].Name);
 						ghg[fdf++].overrideSprite = spp;
 						if(fdf >= ghg.Length)
