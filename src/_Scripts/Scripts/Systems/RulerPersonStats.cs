@@ -36,7 +36,7 @@ public class RulerPersonStats
         for (int i = 0; i < numOfTraits; i++)
         {
             var newTrait = traitList[UnityEngine.Random.Range(0, traitList.Count)];
-            bool addTrait = true;
+            bool addTrait = !_Traits.ContainsKey(newTrait.Type);
             for(int t=0; t < newTrait.ConflictingTraitEnums.Count; t++)
             {
                 if (_Traits.ContainsKey(newTrait.ConflictingTraitEnums[t]))
