@@ -101,7 +101,7 @@ public class PartyManager : MonoBehaviour
                     loots.Add(DynamicDataManager.Instance.LootManager.GetCopyOfItem(conversionId));
                 }
                 RemoveItemFromInventory(mLootFromMission[i], true);
-                mLootFromMission.RemoveAt(i--);
+                i--;
 
 
             }
@@ -766,10 +766,12 @@ public class PartyManager : MonoBehaviour
             var notice = PopupManager.Instance.SpawnSimpleGenPop("Notice", "You're party is full. " + character.CharacterInfo.FirstLastName + " will join you later when you get back to the rest of the Company.", true);
             notice.AddOkButton();
             notice.Shutdown();
+            return;
         }
         else if (mCurrentParty.Contains(character))
         {
             Debug.LogWarning("tried adding a party member that is already in the party");
+            return;
         }
         else
         {
