@@ -494,8 +494,11 @@ public class WorldMap : InputHandlerBase
                                 }
                             }
 
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.RANDOM_IN_REGION:
@@ -545,8 +548,11 @@ public class WorldMap : InputHandlerBase
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }
                             }
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.CLOSEST_AVAILABLE:
@@ -614,8 +620,11 @@ public class WorldMap : InputHandlerBase
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }
                             }
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.TERRAIN_SAND:
@@ -628,8 +637,11 @@ public class WorldMap : InputHandlerBase
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }
                             }
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.TERRAIN_MARSH:
@@ -642,8 +654,11 @@ public class WorldMap : InputHandlerBase
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }
                             }
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.TERRAIN_GRASS:
@@ -656,8 +671,11 @@ public class WorldMap : InputHandlerBase
                                     potentialDungeons.Add(mInactiveDungeons.transform.GetChild(i));
                                 }
                             }
-                            quest.HasLocation = true;
-                            quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            if (potentialDungeons.Count > 0)
+                            {
+                                quest.HasLocation = true;
+                                quest.DungeonLocation = potentialDungeons[UnityEngine.Random.Range(0, potentialDungeons.Count)].GetComponent<DungeonTravelDestinationObj>().Location;
+                            }
                         }
                         break;
                     case FindDungeonLocation.ON_PATH:
