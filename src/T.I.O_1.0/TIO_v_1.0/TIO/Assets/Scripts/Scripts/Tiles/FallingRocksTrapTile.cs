@@ -8,6 +8,8 @@ public class FallingRocksTrapTile : EffectedTile
 
     public static bool BigRocksFalling = false;
 
+    private bool _weSetFalling = false;
+
     private TurnOrderUI TurnorderUi;
 
     public void Awake()
@@ -52,6 +54,7 @@ public class FallingRocksTrapTile : EffectedTile
         if (CombatEngineTIO.Instance.IsCombatActive)
         {
             BigRocksFalling = true;
+            _weSetFalling = true;
 
             FModSounds.Instance.PlayOneShot(FModEvents.LargeRocksFallingQuick);
 
@@ -81,6 +84,7 @@ public class FallingRocksTrapTile : EffectedTile
 
         CombatEngineTIO.Instance.RemoveEndOfRoundBlock(sg);
         BigRocksFalling = false;
+        _weSetFalling = false;
         Destroy(gameObject);
     }
 
@@ -88,6 +92,12 @@ public class FallingRocksTrapTile : EffectedTile
     {
         base.OnDisable();
         EventManager.Instance.RemoveEndOfTurnCombatListener(_endOfTurn);
+
+        if (_weSetFalling)
+        {
+            BigRocksFalling = false;
+            _weSetFalling = false;
+        }
 
         if (StateManager.Instance.CurrentGameState == GameState.ShuttingDown) { return; }
 
