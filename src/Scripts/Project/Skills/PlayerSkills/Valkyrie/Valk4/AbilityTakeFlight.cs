@@ -59,12 +59,13 @@ public class AbilityTakeFlight : PlayerSkill
 				if (!CheckForBlockOrDodge(unitOfCell.CharacterClass))
 				{
 					bool isCrit = false;
+					float hitDamage = dmgAmount;
 					if (_CheckForCrit(mLastUser, unitOfCell.CharacterClass))
 					{
 						isCrit = true;
-						dmgAmount = GetCritDamageAmount(dmgAmount);
+						hitDamage = GetCritDamageAmount(dmgAmount);
 					}
-					unitOfCell.CharacterClass.TakeDamage(this, mDamageType, dmgAmount, mLastUser, isCrit);
+					unitOfCell.CharacterClass.TakeDamage(this, mDamageType, hitDamage, mLastUser, isCrit);
 					FModSounds.Instance.PlayOneShot(FModEvents.ValkyrieTakeFlightHitLanded);
 				}
 			}
