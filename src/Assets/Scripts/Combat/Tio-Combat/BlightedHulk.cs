@@ -86,7 +86,7 @@ public class BlightedHulk : BaseEnemy
       {
         cell1.Unit.KnockbackCharacterToTheSide(this.StageObject.Cell, false, true);
         BaseSkill skill1 = this.SkillsByName.GetValue<string, BaseSkill>("StampedeAttack");
-        cell1.Unit.CharacterClass.TakeDamage(skill1, ResistType.CRUSHING, skill1.GetDamageAmount(cell1.Unit.CharacterClass), (BaseClass) this);
+        cell1.Unit.CharacterClass.TakeDamage(skill1, ResistType.CRUSHING, skill1.GetDamageAmount(this), (BaseClass) this);
         FModSounds.Instance.PlayOneShot(FModEvents.BluntedHit);
       }
       this.StageObject.ForceMoveToNewLocationGradually(cell1);
