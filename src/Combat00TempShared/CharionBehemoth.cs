@@ -119,7 +119,7 @@ public class CharionBehemoth : BaseEnemy
             Unit u = CombatEngineTIO.Instance.CellGrid.GetUnitOfCell(cell);
             if (u != null)
             {
-                u.CharacterClass.TakeDamage(s, ResistType.FIRE, s.GetDamageAmount(u.CharacterClass), this, false);
+                u.CharacterClass.TakeDamage(s, ResistType.FIRE, s.GetDamageAmount(caster), this, false);
             }
         }
     }
