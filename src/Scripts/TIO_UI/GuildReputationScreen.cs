@@ -27,6 +27,7 @@ public class GuildReputationScreen : BaseGuildManagementScreen
   {
     base.OnEnable();
     Inputs.Add(TioInputManager.Instance.RegisterInput("MoveAlt", this.HandleInput, this));
+    Inputs.Add(TioInputManager.Instance.RegisterInput("Confirm", this.HandleInput, this));
     Inputs.Add(TioInputManager.Instance.RegisterInput("NextTab", this.HandleInput, this));
     Inputs.Add(TioInputManager.Instance.RegisterInput("PrevTab", this.HandleInput, this));
     Inputs.Add(TioInputManager.Instance.RegisterInput("Sort", this.HandleInput, this));
