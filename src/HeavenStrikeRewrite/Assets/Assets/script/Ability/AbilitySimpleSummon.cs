@@ -26,7 +26,7 @@ public class AbilitySimpleSummon : SimpleSkillWithCallback
         BaseClass enemyAdded = CombatEngineTIO.Instance.AddEnemyToCurrentEncounter(EnemyId, mLastCellTargetted);
 
         // Register this summon as a summon of the summoner
-        mLastUser.AddSummon(enemyAdded);
+        if (enemyAdded != null) mLastUser.AddSummon(enemyAdded);
     }
 
 
