@@ -161,7 +161,7 @@ public class WorldInfoUi : MonoBehaviour
         string missionString = "";
         for (int i = 0; i < quests.Count; i++)
         {
-            if (quests[i].DaysUntilExpiring < 60)
+            if (quests[i].DaysUntilExpiring != -1 && quests[i].DaysUntilExpiring < 60)
             {
                 missionString += ScriptedSceneUiPanel.ParseText(quests[i].Name, quests[i]) + " " + LocalizationManager.GetTranslation("tio_DaysX", quests[i].DaysUntilExpiring.ToString());
             }
