@@ -44,6 +44,7 @@ public class BattleObject : TravelDestinationObj
 
 
     private List<Transform> oldParent = new List<Transform>();
+    private TravelDestinationObj[] movedDestinations = new TravelDestinationObj[0];
     protected override System.Collections.IEnumerator UpdateWhenLoaded()
     {
         while (!QuestAndDialogueLoader.IS_FULLY_LOADED || !DynamicDataManager.Instance.FinishedLoading || BattleArea == null)
@@ -262,7 +263,7 @@ public class BattleObject : TravelDestinationObj
         {
             EventManager.Instance.OnPathfindingComplete += FinishedSearchingPath;
 
-            TravelDestinationObj[] allDestinations = FindObjectsOfType<TravelDestinationObj>();
+            TravelDestinationObj[] allDestinations = movedDestinations = FindObjectsOfType<TravelDestinationObj>();
             oldParent = new List<Transform>();
             Transform parentToMoveTo = GameObject.Find("DisabledNodes").transform;
             for (int i = 0; i < allDestinations.Length; i++)
@@ -293,7 +294,7 @@ public class BattleObject : TravelDestinationObj
         GameObject.FindGameObjectWithTag("WorldMapCanvas").GetComponent<WorldMapCanvasUi>().ShowDungeonTravelPop("where a battle took place", this);
         EventManager.Instance.OnPathfindingComplete -= FinishedSearchingPath;
 
-        TravelDestinationObj[] allDestinations = FindObjectsOfType<TravelDestinationObj>();
+        TravelDestinationObj[] allDestinations = movedDestinations;
         for (int i = 0; i < allDestinations.Length; i++)
         {
             if (allDestinations[i] != this)
