@@ -67,6 +67,15 @@ public class ConsoleAndDataTests
             Assert.True(weapon.rarity == RarityTier.Common && weapon.lootable);
             Assert.Equal(RarityTier.Common, loot.GetRandomArmorByTier(RarityTier.Common).rarity);
         }
+        for (int i = 0; i < 20; i++)   // a rare one of any type, where the rolled type has none of that rarity
+        {
+            Assert.Equal(RarityTier.Rare, loot.GetRandomWeaponByTier(RarityTier.Rare).rarity);
+            Assert.Equal(RarityTier.Rare, loot.GetRandomArmorByTier(RarityTier.Rare).rarity);
+        }
+        // a town's trade goods at their own prices (the table's), not all at the sell-for-more mark-up
+        var goods = loot.GetRegionalResources(RealmSimManager.Instance.GetCityDetails("haestenhold"), false, true);
+        Assert.NotEmpty(goods);
+        Assert.All(goods, g => Assert.Equal(1f, g.PriceMultiplier));
         WeaponEquipment lance = loot.GetWeaponForClass("Pyrolancer", RarityTier.Common);
         Assert.Equal("tio_ironLance", lance.uniqueID);   // the class's own common weapon, a copy of the table's
         Assert.NotSame(lance, loot.GetWeaponForClass("Pyrolancer", RarityTier.Common));
