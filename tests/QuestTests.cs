@@ -144,6 +144,12 @@ public class QuestTests
         RealmSimManager realm = RealmSimManager.Instance;
         int today = WorldInfo.Instance.CurrentDaySinceStartOfTime;
 
+        // a quest that never expires (-1 days) still never does once its objective is done
+        CachedQuest prologue = GuildManager.Instance.GetActiveQuestByNodeName("Quest.CampaignPrologue");
+        prologue.DaysUntilExpiring = -1;
+        prologue.MarkObjectiveComplete();
+        Assert.Equal(-1, prologue.DaysUntilExpiring);
+
         // a declined contract is not taken, and its kind is not offered again before its repeat delay (20 days)
         Game.Do("addQuestToCurrentCity Quest.Repeatable.RoadBandits", "/click haestenhold", "/wait 30", "/click EnterCity", "/wait 60",
             "/click NewQuestNotification(Clone)", "/wait 10", "/click QuestContractButton(Clone)", "/wait 300", "/click TextChoice1", "/wait 300");
