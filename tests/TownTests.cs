@@ -167,6 +167,13 @@ public class TownTests
         UnityHost.Run(400);
         Assert.Equal(day + 1, WorldInfo.Instance.TotalDaysPlayed);
         Assert.True(GuildManager.Instance.Gold < gold);
+
+        // a round for the company with too little coin is refused, and nothing is paid
+        GuildManager.Instance.ModifyGold(5 - GuildManager.Instance.Gold, GuildManager.GoldOriginType.MiscExpenses);
+        Do("/click BuyRound");
+        ClickPopupButton("Drink up!");
+        Assert.Equal(5, GuildManager.Instance.Gold);
+        Assert.Contains(UnityHost.ScreenTexts(), t => t.text == "You lack the required coin to buy a round.");
     }
 
     [Fact]
