@@ -73,7 +73,7 @@ public class CombatEndTests
         Assert.Contains(UnityHost.ScreenTexts(), t => t.text.StartsWith(hit.CharacterInfo.FirstLastName + " has succumbed"));
     }
 
-    // Issue 22, item 4: the stage's crates, water and tar pit (Player/CombatPrefabs.cs). Nobody walks through the
+    // the stage's crates, water and tar pit (Player/CombatPrefabs.cs). Nobody walks through the
     // crates. The Stormcaller steps next to them with an enemy on the straight line beyond: they block the line (of
     // the 16 lines between the two cells' corners at least 15 cross the crates' hex), so his Arc Lightning can't reach
     // it; then his blow breaks them. The Pugilist steps into the tar pit and the Pyrolancer's Infernal Pillar, cast

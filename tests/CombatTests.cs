@@ -116,7 +116,7 @@ public class CombatTests
         Assert.True(enemyTurns > 0);
     }
 
-    // Issue 22, item 1 (B4): each class skill comes from its own config, so each slot queues its own skill, with its
+    // B4: each class skill comes from its own config, so each slot queues its own skill, with its
     // range and its uses (six, the config's default). The prologue's Stormcaller has Arc Lightning and Conduit, its
     // Guardian Dawn and Safeguard (slots 1 and 2, hotkeys 2 and 3).
     [Fact]
@@ -183,7 +183,7 @@ public class CombatTests
         Assert.True(usedUp, "Dawn used up");
     }
 
-    // Issue 22, item 3: the skill bar's hotkeys act while a member chooses an action; on an enemy's turn they do nothing
+    // the skill bar's hotkeys act while a member chooses an action; on an enemy's turn they do nothing
     [Fact]
     public void B4_HotkeysActOnAMembersTurnAndNotOnAnEnemys()
     {
@@ -209,7 +209,7 @@ public class CombatTests
         Assert.True(Engine.IsCombatActive);
     }
 
-    // Issue 29, item 1: every skill of the four classes a new campaign hires (Pyrolancer, Guardian, Stormcaller,
+    // every skill of the four classes a new campaign hires (Pyrolancer, Guardian, Stormcaller,
     // Pugilist: six each) is cast in the prologue's fight, and casting each logs no exception; Arc Lightning's strike
     // takes the HP the combat log reports. Each member has all six unlocked, four on the skill bar (as the Abilities
     // tab's unlock and toggle set them), those not yet cast first; a member with none in reach walks toward the
@@ -286,7 +286,7 @@ public class CombatTests
         return null;
     }
 
-    // Issue 29, item 2: Fists of Fury takes two cells. The Pugilist's /key 2 (once he has walked up to where an empty
+    // Fists of Fury takes two cells. The Pugilist's /key 2 (once he has walked up to where an empty
     // cell beside him has an enemy next to it): the first click, on that cell, spends nothing and marks the enemies
     // next to it; a click on an unmarked cell is refused; the click on a marked enemy dashes him to the first cell and
     // strikes it.
