@@ -32,6 +32,9 @@ public class RealmBattleTests
     {
         if (Isolated.Run()) return;
         WarObject war = WarOnTerham();
+        // a war the king may wage: he thinks ill of House Andil, as of the houses his claims are made on
+        SimHouseDataManager.Instance.HouseRep[war.Attacker.UNIQUE_ID][war.Defender.UNIQUE_ID].AddOpinionMod(OpinionModifierEnum.MurderedMyKin);
+        Assert.True(war.Attacker.CanWeGoToWarWithHouse(war.Defender, false));
         Game.Do("/key F5");
         BattleObject battle = Assert.Single(war.Battles);
         UnityHost.Run(5);

@@ -104,6 +104,14 @@ public class RealmTests
         Assert.True(need.ResourceCur > 0);
         Assert.Equal(stock.ResourceMax - need.ResourceCur, stock.ResourceCur, 2);
         Assert.True(andilon.GetResource(ResourceId.Wealth).ResourceCur > wealth);
+
+        // W4: an opinion that runs out goes, and only it (the diplomacy opinion is renewed, the others stay)
+        SimHouseReputationData rep = SimHouseDataManager.Instance.HouseRep[Realm.GetCityDetails("haestenhold").Ruler.UNIQUE_ID][terham.Ruler.UNIQUE_ID];
+        rep.AddOpinionMod(OpinionModifierEnum.DiplomacyOpinion).LastDay = World.CurrentDaySinceStartOfTime;
+        rep.AddOpinionMod(OpinionModifierEnum.HighFoodStores);
+        rep.UpdateLogic();
+        Assert.True(rep.HasOpinion(OpinionModifierEnum.HighFoodStores));
+        Assert.True(rep.HasOpinion(OpinionModifierEnum.DiplomacyOpinion));
     }
 
     [Fact]
@@ -201,5 +209,9 @@ public class RealmTests
         }
         Assert.True(UnityHost.RunUntil(() => scourge.WorldState != ScourgeWorldState.ScourgeActive, 3000));
         Assert.Contains(terham.NeighborCities, c => World.GetActiveRegionalEvents(c.UniqueId).Any(e => e.EventData.EventId == RegionalWorldEventEnum.DragonAttack));
+        Assert.Equal(ScourgeWorldState.PostScourge, scourge.WorldState);   // the next day every city lives after it
+        Realm.SimulateDay();
+        Assert.All(Realm.GetCities(), c => Assert.Equal(new[] { RegionalWorldEventEnum.PostScourge }, World.GetActiveRegionalEvents(c.UniqueId)
+            .Select(e => e.EventData.EventId).Where(e => e == RegionalWorldEventEnum.Scourge || e == RegionalWorldEventEnum.PostScourge)));
     }
 }
