@@ -188,7 +188,10 @@ public class CoreMenuTests
         string data = Game.NewDataFolder();
         Game.BootToMainMenu(data: data);
         Game.Do("/click Settings", "/click AudioTab", "/click MusicVolume/Left", "/click MusicVolume/Left", "/click OtherTab",
-            "/click CameraSpeedWorldSelector/Right", "/click Apply");
+            "/click CameraSpeedWorldSelector/Right", "/click RunInBackgroundSelector/Right");
+        Assert.Equal("On", Game.Text("RunInBackgroundSelector/Text"));   // Run In Background: off at first, turned on
+        Game.Do("/click Apply");
+        Assert.True(Application.runInBackground);
         string json = File.ReadAllText(Path.Combine(data, "Options.json"));
         Assert.Contains("MUSIC: \"30\"", json);
         Assert.Contains("CameraSpeedWorld: \"3\"", json);
@@ -200,6 +203,7 @@ public class CoreMenuTests
         Assert.Equal("30", Game.Text("MusicVolume/Text"));
         Game.Do("/click OtherTab");
         Assert.Equal("150%", Game.Text("CameraSpeedWorldSelector/Text"));
+        Assert.Equal(Application.runInBackground ? "On" : "Off", Game.Text("RunInBackgroundSelector/Text"));
     }
 
     [Fact]

@@ -98,4 +98,18 @@ public class DungeonMapTests
             Assert.Contains(GuildManager.Instance.GuildInventoryItems, i => i.uniqueID == id);
         Assert.Equal(4, GuildManager.Instance.GetRoster().Count);
     }
+
+    [Fact]
+    public void C12_TheSummaryClickedThroughAtOnceStillLeadsToTheWorldMap()
+    {
+        if (Isolated.Run()) return;
+        NewCampaign(false);
+        // with a full stack of flasks carried, the cart's flask is the run's only loot: still there, unrefunded, when the
+        // summary is clicked through at once
+        Game.Do("giveItem tio_smallHealthPotion 98");
+        Game.WalkToTheCart();
+        Game.Do("DungeonComplete", "/wait 100", "/click ExitDungeon(Clone)/Exit", "/wait 100", "/click ExpeditionSummary(Clone)/Continue");
+        Assert.DoesNotContain("Exception", Game.Logged(() => Game.Do("/click ExpeditionSummary(Clone)/Continue", "/wait 600")));
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+    }
 }

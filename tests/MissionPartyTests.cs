@@ -74,6 +74,12 @@ public class MissionPartyTests
             Assert.Equal(party.Contains(roster[i]) ? Math.Max(0, loyalty[i] - 5) : loyalty[i], roster[i].Loyalty);
         Assert.Null(Program.FindActive("PrepareForDungeonScreen(Clone)"));
         Assert.Equal("Quest.Repeatable.RoadBandits", PartyManager.Instance.CurrentlActiveQuestBeingRun);
+
+        // the shrine's coins, looted by a party of two with Midas Touch: a tenth more for each (the month's gold looted)
+        Type("addTrait MidasTouch", "/wait 300");
+        int looted = GuildManager.Instance.CurrentMonthlyData.GoldLooted;
+        Type("/click TextChoice1");
+        Assert.Equal(looted + 40 + 2 * 4, GuildManager.Instance.CurrentMonthlyData.GoldLooted);
     }
 
     [Fact]

@@ -55,6 +55,13 @@ public class ShrineTests
         Assert.True(quest.ShrineData.ShrineCompleted);
         Assert.False(ShrineScreenShown());
         Assert.Equal(GameState.DungeonTileView, StateManager.Instance.CurrentGameState);
+
+        // saved there, then continued from the title menu (C4): the quest's shrine comes back, done
+        Game.Do("/key Escape", "/click Save", "/click New Save", "/click Quit", "/click 退出至主菜单");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        Assert.DoesNotContain("Exception", Game.Logged(() => { Game.Do("/wait 50", "/click Continue");
+            UnityHost.RunUntil(() => !SaveLoadManager.Instance.IsCurrentlyLoadingFile && SceneManager.GetActiveScene().name == "Dungeon", 3000); }));
+        Assert.True(QuestEngine.Instance.CurrentlyActiveQuest.ShrineData.ShrineCompleted);
     }
 
     [Fact]
