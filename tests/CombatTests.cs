@@ -80,8 +80,13 @@ public class CombatTests
         bool moved = false, undone = false;
         int enemyTurns = 0;
         EventManager.Instance.OnStartCombatTurnEvent += c => { if (c != null && !c.IsGoodGuy) enemyTurns++; };
+        // B6: an enemy that begins its turn beside a member, with movement left, ends it on that cell
+        Cell beside = null;
+        var stayed = new List<bool>();
+        EventManager.Instance.OnStartCombatTurnEvent += c => beside = c != null && !c.IsGoodGuy && c.MovementPoints > 0 && c.StageObject.Cell.GetValidCellNeighbours().Any(n => n.Unit != null && n.Unit.CharacterClass.IsGoodGuy) ? c.StageObject.Cell : null;
+        EventManager.Instance.AddEndOfTurnCombatListener(c => { if (beside != null) stayed.Add(c.StageObject.Cell == beside); beside = null; });
 
-        for (int turn = 0; turn < 8 && WaitForPartyTurn() && !(moved && enemyTurns > 0); turn++)
+        for (int turn = 0; turn < 20 && WaitForPartyTurn() && !(moved && enemyTurns > 0 && stayed.Count > 0); turn++)
         {
             BaseClass member = Engine.GetCurrentCharactersTurn();
             if (!moved)
@@ -109,9 +114,11 @@ public class CombatTests
                 UnityHost.RunUntil(() => GridState == "CellGridStateUnitSelected", 600);
                 undone = member.StageObject.Cell == start;
             }
-            PassTurn(member);
+            else Toward(member, enemies.Where(e => e.IsAlive).OrderBy(e => e.StageObject.Cell.GetDistance(member.StageObject.Cell)).First().StageObject.Cell);
+            if (Engine.GetCurrentCharactersTurn() == member) PassTurn(member);
         }
         Assert.True(moved && undone, "move and undo");
+        Assert.True(stayed.Count > 0 && stayed.All(s => s), "stayed beside a member: " + string.Join(", ", stayed));
         // B6: the enemies took turns of their own between the party's
         Assert.True(enemyTurns > 0);
     }
@@ -229,6 +236,10 @@ public class CombatTests
         }
         var party = PartyManager.Instance.GetCurrentAliveParty().Cast<PlayerBaseClass>().ToList();
         party.ForEach(Loadout);
+        // upgrades as the upgrade screen sets them: Infernal Pillar without its 0,0 (no falloff), Cyclone with its 3,0 (an overshield)
+        var skills = party.SelectMany(m => m.GetPlayerSkills()).ToDictionary(s => s.IdName);
+        skills["InfernalPillar"].UpgradeData.GetUpgrade(0, 0).IsUnlocked = false;
+        skills["Cyclone"].UpgradeData.GetUpgrade(3, 0).IsUnlocked = true;
         Program.Handle("/click StartCombat");
         int round = 0, added = 0;
         for (int turn = 0; turn < 150 && cast.Count < 24 && WaitForPartyTurn(); turn++)
@@ -252,8 +263,9 @@ public class CombatTests
     // the first class skill on the member's bar not yet cast that has a target (an enemy, or an ally for an ally's
     // skill, or an empty cell for one that takes it, not one holding a Return to Cinder trap: Fists of Fury's dash onto
     // it springs it, its blast throws him aside and stops his flurry, and the game's code then never ends his turn;
-    // the second cell of a two-cell skill is its first marked one), cast, logging no exception: its name. Arc
-    // Lightning's target loses the HP the log reports (or dodged).
+    // the second cell of a two-cell skill is its first marked one; Cyclone's at the end of an empty line, Infernal
+    // Pillar's two cells off past an empty one), cast, logging no exception: its name. Arc Lightning's target loses the
+    // HP the log reports (or dodged).
     static string CastNew(PlayerBaseClass member, HashSet<string> cast)
     {
         List<BaseSkill> bar = member.GetCombatActiveSkills();
@@ -261,8 +273,12 @@ public class CombatTests
         {
             if (!(bar[i] is PlayerSkill s) || cast.Contains(s.IdName)) continue;
             Program.Handle("/click Ability" + i);
+            Cell at = member.StageObject.Cell;
             Cell target = Queued() == null ? null : s.ForUseOnAlly ? Targets().FirstOrDefault(c => c.Unit != null)
-                : s.CanOnlyTargetEmptyCell ? Targets().FirstOrDefault(c => !c.IsTaken && !c.ContainsTurnEndingTrap) : Targets().FirstOrDefault(c => c.Unit != null && !c.Unit.CharacterClass.IsGoodGuy);
+                : s.CanOnlyTargetEmptyCell ? Targets().FirstOrDefault(c => !c.IsTaken && !c.ContainsTurnEndingTrap
+                    && (s.IdName != "Cyclone" || !Engine.CellGrid.Cells.Any(m => m.IsTaken && m != at && m.GetDistance(c) + m.GetDistance(at) == c.GetDistance(at))))
+                : Targets().FirstOrDefault(c => c.Unit != null && !c.Unit.CharacterClass.IsGoodGuy && (s.IdName != "InfernalPillar"
+                    || c.GetDistance(at) == 2 && Engine.CellGrid.Cells.Where(m => m.GetDistance(c) == 1 && m.GetDistance(at) == 1).All(m => !m.IsTaken)));
             if (target == null)
             {
                 if (Queued() != null) Program.Handle("/click Ability" + bar.FindIndex(x => x is MoveSkill));   // back to moving
@@ -273,14 +289,22 @@ public class CombatTests
             float hp = enemy == null ? 0 : Hp(enemy);
             string log = Game.Logged(() =>
             {
+                if (s.IdName == "InfernalPillar") s.ShowDamagePreview(target);   // as a hover over the cell shows it
                 ClickCell(target);
                 UnityHost.Run(5);
                 if (Queued() != null) ClickCell(Targets()[0]);
                 UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member || !Engine.IsCombatActive, 600);
-                UnityHost.Run(20);
+                UnityHost.Run(s.IdName == "InfernalPillar" ? 150 : 20);   // (the pillar's blasts land after the turn passes)
             });
+            if (s.IdName == "Cyclone")   // down an empty line, its 3,0 shields the Stormcaller and the turn passes
+                Assert.True(Engine.GetCurrentCharactersTurn() != member && member.HasBuff(ResistType.OVERSHIELD), "Cyclone's overshield");
             Assert.DoesNotContain("Exception", log);
             if (s.IdName == "ArcLightning") HpFellAsLogged(log, member, enemy, hp);
+            if (s.IdName == "InfernalPillar")   // past an empty cell, its target takes the damage the preview showed
+            {
+                float preview = float.Parse(Regex.Match(log, @"Damage Preview Amount = ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
+                Assert.Equal(Math.Round(preview).ToString(), Regex.Match(log, " attacks " + Regex.Escape(enemy.CharacterInfo.FirstLastName) + @" for (\d+) ").Groups[1].Value);
+            }
             return s.IdName;
         }
         return null;
