@@ -805,14 +805,6 @@ public class RealmSimManager : MonoBehaviour
                 return ActiveWars[i];
             }
         }
-        if (ActiveWars.Count > 0)
-        {
-            return null;
-        }
-        if (PreviousWars.Count > 0)
-        {
-            return null;
-        }
         return null;
     }
 
@@ -833,14 +825,6 @@ public class RealmSimManager : MonoBehaviour
             {
                 return PreviousWars[i];
             }
-        }
-        if (ActiveWars.Count > 0)
-        {
-            return null;
-        }
-        if (PreviousWars.Count > 0)
-        {
-            return null;
         }
         return null;
     }
