@@ -194,10 +194,5 @@ namespace TMPro
     {
         public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
         public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) => false;
-        public static bool ScreenPointToWorldPointInRectangle(Transform transform, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = screenPoint;
-            return false;
-        }
     }
 }

@@ -35,11 +35,6 @@ public class LinkText : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
         Camera cam = CameraAnimManager.GetCamera();
         Vector3 mouse = TioInputManager.Instance.CursorPosition;
 
-        if (GameSceneManager.Instance.CurrentWorldState != WorldState.BOOTFLOW)
-        {
-            TMP_TextUtilities.ScreenPointToWorldPointInRectangle(Text.rectTransform, mouse, cam, out Vector3 worldMouse);
-        }
-
         int intersectingLink = TMP_TextUtilities.FindIntersectingLink(Text, mouse, cam);
         
         if (ClickCallback != null)
