@@ -365,16 +365,7 @@ internal class CellGridStateUnitSelected : CellGridState
 
                 if (PlannedPath.Count < _unit.CharacterClass.GetSubStat(CharacterSubStats.SPRINT).CalculatedValue + _unit.CharacterClass.MovementPoints)
                 {
-                    bool isValid = PlannedPath.Count == 0 ? true : false;
-
-                    for (int i = 0; i < Math.Min(1, PlannedPath.Count); i++)
-                    {
-                        if (PlannedPath[i].GetNeighbours().Contains(cell))
-                        {
-                            isValid = true;
-                            break;
-                        }
-                    }
+                    bool isValid = PlannedPath.Count == 0 || PlannedPath[0].GetNeighbours().Contains(cell);
 
                     if (isValid)
                     {
