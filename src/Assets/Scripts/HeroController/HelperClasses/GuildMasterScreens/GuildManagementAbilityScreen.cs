@@ -90,9 +90,11 @@ public class GuildManagementAbilityScreen : BaseGuildManagementScreen, AbilityIc
         }
     }
 
+    private bool HasRequiredAbilitiesActive => CurrentCharacter.GetPlayerSkillsCurrentlyActivated().Count == CurrentCharacter.NumActiveAbilitiesRequired;
+
     protected override void OnCloseButton()
     {
-        if (CurrentCharacter.GetPlayerSkillsCurrentlyActivated().Count != CurrentCharacter.NumActiveAbilitiesRequired)
+        if (!HasRequiredAbilitiesActive)
         {
             GenPop pop = PopupManager.Instance.SpawnSimpleGenPop("Alert",
                 "You need to have " + CurrentCharacter.NumActiveAbilitiesRequired + " abilities active before you can resume.",
@@ -462,7 +464,7 @@ public class GuildManagementAbilityScreen : BaseGuildManagementScreen, AbilityIc
     public override void RefreshPage()
     {
         OnCloseButton();
-        if (CurrentCharacter.GetPlayerSkillsCurrentlyActivated().Count != CurrentCharacter.NumActiveAbilitiesRequired)
+        if (!HasRequiredAbilitiesActive)
         {
             return;
         }
