@@ -368,6 +368,7 @@ public class LootManager
 
             int minCount = 2;
             bool preferred = city.CityResources.GetPreferredResources().Contains(resType);
+            float priceAdjust = priceAdjusts.ContainsKey(resType) ? priceAdjusts[resType] : 1f;
             if (preferred)
             {
                 minCount = 5;
@@ -399,7 +400,7 @@ public class LootManager
                         extraStacks = 3;
                     }
 
-                    newItem.PriceMultiplier = priceAdjusts.ContainsKey(resType) ? priceAdjusts[resType] : 1f;
+                    newItem.PriceMultiplier = priceAdjust;
                     newItem.itenCount = minCount + extraStacks;
                     resourcesReturned.Add(newItem);
                 }
@@ -416,7 +417,7 @@ public class LootManager
                     }
                     else
                     {
-                        newItem.PriceMultiplier = priceAdjusts.ContainsKey(resType) ? priceAdjusts[resType] : 1f;
+                        newItem.PriceMultiplier = priceAdjust;
                         resourcesReturned.Add(newItem);
                     }
                 }
