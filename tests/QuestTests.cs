@@ -102,6 +102,8 @@ public class QuestTests
         Game.Do("/click QuestContractButton(Clone)", "/wait 300");
         Assert.Contains("TextChoice0: Take the contract.", Screen());
         Game.Do("/click TextChoice0", "/wait 300");
+        Game.Do("/click Bounty", "/click BountyNotice(Clone)", "/click CloseButtonX");   // and a bounty from the board
+        Assert.Single(GuildManager.Instance.ActiveBounties);
         CachedQuest quest = GuildManager.Instance.GetActiveQuestByNodeName("Quest.Repeatable.RoadBandits");
         Assert.Equal(QuestState.ACTIVE, quest.CurrentQuestState);
         Assert.Equal("site_haestenhold", quest.DungeonLocation);   // the hideout beside the town, shown on the map
@@ -125,6 +127,10 @@ public class QuestTests
         Assert.True(quest.DidWeFailQuest);
         Assert.Null(GuildManager.Instance.GetActiveQuestByNodeName("Quest.Repeatable.RoadBandits"));
         Assert.False(site.gameObject.activeSelf);
+        // the bounty chosen in it is abandoned too
+        Assert.True(UnityHost.Click(UnityEngine.Object.FindObjectsOfType<QuestTitleUI>().Single(t => t.CurrentBounty != null).gameObject));
+        Game.Do("/wait 10", "/click Abandon", "/wait 10", "/click Yes", "/wait 30");
+        Assert.Empty(GuildManager.Instance.ActiveBounties);
         Game.Do("/key Escape", "/wait 60", "/key Escape", "/wait 30");
 
         // W9: the prologue, done, is turned in at Andilon for its reward

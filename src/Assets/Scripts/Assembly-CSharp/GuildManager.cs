@@ -1648,6 +1648,14 @@ public class GuildManager : MonoBehaviour
 		}
 	}
 
+	public void AbandonBounty(CachedBounty bounty)
+	{
+		if (mActiveBounties.Remove(bounty))
+		{
+			mFinishedBounties.Add(bounty);
+		}
+	}
+
 	public void CheckForBountiesComplete()
 	{
 		StartCoroutine(_checkForBountiesComplete());

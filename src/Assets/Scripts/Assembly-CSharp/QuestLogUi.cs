@@ -170,16 +170,23 @@ public class QuestLogUi : InputHandlerBase
             GenPop removeQuestPopup = PopupManager.Instance.SpawnSimpleGenPop("Abandon Quest", "Are you sure you want to abandon this quest?", true);
             removeQuestPopup.AddButton(ScriptLocalization.tio_yes, delegate
             {
-                for (int i = 0; i < WorldInfo.Instance.WorldMap.DynamicTravelDestinationNodes.Count; i++)
+                if (mCurSelectedBounty != null)
                 {
-                    DynamicTravelDestinationObj dynamicTravelDestinationObj = WorldInfo.Instance.WorldMap.DynamicTravelDestinationNodes[i];
-                    if (dynamicTravelDestinationObj.QuestNodeName == mCurSelectedQuest.Quest.NodeName)
-                    {
-                        dynamicTravelDestinationObj.DestroyNode();
-                        i--;
-                    }
+                    GuildManager.Instance.AbandonBounty(mCurSelectedBounty);
                 }
-                QuestAndDialogueLoader.Instance.FailQuest(mCurSelectedQuest.Quest.NodeName);
+                else
+                {
+                    for (int i = 0; i < WorldInfo.Instance.WorldMap.DynamicTravelDestinationNodes.Count; i++)
+                    {
+                        DynamicTravelDestinationObj dynamicTravelDestinationObj = WorldInfo.Instance.WorldMap.DynamicTravelDestinationNodes[i];
+                        if (dynamicTravelDestinationObj.QuestNodeName == mCurSelectedQuest.Quest.NodeName)
+                        {
+                            dynamicTravelDestinationObj.DestroyNode();
+                            i--;
+                        }
+                    }
+                    QuestAndDialogueLoader.Instance.FailQuest(mCurSelectedQuest.Quest.NodeName);
+                }
                 OnOpen();
                 removeQuestPopup.Shutdown();
             });
