@@ -69,6 +69,17 @@ public class CombatTests
         Assert.True(next.HasBuff("DefenseUp"));
         PassTurn(next);
         Assert.False(next.HasBuff("DefenseUp"));
+
+        // B2: the turn order bar's slots slide to their places in it, the first at its left end
+        Assert.True(WaitForPartyTurn());
+        UnityHost.Run(50);
+        BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        float x = -TurnOrderUI.NUM_VISIBLE * TurnOrderUI.SIZE * 0.5f;
+        foreach (TurnOrderSlotUI slot in (List<TurnOrderSlotUI>)typeof(TurnOrderUI).GetField("TurnOrderObjectList", hidden).GetValue(Engine.TurnOrderUI))
+        {
+            Assert.Equal(x, ((RectTransform)typeof(TurnOrderSlotUI).GetField("Rect", hidden).GetValue(slot)).anchoredPosition.x);
+            x += slot.Character != null ? TurnOrderUI.SIZE : TurnOrderUI.DIV_SIZE;
+        }
     }
 
     [Fact]

@@ -208,7 +208,7 @@ public class TurnOrderSlotUI : MonoBehaviour, IPointerEnterHandler, IPointerExit
     public void PositionSlot(float position)
     {
         HighlightTween = new TinyTween.FloatTween();
-        if (Tween.State != TinyTween.TweenState.Running)
+        if (Tween.State == TinyTween.TweenState.Running)
         {
             Tween.Start(Tween.CurrentValue, position, 0.4f, TinyTween.ScaleFuncs.QuadraticEaseOut);
         } else
