@@ -31,4 +31,15 @@ public class StartTests
         Assert.True(SystemsManager.Instance.DifficultyOptions.SkipTutorial);
         Assert.NotNull(GuildManager.Instance.GetActiveOrFinishedQuestByNodeName("Quest.CampaignPrologue"));
     }
+
+    [Fact]
+    public void C3_TheIntroTextOfTheCampaignIsInTheGamesLanguage()
+    {
+        if (Isolated.Run()) return;
+        Game.BootToMainMenu();
+        Game.Do("/click New", "/type CompanyName Iron Wolves", "/click Next", "/click Start", "/wait 400");
+        Assert.StartsWith("In an era all but forgotten", Game.Text("IntroScrollingText/ScrollingText"));
+        Game.Do("/key Space", "/wait 400");
+        Assert.StartsWith("Despite centuries of effort", Game.Text("IntroScrollingText/ScrollingText"));
+    }
 }
