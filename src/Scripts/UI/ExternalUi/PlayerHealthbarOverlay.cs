@@ -149,10 +149,9 @@ public class PlayerHealthbarOverlay : MonoBehaviour
                             continue;
                         }
                         tmpWithText.GetComponentInParent<StatusText>().mTimer = 0;
+                        makeNew = false;
+                        break;
                     }
-
-                    makeNew = false;
-                    break;
                 }
             }
 
