@@ -33,7 +33,7 @@ public class HospitalScreen : BaseGuildHallUiScreen
     {
         base.Awake();
 
-        mBuildingDetails = null;
+        mBuildingDetails = new HospitalDetails();
 
         mLevelText = transform.Find("Level").GetComponent<Text>();
         mEfficiencyText = transform.Find("Efficiency").GetComponent<Text>();
