@@ -206,7 +206,7 @@ public class MarketScreen : BaseGuildHallUiScreen
 		this.mGuildUiManager.ShowUiScreen(GuildBuildingsType.GUILD_MARKET, false);
 	}
 
-	private MarketDetails mBuildingDetails;
+	private MarketDetails mBuildingDetails = new MarketDetails();
 
 	private Text mLevelText;
 

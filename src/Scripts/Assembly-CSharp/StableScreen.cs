@@ -129,7 +129,7 @@ public class StableScreen : BaseGuildHallUiScreen
 		this.mGuildUiManager.ShowUiScreen(GuildBuildingsType.GUILD_STABLES, false);
 	}
 
-	private StableDetails mBuildingDetails;
+	private StableDetails mBuildingDetails = new StableDetails();
 
 	private Text mLevelText;
 
