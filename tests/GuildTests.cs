@@ -271,6 +271,17 @@ public class GuildTests
         }
         Assert.False(bm.IsLearningTrait(m));
         Assert.Equal(traits + 1, m.GetTraits().Count);
+
+        // the discipline task (the council screen's second battlemaster task) works a personality trait off by its
+        // last day, and the member leaves the list
+        BaseClass d = GM.GetRoster().First(c => c.GetPersonalityTraits().Count > 0);
+        CharacterTrait trait = d.GetPersonalityTraits()[0];
+        bm.AddCharacterRemovingTrait(d, trait);
+        lastDay = bm.CharactersRemovingTraits[0].LastDay;
+        while (WorldInfo.Instance.CurrentDaySinceStartOfTime < lastDay)
+            WorldInfo.Instance.AdvanceDay();
+        Assert.False(bm.IsRemovingTrait(d));
+        Assert.False(d.HasTrait(trait));
     }
 
     [Fact]

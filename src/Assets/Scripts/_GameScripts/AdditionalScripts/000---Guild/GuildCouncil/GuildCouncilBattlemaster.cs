@@ -93,6 +93,20 @@ public class GuildCouncilBattlemaster : GuildCouncilMemberBase
                 i--;
             }
         }
+
+        for (int i = 0; i < CharactersRemovingTraits.Count; i++)
+        {
+            if (currentDay >= CharactersRemovingTraits[i].LastDay)
+            {
+                CharacterTrait trait = CharactersRemovingTraits[i].Trait;
+
+                CharactersRemovingTraits[i].Character.RemoveTrait(CharactersRemovingTraits[i].Character.GetTraits().Find(t => t.TraitEnum == trait));
+
+                CharactersRemovingTraits.RemoveAt(i);
+
+                i--;
+            }
+        }
     }
 
     public void AddCharacterLearningTrait(BaseClass character, CharacterTraitCategory trait)
