@@ -24,6 +24,8 @@ public class CombatTests
         Game.NewCampaign(skipPrologue: false);
         UnityHost.Run(200);
         Game.WalkToTheCart();
+        // the time meter's Enemy Reinforcements ("encounters are larger")
+        TioDungeons.Instance.MapManager.DungeonTime.ActiveTimeMods.Add(new TimePartyModifierCached { ModEnum = TimePartyModEnum.ENEMY_REINFORCEMENTS });
         string log = Game.Logged(() =>
         {
             Program.Handle("/click MapTileNormal(Clone)#3");
@@ -36,6 +38,7 @@ public class CombatTests
         Assert.False(Engine.Ambushed);
         List<BaseEnemy> enemies = Engine.GetEnemies();
         Assert.Equal(Engine.CurrentCombatEncounter.mEnemies.Count, enemies.Count);
+        Assert.Equal(5, enemies.Count);   // the level's three outlaws filled up to an easy dungeon's four, and one more
         IList<BaseClass> party = PartyManager.Instance.GetCurrentAliveParty();
         Assert.Equal(4, party.Count);
         foreach (BaseClass c in party.Concat(enemies))

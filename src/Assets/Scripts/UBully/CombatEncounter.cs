@@ -123,11 +123,11 @@ public class CombatEncounter : MonoBehaviour {
             //Modify the amount of bad guys in the fight
 
             if (numEnemiesPerFight > mBattle.EnemyIds.Count + numBuffs) {
-                numBuffs = numEnemiesPerFight - (mBattle.EnemyIds.Count + numBuffs);
+                numBuffs = numEnemiesPerFight - mBattle.EnemyIds.Count;
             }
             else {
                 //remove bad guys
-                int diffNum = mBattle.EnemyIds.Count - numEnemiesPerFight;
+                int diffNum = mBattle.EnemyIds.Count + numBuffs - numEnemiesPerFight;
 
                 for (int i = 0; i < diffNum; i++) {
                     if (possibleEncounters.Count > 0) {
