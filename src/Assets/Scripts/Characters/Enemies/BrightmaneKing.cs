@@ -175,7 +175,7 @@ public class BrightmaneKing : BaseEnemy
     public void RebukeCallback(SimpleSkillWithCallback s, BaseClass caster, BaseClass target)
     {
         RebukeCooldown = 3;
-
+        RoundsOfRebuke = 3;
     }
     public void KingsCallCallback(SimpleSkillWithCallback s, BaseClass caster, BaseClass target)
     {
