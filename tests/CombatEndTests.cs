@@ -147,6 +147,34 @@ public class CombatEndTests
         Assert.True(wet, "into the water");
     }
 
+    // crates sturdier than a blow (150 health; a blow on an obstacle deals 100): the first blow leaves them standing,
+    // the second breaks them. Each member walks up to them and strikes them with the basic attack.
+    [Fact]
+    public void B8_CratesThatTakeTwoBlowsBreakAtTheSecond()
+    {
+        if (Isolated.Run()) return;
+        Start();
+        CombatGridObstacle stack = Engine.CombatObstacles.Single();
+        MyHexagon crates = stack.Hex;
+        stack.Health = 150;
+        int blows = 0;
+        for (int turn = 0; turn < 40 && blows < 2 && WaitForPartyTurn(); turn++)
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            if (member.StageObject.Cell.GetDistance(crates) > 1) Toward(member, crates);
+            if (Engine.GetCurrentCharactersTurn() == member && member.StageObject.Cell.GetDistance(crates) == 1)
+            {
+                Program.Handle("/click Ability0");
+                ClickCell(crates);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                Assert.Equal(++blows == 2, crates.Obstacle == null);
+                continue;
+            }
+            if (Engine.GetCurrentCharactersTurn() == member) PassTurn(member);
+        }
+        Assert.Equal(2, blows);
+    }
+
     static Cell Tile(string name) => Engine.EffectedTiles.Single(t => t.TooltipName == name).OurCell;
 
     static int Slot(BaseClass member, string skill) => ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s.IdName == skill);

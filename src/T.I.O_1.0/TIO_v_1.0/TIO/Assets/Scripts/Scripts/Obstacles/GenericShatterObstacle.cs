@@ -10,10 +10,10 @@ public class GenericShatterObstacle : CombatGridObstacle
     {
         if (IsTargettable && !broken)
         {
-            broken = true;
             Health -= num;
             if (Health <= 0)
             {   
+                broken = true;
                 OnShatter();
                 FModSounds.Instance.PlayOneShot(this.DestructionSound);
                 Anim.SetTrigger("Shatter");
