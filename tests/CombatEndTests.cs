@@ -175,6 +175,36 @@ public class CombatEndTests
         Assert.Equal(2, blows);
     }
 
+    // the Pyrolancer's Crossfire (on his bar, as the Abilities tab's unlock and toggle put it), cast from beside the
+    // crates toward them: their cell holds no unit, and its blast breaks them
+    [Fact]
+    public void B8_CrossfireBesideTheCratesBreaksThem()
+    {
+        if (Isolated.Run()) return;
+        Game.StartPrologueFight();
+        Pyrolancer pyro = PartyManager.Instance.GetCurrentAliveParty().OfType<Pyrolancer>().Single();
+        var skills = pyro.GetPlayerSkills().OrderBy(s => s.IdName != "Crossfire").ToList();
+        for (int i = 0; i < skills.Count; i++) (skills[i].IsUnlocked, skills[i].IsBeingUsedForCombat) = (true, i < 4);
+        Program.Handle("/click StartCombat");
+        MyHexagon crates = Engine.CombatObstacles.Single().Hex;
+        for (int turn = 0; turn < 40 && WaitForPartyTurn(); turn++)
+        {
+            BaseClass member = Engine.GetCurrentCharactersTurn();
+            if (member == pyro && member.StageObject.Cell.GetDistance(crates) > 1) Toward(member, crates);
+            if (member == pyro && Engine.GetCurrentCharactersTurn() == member && member.StageObject.Cell.GetDistance(crates) == 1)
+            {
+                Program.Handle("/click Ability" + Slot(member, "Crossfire"));
+                ClickCell(crates);
+                Assert.True(UnityHost.RunUntil(() => Engine.GetCurrentCharactersTurn() != member, 1000));
+                UnityHost.Run(20);
+                Assert.Null(crates.Obstacle);
+                return;
+            }
+            if (Engine.GetCurrentCharactersTurn() == member) PassTurn(member);
+        }
+        Assert.Fail("the Pyrolancer beside the crates");
+    }
+
     static Cell Tile(string name) => Engine.EffectedTiles.Single(t => t.TooltipName == name).OurCell;
 
     static int Slot(BaseClass member, string skill) => ((PlayerBaseClass)member).GetCombatActiveSkills().FindIndex(s => s.IdName == skill);

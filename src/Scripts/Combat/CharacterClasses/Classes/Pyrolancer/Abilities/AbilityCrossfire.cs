@@ -110,10 +110,10 @@ public class AbilityCrossfire : PlayerSkill
                         unitToDealDamageTo.AddDebuff(new DebuffDisabled(unitToDealDamageTo, mLastUser, 1));
                     }
                 }
-                else
-                {
-                    DealDamageToObstacles(cellsTargetted[i] as MyHexagon);
-                }
+            }
+            else
+            {
+                DealDamageToObstacles(cellsTargetted[i] as MyHexagon);
             }
         }
 
