@@ -155,6 +155,17 @@ public class RealmTests
         for (int i = 0; i < 30; i++) Realm.SimulateDay();
         Assert.Equal(reports + 1, GuildManager.Instance.MonthlyReports.Count);
         Assert.NotEqual("", GuildManager.Instance.MonthlyReports.Last().SpymasterSuggestion);
+
+        // to the title and a new campaign, whose realm has no such house: the cities and houses of the realms left
+        // behind no longer take its month's end
+        UnityHost.Run(30);
+        if (Program.FindActive("Button0") != null) Game.Do("/click Button0");
+        Game.Do("/key Escape", "/click Quit", "/click 退出至主菜单");
+        Assert.True(UnityHost.RunUntil(() => Program.FindActive("Mainmenu") != null, 1500));
+        UnityHost.Run(50);
+        Game.StartCampaign();
+        Assert.True(UnityHost.RunUntil(() => Realm.WorldFinishedLoading && World.WorldMap.WorldMapIsLoaded, 500));
+        for (int i = 0; i < 30; i++) Realm.SimulateDay();
     }
 
     [Fact]

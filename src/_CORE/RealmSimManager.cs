@@ -317,6 +317,21 @@ public class RealmSimManager : MonoBehaviour
         StartCoroutine(LoadData());
     }
 
+    // the campaign's world is torn down (a load, the title menu): its cities, houses and resource nodes no longer
+    // handle the run's events
+    void OnDestroy()
+    {
+        foreach (CityDetails city in Cities)
+        {
+            city.OnRealmUnloaded();
+        }
+        foreach (SimRulingHouse house in SimHouseDataManager.Instance.Houses.Values)
+        {
+            house.OnHouseBecomesInactive();
+        }
+        ResourceNodeManager?.OnRealmUnloaded();
+    }
+
     IEnumerator LoadData()
     {
         while (DynamicDataManager.Instance.FinishedLoading == false)

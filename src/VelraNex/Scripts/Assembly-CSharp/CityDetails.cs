@@ -152,6 +152,12 @@ public class CityDetails
 
     ~CityDetails()
     {
+        OnRealmUnloaded();
+    }
+
+    /// <summary>The city stops handling the run's events: its realm is torn down (RealmSimManager.OnDestroy).</summary>
+    public void OnRealmUnloaded()
+    {
         EventManager.Instance.OnEndOfMonth -= OnEndOfMonth;
         EventManager.Instance.OnEndOfYear -= OnEndOfYear;
         EventManager.Instance.OnCivilianTaxesChanged -= OnCivilianTaxesChanged;

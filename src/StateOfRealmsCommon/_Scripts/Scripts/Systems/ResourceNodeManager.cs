@@ -291,6 +291,12 @@ public class ResourceNodeManager
 
     ~ResourceNodeManager()
     {
+        OnRealmUnloaded();
+    }
+
+    /// <summary>The manager stops handling the run's events: its realm is torn down (RealmSimManager.OnDestroy).</summary>
+    public void OnRealmUnloaded()
+    {
         EventManager.Instance.OnEndOfMonth -= Instance_OnEndOfMonth;
     }
 
