@@ -459,6 +459,7 @@ public class EquippedGear
             WeaponItem.uniqueID == Character.DefaultWeapon ? string.Empty : WeaponItem.generatedUniqueId.ToString());
         writer.Write(ArtifactItem == null ? string.Empty : ArtifactItem.generatedUniqueId.ToString());
         writer.Write(OffhandItem == null ? string.Empty : OffhandItem.generatedUniqueId.ToString());
+        writer.Write(HeadItem == null ? string.Empty : HeadItem.generatedUniqueId.ToString());
     }
     
     public void LoadData(ES2Reader reader)
@@ -467,14 +468,19 @@ public class EquippedGear
         string weaponId = reader.Read<string>();
         string artifactId = reader.Read<string>();
         string offhandId = reader.Read<string>();
+        string headId = string.Empty;
+        if (SaveLoadManager.Instance.CUR_SAVE_FILE_LOADING_FILE_VERSION_INT >= 50000561)
+        {
+            headId = reader.Read<string>();
+        }
 
-        SystemsManager.Instance.StartChildCoroutine(_afterLoad(armorId, weaponId, artifactId, offhandId));
+        SystemsManager.Instance.StartChildCoroutine(_afterLoad(armorId, weaponId, artifactId, offhandId, headId));
     }
 
     /// <summary>
     /// waits until the save file is done loading so the guild items exist, then puts them into our gear slots
     /// </summary>
-    private IEnumerator _afterLoad(string armorId, string weaponId, string artifactId, string offhandId)
+    private IEnumerator _afterLoad(string armorId, string weaponId, string artifactId, string offhandId, string headId)
     {
         while (SaveLoadManager.Instance.IsCurrentlyLoadingFile)
         {
@@ -526,6 +532,15 @@ public class EquippedGear
         else
         {
             mOffhandItem = null;
+        }
+
+        if (headId != string.Empty)
+        {
+            mHeadItem = GuildManager.Instance.GetItemByID(new ShortGuid(headId)) as Equipment;
+        }
+        else
+        {
+            mHeadItem = null;
         }
 
         if (GameSceneManager.Instance.CurrentWorldState == WorldState.WORLD_MAP && PartyManager.Instance.GetCurrentParty().Contains(Character))
