@@ -96,6 +96,8 @@ public class CoreMenuTests
         GuildManager.Instance.ModifyGold(250, GuildManager.GoldOriginType.SoldItems);
         int gold = GuildManager.Instance.Gold;
         int day = WorldInfo.Instance.CurrentDaySinceStartOfTime;
+        System.Func<string> faiths = () => string.Join(",", GuildManager.Instance.GetRoster().Select(m => m.CharacterInfo.Religion.UniqueId + " " + m.CharacterInfo.Religion.DevotionToReligion));
+        string faith = faiths();
         Game.Do("/key Escape", "/click Save");
         Assert.NotNull(Program.FindByText("Iron Wolves (Auto Save)"));
         Game.Do("/click New Save");
@@ -119,6 +121,7 @@ public class CoreMenuTests
         Assert.Equal(day, WorldInfo.Instance.CurrentDaySinceStartOfTime);
         Assert.Equal("Iron Wolves", GuildManager.Instance.GuildName);
         Assert.Equal(4, GuildManager.Instance.GetRoster().Count);
+        Assert.Equal(faith, faiths());   // each member keeps his faith and devotion
         Assert.NotNull(GuildManager.Instance.GetActiveOrFinishedQuestByNodeName("Quest.CampaignPrologue"));
         // the bounty names the members read back; the world map finishes loading (its autosave writes the bounty)
         // and camping opens

@@ -207,6 +207,8 @@ public class StoryPerson
             
 		for(int i = 0; i < BackstoryElements.Count; i++)
 		    BackstoryElements[i].SaveData(writer);
+
+		Religion.SaveData(writer);
 	}
 	
 	public void LoadData(ES2Reader reader)
@@ -232,5 +234,8 @@ public class StoryPerson
 			backstory.LoadData(reader);
 		    BackstoryElements.Add(backstory);
 		}
+
+		if(SaveLoadManager.Instance.CUR_SAVE_FILE_LOADING_FILE_VERSION_INT >= 50000562)
+			Religion.LoadData(reader);
 	}
 }
