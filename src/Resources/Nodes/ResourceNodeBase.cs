@@ -65,11 +65,11 @@ public class ResourceNodeBase : MonoBehaviour
             {
                 if (PotentialHarvesters[0].GetResource(ResourceId).CurPercent <= PotentialHarvesters[1].GetResource(ResourceId).CurPercent)
                 {
-                    Harvester = PotentialHarvesters[1];
+                    Harvester = PotentialHarvesters[0];
                 }
                 else
                 {
-                    Harvester = PotentialHarvesters[0];
+                    Harvester = PotentialHarvesters[1];
                 }
             }
             else
