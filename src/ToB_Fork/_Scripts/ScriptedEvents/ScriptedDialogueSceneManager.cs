@@ -330,7 +330,7 @@ public class ScriptedDialogueSceneManager : MonoBehaviour
 			Cell c = so.Cell;
 			if (c != null)
 			{
-				so.Cell.SetOccupiedObject(so);
+				so.Cell.SetOccupiedObject(null);
 			}
 
 			GameObject.Destroy(Instance.NpcCharactersForCurrentEvent[index].gameObject);
