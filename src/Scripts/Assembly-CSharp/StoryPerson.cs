@@ -235,7 +235,7 @@ public class StoryPerson
 		    BackstoryElements.Add(backstory);
 		}
 
-		if(SaveLoadManager.Instance.CUR_SAVE_FILE_LOADING_FILE_VERSION_INT >= 50000562)
+		if(SaveLoadManager.Instance.CUR_SAVE_FILE_LOADING_FILE_VERSION_INT >= 50000561)
 			Religion.LoadData(reader);
 	}
 }

@@ -22,7 +22,7 @@ public class SaveLoadManager : MonoBehaviour
 
     // The format written by this build: the newest fields gated by Boot.Added*BuildNumber and by the version int are written.
     public const float SAVE_VERSION_NUM = 0.5146f;
-    public const int SAVE_VERSION_INT = 50000562;
+    public const int SAVE_VERSION_INT = 50000561;
 
     private static SaveLoadManager _instance;
     public static SaveLoadManager Instance
